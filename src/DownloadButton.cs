@@ -1,0 +1,30 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UniRx;
+using UniRx.Triggers;
+using Assets.Revolve.Scripts.Utility.File;
+using System;
+using Revolve.Utility.Debug;
+using System.Diagnostics;
+using Debug = UnityEngine.Debug;
+
+public class DownloadButton : MonoBehaviour
+{
+    public test testCs;
+
+    Button _startButton;
+    /// <summary>
+    /// The button is looked up on first use and kept afterwards.
+    /// </summary>
+    public Button StartButton { get { return _startButton ? _startButton : _startButton = GetComponent<Button>(); } }
+
+    void Start()
+    {
+        // Start is disabled while a download runs, and DistinctUntilChanged sends one update per
+        // change.
+        this.ObserveEveryValueChanged(_ => testCs.Installing).DistinctUntilChanged().Subscribe(x =>
+        {
+            StartButton.interactable = !x;
+        });
+    }
+}

@@ -1,0 +1,79 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using System;
+
+namespace Revolve.Utility.GuiImput
+{
+	public static class FindInterface{
+		/// <summary>
+		/// Skips the object's own components and visits every ancestor up to the root, nearest
+		/// first. Every matching component on each ancestor is called.
+		/// </summary>
+		public static void DoParentEventSystemHandler<T>(this Transform self, Action<T> action) where T : IEventSystemHandler{
+			for (Transform parent = self.transform.parent; parent != null; parent = parent.parent) {
+				foreach (Component component in parent.GetComponents<Component>()){
+					if(component is T){
+						action((T)(object)component);
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Unity sends a drag only to the nearest object that handles it. This component passes each
+	/// event, with the same eventData, to every ancestor handler, so outer drag handlers still
+	/// receive it.
+	/// </summary>
+	public class NestedDragEvent : MonoBehaviour, 
+		IBeginDragHandler,
+		IDragHandler,
+		IEndDragHandler,
+		IInitializePotentialDragHandler,
+		IPointerExitHandler
+	{
+		public void OnBeginDrag (PointerEventData eventData){
+			Debug.Log ("NestedDragEvent");
+			Debug.Log (this.gameObject);
+			Debug.Log ("OnBeginDrag");
+			this.transform.DoParentEventSystemHandler<IBeginDragHandler>((parent)=>{
+				parent.OnBeginDrag(eventData);;
+			});
+		}
+		public void OnDrag (PointerEventData eventData)
+		{
+			Debug.Log ("NestedDragEvent");
+			Debug.Log (this.gameObject);
+			Debug.Log ("OnDrag");
+			this.transform.DoParentEventSystemHandler<IDragHandler>((parent)=>{
+				parent.OnDrag(eventData);;
+			});
+		}
+
+		public void OnEndDrag(PointerEventData eventData){
+			Debug.Log ("NestedDragEvent");
+			Debug.Log (this.gameObject);
+			Debug.Log ("OnEndDrag");
+			this.transform.DoParentEventSystemHandler<IEndDragHandler>((parent)=>{
+				parent.OnEndDrag(eventData);;
+			});
+		}
+		public void OnInitializePotentialDrag(PointerEventData eventData){
+			Debug.Log ("NestedDragEvent");
+			Debug.Log (this.gameObject);
+			Debug.Log ("OnInitializePotentialDrag");
+			this.transform.DoParentEventSystemHandler<IInitializePotentialDragHandler>((parent)=>{
+				parent.OnInitializePotentialDrag(eventData);;
+			});
+		}
+
+		public void OnPointerExit(PointerEventData eventData){
+			Debug.Log ("NestedDragEvent");
+			Debug.Log (this.gameObject);
+			Debug.Log ("OnPointerExit");
+			this.transform.DoParentEventSystemHandler<IPointerExitHandler>((parent)=>{
+				parent.OnPointerExit(eventData);;
+			});
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Revolve.Utility.Layout
+{
+	[ExecuteInEditMode()]
+	public class CommonLayoutFixing : MonoBehaviour
+	{
+
+	}
+}
