@@ -81,7 +81,7 @@ public class BattleLogUI : SingletonMonoBehaviour<BattleLogUI>
     /// Replay record of (type tag, argument) pairs. The tags must match the cases in
     /// SetUpBattleLog, or those entries are silently skipped on rebuild.
     /// </summary>
-    public List<UniRx.Tuple<string, object>> BattleLog = new List<UniRx.Tuple<string, object>>();
+    public List<System.Tuple<string, object>> BattleLog = new List<System.Tuple<string, object>>();
 
 
     protected override void OnStart()
@@ -743,10 +743,10 @@ public class BattleLogUI : SingletonMonoBehaviour<BattleLogUI>
 
     private void AddLogData(string type, object data)
     {
-        this.BattleLog.Add(new UniRx.Tuple<string, object>(type, data));
+        this.BattleLog.Add(new System.Tuple<string, object>(type, data));
     }
 
-    public void SetUpBattleLog(List<UniRx.Tuple<string, object>> battleLogData)
+    public void SetUpBattleLog(List<System.Tuple<string, object>> battleLogData)
     {
         // Clears first, because each Add* call appends to BattleLog again. Without the clear,
         // replaying would duplicate entries.

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using UniRx;
+using System;
 using DG.Tweening;
 
 public class BattlePopWindow : MonoBehaviour

@@ -4,6 +4,7 @@ using UnityEngine;
 
 using System;
 using UniRx;
+using System.Threading;
 using UnityEngine.UI;
 using Revolve.Utility.uGui;
 using Revolve.Models;

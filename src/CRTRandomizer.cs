@@ -47,7 +47,7 @@ public class CRTRandomizer : MonoBehaviour
         
     }
 
-    IEnumerator RandomInterval(IObserver<float> observer)
+    IEnumerator RandomInterval(System.IObserver<float> observer)
     {
         while (true)
         {

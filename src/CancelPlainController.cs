@@ -14,7 +14,7 @@ public class CancelPlainController : UnityEngine.MonoBehaviour
 
     private bool _checkUi;
 
-    public UniRx.IObservable<Unit> CancelClickAsObservable(bool uiCheck = true)
+    public System.IObservable<Unit> CancelClickAsObservable(bool uiCheck = true)
     {
         // A new subject is made only while the surface is hidden; a caller arriving while it is
         // shown shares the pending one, and only the latest uiCheck applies.

@@ -16,6 +16,7 @@ using Revolve.Utility.HTTP;
 using Assets;
 using Assets.Revolve.Scripts.Utility.Prefab;
 using UniRx;
+using System;
 
 /// <summary>
 /// Screen for crafting one card with craft points; keeps one selected card and shows its cost,

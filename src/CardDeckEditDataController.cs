@@ -16,6 +16,7 @@ using Revolve.Utility.HTTP;
 using Assets;
 using System.Linq;
 using UniRx;
+using System;
 using Assets.Revolve.Scripts.Utility.Prefab;
 
 /// <summary>

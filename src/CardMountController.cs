@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
+using System;
 using Core.Data;
 using Core.Command.Communication;
 using Core.Utility;

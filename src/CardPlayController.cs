@@ -66,7 +66,7 @@ public class CardPlayController : MonoBehaviour
         StartCoroutine(CheckObjDestory(summonObj, voiceObservable));
     }
 
-    private IEnumerator CheckObjDestory(GameObject obj, UniRx.IObservable<Unit> voiceObservable)
+    private IEnumerator CheckObjDestory(GameObject obj, System.IObservable<Unit> voiceObservable)
     {
         bool VoiceState = true;
         voiceObservable.Subscribe(_ =>

@@ -3,6 +3,7 @@ using LANLEDOR.List;
 using Revolve.Models;
 using System.Collections.Generic;
 using UniRx;
+using System;
 
 public class CardSellController : UnityEngine.MonoBehaviour
 {

@@ -4,6 +4,7 @@ using LANLEDOR.TransitionSystem;
 using Revolve.Models;
 using System.Collections.Generic;
 using UniRx;
+using System;
 using Revolve.ApiModels;
 using Revolve.ApiResponseData;
 using Revolve.DataContainer;

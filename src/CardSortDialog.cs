@@ -1,6 +1,7 @@
 using Revolve.Models;
 using LANLEDOR.TransitionSystem;
 using UniRx;
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 

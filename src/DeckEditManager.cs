@@ -40,7 +40,7 @@ public class DeckEditManager : MonoBehaviour
 	}
 
 	/// <summary>カードリスト変更通知ストリーム</summary>
-	public UniRx.IObservable<List<CardModel>> DeckChangeStream
+	public System.IObservable<List<CardModel>> DeckChangeStream
 	{
 		get{ return deckChangeStream.AsObservable(); }
 	}

@@ -6,6 +6,7 @@ using Core.Utility;
 using Revolve.DataContainer;
 using Revolve.Utility.MonoBehaviour;
 using UniRx;
+using System;
 using UnityEngine;
 
 /// <summary>

@@ -132,7 +132,7 @@ public partial class LoginLogic : MonoBehaviour
     /// </summary>
     /// <param name="observer"></param>
     /// <returns></returns>
-    IEnumerator ReLogin(UniRx.IObserver<float> observer)
+    IEnumerator ReLogin(System.IObserver<float> observer)
 	{
         // Progress starts at 0 so the gauge resets before the asset load reports its own values
         // from 0 to 1.

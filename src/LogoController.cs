@@ -1,5 +1,6 @@
 using UnityEngine;
 using UniRx;
+using System;
 
 [RequireComponent(typeof(Animator))]
 public class LogoController : MonoBehaviour

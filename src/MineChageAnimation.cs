@@ -43,7 +43,7 @@ public class MineChageAnimation : MonoBehaviour
     /// Each call drops the previous run: old thumbnails are destroyed, the counter is reset and the
     /// old subject is disposed, so earlier subscribers get no further values.
     /// </summary>
-    public UniRx.IObservable<int> ChageAnim(string[] cards)
+    public System.IObservable<int> ChageAnim(string[] cards)
     {
 
         for (int i = animationControllers.Count - 1; i >= 0; i--)

@@ -85,24 +85,24 @@ public class MissionDataController : MonoBehaviour
     /// that null is handed to the list controller.
     /// </summary>
     public void ShowMissionList(int n) {
-        List<UniRx.Tuple<UserMissionModelData, MasterMissionModel>> list = null;
+        List<System.Tuple<UserMissionModelData, MasterMissionModel>> list = null;
         ShowMissionType = (MissionTypes)n;
         if (n == (int)MissionTypes.Event) {
             var lml = MissionManager.GetEventMissions(); 
             // Sorting by descending State puts achieved (2) and received (3) missions ahead of
             // unfinished ones; normal missions keep their source order.
-            list = lml.Select(x => new UniRx.Tuple<UserMissionModelData, MasterMissionModel>(x.Item1,x.Item2))
+            list = lml.Select(x => new System.Tuple<UserMissionModelData, MasterMissionModel>(x.Item1,x.Item2))
                 .OrderByDescending(x => x.Item1.State).ToList();
             }
             else if (n == (int)MissionTypes.Normal) {
             var lml = MissionManager.GetNormalMissions(); 
-            list = lml.Select(x => new UniRx.Tuple<UserMissionModelData, MasterMissionModel>(x.Item1,x.Item2))
+            list = lml.Select(x => new System.Tuple<UserMissionModelData, MasterMissionModel>(x.Item1,x.Item2))
                 .ToList();
         }
         else if (n == (int)MissionTypes.Achieve) {
             var lml = MissionManager.GetAchieveMissions(); 
                 list = lml
-                .Select(x => new UniRx.Tuple<UserMissionModelData, MasterMissionModel>(x.Item1,x.Item2))
+                .Select(x => new System.Tuple<UserMissionModelData, MasterMissionModel>(x.Item1,x.Item2))
                 .OrderByDescending(x => x.Item1.State).ToList();
 		}
 		listController.SetMissionItemlList(list ,OnRecieve);

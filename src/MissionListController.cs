@@ -3,6 +3,7 @@ using Revolve.ModelData;
 using Revolve.Models;
 using LANLEDOR.List;
 using UniRx;
+using System;
 using UnityEngine;
 
 /// <summary>

@@ -9,6 +9,7 @@ using Revolve.Utility;
 using Revolve.Utility.MonoBehaviour;
 using LANLEDOR.TransitionSystem;
 using UniRx;
+using System;
 using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.UI;

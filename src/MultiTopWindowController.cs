@@ -3,6 +3,7 @@ using RevMB = Revolve.Utility.MonoBehaviour;
 using UnityEngine;
 using LANLEDOR.TransitionSystem;
 using UniRx;
+using System;
 
 /// <summary>
 /// Waits for a pending room action to finish before the multiplayer top screen opens.

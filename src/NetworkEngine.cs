@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Photon;
 using UniRx;
+using System;
 using UniRx.Triggers;
 using Core.Command.Communication;
 using LitJson;

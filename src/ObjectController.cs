@@ -805,7 +805,7 @@ public class ObjectController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
     /// </summary>
     private void SetAttackDragRx() {
         var disposable = new UniRx.CompositeDisposable();
-        List<UniRx.IObservable<AnimaObjectController>> dragObjects = new List<UniRx.IObservable<AnimaObjectController>>();
+        List<System.IObservable<AnimaObjectController>> dragObjects = new List<System.IObservable<AnimaObjectController>>();
         mineAnimaObjectControllers.ForEach(x => {
             dragObjects.Add(x.DragStartAsObservable.Select(_ => x));
             dragObjects.Add(x.DragEndAsObservable.Select(_ => (AnimaObjectController)null));
@@ -1089,7 +1089,7 @@ public class ObjectController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
     /// <summary>
     /// アニマの召喚
     /// </summary>
-    private IEnumerator SummonAnimation(UniRx.IObserver<bool> result, UIHandCardController handCard) {
+    private IEnumerator SummonAnimation(System.IObserver<bool> result, UIHandCardController handCard) {
 
           //召喚時に情報の表示
         Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<BattleInfoView>.Instance.ShowMonsterInfo(handCard.Card, 0f);
@@ -1332,7 +1332,7 @@ public class ObjectController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
     /// animation completes. The returned Disposable does nothing, so unsubscribing does not stop
     /// the animation.
     /// </summary>
-    public UniRx.IObservable<UniRx.Unit> Chage(string[] cards, GameEngine.ControllerType ctrlType) {
+    public System.IObservable<UniRx.Unit> Chage(string[] cards, GameEngine.ControllerType ctrlType) {
 		return UniRx.Observable.Create<UniRx.Unit>(observable => {
             if (ctrlType == Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType("Mine")) {
                 _mineMaterialCardController.UpdateCount(false);
@@ -1364,8 +1364,8 @@ public class ObjectController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
     /// <summary>
     /// アニマの空いている場所の取得
     /// </summary>
-    private UniRx.IObservable<AnimaObjectController> GetSummonTerget() {
-        List<UniRx.IObservable<AnimaObjectController>> tergetObservable = new List<UniRx.IObservable<AnimaObjectController>>();
+    private System.IObservable<AnimaObjectController> GetSummonTerget() {
+        List<System.IObservable<AnimaObjectController>> tergetObservable = new List<System.IObservable<AnimaObjectController>>();
         var emptyAreas = mineAnimaObjectControllers.Where(x => x.IsSummon == false).ToList();
         emptyAreas.ForEach(x => {
             x.SetEffectTarget(true);
@@ -1389,8 +1389,8 @@ public class ObjectController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
     /// </summary>
     /// <param name="findDatas"></param>
     /// <returns></returns>
-    private UniRx.IObservable<ObjectControllerBase> GetTerget(TergetFindData[] findDatas) {
-        List<UniRx.IObservable<ObjectControllerBase>> tergetObservable = new List<UniRx.IObservable<ObjectControllerBase>>();
+    private System.IObservable<ObjectControllerBase> GetTerget(TergetFindData[] findDatas) {
+        List<System.IObservable<ObjectControllerBase>> tergetObservable = new List<System.IObservable<ObjectControllerBase>>();
         List<TergetData> tergetData = findDatas.Select(findData => {
             return GetTergetData(findData);
         }).ToList();
@@ -1549,7 +1549,7 @@ public class ObjectController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
     /// <param name="offenceController"></param>
     /// <param name="defenseController"></param>
     /// <returns></returns>
-    public UniRx.IObservable<UniRx.Unit> AttackAsObservable(ObjectControllerBase offenceController, ObjectControllerBase defenseController, bool hitEnd, bool state = true, int attackTypeIndex = 0, int element = 0) {
+    public System.IObservable<UniRx.Unit> AttackAsObservable(ObjectControllerBase offenceController, ObjectControllerBase defenseController, bool hitEnd, bool state = true, int attackTypeIndex = 0, int element = 0) {
         return UniRx.Observable.FromCoroutine(() => AttackAnim(offenceController, defenseController, hitEnd, state, attackTypeIndex, element));
     }
 
@@ -1873,7 +1873,7 @@ public class ObjectController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
     /// </summary>
     /// <param name="count">ドロー枚数</param>
     /// <returns></returns>
-    public UniRx.IObservable<int> Draw(GameEngine.ControllerType controller, int count = 1) {
+    public System.IObservable<int> Draw(GameEngine.ControllerType controller, int count = 1) {
         // The Subject is returned after the coroutine starts, but the first OnNext comes before
         // the first yield, so a caller that subscribes after this call misses index 0.
         UniRx.Subject<int> Observable = new UniRx.Subject<int>();
@@ -1914,7 +1914,7 @@ public class ObjectController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
         Observable.OnCompleted();
     }
 
-    private UniRx.IObservable<UniRx.Unit> MoveAnimation(Transform from, Transform to) {
+    private System.IObservable<UniRx.Unit> MoveAnimation(Transform from, Transform to) {
         return UniRx.Observable.FromCoroutine(() => MoveAnimAs(from, to));
     }
 
@@ -1948,7 +1948,7 @@ public class ObjectController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
     /// <param name="tergetGameObject">ターゲットのオブジェクト</param>
     /// <param name="moveToPlayer">プレイヤーの情報</param>
     /// <returns></returns>
-    public UniRx.IObservable<UniRx.Unit> BreakMoveMaterial(GameObject tergetGameObject, string moveToPlayer) {
+    public System.IObservable<UniRx.Unit> BreakMoveMaterial(GameObject tergetGameObject, string moveToPlayer) {
         UniRx.Subject<UniRx.Unit> observer = new UniRx.Subject<UniRx.Unit>();
         var isMine = Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType("Mine") == Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType(moveToPlayer);
         var moveToTransform = isMine ? _mineMaterialCardController.transform : _opMaterialCardController.transform;

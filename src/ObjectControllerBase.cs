@@ -10,6 +10,7 @@ using Core.DevTool;
 using Core.Utility;
 using Utage;
 using UniRx;
+using System;
 using UniRx.Triggers;
 using Revolve.Scripts.Battle;
 using Revolve.Scripts.Battle.UI;

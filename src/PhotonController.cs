@@ -1,4 +1,5 @@
 using UniRx;
+using System.Threading;
 using PhotonRx;
 using System.Linq;
 using System.Collections;

@@ -7,6 +7,8 @@ using ExitGames.Client.Photon;
 using PhotonRx;
 using System.Linq;
 using UniRx;
+using System.Threading;
+using System;
 using Revolve.Utility.MonoBehaviour;
 using Revolve.DataContainer;
 using mireVik.Purchase;

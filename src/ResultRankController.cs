@@ -5,6 +5,7 @@ using Revolve.Models;
 using Revolve.Utility.StateMachine;
 using Revolve.Utility.uGui;
 using UniRx;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 

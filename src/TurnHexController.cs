@@ -8,6 +8,7 @@ using Revolve.DataContainer;
 using Revolve.Utility.MonoBehaviour;
 using Revolve.Utility.Resource.AssetBundleHelper;
 using UniRx;
+using System;
 using Revolve.Utility.Resource;
 using SPFX;
 

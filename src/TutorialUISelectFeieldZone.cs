@@ -6,6 +6,7 @@ using Core.Command.Communication;
 using Revolve.Utility.MonoBehaviour;
 using SPFX;
 using UniRx;
+using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

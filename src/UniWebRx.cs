@@ -2,6 +2,8 @@ using Revolve.Utility;
 using System.Collections;
 using System.Collections.Generic;
 using UniRx;
+using System.Threading;
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -6,6 +6,7 @@ using Revolve.Utility.MonoBehaviour;
 using Revolve.Utility.Resource;
 using SPFX;
 using UniRx;
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Unit = UniRx.Unit;

@@ -58,7 +58,7 @@ public class test : MonoBehaviour
             Screen.sleepTimeout = SleepTimeout.SystemSetting;
         });
 
-        ((UniRx.IObservable<float>)FpsCounter.Current).Where(_ => Installing).Buffer(10, 10).Select(x => x.Average()).Subscribe(x =>
+        ((System.IObservable<float>)FpsCounter.Current).Where(_ => Installing).Buffer(10, 10).Select(x => x.Average()).Subscribe(x =>
         {
             totalFps.Add(x);
         });

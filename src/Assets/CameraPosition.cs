@@ -1,5 +1,6 @@
 using System.Collections;
 using UniRx;
+using System;
 using UnityEngine;
 
 namespace Assets

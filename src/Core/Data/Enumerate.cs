@@ -2,6 +2,7 @@ using Core.DependencyInjection;
 using System.Collections.Generic;
 using System.Linq;
 using UniRx;
+using System;
 
 namespace Core.Data
 {

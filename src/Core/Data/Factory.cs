@@ -1,5 +1,6 @@
 using Core.DependencyInjection;
 using UniRx;
+using System;
 
 namespace Core.Data
 {

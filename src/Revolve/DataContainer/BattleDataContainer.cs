@@ -6,6 +6,7 @@ using Revolve.Utility.MonoBehaviour;
 using Revolve.Utility.Resource;
 using System.Collections.Generic;
 using UniRx;
+using System;
 using UnityEngine;
 
 namespace Revolve.DataContainer

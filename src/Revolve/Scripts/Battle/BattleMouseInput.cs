@@ -18,13 +18,13 @@ namespace Revolve.Scripts.Battle
         /// and enable.
         /// </summary>
         private readonly UniRx.Subject<UniRx.Unit> _getMouseButtonDown = new UniRx.Subject<UniRx.Unit>();
-        public UniRx.IObservable<UniRx.Unit> MouseButtonDownAsObservable { get { return _getMouseButtonDown.AsObservable(); } }
+        public System.IObservable<UniRx.Unit> MouseButtonDownAsObservable { get { return _getMouseButtonDown.AsObservable(); } }
 
         private readonly UniRx.Subject<UniRx.Unit> _getMouseButtonUp = new UniRx.Subject<UniRx.Unit>();
-        public UniRx.IObservable<UniRx.Unit> MouseButtonUpAsObservable { get { return _getMouseButtonUp.AsObservable(); } }
+        public System.IObservable<UniRx.Unit> MouseButtonUpAsObservable { get { return _getMouseButtonUp.AsObservable(); } }
 
         private readonly UniRx.Subject<UniRx.Unit> _getMouseButton = new UniRx.Subject<UniRx.Unit>();
-        public UniRx.IObservable<UniRx.Unit> MouseButtonAsObservable { get { return _getMouseButton.AsObservable(); } }
+        public System.IObservable<UniRx.Unit> MouseButtonAsObservable { get { return _getMouseButton.AsObservable(); } }
 
         private ReadOnlyReactiveProperty<UnityEngine.Vector3> _tmpMousePosition;
 

@@ -6,6 +6,7 @@ using Revolve.DataContainer;
 using Revolve.Models;
 using Revolve.Utility.MonoBehaviour;
 using UniRx;
+using System;
 
 namespace Revolve.Utility.IAP
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UniRx;
+using System;
 
 namespace Assets.Revolve.Scripts.Utility.Assets
 {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UniRx;
+using System.Threading;
 
 namespace Assets.Revolve.Scripts.Utility.File
 {
