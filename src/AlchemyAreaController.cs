@@ -4,7 +4,6 @@ using Revolve.DataContainer;
 using Revolve.Models;
 using Revolve.Utility;
 using Revolve.Utility.GuiImput;
-using Assets.Scripts.Scripts.GUI.Parts;
 using Revolve.Utility.Resource;
 using System.Collections.Generic;
 

@@ -6,7 +6,6 @@ using Assets;
 using Assets.Revolve.Scripts.Battle.View;
 using Core.Data;
 using Core.Data.Value;
-using Core.System;
 using Core.Utility;
 using DG.Tweening;
 using DG.Tweening.CustomPlugins;

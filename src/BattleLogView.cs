@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Revolve.Utility;
 using Assets.Revolve.Scripts.Battle.View;
-using Core.Unity.Assets.Data;
 
 //表示に関する管理
 //バトル画面の攻撃ログ用

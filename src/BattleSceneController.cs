@@ -2,7 +2,6 @@ using System;
 using Assets.Revolve.Scripts.Battle.View;
 using Core.Command.Communication;
 using Core.Data;
-using Core.Data.Table;
 using Revolve.Utility;
 using Revolve.Utility.MonoBehaviour;
 using UniRx;

@@ -1,4 +1,3 @@
-using Revolve.Card;
 using Revolve.Utility.MonoBehaviour;
 using UniRx;
 using UnityEngine;

@@ -3,7 +3,6 @@ using System.Linq;
 using Assets.Revolve.Scripts.Battle.View;
 using Core.Command.Communication;
 using Core.Data;
-using Core.Data.Table;
 using Core.Data.Value;
 using Revolve.Utility;
 using Revolve.Utility.MonoBehaviour;

@@ -12,7 +12,6 @@ using Revolve.DataContainer;
 using Revolve.ApiResponseData;
 using HTTP;
 using Revolve.ApiModels;
-using Revolve.Utility.HTTP;
 using Assets;
 using Assets.Revolve.Scripts.Utility.Prefab;
 using UniRx;

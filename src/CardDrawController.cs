@@ -1,5 +1,4 @@
 using System;
-using Assets.Revolve.Scripts.Battle.Model.Card.Domain;
 using Core.Command.Communication;
 using UniRx;
 using Assets.Revolve.Scripts.Battle.View;

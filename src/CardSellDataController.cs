@@ -10,12 +10,10 @@ using Revolve.ApiResponseData;
 using Revolve.DataContainer;
 using Revolve.Utility.Resource;
 using HTTP;
-using Revolve.Battle.Animation;
 using Revolve.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 using Prefab = Assets.Revolve.Scripts.Utility.Prefab;
-using Assets.Revolve.Scripts.Utility.Enum;
 using Assets.Revolve.Scripts.Utility.Prefab;
 
 public class CardSellDataController : UnityEngine.MonoBehaviour

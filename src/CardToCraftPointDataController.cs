@@ -2,7 +2,6 @@ using Revolve.ApiModels;
 using Revolve.ApiResponseData;
 using Revolve.DataContainer;
 using Revolve.Models;
-using Revolve.Utility.ImageLoader;
 using Revolve.Utility.MonoBehaviour;
 using LANLEDOR.TransitionSystem;
 using UniRx;

@@ -1,10 +1,6 @@
 using Assets;
-using Assets.Revolve.Scripts.SingletonController;
 using Assets.Revolve.Scripts.Utility.Prefab;
-using Assets.Scripts.Wixoss;
-using Revolve.Dungeon;
 using Revolve.Models;
-using Revolve.Models.Table;
 using Revolve.Utility.MonoBehaviour;
 using Revolve.Utility.Resource;
 using UnityEngine;

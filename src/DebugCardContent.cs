@@ -3,7 +3,6 @@ using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.UI;
 using Revolve.Utility.Transform;
-using Revolve.UIComponent;
 using Core.Data.Value;
 using Revolve.Utility.MonoBehaviour;
 using Revolve.ModelData;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Video;
 
 /// <summary>
 /// スケールを拡大・点滅させるエフェクト

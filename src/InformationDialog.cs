@@ -1,6 +1,5 @@
 using Revolve.Config;
 using Revolve.DataContainer;
-using Revolve.Http;
 using Revolve.Models;
 using Revolve.Utility;
 using Revolve.Utility.MonoBehaviour;

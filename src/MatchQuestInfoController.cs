@@ -5,7 +5,6 @@ using Revolve.Models;
 using Revolve.ModelData;
 using Revolve.DataContainer;
 using Revolve.Utility;
-using Revolve.Libraly;
 using LANLEDOR.TransitionSystem;
 
 

@@ -4,7 +4,6 @@ using Revolve.DataContainer;
 using Revolve.Models;
 using Revolve.Utility;
 using Revolve.Utility.MonoBehaviour;
-using Revolve.Utility.SoundScript;
 using Revolve.Utility.uGui;
 using LANLEDOR.TransitionSystem;
 using UniRx;
@@ -13,7 +12,6 @@ using UnityEngine.Events;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 /// <summary>
 /// マルチランキングマッチページのコントローラー。

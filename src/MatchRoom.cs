@@ -12,8 +12,7 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-using GameEngine;
-using Revolve.DataManager.Extend;
+using static GameEngine;
 
 public class MatchRoom : UnityEngine.MonoBehaviour
 {

@@ -3,7 +3,6 @@ using Revolve.DataContainer;
 using Revolve.Models;
 using Revolve.Utility;
 using Revolve.Utility.MonoBehaviour;
-using Revolve.Utility.SoundScript;
 using Revolve.Utility.uGui;
 using LANLEDOR.TransitionSystem;
 using UniRx;
@@ -12,7 +11,6 @@ using UnityEngine.Events;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 /// <summary>
 /// マルチガチバトルページのコントローラー。

@@ -2,7 +2,6 @@ using System.Linq;
 using Assets.Revolve.Scripts.Utility.Prefab;
 using Revolve.ApiModels;
 using Revolve.DataContainer;
-using Revolve.DataContainer.Extensions;
 using Revolve.Models;
 using Revolve.Utility;
 using Revolve.Utility.MonoBehaviour;

@@ -2,11 +2,9 @@ using System.Collections;
 using Assets.Revolve.Scripts.Battle.View;
 using System.Collections.Generic;
 using Core.Data;
-using Core.Data.Extension;
 using Core.Data.Value;
 using DG.Tweening;
 using Revolve.Utility.MonoBehaviour;
-using Rotary.Utility;
 using UniRx;
 using UnityEngine;
 

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Game.Battle.Effect.Action;
-using GameEngine;
+using static GameEngine;
 using Game.Battle;
 using Core.Command.Communication;
 

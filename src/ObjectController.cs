@@ -7,7 +7,6 @@ using Assets;
 using SPFX;
 using UniRx;
 using UniRx.Triggers;
-using Revolve.Scripts.Battle.View.AttackView;
 using Core.Data.Value;
 
 /// <summary>

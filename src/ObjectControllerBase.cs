@@ -5,20 +5,13 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Core.Command;
 using Core.Command.Communication;
-using Core.Communication;
-using Core.DevTool;
 using Core.Utility;
 using Utage;
 using UniRx;
 using System;
 using UniRx.Triggers;
 using Revolve.Scripts.Battle;
-using Revolve.Scripts.Battle.UI;
-using Revolve.Scripts.Battle.ViewModel;
-using Revolve.Scripts.CommonUI;
-using Revolve.Scripts.Scenario;
 using Core.Data;
-using Revolve.Scripts.Lib.Extensions;
 using Revolve.Utility.MonoBehaviour;
 
 public class ObjectControllerBase : UnityEngine.MonoBehaviour {

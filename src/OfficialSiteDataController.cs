@@ -1,4 +1,3 @@
-using Assets.Revolve.Scripts.Utility.Component;
 using Assets.Revolve.Scripts.Utility.Prefab;
 using Revolve.Models;
 using LANLEDOR.TransitionSystem;

@@ -12,9 +12,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using LANLEDOR.TransitionSystem;
-using LANLEDOR.Utils;
 using UniRx;
-using UniRx.Async;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,7 +3,6 @@ using Revolve.Models;
 using Revolve.Utility.Resource;
 using System;
 using LANLEDOR.TransitionSystem;
-using LANLEDOR.Utils;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

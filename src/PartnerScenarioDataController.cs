@@ -5,7 +5,6 @@ using Revolve.Utility.MonoBehaviour;
 using System;
 using System.Collections.Generic;
 using LANLEDOR.TransitionSystem;
-using LANLEDOR.Utils;
 using UnityEngine;
 
 /// <summary>

@@ -7,7 +7,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using LANLEDOR.TransitionSystem;
-using LANLEDOR.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 

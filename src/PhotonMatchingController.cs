@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Revolve.Utility.Coroutine;
-using Revolve.Utility.Time.Managers;
 using Newtonsoft.Json;
 using ExitGames.Client.Photon;
 using PhotonRx;
@@ -11,11 +9,6 @@ using System.Threading;
 using System;
 using Revolve.Utility.MonoBehaviour;
 using Revolve.DataContainer;
-using mireVik.Purchase;
-using mireVik.Timer;
-using BonusFeverGachaManage;
-using Revolve.Utility.SoundManage;
-using mireVik.Loader;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 /// <summary>

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using GameEngine;
+using static GameEngine;
 using Revolve.Models;
 using Revolve.DataContainer;
 using UnityEngine;

@@ -8,7 +8,6 @@ using Revolve.Utility.MonoBehaviour;
 using Revolve.Utility.Resource;
 using LANLEDOR.TransitionSystem;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
 /// <summary>

@@ -2,10 +2,9 @@ using System.Collections;
 using System.Linq;
 using Assets;
 using Assets.Revolve.Scripts.Battle.View;
-using Revolve.Scene;
 using Revolve.Utility;
 using Revolve.Utility.MonoBehaviour;
-using Revolve.Utility.Resource.AssetBundleHelper;
+using static Revolve.Utility.Resource.AssetBundleHelper;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
@@ -16,12 +15,10 @@ using SPFX;
 using Revolve.ApiResponseData;
 using System.Collections.Generic;
 using Revolve.ApiModels;
-using Revolve.VS.Netcode;
 using DG.Tweening;
 using Core.Data;
 using Core.Data.Value;
 using Revolve.ModelData;
-using Heretan;
 
 /// <summary>
 /// リザルトパネルコントローラー

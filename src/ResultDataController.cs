@@ -1,9 +1,7 @@
 using Revolve.DataContainer;
-using Revolve.Params;
 using Revolve.Utility;
 using Assets;
 using Assets.Revolve.Scripts.Utility.Prefab;
-using Assets.Script.Quest;
 using Revolve.Models;
 using SPFX;
 using System;

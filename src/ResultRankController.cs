@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Revolve.Models;
-using Revolve.Utility.StateMachine;
 using Revolve.Utility.uGui;
 using UniRx;
 using System.Threading;

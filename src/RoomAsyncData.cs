@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Revolve.Utility.DataFormatter.Factory;
 using Revolve.Utility.DataFormatter.Interface;
 using Newtonsoft.Json;
 

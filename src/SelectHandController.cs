@@ -4,9 +4,8 @@ using UnityEngine.UI;
 using Core.Data;
 using Core.Command.Communication;
 
-using Revolve.Battle;
 using Revolve.Utility.MonoBehaviour;
-using Assets.Revolve.Scripts.Battle.View.UIController;
+using Assets.Revolve.Scripts.Battle.View;
 
 using UniRx;
 

@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Collections.Generic;
 using Revolve.Models;
-using Revolve.MasterContainer;
 using UniRx;
 using Revolve.Utility.Resource;
 using UnityEngine;

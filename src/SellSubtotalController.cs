@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Revolve.Models;
-using Revolve.Battle.Ability.StatusAilments;
 using UniRx;
 
 public class SellSubtotalController : MonoBehaviour

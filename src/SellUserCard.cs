@@ -6,7 +6,6 @@ using Revolve.Models;
 using Revolve.Utility.Resource;
 using UniRx;
 using DG.Tweening;
-using Revolve.Battle.Animation;
 using Revolve.Utility;
 using UnityEngine.UI;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
-using Assets.Revolve.Scripts.Battle.View.UIController;
+using Assets.Revolve.Scripts.Battle.View;
 using Revolve.Utility.MonoBehaviour;
 using UnityEngine.UI;
 

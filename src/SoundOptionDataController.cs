@@ -1,11 +1,9 @@
 using System;
 using Assets;
-using Assets.Revolve.Scripts.DataContainer;
 using Assets.Revolve.Scripts.Utility.Prefab;
 using Revolve.DataContainer;
 using Revolve.Utility;
 using Revolve.Utility.MonoBehaviour;
-using LANLEDOR_Lib.Scripts.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 using LANLEDOR.TransitionSystem;

@@ -8,7 +8,7 @@ using Assets;
 using Assets.Revolve.Scripts.Battle.View;
 using Core.Data.Value;
 using Revolve.DataContainer;
-using Revolve.Utility.Resource.AssetBundleHelper;
+using static Revolve.Utility.Resource.AssetBundleHelper;
 using Revolve.Utility.MonoBehaviour;
 
 public class StartMessageView : MonoBehaviour

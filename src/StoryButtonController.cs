@@ -1,7 +1,5 @@
-using Revolve.Api;
 using Revolve.ApiResponseData;
 using Revolve.DataContainer;
-using Revolve.Message;
 using Revolve.Models;
 using Revolve.Utility;
 using Revolve.Utility.MonoBehaviour;

@@ -1,4 +1,3 @@
-using Pngx;
 using Revolve.Models;
 using LANLEDOR.TransitionSystem;
 using UnityEngine;

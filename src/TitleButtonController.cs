@@ -13,7 +13,6 @@ using Revolve.Utility.Resource;
 using Revolve.ApiModels;
 using Revolve.DataContainer;
 using AccessTypes = Revolve.ApiModels.UriMapper.AccessTypes;
-using Revolve.DataContainer.OutGameData;
 using Assets;
 using LANLEDOR.TransitionSystem;
 

@@ -1,10 +1,8 @@
 using Assets;
-using Assets.Revolve.Scripts.DataContainer;
 using Assets.Revolve.Scripts.Utility.Prefab;
 using DG.Tweening;
 using Revolve.DataContainer;
 using Revolve.Utility.MonoBehaviour;
-using LANLEDOR_Lib.Scripts.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 using LANLEDOR.TransitionSystem;

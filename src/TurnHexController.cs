@@ -6,7 +6,7 @@ using Core.Utility;
 using Assets.Revolve.Scripts.Battle.View;
 using Revolve.DataContainer;
 using Revolve.Utility.MonoBehaviour;
-using Revolve.Utility.Resource.AssetBundleHelper;
+using static Revolve.Utility.Resource.AssetBundleHelper;
 using UniRx;
 using System;
 using Revolve.Utility.Resource;

@@ -1,6 +1,6 @@
 using System.Linq;
 using System.Collections;
-using Assets.Revolve.Scripts.Battle.View.UIController;
+using Assets.Revolve.Scripts.Battle.View;
 using Core.Command.Communication;
 using Revolve.Utility.MonoBehaviour;
 using UniRx;

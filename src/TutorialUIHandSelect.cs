@@ -1,5 +1,4 @@
 using System.Linq;
-using Assets.Revolve.Scripts.Battle.View.UIController;
 using Revolve.Utility.MonoBehaviour;
 using UniRx;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
-using Assets.Revolve.Scripts.Battle.View.UIController;
 using Core.Command.Communication;
 using Revolve.Utility.MonoBehaviour;
 using SPFX;

@@ -1,4 +1,3 @@
-using Assets.Revolve.Scripts.Battle.Model;
 using Assets.Revolve.Scripts.Battle.View;
 
 using UnityEngine;

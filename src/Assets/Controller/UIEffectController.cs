@@ -4,25 +4,14 @@ using System.Collections;
 using Core.Command;
 using Core.Command.Communication;
 using Core.Data;
-using Core.Data.ViewModel;
-using Core.Data.Show.CardShow;
-using Core.File;
-using Core.Log;
-using Core.Resource;
 using Core.Utility;
-using Core.Utility.EventArg;
 using ResourceLoader = Core.Resource.ResourceLoader;
 
 using Utage;
 using UniRx;
 using Revolve.Utility.MonoBehaviour;
 using Revolve.Scripts.Battle;
-using Revolve.Scripts.Scenario.ViewModel;
-using Revolve.Scripts.Battle.View;
-using Revolve.Scripts.Lib.Extensions;
-using Revolve.Scripts.Battle.ViewModel;
 using SPFX;
-using Revolve.Scripts.Scenario;
 using Assets.Revolve.Scripts.Utility.Assets;
 
 namespace Assets.Controller

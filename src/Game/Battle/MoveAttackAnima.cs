@@ -1,16 +1,12 @@
 using UnityEngine;
 using Core.Utility;
 using Core.Process;
-using Core.Process.Behavior;
-using Core.Process.Branch;
 using Core.Data;
 using Core.Data.Value;
 using Core.Data.Value.Accessor;
 using Core.Command;
 using Core.Command.Communication;
 using Core.DependencyInjection;
-using Core.Flag;
-using Core.XML;
 
 namespace Game.Battle
 {

@@ -7,7 +7,6 @@ namespace Game.Battle
   using Core.DependencyInjection;
   using Core.Process;
   using Game.Battle.Effect;
-  using Game.UI;
   using Revolve.Utility.MonoBehaviour;
   using Assets.Revolve.Scripts.Battle.View;
 

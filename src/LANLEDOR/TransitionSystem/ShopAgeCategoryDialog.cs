@@ -1,4 +1,3 @@
-using Revolve.Utility.StateMachine;
 using LANLEDOR.TransitionSystem;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Revolve.Common;
 using Revolve.Utility.MonoBehaviour;
 using System;
 using System.Collections;

@@ -12,7 +12,7 @@ namespace Revolve.Utility
 	/// Scene transition singleton that survives scene loads; only one transition runs at a time,
 	/// guarded by _isFading.
 	/// </summary>
-	public class FadeSceneTransition : MonoBehaviour
+	public class FadeSceneTransition : UnityEngine.MonoBehaviour
 	{
 		private static FadeSceneTransition _instance;
 

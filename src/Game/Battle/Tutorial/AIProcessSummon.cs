@@ -4,11 +4,8 @@ using System.Collections.Generic;
 using Core.Process;
 using Core.Data.Value;
 using Core.Data.Value.Accessor;
-using Core.Log;
-using Core.MessageBus;
 using Core.DependencyInjection;
 using Core.Command;
-using Core.Command.Buffer;
 using Core.Command.Communication;
 
 namespace Game.Battle.Tutorial

@@ -9,8 +9,8 @@ namespace Revolve.Utility.GuiImput
 		/// Skips the object's own components and visits every ancestor up to the root, nearest
 		/// first. Every matching component on each ancestor is called.
 		/// </summary>
-		public static void DoParentEventSystemHandler<T>(this Transform self, Action<T> action) where T : IEventSystemHandler{
-			for (Transform parent = self.transform.parent; parent != null; parent = parent.parent) {
+		public static void DoParentEventSystemHandler<T>(this UnityEngine.Transform self, Action<T> action) where T : IEventSystemHandler{
+			for (UnityEngine.Transform parent = self.transform.parent; parent != null; parent = parent.parent) {
 				foreach (Component component in parent.GetComponents<Component>()){
 					if(component is T){
 						action((T)(object)component);
@@ -25,7 +25,7 @@ namespace Revolve.Utility.GuiImput
 	/// event, with the same eventData, to every ancestor handler, so outer drag handlers still
 	/// receive it.
 	/// </summary>
-	public class NestedDragEvent : MonoBehaviour, 
+	public class NestedDragEvent : UnityEngine.MonoBehaviour, 
 		IBeginDragHandler,
 		IDragHandler,
 		IEndDragHandler,

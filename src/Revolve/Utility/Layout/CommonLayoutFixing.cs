@@ -4,7 +4,7 @@ using UnityEngine.UI;
 namespace Revolve.Utility.Layout
 {
 	[ExecuteInEditMode()]
-	public class CommonLayoutFixing : MonoBehaviour
+	public class CommonLayoutFixing : UnityEngine.MonoBehaviour
 	{
 
 	}

@@ -53,9 +53,9 @@ namespace Revolve.Utility.MonoBehaviour
         {
         }
 
-        private Transform _DontDestoryObject;
+        private UnityEngine.Transform _DontDestoryObject;
 
-        private Transform DontDestoryObject
+        private UnityEngine.Transform DontDestoryObject
         {
             get
             {
@@ -73,7 +73,7 @@ namespace Revolve.Utility.MonoBehaviour
         }
 
         private bool IsKeep;
-        private Transform OldParent;
+        private UnityEngine.Transform OldParent;
 
         public void KeepDestory()
         {
@@ -146,9 +146,9 @@ namespace Revolve.Utility.MonoBehaviour
         {
         }
 
-        private Transform _DontDestoryObject;
+        private UnityEngine.Transform _DontDestoryObject;
 
-        private Transform DontDestoryObject
+        private UnityEngine.Transform DontDestoryObject
         {
             get
             {
@@ -166,7 +166,7 @@ namespace Revolve.Utility.MonoBehaviour
         }
 
         private bool IsKeep;
-        private Transform OldParent;
+        private UnityEngine.Transform OldParent;
 
         public void KeepDestory()
         {

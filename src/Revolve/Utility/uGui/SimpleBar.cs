@@ -7,7 +7,7 @@ namespace Revolve.Utility.uGui
 	/// シンプルバー
 	/// </summary>
 	[ExecuteInEditMode]
-	public class SimpleBar : MonoBehaviour
+	public class SimpleBar : UnityEngine.MonoBehaviour
 	{
 		/// <summary>
 		/// Fills by resizing a mask's width rather than by the Image fill amount.

@@ -7,7 +7,7 @@ namespace Revolve.Utility.uGui
 	/// シンプルバー
 	/// </summary>
 	[ExecuteInEditMode]
-	public class SimpleSlider : MonoBehaviour
+	public class SimpleSlider : UnityEngine.MonoBehaviour
 	{
 		[SerializeField] Image fillImage = default(Image);
 		[SerializeField] float currentValue = default(float);

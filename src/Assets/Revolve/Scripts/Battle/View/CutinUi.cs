@@ -1,6 +1,3 @@
-using Core.Communication;
-using Core.Select.ViewModel;
-using Revolve.Scripts.Battle.ViewModel;
 using Revolve.Utility.MonoBehaviour;
 using UniRx;
 using UnityEngine;

@@ -8,9 +8,7 @@ using Core.Data.Value;
 using Core.Command;
 using Core.Command.Communication;
 using Core.Utility;
-using Core.Time;
 using System.Linq;
-using Revolve.Card;
 using Action = System.Action;
 using UniRx;
 using Revolve.Utility;
@@ -23,8 +21,6 @@ using Photon;
 using PhotonRx;
 using Assets.Revolve.Scripts.Utility;
 using DG.Tweening;
-using Revolve.Battle;
-using Revolve.DataDownload;
 using ExitGames.Client.Photon;
 
 namespace Assets.Revolve.Scripts.Battle.View
