@@ -1,0 +1,327 @@
+// Part of the Unity engine stand-in: Object with Unity's null semantics, GameObject, Component, Behaviour, ScriptableObject.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        static int s_nextId;
+        [NonSerialized] internal bool m_Destroyed;
+        [NonSerialized] int m_InstanceID = ++s_nextId;
+        [NonSerialized] string m_Name = "";
+
+        public virtual string name { get { return m_Name; } set { m_Name = value ?? ""; } }
+        public int GetInstanceID() { return m_InstanceID; }
+
+        // A destroyed Object (or a null reference) compares equal to null, as in Unity.
+        internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_Destroyed; }
+        public static bool operator ==(Object a, Object b)
+        {
+            bool an = IsNull(a), bn = IsNull(b);
+            if (an || bn) return an && bn;
+            return ReferenceEquals(a, b);
+        }
+        public static bool operator !=(Object a, Object b) { return !(a == b); }
+        public static implicit operator bool(Object o) { return !IsNull(o); }
+        public override bool Equals(object other)
+        {
+            var o = other as Object;
+            if (o == null && other != null && !(other is Object)) return false;
+            return this == o;
+        }
+        public override int GetHashCode() { return m_InstanceID; }
+        public override string ToString() { return IsNull(this) ? "null" : name + " (" + GetType().FullName + ")"; }
+        internal Object CloneAsset()
+        {
+            var o = (Object)MemberwiseClone();
+            o.m_InstanceID = ++s_nextId;
+            o.m_Name = m_Name + "(Clone)";
+            return o;
+        }
+
+        public static Object Instantiate(Object original) { return Instantiating.Clone(original, null, false, null, null); }
+        public static Object Instantiate(Object original, Transform parent) { return Instantiating.Clone(original, parent, false, null, null); }
+        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Instantiating.Clone(original, parent, instantiateInWorldSpace, null, null); }
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiating.Clone(original, null, true, position, rotation); }
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Instantiating.Clone(original, parent, true, position, rotation); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
+
+        public static void Destroy(Object obj) { Destroy(obj, 0f); }
+        public static void Destroy(Object obj, float t) { if (!IsNull(obj)) Runtime.DestroyLater(obj, t); }
+        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Runtime.DestroyNow(obj); }
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
+        public static void DontDestroyOnLoad(Object target)
+        {
+            var go = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);
+            if (IsNull(go)) return;
+            if (go.transform.parent != null) { Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects."); return; }
+            go.m_DontDestroyOnLoad = true;
+        }
+
+        public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
+        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+        public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            var found = new List<Object>();
+            foreach (var go in Runtime.SceneObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                if (type.IsInstanceOfType(go)) found.Add(go);
+                foreach (var c in go.m_Components) if (type.IsInstanceOfType(c)) found.Add(c);
+            }
+            return found.ToArray();
+        }
+    }
+
+    public sealed class GameObject : Object
+    {
+        [NonSerialized] internal List<Component> m_Components = new List<Component>();
+        [NonSerialized] internal bool m_ActiveSelf = true;
+        [NonSerialized] internal bool m_IsAsset;
+        [NonSerialized] internal bool m_DontDestroyOnLoad;
+        public string tag = "Untagged";
+        public int layer;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, false) { }
+        public GameObject(string name, params Type[] components) : this(name, false)
+        {
+            foreach (var t in components) AddComponent(t);
+        }
+        internal GameObject(string name, bool asset)
+        {
+            this.name = name;
+            m_IsAsset = asset;
+            Component.Owner(this, () => new Transform());
+            if (!asset) Runtime.Register(this);
+        }
+
+        public Transform transform { get { return (Transform)m_Components[0]; } }
+        public GameObject gameObject { get { return this; } }
+        public bool activeSelf { get { return m_ActiveSelf; } }
+        public bool activeInHierarchy
+        {
+            get { return m_ActiveSelf && (transform.m_Parent == null || transform.m_Parent.gameObject.activeInHierarchy); }
+        }
+        [Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+        [Obsolete] public bool GetActive() { return activeInHierarchy; }
+        public bool isStatic { get; set; }
+        public void SetActive(bool value)
+        {
+            if (m_ActiveSelf == value) return;
+            m_ActiveSelf = value;
+            Runtime.Activate(this);
+        }
+        public bool CompareTag(string t) { return tag == t; }
+
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+        public Component AddComponent(Type type)
+        {
+            var c = AddComponentNoAwake(type);
+            Runtime.Activate(this);
+            return c;
+        }
+        internal Component AddComponentNoAwake(Type type)
+        {
+            if (type == typeof(Transform)) return transform;
+            if (typeof(RectTransform).IsAssignableFrom(type)) return Transform.MakeRect(this);
+            if (type.IsAbstract || type.IsInterface) { Debug.LogError("Cannot add component of abstract type " + type.Name); return null; }
+            foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var rt in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                    if (rt != null && GetComponent(rt) == null && !rt.IsAbstract) AddComponentNoAwake(rt);
+            if (type.IsDefined(typeof(DisallowMultipleComponent), true) && GetComponent(type) != null) return GetComponent(type);
+            var c = Component.Owner(this, () => (Component)Activator.CreateInstance(type, true));
+            m_Components.Add(c);
+            Serialization.InitDefaults(c);
+            return c;
+        }
+
+        public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+        public Component GetComponent(Type type)
+        {
+            foreach (var c in m_Components) if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c;
+            return null;
+        }
+        public Component GetComponent(string type)
+        {
+            foreach (var c in m_Components) if (c.GetType().Name == type || c.GetType().FullName == type) return c;
+            return null;
+        }
+        public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
+        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
+        public Component[] GetComponents(Type type) { return m_Components.Where(c => type.IsInstanceOfType(c) && !c.m_Destroyed).ToArray(); }
+
+        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
+        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
+        public Component GetComponentInChildren(Type type, bool includeInactive)
+        {
+            return GetComponentsInChildren(type, includeInactive).FirstOrDefault();
+        }
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(GetComponentsInChildren<T>(includeInactive)); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        {
+            var list = new List<Component>();
+            Collect(this, type, includeInactive, list);
+            return list.ToArray();
+        }
+        static void Collect(GameObject go, Type type, bool includeInactive, List<Component> list)
+        {
+            if (!includeInactive && !go.activeInHierarchy) return;
+            list.AddRange(go.GetComponents(type));
+            foreach (var child in go.transform.m_Children.ToArray()) Collect(child.gameObject, type, includeInactive, list);
+        }
+        public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
+        public Component GetComponentInParent(Type type) { return GetComponentsInParent(type, true).FirstOrDefault(); }
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray(); }
+        public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
+        {
+            var list = new List<Component>();
+            for (var t = transform; t != null; t = t.m_Parent)
+                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents(type));
+            return list.ToArray();
+        }
+
+        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            bool any = false;
+            foreach (var c in m_Components.OfType<MonoBehaviour>().ToArray())
+                any |= Messages.Send(c, methodName, value);
+            if (!any && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            foreach (var c in GetComponentsInChildren<MonoBehaviour>(true)) Messages.Send(c, methodName, parameter);
+        }
+
+        // GameObject.Find: a name, or a path "A/B/C" from a root ("/A/B" too); active objects only.
+        public static GameObject Find(string name)
+        {
+            if (string.IsNullOrEmpty(name)) return null;
+            if (name.Contains("/"))
+            {
+                var parts = name.TrimStart('/').Split(new[] { '/' }, 2);
+                foreach (var root in Runtime.SceneObjects().Where(g => g.transform.m_Parent == null && g.activeInHierarchy))
+                {
+                    if (root.name != parts[0]) continue;
+                    var t = parts.Length > 1 ? root.transform.Find(parts[1]) : root.transform;
+                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                }
+                return null;
+            }
+            return Runtime.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+        }
+        public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
+        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+        public static GameObject[] FindGameObjectsWithTag(string tag) { return Runtime.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
+    }
+
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
+    public class Component : Object
+    {
+        [ThreadStatic] static GameObject s_Owner;
+        [NonSerialized] internal GameObject m_GameObject;
+
+        public Component() { m_GameObject = s_Owner; s_Owner = null; }
+        internal static T Owner<T>(GameObject go, Func<T> create) where T : Component
+        {
+            var saved = s_Owner;
+            s_Owner = go;
+            try
+            {
+                var c = create();
+                if (c is Transform && go.m_Components.Count == 0) go.m_Components.Add(c);
+                return c;
+            }
+            finally { s_Owner = saved; }
+        }
+
+        public GameObject gameObject { get { return m_GameObject; } }
+        public Transform transform { get { return m_GameObject.transform; } }
+        public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
+        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
+        public bool CompareTag(string t) { return m_GameObject.tag == t; }
+
+        public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
+        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
+        public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
+        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
+        public void GetComponents<T>(List<T> results) { m_GameObject.GetComponents(results); }
+        public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
+        public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
+        public Component GetComponentInChildren(Type type) { return m_GameObject.GetComponentInChildren(type); }
+        public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { m_GameObject.GetComponentsInChildren(includeInactive, result); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return m_GameObject.GetComponentsInChildren(type, includeInactive); }
+        public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
+        public Component GetComponentInParent(Type type) { return m_GameObject.GetComponentInParent(type); }
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
+        public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
+        public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.BroadcastMessage(methodName, parameter, options); }
+    }
+
+    public class Behaviour : Component
+    {
+        [SerializeField] bool m_Enabled = true;
+        public bool enabled
+        {
+            get { return m_Enabled; }
+            set
+            {
+                if (m_Enabled == value) return;
+                m_Enabled = value;
+                Runtime.EnabledChanged(this);
+            }
+        }
+        public bool isActiveAndEnabled { get { return m_Enabled && !IsNull(m_GameObject) && m_GameObject.activeInHierarchy; } }
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Serialization.InitDefaults(so);
+            Messages.Send(so, "Awake", null);
+            Messages.Send(so, "OnEnable", null);
+            return so;
+        }
+    }
+
+    // Attributes the code puts on its classes and fields.
+    public sealed class SerializeField : Attribute { }
+    public sealed class HideInInspector : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public Type m_Type0, m_Type1, m_Type2;
+        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
+    }
+    public abstract class PropertyAttribute : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+}

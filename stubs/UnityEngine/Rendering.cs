@@ -1,0 +1,239 @@
+// Part of the Unity engine stand-in: cameras, renderers, physics, animation and GUI as plain values (nothing is drawn or simulated).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Camera : Behaviour
+    {
+        public static Camera main
+        {
+            get { return (Camera)Object.FindObjectsOfType(typeof(Camera)).FirstOrDefault(c => ((Camera)c).enabled && ((Camera)c).CompareTag("MainCamera")); }
+        }
+        public float fieldOfView { get; set; } = 60f;
+        public float orthographicSize { get; set; } = 5f;
+        public bool orthographic { get; set; }
+        public float depth { get; set; }
+        public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
+        public void ResetAspect() { }
+        public void SetTargetBuffers(RenderBuffer colorBuffer, RenderBuffer depthBuffer) { }
+        public Ray ScreenPointToRay(Vector3 pos) { return new Ray(ScreenToWorldPoint(pos), transform.forward); }
+        public Vector3 ScreenToWorldPoint(Vector3 pos)
+        {
+            // A plain mapping: the screen centre is the camera position, one unit per pixel scaled by the view height.
+            float unit = 2f * orthographicSize / Screen.height;
+            return transform.position + transform.rotation * new Vector3((pos.x - Screen.width / 2f) * unit, (pos.y - Screen.height / 2f) * unit, pos.z);
+        }
+    }
+
+    public class Renderer : Component
+    {
+        Material m_Material;
+        public bool enabled { get; set; } = true;
+        public Material sharedMaterial { get; set; }
+        // As in Unity, reading material gives this renderer its own copy.
+        public Material material
+        {
+            get { if (m_Material == null && sharedMaterial != null) m_Material = new Material(sharedMaterial); return m_Material ?? sharedMaterial; }
+            set { m_Material = value; sharedMaterial = value; }
+        }
+    }
+    public class MeshRenderer : Renderer { }
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+    }
+    public class MeshFilter : Component
+    {
+        public Mesh sharedMesh { get; set; }
+        public Mesh mesh { get { return sharedMesh ?? (sharedMesh = new Mesh()); } set { sharedMesh = value; } }
+    }
+    public class TextMesh : Component
+    {
+        public string text = "";
+        public Color color = Color.white;
+    }
+    public class Light : Behaviour { }
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
+    }
+    public class CanvasGroup : Behaviour
+    {
+        public float alpha = 1f;
+        public bool interactable = true;
+        public bool blocksRaycasts = true;
+        public bool ignoreParentGroups;
+    }
+    public interface ICanvasRaycastFilter
+    {
+        bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera);
+    }
+
+    public class Collider : Component { public bool enabled { get; set; } = true; }
+    public class MeshCollider : Collider { }
+    public class BoxCollider : Collider { }
+    public class Collider2D : Behaviour { }
+    public class Joint2D : Behaviour { }
+    public class Collision { }
+    public class Collision2D { }
+    public static class Physics
+    {
+        // No physics: rays hit nothing.
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(); return false; }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
+    }
+
+    // ---- animation: states are remembered, nothing is evaluated; a state plays out in one frame ----
+    public class AnimationClip : Object
+    {
+        internal readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
+        public float length { get; set; } = 1f / 30f;
+        public void AddEvent(AnimationEvent evt) { m_Events.Add(evt); }
+    }
+    public class AnimationEvent
+    {
+        public string functionName { get; set; }
+        public string stringParameter { get; set; }
+        public float floatParameter { get; set; }
+        public int intParameter { get; set; }
+        public float time { get; set; }
+    }
+    public class RuntimeAnimatorController : Object
+    {
+        [SerializeField] AnimationClip[] m_Clips = new AnimationClip[0];
+        public AnimationClip[] animationClips { get { return m_Clips; } }
+    }
+    public class AnimatorOverrideController : RuntimeAnimatorController
+    {
+        readonly Dictionary<string, AnimationClip> m_Overrides = new Dictionary<string, AnimationClip>();
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public AnimationClip this[string name]
+        {
+            get { AnimationClip c; return m_Overrides.TryGetValue(name, out c) ? c : null; }
+            set { m_Overrides[name] = value; }
+        }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        internal int m_Hash;
+        internal float m_Time;
+        public float normalizedTime { get { return m_Time; } }
+        public int shortNameHash { get { return m_Hash; } }
+        public int fullPathHash { get { return m_Hash; } }
+        public float length { get { return Time.unscaledDeltaTime; } }
+        public bool IsName(string name) { return Animator.StringToHash(name) == m_Hash || Animator.StringToHash(name.Substring(name.LastIndexOf('.') + 1)) == m_Hash; }
+    }
+
+    public class Animator : Behaviour
+    {
+        int m_State;
+        float m_Started;
+        readonly Dictionary<int, object> m_Params = new Dictionary<int, object>();
+        public RuntimeAnimatorController runtimeAnimatorController;
+        public float speed { get; set; } = 1f;
+
+        public static int StringToHash(string name)
+        {
+            unchecked
+            {
+                uint h = 2166136261;
+                foreach (var ch in name ?? "") h = (h ^ ch) * 16777619;
+                return (int)h;
+            }
+        }
+        public void Play(string stateName) { Play(StringToHash(stateName)); }
+        public void Play(string stateName, int layer) { Play(stateName); }
+        public void Play(string stateName, int layer, float normalizedTime) { Play(stateName); }
+        public void Play(int stateNameHash) { m_State = stateNameHash; m_Started = Time.time; }
+        public void SetTrigger(string name) { m_Params[StringToHash(name)] = true; }
+        public void ResetTrigger(string name) { m_Params.Remove(StringToHash(name)); }
+        public void SetBool(string name, bool value) { m_Params[StringToHash(name)] = value; }
+        public bool GetBool(string name) { object v; return m_Params.TryGetValue(StringToHash(name), out v) && v is bool && (bool)v; }
+        public void SetInteger(string name, int value) { m_Params[StringToHash(name)] = value; }
+        public void SetFloat(string name, float value) { m_Params[StringToHash(name)] = value; }
+        // normalizedTime counts state lengths since the last Play; each state lasts one frame.
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo { m_Hash = m_State, m_Time = (Time.time - m_Started) * speed / Time.s_FrameTime };
+        }
+    }
+
+    public class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
+        public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
+    }
+
+    public class AnimationState
+    {
+        internal float m_Started = float.NegativeInfinity;
+        public string name { get; internal set; }
+        public float speed { get; set; } = 1f;
+        public float length { get; internal set; } = 1f / 30f;
+    }
+    // Legacy Animation: Play marks a clip as playing for its length (one frame by default).
+    public class Animation : Behaviour
+    {
+        readonly Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();
+        AnimationState m_Current;
+        public AnimationClip clip;
+        public AnimationState this[string name]
+        {
+            get
+            {
+                AnimationState s;
+                if (!m_States.TryGetValue(name, out s)) m_States[name] = s = new AnimationState { name = name };
+                return s;
+            }
+        }
+        public bool isPlaying { get { return m_Current != null && Time.time - m_Current.m_Started < m_Current.length / Math.Max(Math.Abs(m_Current.speed), 1e-3f); } }
+        public bool Play() { return Play(clip != null ? clip.name : ""); }
+        public bool Play(string animation) { m_Current = this[animation]; m_Current.m_Started = Time.time; return true; }
+        public void Stop() { m_Current = null; }
+    }
+
+    // ---- immediate-mode GUI and gizmos: nothing is drawn, no button is ever pressed ----
+    public class GUILayoutOption { }
+    public static class GUI
+    {
+        public static Matrix4x4 matrix { get; set; }
+        public static bool Button(Rect position, string text) { return false; }
+        public static void Box(Rect position, string text) { }
+    }
+    public static class GUILayout
+    {
+        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+    }
+    public static class GUIUtility
+    {
+        public static void ScaleAroundPivot(Vector2 scale, Vector2 pivotPoint) { }
+        public static Rect ScreenToGUIRect(Rect screenRect) { return screenRect; }
+    }
+    public static class Gizmos
+    {
+        public static Color color { get; set; }
+        public static void DrawCube(Vector3 center, Vector3 size) { }
+        public static void DrawSphere(Vector3 center, float radius) { }
+    }
+    public static class Graphics
+    {
+        public static RenderBuffer activeColorBuffer { get { return new RenderBuffer(); } }
+        public static RenderBuffer activeDepthBuffer { get { return new RenderBuffer(); } }
+        public static void Blit(Texture source, RenderTexture dest) { }
+        public static void Blit(Texture source, RenderTexture dest, Material mat) { }
+        public static void Blit(Texture source, Material mat) { }
+        public static void SetRenderTarget(RenderBuffer colorBuffer, RenderBuffer depthBuffer) { }
+    }
+}

@@ -1,0 +1,64 @@
+// Part of the Unity engine stand-in: scenes. Loading destroys the current scene's roots (not DontDestroyOnLoad ones)
+// at the end of the frame and asks the host to build the named scene (UnityEngine.StandIn.Engine.SceneBuilder).
+using System;
+using System.Linq;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single, Additive }
+
+    public struct Scene
+    {
+        internal string m_Name;
+        internal int m_Index;
+        public string name { get { return m_Name ?? ""; } }
+        public int buildIndex { get { return m_Index; } }
+        public bool IsValid() { return m_Name != null; }
+    }
+
+    public static class SceneManager
+    {
+        internal static Scene s_Active;
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        public static Scene GetActiveScene() { return s_Active; }
+
+        static string NameOf(int index)
+        {
+            var scenes = StandIn.Engine.BuildScenes;
+            if (scenes == null || index < 0 || index >= scenes.Length) throw new ArgumentException("Scene with build index " + index + " is not in the build settings");
+            return scenes[index];
+        }
+
+        public static void LoadScene(string sceneName) { Load(sceneName, null); }
+        public static void LoadScene(int sceneBuildIndex) { Load(NameOf(sceneBuildIndex), null); }
+        public static void LoadScene(string sceneName, LoadSceneMode mode) { Load(sceneName, null); }
+        public static AsyncOperation LoadSceneAsync(string sceneName) { var op = new AsyncOperation(); op.m_Progress = 0.9f; Load(sceneName, op); return op; }
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(NameOf(sceneBuildIndex)); }
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return LoadSceneAsync(sceneName); }
+
+        // The switch happens at the end of the frame; an asynchronous load waits for allowSceneActivation.
+        static void Load(string name, AsyncOperation op)
+        {
+            Action doLoad = null;
+            doLoad = () =>
+            {
+                if (op != null && !op.allowSceneActivation) { Runtime.EndOfFrame(doLoad); return; }
+                Switch(name);
+                if (op != null) op.Finish();
+            };
+            Runtime.EndOfFrame(doLoad);
+        }
+
+        internal static void Switch(string name)
+        {
+            Runtime.DestroyRoots(false);
+            var scenes = StandIn.Engine.BuildScenes;
+            s_Active = new Scene { m_Name = name, m_Index = scenes == null ? -1 : Array.IndexOf(scenes, name) };
+            var build = StandIn.Engine.SceneBuilder;
+            if (build == null) Debug.LogWarning("No scene builder is set: scene " + name + " is empty.");
+            else build(name);
+            var h = sceneLoaded;
+            if (h != null) h(s_Active, LoadSceneMode.Single);
+        }
+    }
+}

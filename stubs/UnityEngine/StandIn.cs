@@ -1,0 +1,157 @@
+// Part of the Unity engine stand-in: the API its host (host/ or a test) drives it with. Not a Unity namespace.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine.StandIn
+{
+    public static class Engine
+    {
+        // Builds the root objects of the named scene (called when the game loads a scene).
+        public static Action<string> SceneBuilder;
+        // Scene names by build index, for SceneManager.LoadScene(int) and Application.LoadLevel(int).
+        public static string[] BuildScenes = new string[0];
+        public static bool QuitRequested { get; private set; }
+
+        // Seconds each frame lasts (Time.deltaTime at timeScale 1).
+        public static float FrameTime { get { return Time.s_FrameTime; } set { Time.s_FrameTime = value; } }
+
+        public static void Step() { Runtime.Step(); }
+        public static void Step(int frames) { for (int i = 0; i < frames; i++) Runtime.Step(); }
+        // Steps until the condition holds (checked before each frame); false if maxFrames passed first.
+        public static bool RunUntil(Func<bool> condition, int maxFrames)
+        {
+            for (int i = 0; i < maxFrames; i++)
+            {
+                if (condition()) return true;
+                Runtime.Step();
+            }
+            return condition();
+        }
+
+        // Loads a scene now, as the player loads the first scene at start.
+        public static void LoadScene(string name) { SceneManager.Switch(name); }
+
+        // Adds a component to a scene object, fills its unset references as a prefab would hold them, then wakes it.
+        public static Component AddComponentFilled(GameObject go, Type type) { return Views.AddFilled(go, type); }
+        public static T AddComponentFilled<T>(GameObject go) where T : Component { return (T)Views.AddFilled(go, typeof(T)); }
+
+        // An object by path from a scene root ("Root/Child/..."), inactive ones too.
+        public static GameObject Find(string path)
+        {
+            var parts = path.TrimStart('/').Split(new[] { '/' }, 2);
+            foreach (var root in Runtime.SceneObjects().Where(g => g.transform.m_Parent == null && g.name == parts[0]))
+            {
+                var t = parts.Length > 1 ? root.transform.Find(parts[1]) : root.transform;
+                if (t != null) return t.gameObject;
+            }
+            return null;
+        }
+
+        // The player's tap on the object at path: pointer down, up and click go to their handlers, as the event system
+        // sends them (a Button clicks only while active and interactable). False if nothing took the click.
+        public static bool Tap(string path)
+        {
+            var go = Find(path);
+            if (go == null) { Debug.LogWarning("Tap: no object " + path); return false; }
+            if (!go.activeInHierarchy) { Debug.LogWarning("Tap: " + path + " is inactive"); return false; }
+            var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pressPosition = Input.mousePosition, clickCount = 1, pointerPress = go, pointerEnter = go };
+            Send<IPointerEnterHandler>(go, h => h.OnPointerEnter(data));
+            Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+            Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+            var clicked = Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+            Send<IPointerExitHandler>(go, h => h.OnPointerExit(data));
+            return clicked;
+        }
+        static bool Send<T>(GameObject go, Action<T> call) where T : IEventSystemHandler
+        {
+            var target = ExecuteEvents.GetEventHandler<T>(go);
+            return target != null && ExecuteEvents.Execute<T>(target, null, (h, d) => call(h));
+        }
+
+        // Types text into the InputField at path (onValueChanged), then ends the edit (onEndEdit).
+        public static bool Type(string path, string text)
+        {
+            var go = Find(path);
+            var field = go == null ? null : go.GetComponent<UI.InputField>();
+            if (field == null || !field.IsActive() || !field.IsInteractable()) { Debug.LogWarning("Type: no usable InputField at " + path); return false; }
+            field.text = text;
+            field.OnSubmit(null);
+            return true;
+        }
+
+        // The scene's objects as an indented list (inactive ones marked), for hosts that print what is on screen.
+        public static string Hierarchy()
+        {
+            var sb = new StringBuilder();
+            Action<Transform, int> dump = null;
+            dump = (t, depth) =>
+            {
+                var go = t.gameObject;
+                sb.Append(' ', depth * 2).Append(go.name).Append(go.activeSelf ? "" : " (inactive)");
+                var text = go.GetComponent<UI.Text>();
+                if (text != null && text.text.Length > 0) sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
+                sb.AppendLine();
+                foreach (Transform c in t) dump(c, depth + 1);
+            };
+            foreach (var root in Runtime.SceneObjects().Where(g => g.transform.m_Parent == null)) dump(root.transform, 0);
+            return sb.ToString();
+        }
+
+        // The application goes to the background (true) or comes back (false).
+        public static void Pause(bool paused) { foreach (var mb in Runtime.LiveBehaviours()) Messages.Send(mb, "OnApplicationPause", paused); }
+
+        // Application.Quit: OnApplicationQuit goes to every behaviour; the host ends the run when it sees QuitRequested.
+        public static void Quit()
+        {
+            if (QuitRequested) return;
+            QuitRequested = true;
+            foreach (var mb in Runtime.LiveBehaviours()) Messages.Send(mb, "OnApplicationQuit", null);
+        }
+
+        // Back to a fresh start for test isolation: every object is destroyed and the stand-in's own state cleared.
+        public static void Reset()
+        {
+            Runtime.Reset();
+            QuitRequested = false;
+            SceneManager.s_Active = new Scene();
+            Resources.Forget();
+            PlayerPrefs.Forget();
+            Store.s_Approvals = 0;
+            // UniRx's dispatcher remembers a quit; a fresh start forgets it.
+            var dispatcher = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("UniRx.MainThreadDispatcher")).FirstOrDefault(t => t != null);
+            var quitting = dispatcher == null ? null : dispatcher.GetField("isQuitting", BindingFlags.Static | BindingFlags.NonPublic);
+            if (quitting != null) quitting.SetValue(null, false);
+        }
+    }
+
+    // REVOLVE_HOST_MAP: "host=baseurl,..." sends any http(s) request for host to baseurl, same path and query.
+    public static class HostMap
+    {
+        public static string Rewrite(string url)
+        {
+            Uri uri;
+            var map = Environment.GetEnvironmentVariable("REVOLVE_HOST_MAP");
+            if (string.IsNullOrEmpty(map) || !Uri.TryCreate(url, UriKind.Absolute, out uri) || (uri.Scheme != "http" && uri.Scheme != "https")) return url;
+            foreach (var entry in map.Split(','))
+            {
+                var kv = entry.Split(new[] { '=' }, 2);
+                if (kv.Length == 2 && string.Equals(kv[0].Trim(), uri.Host, StringComparison.OrdinalIgnoreCase))
+                    return kv[1].Trim().TrimEnd('/') + uri.PathAndQuery;
+            }
+            return url;
+        }
+    }
+
+    // The billing stand-in answers unpaid; a test lets a purchase through with its own call.
+    public static class Store
+    {
+        internal static int s_Approvals;
+        public static void ApproveNextPurchase() { s_Approvals++; }
+        internal static bool TakeApproval() { if (s_Approvals == 0) return false; s_Approvals--; return true; }
+    }
+}
