@@ -33,44 +33,44 @@ namespace Revolve.Utility.GuiImput
 		IPointerExitHandler
 	{
 		public void OnBeginDrag (PointerEventData eventData){
-			Debug.Log ("NestedDragEvent");
-			Debug.Log (this.gameObject);
-			Debug.Log ("OnBeginDrag");
+			UnityEngine.Debug.Log ("NestedDragEvent");
+			UnityEngine.Debug.Log (this.gameObject);
+			UnityEngine.Debug.Log ("OnBeginDrag");
 			this.transform.DoParentEventSystemHandler<IBeginDragHandler>((parent)=>{
 				parent.OnBeginDrag(eventData);;
 			});
 		}
 		public void OnDrag (PointerEventData eventData)
 		{
-			Debug.Log ("NestedDragEvent");
-			Debug.Log (this.gameObject);
-			Debug.Log ("OnDrag");
+			UnityEngine.Debug.Log ("NestedDragEvent");
+			UnityEngine.Debug.Log (this.gameObject);
+			UnityEngine.Debug.Log ("OnDrag");
 			this.transform.DoParentEventSystemHandler<IDragHandler>((parent)=>{
 				parent.OnDrag(eventData);;
 			});
 		}
 
 		public void OnEndDrag(PointerEventData eventData){
-			Debug.Log ("NestedDragEvent");
-			Debug.Log (this.gameObject);
-			Debug.Log ("OnEndDrag");
+			UnityEngine.Debug.Log ("NestedDragEvent");
+			UnityEngine.Debug.Log (this.gameObject);
+			UnityEngine.Debug.Log ("OnEndDrag");
 			this.transform.DoParentEventSystemHandler<IEndDragHandler>((parent)=>{
 				parent.OnEndDrag(eventData);;
 			});
 		}
 		public void OnInitializePotentialDrag(PointerEventData eventData){
-			Debug.Log ("NestedDragEvent");
-			Debug.Log (this.gameObject);
-			Debug.Log ("OnInitializePotentialDrag");
+			UnityEngine.Debug.Log ("NestedDragEvent");
+			UnityEngine.Debug.Log (this.gameObject);
+			UnityEngine.Debug.Log ("OnInitializePotentialDrag");
 			this.transform.DoParentEventSystemHandler<IInitializePotentialDragHandler>((parent)=>{
 				parent.OnInitializePotentialDrag(eventData);;
 			});
 		}
 
 		public void OnPointerExit(PointerEventData eventData){
-			Debug.Log ("NestedDragEvent");
-			Debug.Log (this.gameObject);
-			Debug.Log ("OnPointerExit");
+			UnityEngine.Debug.Log ("NestedDragEvent");
+			UnityEngine.Debug.Log (this.gameObject);
+			UnityEngine.Debug.Log ("OnPointerExit");
 			this.transform.DoParentEventSystemHandler<IPointerExitHandler>((parent)=>{
 				parent.OnPointerExit(eventData);;
 			});

@@ -1,0 +1,7 @@
+// Stand-in for Photon Unity Networking (a relay service): the behaviour base class the game's networked singletons derive from.
+namespace Photon
+{
+    public class MonoBehaviour : UnityEngine.MonoBehaviour
+    {
+    }
+}
