@@ -17,6 +17,7 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public delegate void AdvertisingIdentifierCallback(string advertisingId, bool trackingEnabled, string errorMsg);
         public static event LogCallback logMessageReceived;
+        internal static void ClearHandlers() { logMessageReceived = null; }
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
             var h = logMessageReceived;
@@ -36,19 +37,24 @@ namespace UnityEngine
         }
         public static string persistentDataPath { get { return Folder("UNITY_PERSISTENT_DATA_PATH", "persistent"); } }
         public static string streamingAssetsPath { get { return Folder("UNITY_STREAMING_ASSETS_PATH", "streaming"); } }
-        public static string temporaryCachePath { get { return Folder("UNITY_TEMPORARY_CACHE_PATH", "cache"); } }
+        // Beside persistentDataPath, so a run (or test) with its own data folder also has its own cache.
+        public static string temporaryCachePath
+        {
+            get
+            {
+                var path = Path.Combine(Path.GetDirectoryName(persistentDataPath.TrimEnd(Path.DirectorySeparatorChar)), "cache");
+                Directory.CreateDirectory(path);
+                return path;
+            }
+        }
         public static string version { get { return Setting("UNITY_APP_VERSION", "1.0.0"); } }
         public static string productName { get { return "Revolve"; } }
         [Obsolete] public static string bundleIdentifier { get { return identifier; } }
         public static string identifier { get { return "com.standin.revolve"; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isMobilePlatform { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         public static bool isShowingSplashScreen { get { return false; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
 
         public static void Quit() { StandIn.Engine.Quit(); }
         public static void OpenURL(string url) { Debug.Log("[Application.OpenURL] " + url); }
@@ -90,14 +96,10 @@ namespace UnityEngine
         public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Write(LogType.Warning, Text(message), null); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
         public static void LogError(object message) { Write(LogType.Error, Text(message), null); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace); }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 
     // PlayerPrefs: a small JSON key/value file under persistentDataPath, written on each change.
@@ -132,7 +134,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
         public static string GetString(string key) { return Get(key, ""); }
         public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save()
@@ -155,8 +156,7 @@ namespace UnityEngine
         public static int width { get; private set; } = 1280;
         public static int height { get; private set; } = 720;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static bool fullScreen { get; set; } = true;
-        public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
+        public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
     }
 
     public static class SystemInfo
@@ -198,9 +198,7 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; internal set; }
         public static bool multiTouchEnabled { get; set; }
         public static Touch[] touches { get { return new Touch[0]; } }
-        public static int touchCount { get { return 0; } }
         public static bool GetKeyDown(KeyCode key) { return false; }
-        public static bool GetKey(KeyCode key) { return false; }
         public static bool GetButtonDown(string buttonName) { return false; }
         public static bool GetButtonUp(string buttonName) { return false; }
         public static bool GetMouseButton(int button) { return false; }
@@ -214,7 +212,6 @@ namespace UnityEngine
         public static string[] names { get { return new[] { "Low", "Medium", "High" }; } }
         public static int GetQualityLevel() { return s_Level; }
         public static void SetQualityLevel(int index) { s_Level = Mathf.Clamp(index, 0, names.Length - 1); }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { SetQualityLevel(index); }
     }
 
     // JNI is not there off a device: Java calls fail as they fail in the Unity editor.
@@ -224,7 +221,6 @@ namespace UnityEngine
         public AndroidJavaObject(string className, params object[] args) { throw new AndroidJavaException("JNI is not available: " + className); }
         protected AndroidJavaObject() { }
         public T Call<T>(string methodName, params object[] args) { throw new AndroidJavaException("JNI is not available: " + methodName); }
-        public void Call(string methodName, params object[] args) { throw new AndroidJavaException("JNI is not available: " + methodName); }
         public T CallStatic<T>(string methodName, params object[] args) { throw new AndroidJavaException("JNI is not available: " + methodName); }
         public T Get<T>(string fieldName) { throw new AndroidJavaException("JNI is not available: " + fieldName); }
         public T GetStatic<T>(string fieldName) { throw new AndroidJavaException("JNI is not available: " + fieldName); }

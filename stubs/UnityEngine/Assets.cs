@@ -129,8 +129,6 @@ namespace UnityEngine
         public void RecalculateBounds() { }
     }
 
-    public class AudioClip : Object { public float length { get { return 0f; } } }
-    public class Font : Object { }
 
     public class ResourceRequest : AsyncOperation
     {
@@ -238,7 +236,7 @@ namespace UnityEngine
                 if (text != null) return new TextAsset(name, File.ReadAllBytes(text));
                 return null;
             }
-            if (wantsView || type == typeof(ScriptableObject) && !placeholderWhenMissing) return null;
+            if (wantsView) return null;
             var image = FindFile(basePath, ImageExtensions);
             if (image == null && !placeholderWhenMissing) return null;
             return Placeholder(type, name, image);
@@ -278,7 +276,6 @@ namespace UnityEngine
         public Hash128(uint u0, uint u1, uint u2, uint u3) { m_Hex = string.Format("{0:x8}{1:x8}{2:x8}{3:x8}", u0, u1, u2, u3); }
         Hash128(string hex) { m_Hex = hex; }
         public static Hash128 Parse(string hashString) { return new Hash128((hashString ?? "").Trim().ToLowerInvariant()); }
-        public bool isValid { get { return !string.IsNullOrEmpty(m_Hex) && m_Hex.Trim('0').Length > 0; } }
         public override string ToString() { return m_Hex ?? "00000000000000000000000000000000"; }
         public override bool Equals(object o) { return o is Hash128 && ((Hash128)o).ToString() == ToString(); }
         public override int GetHashCode() { return ToString().GetHashCode(); }
@@ -312,7 +309,7 @@ namespace UnityEngine
             if (!File.Exists(path)) { Debug.LogError("AssetBundle not found: " + path); return null; }
             var bundle = new AssetBundle { name = Path.GetFileName(path) };
             var head = new byte[2];
-            using (var f = File.OpenRead(path)) f.Read(head, 0, 2);
+            using (var f = File.OpenRead(path)) if (f.Read(head, 0, 2) < 2) head[0] = 0;
             if (path.EndsWith(".manifest", StringComparison.OrdinalIgnoreCase) || path.EndsWith(".manifest.json", StringComparison.OrdinalIgnoreCase))
             {
                 bundle.m_Manifest = new AssetBundleManifest { name = "AssetBundleManifest" };
@@ -378,7 +375,6 @@ namespace UnityEngine
         }
         public void Unload() { Unload(false); }
 
-        public static AssetBundle LoadFromFile(string path) { return Open(path); }
         public static AssetBundleCreateRequest LoadFromFileAsync(string path)
         {
             var req = new AssetBundleCreateRequest();

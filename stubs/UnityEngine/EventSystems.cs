@@ -29,14 +29,10 @@ namespace UnityEngine.EventSystems
         public BaseEventData(EventSystem eventSystem) { }
         public bool used { get; private set; }
         public void Use() { used = true; }
-        public GameObject selectedObject { get; set; }
     }
-    public enum MoveDirection { Left, Up, Right, Down, None }
     public class AxisEventData : BaseEventData
     {
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 moveVector { get; set; }
-        public MoveDirection moveDir { get; set; }
     }
     public class PointerEventData : BaseEventData
     {
@@ -45,12 +41,7 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 pressPosition { get; set; }
         public Vector2 delta { get; set; }
-        public int pointerId { get; set; }
-        public int clickCount { get; set; }
-        public float clickTime { get; set; }
         public InputButton button { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerEnter { get; set; }
         public bool dragging { get; set; }
     }
 
@@ -68,8 +59,6 @@ namespace UnityEngine.EventSystems
             get { return s_Current != null ? s_Current : (s_Current = Object.FindObjectOfType<EventSystem>()); }
             set { s_Current = value; }
         }
-        public GameObject currentSelectedGameObject { get; private set; }
-        public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
         // No pointer hovers anything between the host's taps.
         public bool IsPointerOverGameObject() { return false; }
         public bool IsPointerOverGameObject(int pointerId) { return false; }

@@ -77,10 +77,6 @@ namespace UnityEngine.Events
         [SerializeField] internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
         [NonSerialized] readonly List<Delegate> m_Listeners = new List<Delegate>();
 
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
-        public string GetPersistentMethodName(int index) { return m_PersistentCalls[index].methodName; }
-        public Object GetPersistentTarget(int index) { return m_PersistentCalls[index].target; }
-        public void RemoveAllListeners() { m_Listeners.Clear(); }
         protected void Add(Delegate d) { if (d != null) m_Listeners.Add(d); }
         protected void Remove(Delegate d) { var i = m_Listeners.LastIndexOf(d); if (i >= 0) m_Listeners.RemoveAt(i); }
 

@@ -34,8 +34,6 @@ namespace UnityEngine.Purchasing
     public class ProductMetadata
     {
         public decimal localizedPrice { get; internal set; }
-        public string localizedPriceString { get; internal set; } = "";
-        public string isoCurrencyCode { get; internal set; } = "";
     }
     public class Product
     {
@@ -45,7 +43,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get; internal set; } = true;
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
     }
     public class ProductCollection
     {

@@ -13,7 +13,6 @@ namespace UnityEngine
         }
         public float fieldOfView { get; set; } = 60f;
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; }
         public float depth { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public void ResetAspect() { }
@@ -66,7 +65,6 @@ namespace UnityEngine
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
         public bool ignoreParentGroups;
     }
     public interface ICanvasRaycastFilter
@@ -76,7 +74,6 @@ namespace UnityEngine
 
     public class Collider : Component { public bool enabled { get; set; } = true; }
     public class MeshCollider : Collider { }
-    public class BoxCollider : Collider { }
     public class Collider2D : Behaviour { }
     public class Joint2D : Behaviour { }
     public class Collision { }
@@ -100,8 +97,6 @@ namespace UnityEngine
     {
         public string functionName { get; set; }
         public string stringParameter { get; set; }
-        public float floatParameter { get; set; }
-        public int intParameter { get; set; }
         public float time { get; set; }
     }
     public class RuntimeAnimatorController : Object
@@ -125,10 +120,6 @@ namespace UnityEngine
         internal int m_Hash;
         internal float m_Time;
         public float normalizedTime { get { return m_Time; } }
-        public int shortNameHash { get { return m_Hash; } }
-        public int fullPathHash { get { return m_Hash; } }
-        public float length { get { return Time.unscaledDeltaTime; } }
-        public bool IsName(string name) { return Animator.StringToHash(name) == m_Hash || Animator.StringToHash(name.Substring(name.LastIndexOf('.') + 1)) == m_Hash; }
     }
 
     public class Animator : Behaviour
@@ -153,7 +144,6 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime) { Play(stateName); }
         public void Play(int stateNameHash) { m_State = stateNameHash; m_Started = Time.time; }
         public void SetTrigger(string name) { m_Params[StringToHash(name)] = true; }
-        public void ResetTrigger(string name) { m_Params.Remove(StringToHash(name)); }
         public void SetBool(string name, bool value) { m_Params[StringToHash(name)] = value; }
         public bool GetBool(string name) { object v; return m_Params.TryGetValue(StringToHash(name), out v) && v is bool && (bool)v; }
         public void SetInteger(string name, int value) { m_Params[StringToHash(name)] = value; }
@@ -187,7 +177,7 @@ namespace UnityEngine
     public class Animation : Behaviour
     {
         readonly Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();
-        AnimationState m_Current;
+        [NonSerialized] AnimationState m_Current;
         public AnimationClip clip;
         public AnimationState this[string name]
         {

@@ -11,14 +11,11 @@ namespace UnityEngine
     {
         [NonSerialized] internal bool m_Awoken, m_Live, m_Started;
 
-        public bool useGUILayout { get; set; }
-        public static void print(object message) { Debug.Log(message); }
-
         public Coroutine StartCoroutine(IEnumerator routine) { return Runtime.StartCoroutine(this, routine, null); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
         public Coroutine StartCoroutine(string methodName, object value)
         {
-            var routine = Messages.Call(this, methodName, value, true) as IEnumerator;
+            var routine = Messages.Call(this, methodName, value, true, -1) as IEnumerator;
             return routine == null ? null : Runtime.StartCoroutine(this, routine, methodName);
         }
         public void StopCoroutine(IEnumerator routine) { Runtime.StopCoroutines(this, c => c.m_Routine == routine); }
@@ -26,11 +23,7 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) { Runtime.StopCoroutines(this, c => c.m_Method == methodName); }
         public void StopAllCoroutines() { Runtime.StopCoroutines(this, c => true); }
 
-        public void Invoke(string methodName, float time) { Runtime.AddInvoke(this, methodName, time, -1); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Runtime.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Runtime.s_Invokes.RemoveAll(i => i.Owner == this); }
-        public void CancelInvoke(string methodName) { Runtime.s_Invokes.RemoveAll(i => i.Owner == this && i.Method == methodName); }
-        public bool IsInvoking(string methodName) { return Runtime.s_Invokes.Any(i => i.Owner == this && i.Method == methodName); }
+        public void Invoke(string methodName, float time) { Runtime.AddInvoke(this, methodName, time); }
     }
 
     public class YieldInstruction { }
@@ -100,7 +93,6 @@ namespace UnityEngine
         public static float time { get { return s_Time; } }
         public static float unscaledTime { get { return s_Unscaled; } }
         public static float fixedTime { get { return s_Time; } }
-        public static float fixedDeltaTime { get { return deltaTime; } set { } }
         public static float realtimeSinceStartup { get { return s_Unscaled; } }
         public static int frameCount { get { return s_Frame; } }
     }
@@ -108,23 +100,24 @@ namespace UnityEngine
     // Finds Unity messages (Awake, Start, Update, ...) by name on the most derived class, private ones too.
     internal static class Messages
     {
-        static readonly Dictionary<(Type, string), MethodInfo> s_Cache = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> s_Cache = new Dictionary<(Type, string, int), MethodInfo>();
 
-        internal static MethodInfo Find(Type type, string name)
+        // arity: the parameter count the message has (0 or 1); -1 takes either, as SendMessage does.
+        internal static MethodInfo Find(Type type, string name, int arity)
         {
             MethodInfo m;
-            if (s_Cache.TryGetValue((type, name), out m)) return m;
+            if (s_Cache.TryGetValue((type, name, arity), out m)) return m;
             for (var t = type; m == null && t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
                 m = t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .Where(x => x.Name == name && x.GetParameters().Length <= 1 && !x.IsGenericMethodDefinition)
+                    .Where(x => x.Name == name && (arity < 0 ? x.GetParameters().Length <= 1 : x.GetParameters().Length == arity) && !x.IsGenericMethodDefinition)
                     .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
-            return s_Cache[(type, name)] = m;
+            return s_Cache[(type, name, arity)] = m;
         }
 
         // Calls the message; exceptions are logged as Unity logs them. Returns the method's result.
-        internal static object Call(Object target, string name, object arg, bool required = false)
+        internal static object Call(Object target, string name, object arg, bool required = false, int arity = 0)
         {
-            var m = Find(target.GetType(), name);
+            var m = Find(target.GetType(), name, arity);
             if (m == null)
             {
                 if (required) Debug.LogError("Method '" + name + "' not found on " + target.GetType().Name);
@@ -138,10 +131,10 @@ namespace UnityEngine
             catch (Exception e) { Debug.LogException(e); return null; }
         }
 
-        internal static bool Send(Object target, string name, object arg)
+        internal static bool Send(Object target, string name, object arg, int arity = 0)
         {
-            if (Find(target.GetType(), name) == null) return false;
-            Call(target, name, arg);
+            if (Find(target.GetType(), name, arity) == null) return false;
+            Call(target, name, arg, false, arity);
             return true;
         }
     }
@@ -157,15 +150,17 @@ namespace UnityEngine
         const int PhaseFixed = 0, PhaseUpdate = 1, PhaseEndOfFrame = 2;
         static int s_Phase = PhaseUpdate;
 
-        internal sealed class InvokeEntry { public MonoBehaviour Owner; public string Method; public float Due, Repeat; }
+        internal sealed class InvokeEntry { public MonoBehaviour Owner; public string Method; public float Due; }
 
         internal static void Register(GameObject go) { s_Objects.Add(go); }
-        internal static IEnumerable<GameObject> SceneObjects() { return s_Objects.Where(g => !g.m_Destroyed).ToArray(); }
+        internal static IEnumerable<GameObject> SceneObjects() { return s_Objects.Where(g => !g.m_Destroyed && !g.m_Dying).ToArray(); }
         internal static int RootIndex(Transform t) { return s_Objects.Where(g => !g.m_Destroyed && g.transform.m_Parent == null).ToList().IndexOf(t.gameObject); }
 
         // Work to do at the start of the next frame (asynchronous loads complete there) or at the end of this one.
-        internal static void NextFrame(Action a) { s_NextFrame.Add(a); }
-        internal static void EndOfFrame(Action a) { s_EndOfFrame.Add(a); }
+        static readonly object s_Gate = new object();
+        internal static void NextFrame(Action a) { lock (s_Gate) s_NextFrame.Add(a); }
+        internal static void EndOfFrame(Action a) { lock (s_Gate) s_EndOfFrame.Add(a); }
+        static List<Action> Take(ref List<Action> list) { lock (s_Gate) { var taken = list; list = new List<Action>(); return taken; } }
 
         static IEnumerable<MonoBehaviour> Behaviours(GameObject go)
         {
@@ -208,13 +203,16 @@ namespace UnityEngine
             return list;
         }
 
+        // Real time each frame leaves to other threads (thread-pool work, sockets), in milliseconds.
+        internal static int s_FramePause = 1;
+
         internal static void Step()
         {
+            if (s_FramePause > 0) System.Threading.Thread.Sleep(s_FramePause);
             Time.s_Frame++;
             Time.s_Time += Time.deltaTime;
             Time.s_Unscaled += Time.s_FrameTime;
-            var next = s_NextFrame; s_NextFrame = new List<Action>();
-            foreach (var a in next) Guard(a);
+            foreach (var a in Take(ref s_NextFrame)) Guard(a);
 
             s_Phase = PhaseFixed;
             foreach (var mb in LiveBehaviours()) if (mb.m_Started && mb.m_Live) Messages.Call(mb, "FixedUpdate", null);
@@ -238,8 +236,7 @@ namespace UnityEngine
             var due = s_DestroyQueue.Where(d => d.Value <= Time.time).ToList();
             s_DestroyQueue.RemoveAll(d => d.Value <= Time.time);
             foreach (var d in due) if (!Object.IsNull(d.Key)) DestroyNow(d.Key);
-            var end = s_EndOfFrame; s_EndOfFrame = new List<Action>();
-            foreach (var a in end) Guard(a);
+            foreach (var a in Take(ref s_EndOfFrame)) Guard(a);
             s_Phase = PhaseUpdate;
         }
 
@@ -314,9 +311,9 @@ namespace UnityEngine
         static void Finish(Coroutine co) { co.m_Done = true; s_Coroutines.Remove(co); }
 
         // ---- Invoke ----
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
         {
-            s_Invokes.Add(new InvokeEntry { Owner = owner, Method = method, Due = Time.time + delay, Repeat = repeat });
+            s_Invokes.Add(new InvokeEntry { Owner = owner, Method = method, Due = Time.time + delay });
         }
         static void RunInvokes()
         {
@@ -324,7 +321,7 @@ namespace UnityEngine
             {
                 if (Object.IsNull(i.Owner)) { s_Invokes.Remove(i); continue; }
                 if (i.Due > Time.time + 1e-5f) continue;
-                if (i.Repeat > 0) i.Due += i.Repeat; else s_Invokes.Remove(i);
+                s_Invokes.Remove(i);
                 Messages.Call(i.Owner, i.Method, null, true);
             }
         }
@@ -338,6 +335,7 @@ namespace UnityEngine
             if (go != null)
             {
                 var all = Behaviours(go).ToArray();
+                MarkDying(go);
                 foreach (var mb in all) if (mb.m_Live) { mb.m_Live = false; Messages.Call(mb, "OnDisable", null); }
                 foreach (var mb in all) if (mb.m_Awoken && !mb.m_Destroyed) Messages.Call(mb, "OnDestroy", null);
                 MarkDestroyed(go);
@@ -362,6 +360,13 @@ namespace UnityEngine
                 return;
             }
             obj.m_Destroyed = true;
+        }
+
+        // An object on its way out is no longer found (FindObjectOfType, Find) by the OnDestroy calls it triggers.
+        static void MarkDying(GameObject go)
+        {
+            go.m_Dying = true;
+            foreach (var child in go.transform.m_Children) MarkDying(child.gameObject);
         }
 
         static void MarkDestroyed(GameObject go)
@@ -394,6 +399,7 @@ namespace UnityEngine
             s_NextFrame.Clear();
             s_EndOfFrame.Clear();
             Time.s_Frame = 0; Time.s_Time = 0; Time.s_Unscaled = 0; Time.timeScale = 1f;
+            Random.Reseed();
         }
     }
 }

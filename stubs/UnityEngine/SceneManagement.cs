@@ -5,21 +5,16 @@ using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
-
     public struct Scene
     {
         internal string m_Name;
         internal int m_Index;
         public string name { get { return m_Name ?? ""; } }
-        public int buildIndex { get { return m_Index; } }
-        public bool IsValid() { return m_Name != null; }
     }
 
     public static class SceneManager
     {
         internal static Scene s_Active;
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static Scene GetActiveScene() { return s_Active; }
 
         static string NameOf(int index)
@@ -31,10 +26,8 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName) { Load(sceneName, null); }
         public static void LoadScene(int sceneBuildIndex) { Load(NameOf(sceneBuildIndex), null); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { Load(sceneName, null); }
         public static AsyncOperation LoadSceneAsync(string sceneName) { var op = new AsyncOperation(); op.m_Progress = 0.9f; Load(sceneName, op); return op; }
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(NameOf(sceneBuildIndex)); }
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return LoadSceneAsync(sceneName); }
 
         // The switch happens at the end of the frame; an asynchronous load waits for allowSceneActivation.
         static void Load(string name, AsyncOperation op)
@@ -57,8 +50,6 @@ namespace UnityEngine.SceneManagement
             var build = StandIn.Engine.SceneBuilder;
             if (build == null) Debug.LogWarning("No scene builder is set: scene " + name + " is empty.");
             else build(name);
-            var h = sceneLoaded;
-            if (h != null) h(s_Active, LoadSceneMode.Single);
         }
     }
 }

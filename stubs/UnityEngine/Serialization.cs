@@ -14,7 +14,7 @@ namespace UnityEngine
         static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
 
         // Serialized fields: public instance fields and [SerializeField] non-public ones of serializable types,
-        // base classes first, as Unity serializes them.
+        // base classes first, as Unity serializes them. The stand-in's own components keep all their state in fields.
         internal static FieldInfo[] Fields(Type type)
         {
             FieldInfo[] fields;
@@ -22,7 +22,8 @@ namespace UnityEngine
             var list = new List<FieldInfo>();
             for (var t = type; t != null && t != typeof(object); t = t.BaseType)
                 list.InsertRange(0, t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .Where(f => !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSerializable(f.FieldType)));
+                    .Where(f => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && IsSerializable(f.FieldType)
+                        && (f.IsPublic || f.IsDefined(typeof(SerializeField), false) || t.Assembly == typeof(Object).Assembly && typeof(Component).IsAssignableFrom(t))));
             return s_Fields[type] = list.ToArray();
         }
 
@@ -42,7 +43,7 @@ namespace UnityEngine
         // A [Serializable] class or struct of the game or a library (not a framework type, not generic).
         internal static bool IsPlainClass(Type t)
         {
-            return t.IsSerializable && !t.IsAbstract && !t.IsGenericType && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t)
+            return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsGenericType && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t)
                 && !typeof(Object).IsAssignableFrom(t) && !IsFramework(t);
         }
         internal static Type ElementType(Type t)
@@ -55,7 +56,12 @@ namespace UnityEngine
         {
             return t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : Activator.CreateInstance(t);
         }
-        internal static object NewPlain(Type t) { return Activator.CreateInstance(t, true); }
+        // Unity creates a serialized class without arguments; one without such a constructor is made uninitialised.
+        internal static object NewPlain(Type t)
+        {
+            try { return Activator.CreateInstance(t, true); }
+            catch (MissingMethodException) { return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t); }
+        }
 
         // What Unity gives a fresh object: strings "", arrays and lists empty, serializable classes created.
         internal static void InitDefaults(object o) { InitDefaults(o, 0); }
@@ -69,7 +75,9 @@ namespace UnityEngine
                 else if (ElementType(f.FieldType) != null) f.SetValue(o, EmptyCollection(f.FieldType));
                 else if (IsPlainClass(f.FieldType) && f.FieldType != o.GetType())
                 {
-                    var v = NewPlain(f.FieldType);
+                    object v;
+                    try { v = NewPlain(f.FieldType); }
+                    catch (Exception e) { Debug.LogException(e); continue; }
                     InitDefaults(v, depth + 1);
                     f.SetValue(o, v);
                 }
@@ -138,7 +146,11 @@ namespace UnityEngine
         // JsonUtility's contract: the serialized fields only, no properties.
         internal sealed class FieldsResolver : DefaultContractResolver
         {
-            protected override List<MemberInfo> GetSerializableMembers(Type objectType) { return Fields(objectType).Cast<MemberInfo>().ToList(); }
+            // For a MonoBehaviour or ScriptableObject, only the script's own fields, as Unity writes them.
+            protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+            {
+                return Fields(objectType).Where(f => !typeof(Object).IsAssignableFrom(objectType) || f.DeclaringType.Assembly != typeof(Object).Assembly).Cast<MemberInfo>().ToList();
+            }
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
             {
                 var p = base.CreateProperty(member, memberSerialization);

@@ -19,6 +19,8 @@ namespace UnityEngine.StandIn
 
         // Seconds each frame lasts (Time.deltaTime at timeScale 1).
         public static float FrameTime { get { return Time.s_FrameTime; } set { Time.s_FrameTime = value; } }
+        // Real milliseconds each frame sleeps so that other threads (thread-pool work, sockets) move on; 0 runs flat out.
+        public static int FramePause { get { return Runtime.s_FramePause; } set { Runtime.s_FramePause = value; } }
 
         public static void Step() { Runtime.Step(); }
         public static void Step(int frames) { for (int i = 0; i < frames; i++) Runtime.Step(); }
@@ -59,7 +61,7 @@ namespace UnityEngine.StandIn
             var go = Find(path);
             if (go == null) { Debug.LogWarning("Tap: no object " + path); return false; }
             if (!go.activeInHierarchy) { Debug.LogWarning("Tap: " + path + " is inactive"); return false; }
-            var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pressPosition = Input.mousePosition, clickCount = 1, pointerPress = go, pointerEnter = go };
+            var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pressPosition = Input.mousePosition };
             Send<IPointerEnterHandler>(go, h => h.OnPointerEnter(data));
             Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
             Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
@@ -103,7 +105,7 @@ namespace UnityEngine.StandIn
         }
 
         // The application goes to the background (true) or comes back (false).
-        public static void Pause(bool paused) { foreach (var mb in Runtime.LiveBehaviours()) Messages.Send(mb, "OnApplicationPause", paused); }
+        public static void Pause(bool paused) { foreach (var mb in Runtime.LiveBehaviours()) Messages.Send(mb, "OnApplicationPause", paused, 1); }
 
         // Application.Quit: OnApplicationQuit goes to every behaviour; the host ends the run when it sees QuitRequested.
         public static void Quit()
@@ -122,6 +124,9 @@ namespace UnityEngine.StandIn
             Resources.Forget();
             PlayerPrefs.Forget();
             Store.s_Approvals = 0;
+            Application.ClearHandlers();
+            Debug.unityLogger.logEnabled = true;
+            EventSystems.EventSystem.current = null;
             // UniRx's dispatcher remembers a quit; a fresh start forgets it.
             var dispatcher = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("UniRx.MainThreadDispatcher")).FirstOrDefault(t => t != null);
             var quitting = dispatcher == null ? null : dispatcher.GetField("isQuitting", BindingFlags.Static | BindingFlags.NonPublic);

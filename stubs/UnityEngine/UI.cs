@@ -9,8 +9,7 @@ namespace UnityEngine.UI
 {
     public class VertexHelper
     {
-        public int currentVertCount { get; private set; }
-        public void Clear() { currentVertCount = 0; }
+        public void Clear() { }
     }
 
     [RequireComponent(typeof(RectTransform))]
@@ -27,7 +26,6 @@ namespace UnityEngine.UI
         public RectTransform rectTransform { get { return transform as RectTransform; } }
         // No drawing: fades only keep the target values.
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { }
-        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) { }
         protected virtual void OnPopulateMesh(VertexHelper vh) { vh.Clear(); }
         protected void SetVerticesDirty() { if (m_OnDirtyVertices != null) m_OnDirtyVertices(); }
         protected void SetLayoutDirty() { if (m_OnDirtyLayout != null) m_OnDirtyLayout(); }
@@ -52,25 +50,19 @@ namespace UnityEngine.UI
         [SerializeField] FillMethod m_FillMethod = FillMethod.Radial360;
         [SerializeField] int m_FillOrigin;
         [SerializeField] bool m_FillClockwise = true;
-        [SerializeField] bool m_PreserveAspect;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; SetVerticesDirty(); } }
-        public Sprite overrideSprite { get { return m_Sprite; } set { sprite = value; } }
         public Type type { get { return m_Type; } set { m_Type = value; } }
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); SetVerticesDirty(); } }
         public FillMethod fillMethod { get { return m_FillMethod; } set { m_FillMethod = value; } }
         public int fillOrigin { get { return m_FillOrigin; } set { m_FillOrigin = value; } }
         public bool fillClockwise { get { return m_FillClockwise; } set { m_FillClockwise = value; } }
-        public bool preserveAspect { get { return m_PreserveAspect; } set { m_PreserveAspect = value; } }
-        public void SetNativeSize() { if (m_Sprite != null && rectTransform != null) rectTransform.sizeDelta = m_Sprite.rect.size; }
     }
 
     public class RawImage : MaskableGraphic
     {
         [SerializeField] Texture m_Texture;
-        [SerializeField] Rect m_UVRect = new Rect(0, 0, 1, 1);
         public Texture texture { get { return m_Texture; } set { m_Texture = value; SetVerticesDirty(); } }
-        public Rect uvRect { get { return m_UVRect; } set { m_UVRect = value; } }
     }
 
     public class Text : MaskableGraphic
@@ -78,7 +70,6 @@ namespace UnityEngine.UI
         [SerializeField] string m_Text = "";
         [SerializeField] int m_FontSize = 14;
         public virtual string text { get { return m_Text; } set { if (m_Text == value) return; m_Text = value ?? ""; SetVerticesDirty(); SetLayoutDirty(); } }
-        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
         // No font is measured: a character is half the font size wide, a line the font size high.
         public float preferredWidth { get { return m_Text.Split('\n').Max(l => l.Length) * m_FontSize * 0.5f; } }
         public float preferredHeight { get { return m_Text.Split('\n').Length * m_FontSize; } }
@@ -96,15 +87,12 @@ namespace UnityEngine.UI
         public float minHeight { get; set; } = -1;
         public float preferredWidth { get; set; } = -1;
         public float preferredHeight { get; set; } = -1;
-        public bool ignoreLayout { get; set; }
     }
 
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
     {
         [SerializeField] bool m_Interactable = true;
-        [SerializeField] Graphic m_TargetGraphic;
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
         // Interactable unless a CanvasGroup above says otherwise, as in Unity.
         public virtual bool IsInteractable()
         {
@@ -134,32 +122,16 @@ namespace UnityEngine.UI
         public virtual void OnSubmit(BaseEventData eventData) { Press(); }
     }
 
-    public class ToggleGroup : UIBehaviour { public bool allowSwitchOff; }
-
     public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         [SerializeField] bool m_IsOn;
-        [SerializeField] ToggleGroup m_Group;
         public ToggleEvent onValueChanged = new ToggleEvent();
-        public ToggleGroup group
-        {
-            get { return m_Group; }
-            set { m_Group = value; }
-        }
         public bool isOn
         {
             get { return m_IsOn; }
-            set
-            {
-                if (m_IsOn == value) return;
-                if (!value && m_Group != null && !m_Group.allowSwitchOff && Siblings().All(t => !t.m_IsOn)) return;
-                m_IsOn = value;
-                if (value && m_Group != null) foreach (var t in Siblings().Where(t => t.m_IsOn)) t.isOn = false;
-                onValueChanged.Invoke(m_IsOn);
-            }
+            set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(m_IsOn); }
         }
-        IEnumerable<Toggle> Siblings() { return Object.FindObjectsOfType<Toggle>().Where(t => t != this && t.m_Group == m_Group); }
         void Press() { if (IsActive() && IsInteractable()) isOn = !isOn; }
         public virtual void OnPointerClick(PointerEventData eventData) { Press(); }
         public virtual void OnSubmit(BaseEventData eventData) { Press(); }
@@ -174,9 +146,6 @@ namespace UnityEngine.UI
         [SerializeField] float m_Value;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
         public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; this.value = m_Value; } }
-        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; this.value = m_Value; } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; } }
         public float value
         {
             get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
@@ -188,11 +157,6 @@ namespace UnityEngine.UI
                 m_Value = v;
                 m_OnValueChanged.Invoke(v);
             }
-        }
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0 : (value - m_MinValue) / (m_MaxValue - m_MinValue); }
-            set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
         }
     }
 
@@ -250,19 +214,16 @@ namespace UnityEngine.UI
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [SerializeField] string m_Text = "";
-        [SerializeField] int m_CharacterLimit;
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = value; } }
         public string text
         {
             get { return m_Text; }
             set
             {
                 var v = value ?? "";
-                if (m_CharacterLimit > 0 && v.Length > m_CharacterLimit) v = v.Substring(0, m_CharacterLimit);
                 if (m_Text == v) return;
                 m_Text = v;
                 m_OnValueChanged.Invoke(v);
@@ -278,7 +239,6 @@ namespace UnityEngine.UI
         [SerializeField] bool m_Horizontal = true;
         [SerializeField] bool m_Vertical = true;
         [SerializeField] RectTransform m_Viewport;
-        [SerializeField] Scrollbar m_HorizontalScrollbar;
         [SerializeField] Scrollbar m_VerticalScrollbar;
         [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
         [SerializeField] Vector2 m_NormalizedPosition = new Vector2(0, 1);
@@ -287,7 +247,6 @@ namespace UnityEngine.UI
         public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
         public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-        public Scrollbar horizontalScrollbar { get { return m_HorizontalScrollbar; } set { m_HorizontalScrollbar = value; } }
         public Scrollbar verticalScrollbar { get { return m_VerticalScrollbar; } set { m_VerticalScrollbar = value; } }
         public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public Vector2 velocity { get; set; }
@@ -298,7 +257,6 @@ namespace UnityEngine.UI
         }
         public float horizontalNormalizedPosition { get { return m_NormalizedPosition.x; } set { normalizedPosition = new Vector2(value, m_NormalizedPosition.y); } }
         public float verticalNormalizedPosition { get { return m_NormalizedPosition.y; } set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); } }
-        public void StopMovement() { velocity = Vector2.zero; }
         public virtual void OnInitializePotentialDrag(PointerEventData eventData) { }
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnDrag(PointerEventData eventData) { }

@@ -29,7 +29,8 @@ namespace UnityEngine
                 t = shortMatches.FirstOrDefault(x => x.Assembly != typeof(Object).Assembly) ?? shortMatches.FirstOrDefault();
                 if (shortMatches.Length > 1) Debug.LogWarning("View: type name " + name + " is ambiguous, using " + t.FullName);
             }
-            return s_Types[name] = t;
+            if (t != null) s_Types[name] = t;
+            return t;
         }
 
         internal static GameObject LoadView(string file, string name)

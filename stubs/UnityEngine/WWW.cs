@@ -44,11 +44,9 @@ namespace UnityEngine
         public string url { get; private set; }
         public bool isDone { get { return m_Done; } }
         public float progress { get { return m_Done ? 1f : 0f; } }
-        public float uploadProgress { get { return progress; } }
         public override bool keepWaiting { get { return !m_Done; } }
         public string error { get { return m_Error; } }
         public byte[] bytes { get { return m_Bytes; } }
-        public int bytesDownloaded { get { return m_Bytes.Length; } }
         public string text { get { return TextAssetText(m_Bytes); } }
         public Dictionary<string, string> responseHeaders { get { return m_Headers; } }
         public Texture2D texture { get { var t = new Texture2D(4, 4); Texture2D.ImageSize(m_Bytes, t); return t; } }
@@ -60,7 +58,7 @@ namespace UnityEngine
                 if (m_Bundle != null || !m_Done || m_Error != null) return m_Bundle;
                 if (m_LocalPath == null)
                 {
-                    m_LocalPath = Path.Combine(Application.temporaryCachePath, "bundles", "download-" + Guid.NewGuid().ToString("N"));
+                    m_LocalPath = Path.Combine(Application.temporaryCachePath, "bundles", "download-" + Guid.NewGuid().ToString("N"), FileName(url));
                     Directory.CreateDirectory(Path.GetDirectoryName(m_LocalPath));
                     File.WriteAllBytes(m_LocalPath, m_Bytes);
                 }
@@ -70,6 +68,13 @@ namespace UnityEngine
         public void Dispose() { }
 
         static string TextAssetText(byte[] b) { return new TextAsset("", b).text; }
+        // A download keeps the URL's file name, which names the asset of a one-file bundle.
+        static string FileName(string u)
+        {
+            Uri uri;
+            var name = Uri.TryCreate(u, UriKind.Absolute, out uri) ? Path.GetFileName(uri.AbsolutePath) : "";
+            return string.IsNullOrEmpty(name) ? "bundle" : name;
+        }
 
         void Complete()
         {
@@ -94,10 +99,11 @@ namespace UnityEngine
             string cached = null;
             if (m_BundleCacheKey != null)
             {
-                var dir = Path.Combine(Application.temporaryCachePath, "bundles");
+                string key;
+                using (var sha = SHA1.Create()) key = BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(target + "#" + m_BundleCacheKey))).Replace("-", "");
+                var dir = Path.Combine(Application.temporaryCachePath, "bundles", key);
                 Directory.CreateDirectory(dir);
-                using (var sha = SHA1.Create())
-                    cached = Path.Combine(dir, BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(target + "#" + m_BundleCacheKey))).Replace("-", ""));
+                cached = Path.Combine(dir, FileName(target));
                 if (File.Exists(cached)) { m_LocalPath = cached; m_Bytes = File.ReadAllBytes(cached); return; }
             }
             var req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, target);
