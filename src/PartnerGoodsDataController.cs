@@ -14,7 +14,6 @@ using System.Linq;
 using LANLEDOR.TransitionSystem;
 using LANLEDOR.Utils;
 using UniRx;
-using UniRx.Async;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -152,9 +151,9 @@ public class PartnerGoodsDataController : MonoBehaviour
             // The response is only captured here. BlockingUi keeps polling the lambda below until
             // response is non-null.
             jsonApi.GetRequest<SuccessResponse>(
-                requestUrl: "partner/medal_change",
-                prms: registerParams,
-                header: sessionModel.GetHeaderData()).Subscribe(res => {
+                uri: "partner/medal_change",
+                param: registerParams,
+                headers: sessionModel.GetHeaderData()).Subscribe(res => {
                     response = res;
                 });
 
@@ -239,9 +238,9 @@ public class PartnerGoodsDataController : MonoBehaviour
         registerParams.Add("partner_id", partnerId);
         SuccessResponse response = null;
         jsonApi.GetRequest<SuccessResponse>(
-            requestUrl: "partner/partner_change",
-            prms: registerParams,
-            header: sessionModel.GetHeaderData()).Subscribe(res => {
+            uri: "partner/partner_change",
+            param: registerParams,
+            headers: sessionModel.GetHeaderData()).Subscribe(res => {
                 response = res;
             });
 
@@ -273,9 +272,9 @@ public class PartnerGoodsDataController : MonoBehaviour
         registerParams.Add("costume_id", costumeId);
         SuccessResponse response = null;
         jsonApi.GetRequest<SuccessResponse>(
-            requestUrl: "partner/costume_change",
-            prms: registerParams,
-            header: sessionModel.GetHeaderData()).Subscribe(res => {
+            uri: "partner/costume_change",
+            param: registerParams,
+            headers: sessionModel.GetHeaderData()).Subscribe(res => {
                 response = res;
             });
 

@@ -1,7 +1,5 @@
 using Revolve.ApiModels;
-using Revolve.Common;
 using Revolve.Models;
-using Revolve.Models.ApiModels.Response;
 using Revolve.Utility.MonoBehaviour;
 using Revolve.Utility.Resource;
 using System.Collections.Generic;

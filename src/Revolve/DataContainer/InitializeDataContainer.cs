@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Revolve.Common;
 using Revolve.Utility.MonoBehaviour;
 using System;
 using System.Collections;
@@ -59,6 +58,10 @@ namespace Revolve.DataContainer
         public string versionAsset { get; private set; }
         public string versionSound { get; private set; }
         public string versionAdv { get; private set; }
+
+        // アセットバンドルのマニフェストの置き場所とバージョン（urlAsset/versionAssetから）
+        public string versionFileUrl { get { return string.Format("{0}{1}/{2}", urlAsset, "Android", versionAsset); } }
+        public int versionAssetCode { get { int code; int.TryParse(versionAsset, out code); return code; } }
 
         //Init
         public string initializeVersion { get; private set; }

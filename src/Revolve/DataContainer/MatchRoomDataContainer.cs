@@ -1,4 +1,3 @@
-using Revolve.UiParts.MatchRoom;
 using Revolve.Utility.MonoBehaviour;
 using UnityEngine;
 

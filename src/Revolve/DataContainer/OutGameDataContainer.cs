@@ -91,7 +91,7 @@ namespace Revolve.DataContainer
         /// ユーザーモデルの非同期受け取りStreamのゲッター.
         /// </summary>
         /// <value>ユーザーモデルの非同期受け取りStream.</value>
-        public UniRx.IObservable<UserModel> UserModelChangeStream
+        public System.IObservable<UserModel> UserModelChangeStream
         {
             get
             {
@@ -277,8 +277,8 @@ namespace Revolve.DataContainer
         /// <summary>
         /// お部屋が出来た時発行されるイベント.
         /// </summary>
-        public Func<UniRx.IObservable<UniRx.Unit>> CreateOnRoomActionAsObservable { get { return createOnRoomActionAsObservable; } }
-        Func<UniRx.IObservable<UniRx.Unit>> createOnRoomActionAsObservable;
+        public Func<System.IObservable<UniRx.Unit>> CreateOnRoomActionAsObservable { get { return createOnRoomActionAsObservable; } }
+        Func<System.IObservable<UniRx.Unit>> createOnRoomActionAsObservable;
 
         /// <summary>
         /// 最後に入った観戦ルーム情報.
@@ -671,7 +671,7 @@ namespace Revolve.DataContainer
         /// <summary>
         /// お部屋が出来た時発行されるイベント.
         /// </summary>
-        public void SetCreateOnRoomActionAsObservable(Func<UniRx.IObservable<UniRx.Unit>> createOnRoomActionAsObservable)
+        public void SetCreateOnRoomActionAsObservable(Func<System.IObservable<UniRx.Unit>> createOnRoomActionAsObservable)
         {
             this.createOnRoomActionAsObservable = createOnRoomActionAsObservable;
         }

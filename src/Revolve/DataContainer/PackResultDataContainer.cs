@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Revolve.Wrapper;
 using Revolve.Utility;
-using Revolve.StaticData;
 using Revolve.Utility.MonoBehaviour;
 
 namespace Revolve.DataContainer

@@ -1,6 +1,4 @@
 using System;
-using Revolve.GameEngine.TermenalCodes;
-using Revolve.StaticData;
 using Revolve.Utility;
 using Revolve.Utility.MonoBehaviour;
 using System.Collections.Generic;

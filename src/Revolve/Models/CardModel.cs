@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Revolve.Card;
 using Revolve.DataContainer;
 using Revolve.DbModels;
 using Revolve.DbModels.Abstract;

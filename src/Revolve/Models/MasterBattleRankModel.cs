@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Revolve.Battle.Logic;
 using Revolve.DbModels;
 using Revolve.ModelData;
 using Revolve.Models;

@@ -1,5 +1,4 @@
 using System;
-using Revolve.Battle.Logic;
 using Revolve.DbModels;
 using Revolve.ModelData;
 using Revolve.Models;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Revolve.Battle.Logic;
 using Revolve.DbModels;
 using Revolve.ModelData;
 using Revolve.Models;

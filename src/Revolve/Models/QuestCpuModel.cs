@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DbModels = Revolve.DbModels.DbModel;
-using LinqDbModels = Revolve.DbModels.DbModelAsync;
 
 using Revolve.ModelData;
 using Revolve.Models.Abstract;

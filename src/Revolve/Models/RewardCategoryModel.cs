@@ -1,5 +1,4 @@
 using DbModels = Revolve.DbModels.DbModel;
-using LinqDbModels = Revolve.DbModels.DbModelAsync;
 
 using Revolve.ModelData;
 using Revolve.Models.Abstract;

@@ -30,11 +30,11 @@ namespace Revolve.Utility
         /// Pairs each stored normal mission record with its master definition; a record with a null
         /// or empty MissionId gets a null master, so callers must not assume Item2 is set.
         /// </summary>
-        public static List<UniRx.Tuple<UserMissionModelData, MasterNormalMissionModel>> GetNormalMissions()
+        public static List<System.Tuple<UserMissionModelData, MasterNormalMissionModel>> GetNormalMissions()
         {
             var userNormalMission = SingletonMonoBehaviour<OutGameDataContainer>.Instance.Mission.UserNormalMissionDataList;
             return userNormalMission
-                .Select(x => new UniRx.Tuple<UserMissionModelData, MasterNormalMissionModel>(x, string.IsNullOrEmpty(x.MissionId) ? null : MasterMissionModel.GetNormalModel(x.MissionId)))
+                .Select(x => new System.Tuple<UserMissionModelData, MasterNormalMissionModel>(x, string.IsNullOrEmpty(x.MissionId) ? null : MasterMissionModel.GetNormalModel(x.MissionId)))
                 .ToList();
         }
 
@@ -42,7 +42,7 @@ namespace Revolve.Utility
         /// 達成/未達成を表示するミッション取得
         /// </summary>
         /// <returns></returns>
-        public static List<UniRx.Tuple<UserMissionModelData, MasterAchieveMissionModel>> GetAchieveMissions()
+        public static List<System.Tuple<UserMissionModelData, MasterAchieveMissionModel>> GetAchieveMissions()
         {
             // 例外ミッション判定用のキャッシュを開始する
             MasterExceptionMissionModel.CacheStart();
@@ -77,7 +77,7 @@ namespace Revolve.Utility
                         ? 2 : 1);
                     // The list is ordered by priority ascending after filtering, so lower priority
                     // values appear first.
-                    return new UniRx.Tuple<UserMissionModelData, MasterAchieveMissionModel>(data, master);
+                    return new System.Tuple<UserMissionModelData, MasterAchieveMissionModel>(data, master);
                 }).OrderBy(x => x.Item2.GetPriority()).ToList();
 
             // ミッション種類キャッシュをクリア
@@ -91,7 +91,7 @@ namespace Revolve.Utility
 		/// Same filter and build as GetAchieveMissions, plus isActiveMission, but without the
 		/// exception cache bracket around TargetToCount.
 		/// </summary>
-		public static List<UniRx.Tuple<UserMissionModelData, MasterEventMissionModel>> GetEventMissions()
+		public static List<System.Tuple<UserMissionModelData, MasterEventMissionModel>> GetEventMissions()
 		{
 			// 未達成リスト抽出
 			// 表示条件
@@ -120,7 +120,7 @@ namespace Revolve.Utility
 						// 達成/未達成
 						data.State = (data.ClearCount >= master.ModelData.Amount
 							? 2 : 1);
-						return new UniRx.Tuple<UserMissionModelData, MasterEventMissionModel>(data, master);
+						return new System.Tuple<UserMissionModelData, MasterEventMissionModel>(data, master);
 					}).OrderBy(x => x.Item2.GetPriority()).ToList();
 
 			return achieveList;

@@ -5,7 +5,6 @@ namespace Revolve.Utility
 	using UnityEngine;
 	
 	using Revolve.Models;
-	using Revolve.Models.Config;
 	using Revolve.DataContainer;
 	
 	using Revolve.Utility.MonoBehaviour;

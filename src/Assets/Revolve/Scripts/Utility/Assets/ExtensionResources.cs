@@ -24,7 +24,7 @@ namespace Assets.Revolve.Scripts.Utility.Assets
                 .RefCount ();
     }
   
-    private static System.Collections.IEnumerator ResourcesAsyncLoadAsCoroutine<T> (UniRx.IObserver<T> observer, string name, IProgress<float> progress = null) where T : UnityEngine.Object
+    private static System.Collections.IEnumerator ResourcesAsyncLoadAsCoroutine<T> (System.IObserver<T> observer, string name, IProgress<float> progress = null) where T : UnityEngine.Object
     {
       var loadRequest = UnityEngine.Resources.LoadAsync<T> (name);
       while (!loadRequest.isDone)
