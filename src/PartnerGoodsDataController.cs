@@ -12,7 +12,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using LANLEDOR.TransitionSystem;
-using LANLEDOR.Utils;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
