@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Revolve.Card;
 using Revolve.DataContainer;
 using Revolve.DbModels;
 using Revolve.DbModels.Abstract;

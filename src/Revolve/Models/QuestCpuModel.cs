@@ -26,7 +26,7 @@ namespace Revolve.Models
                 return null;
             }
             
-            var datas = DbModels.SimpleSelect<QuestCpuModelData>(TableName, "cpu_id", cpuId.ToString());
+            var datas = DbModels.DbModel.SimpleSelect<QuestCpuModelData>(TableName, "cpu_id", cpuId.ToString());
             if (datas.Count <= 0)
             {
                 UnityEngine.Debug.LogError("Not Found QuestCpuModel cpu_id = " + cpuId.ToString());
@@ -39,7 +39,7 @@ namespace Revolve.Models
 
         public static List<QuestCpuModel> GetAllQuestCpu()
         {
-            var datas = DbModels.SimpleSelectAll<QuestCpuModelData>(TableName);
+            var datas = DbModels.DbModel.SimpleSelectAll<QuestCpuModelData>(TableName);
             var list = new List<QuestCpuModel>();
 
             foreach (var data in datas)

@@ -21,7 +21,7 @@ namespace Revolve.Models
         {
             // The int id is turned into a string, because the query takes the key value as a
             // string.
-            var datas = DbModels.SimpleSelect<QuestDifficultModelData>(TableName, "difficult_id", difficultId.ToString());
+            var datas = DbModels.DbModel.SimpleSelect<QuestDifficultModelData>(TableName, "difficult_id", difficultId.ToString());
             if (datas.Count <= 0)
             {
                 UnityEngine.Debug.LogError("Not Found QuestDifficultModel difficult_id = " + difficultId.ToString());
@@ -34,7 +34,7 @@ namespace Revolve.Models
 
         public static List<QuestDifficultModel> GetAllQuestDifficult()
         {
-            var datas = DbModels.SimpleSelectAll<QuestDifficultModelData>(TableName);
+            var datas = DbModels.DbModel.SimpleSelectAll<QuestDifficultModelData>(TableName);
             var list = new List<QuestDifficultModel>();
 
             foreach (var data in datas)

@@ -22,7 +22,7 @@ namespace Revolve.Models
         /// </summary>
         public static RewardCategoryModel GetRewardCategoryModel(string categoryName)
         {
-            var datas = DbModels.SimpleSelect<RewardCategoryModelData>(TableName, "name", categoryName);
+            var datas = DbModels.DbModel.SimpleSelect<RewardCategoryModelData>(TableName, "name", categoryName);
             if (datas.Count <= 0)
             {
                 UnityEngine.Debug.LogError("Not Found RewardCategory name = " + categoryName);

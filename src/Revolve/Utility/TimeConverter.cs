@@ -79,7 +79,7 @@ namespace Revolve.Utility
                 }
                 else
                 {
-                    Debug.LogError(string.Format("時刻書式が誤った文字列を変換しました。 time:{0}", stringTime));
+                    UnityEngine.Debug.LogError(string.Format("時刻書式が誤った文字列を変換しました。 time:{0}", stringTime));
                     return defaultDate;
                 }
             }

@@ -126,7 +126,7 @@ namespace Revolve.Utility.IAP
 		{
             if (!IsInitialized)
             {
-                Debug.Log("IAPManager Initialize Fail...");
+                UnityEngine.Debug.Log("IAPManager Initialize Fail...");
                 return;
             }
 
@@ -138,7 +138,7 @@ namespace Revolve.Utility.IAP
             }
             else {
                 ChangePurchaseStateCallback(IAPStateType.PurchaseFailed);
-                Debug.Log("IAPManager productId Fail...");
+                UnityEngine.Debug.Log("IAPManager productId Fail...");
             }
 		}
 

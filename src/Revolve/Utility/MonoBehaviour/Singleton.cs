@@ -16,7 +16,7 @@ namespace Revolve.Utility.MonoBehaviour
 
                 _instance = (T) FindObjectOfType(typeof (T));
 
-                if (_instance == null) Debug.LogWarning(typeof (T) + " is Not instance");
+                if (_instance == null) UnityEngine.Debug.LogWarning(typeof (T) + " is Not instance");
 
                 return _instance;
             }
@@ -114,7 +114,7 @@ namespace Revolve.Utility.MonoBehaviour
 
                 _instance = (T)FindObjectOfType(typeof(T));
 
-                if (_instance == null) Debug.LogWarning(typeof(T) + " is Not instance");
+                if (_instance == null) UnityEngine.Debug.LogWarning(typeof(T) + " is Not instance");
 
                 return _instance;
             }

@@ -133,7 +133,7 @@ namespace Revolve.Utility.Resource
 		public static string GetAssetBundleUrl (string BundlePath) {
 			// In debug builds a scene started without the init flow gets a container created on
 			// the spot and set to the Develop environment.
-			if (Debug.isDebugBuild) {
+			if (UnityEngine.Debug.isDebugBuild) {
 				if (InitializeDataContainer.Instance == null) {
 					GameObject initGameObject = new GameObject();
 					initGameObject.name = "InitializeData";
@@ -217,14 +217,14 @@ namespace Revolve.Utility.Resource
 					// On these early exits the entry also stays in LoadingBundles, so no waiter is
 					// ever called and every later request for the same URL is only queued.
 					if (www.error != null) {
-						Debug.LogError ("notfound assetbundle => " + bundleUrl);
+						UnityEngine.Debug.LogError ("notfound assetbundle => " + bundleUrl);
 						yield break;
 					}
 
 					var bundle = www.assetBundle;
 
 					if (bundle == null) {
-						Debug.LogError ("error assetbundle => " + bundleUrl);
+						UnityEngine.Debug.LogError ("error assetbundle => " + bundleUrl);
 						yield break;
 					}
 
@@ -239,7 +239,7 @@ namespace Revolve.Utility.Resource
 							var target = bundle.LoadAsset<T> (e.Item1);
 							// A missing asset is logged but the callback still runs, with null.
 							if(target == null) {
-								Debug.LogError ("notfound assetbundle/asset => " + bundleUrl + "/" + e.Item1);
+								UnityEngine.Debug.LogError ("notfound assetbundle/asset => " + bundleUrl + "/" + e.Item1);
 							}
 							e.Item2 (target);
 						}
@@ -311,14 +311,14 @@ namespace Revolve.Utility.Resource
 					yield return www;
 
 					if (www.error != null) {
-						Debug.LogError ("notfound assetbundle => " + bundleUrl);
+						UnityEngine.Debug.LogError ("notfound assetbundle => " + bundleUrl);
 						yield break;
 					}
 
 					var bundle = www.assetBundle;
 
 					if (bundle == null) {
-						Debug.LogError ("error assetbundle => " + bundleUrl);
+						UnityEngine.Debug.LogError ("error assetbundle => " + bundleUrl);
 						yield break;
 					}
 						
