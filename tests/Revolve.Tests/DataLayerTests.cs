@@ -75,7 +75,7 @@ namespace Revolve.Tests
         }
 
         /// <summary>Steps frames (letting background replies arrive) until the condition holds.</summary>
-        public static void Run(Func<bool> condition, int seconds = 20)
+        internal static void Run(Func<bool> condition, int seconds = 20)
         {
             var end = DateTime.Now.AddSeconds(seconds);
             while (!condition())
