@@ -59,6 +59,10 @@ namespace Revolve.DataContainer
         public string versionSound { get; private set; }
         public string versionAdv { get; private set; }
 
+        // アセットバンドルのマニフェストの置き場所とバージョン（urlAsset/versionAssetから）
+        public string versionFileUrl { get { return string.Format("{0}{1}/{2}", urlAsset, "Android", versionAsset); } }
+        public int versionAssetCode { get { int code; int.TryParse(versionAsset, out code); return code; } }
+
         //Init
         public string initializeVersion { get; private set; }
         public ErrorType ErrorInfo { get; private set; }
