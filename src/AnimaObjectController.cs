@@ -7,8 +7,6 @@ using Assets.Revolve.Scripts.Battle.View;
 using Core.Data;
 using Core.Data.Value;
 using Core.Utility;
-using DG.Tweening;
-using DG.Tweening.CustomPlugins;
 using Revolve.DataContainer;
 using Revolve.Scripts.Battle;
 using Revolve.Utility.MonoBehaviour;

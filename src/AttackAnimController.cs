@@ -1,7 +1,6 @@
 using Assets;
 using Assets.Revolve.Scripts.Battle.View;
 using Core.Command.Communication;
-using DG.Tweening;
 using Revolve.Utility.MonoBehaviour;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Revolve.Utility;
 using System;
 using System.Collections;

@@ -6,7 +6,6 @@ using Revolve.Utility.Transform;
 using Core.Data.Value;
 using Revolve.Utility.MonoBehaviour;
 using Revolve.ModelData;
-using DG.Tweening;
 
 /// <summary>
 /// Entry in the debug card list; its vertical spot comes from its sibling index.

@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using LANLEDOR.TransitionSystem;
-using DG.Tweening;
 using Revolve.Models;
 using UniRx;
 

@@ -1,7 +1,6 @@
 #region using statements
 using Assets;
 using Assets.Revolve.Scripts.Utility.Assets;
-using DG.Tweening;
 using Revolve.ApiModels;
 using Revolve.ApiResponseData;
 using Revolve.DataContainer;

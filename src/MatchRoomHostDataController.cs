@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Assets.Revolve.Scripts.Utility.Prefab;
-using DG.Tweening;
 using Revolve.DataContainer;
 using Revolve.Models;
 using Revolve.Utility;

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Revolve.DataContainer;
 using Revolve.Models;
 using UnityEngine;

@@ -3,7 +3,6 @@ using Assets.Revolve.Scripts.Battle.View;
 using System.Collections.Generic;
 using Core.Data;
 using Core.Data.Value;
-using DG.Tweening;
 using Revolve.Utility.MonoBehaviour;
 using UniRx;
 using UnityEngine;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using Utage;
-using DG.Tweening;
 
 public class MessageLog : MonoBehaviour
 {

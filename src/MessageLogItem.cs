@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Utage;
-using DG.Tweening;
 
 public class MessageLogItem : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using System.Linq;
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;

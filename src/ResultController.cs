@@ -15,7 +15,6 @@ using SPFX;
 using Revolve.ApiResponseData;
 using System.Collections.Generic;
 using Revolve.ApiModels;
-using DG.Tweening;
 using Core.Data;
 using Core.Data.Value;
 using Revolve.ModelData;

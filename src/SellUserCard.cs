@@ -5,7 +5,6 @@ using LANLEDOR.TransitionSystem;
 using Revolve.Models;
 using Revolve.Utility.Resource;
 using UniRx;
-using DG.Tweening;
 using Revolve.Utility;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using DG.Tweening;
 
 /// <summary>
 /// Lays out Count copies of HexPrefab evenly on a circle of radius size.

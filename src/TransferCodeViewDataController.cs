@@ -1,6 +1,5 @@
 using Assets;
 using Assets.Revolve.Scripts.Utility.Prefab;
-using DG.Tweening;
 using Revolve.DataContainer;
 using Revolve.Utility.MonoBehaviour;
 using UnityEngine;

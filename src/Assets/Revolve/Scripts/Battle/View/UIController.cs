@@ -20,7 +20,6 @@ using Revolve.DataContainer;
 using Photon;
 using PhotonRx;
 using Assets.Revolve.Scripts.Utility;
-using DG.Tweening;
 using ExitGames.Client.Photon;
 
 namespace Assets.Revolve.Scripts.Battle.View
