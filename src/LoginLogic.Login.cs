@@ -9,6 +9,7 @@ using Revolve.ModelData;
 using Revolve.Utility;
 using Revolve.Utility.MonoBehaviour;
 using Revolve.Utility.Resource;
+using Newtonsoft.Json;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -88,10 +89,24 @@ public partial class LoginLogic
 		observer.OnNext(progress);
 
 		// マスターデータのインサート
-		// Only a version other than the stored one replaces the tables.
+		// Only a version other than the stored one replaces the tables. Each table field of
+		// MasterResponse is named like its table (only the JSON key of shop differs); a table
+		// missing from the reply keeps its rows.
 		if (masterRes != null && masterRes.version != PlayerPrefsManager.MasterVersion)
 		{
-			yield return InsertMaster(masterRes, progress, PRMasterInsert, observer);
+			FieldInfo[] tables = typeof(MasterResponse).GetFields()
+				.Where(field => field.FieldType == typeof(Dictionary<string, Dictionary<string, string>>))
+				.ToArray();
+			for (int i = 0; i < tables.Length; i++)
+			{
+				var rows = tables[i].GetValue(masterRes) as Dictionary<string, Dictionary<string, string>>;
+				if (rows != null)
+				{
+					SQLiteTool.Utility.Insert(tables[i].Name, rows.Values.ToList());
+				}
+				observer.OnNext(progress + PRMasterInsert * (i + 1) / tables.Length);
+				yield return 0;
+			}
 			// Stored last, so an interrupted insert is done again on the next login.
 			PlayerPrefsManager.MasterVersion = masterRes.version;
 		}
@@ -99,8 +114,13 @@ public partial class LoginLogic
 		progress += PRMasterInsert;
 		observer.OnNext(progress);
 
+		// The steps below run step by step inside this coroutine, so an exception thrown in them
+		// reaches the error handler in Start.
+		IEnumerator step;
+
 		// アセットダウンロード
-		yield return LoadAssetBundles(progress, PRAssetDownload, observer);
+		step = LoadAssetBundles(progress, PRAssetDownload, observer);
+		while (step.MoveNext()) yield return step.Current;
 		progress += PRAssetDownload;
 
 		InitializeDataContainer initData = SingletonMonoBehaviour<InitializeDataContainer>.Instance;
@@ -108,7 +128,8 @@ public partial class LoginLogic
 		// アドベンチャーデータダウンロード
 		if (initData.versionAdv != PlayerPrefsManager.AdvVerSion)
 		{
-			yield return DownloadFileList(string.Format("{0}{1}/", initData.urlAdv, initData.versionAdv), progress, PRAdvDownload, observer);
+			step = DownloadFileList(string.Format("{0}{1}/", initData.urlAdv, initData.versionAdv), progress, PRAdvDownload, observer, list => false);
+			while (step.MoveNext()) yield return step.Current;
 			PlayerPrefsManager.SetAdvVersion(initData.versionAdv);
 		}
 
@@ -118,7 +139,8 @@ public partial class LoginLogic
 		// サウンドデータダウンロード
 		if (initData.versionSound != PlayerPrefsManager.InitializeDataVersionSound)
 		{
-			yield return DownloadFileList(string.Format("{0}{1}/", initData.urlSound, initData.versionSound), progress, PRSoundDownload, observer);
+			step = DownloadFileList(string.Format("{0}{1}/", initData.urlSound, initData.versionSound), progress, PRSoundDownload, observer, list => false);
+			while (step.MoveNext()) yield return step.Current;
 			PlayerPrefsManager.InitializeDataVersionSound = initData.versionSound;
 		}
 
@@ -135,35 +157,12 @@ public partial class LoginLogic
 		CRISoundPlayer.Instance.UpdateVolume();
 
 		// ユーザーデータ取得
-		yield return SetUp(session);
+		step = SetUp(session);
+		while (step.MoveNext()) yield return step.Current;
 
 		observer.OnNext(1.0f);
 		// Set last, so the scene change only happens after the user data is set.
 		isCompleate = true;
-	}
-
-	/// <summary>
-	/// マスターデータをSQLiteに登録する
-	/// Each table field of MasterResponse is named like its table (the JSON key of shop differs).
-	/// A table missing from the reply keeps its rows.
-	/// </summary>
-	IEnumerator InsertMaster(MasterResponse master, float start, float rate, IObserver<float> observer)
-	{
-		FieldInfo[] tables = typeof(MasterResponse).GetFields()
-			.Where(field => field.FieldType == typeof(Dictionary<string, Dictionary<string, string>>))
-			.ToArray();
-
-		for (int i = 0; i < tables.Length; i++)
-		{
-			var rows = tables[i].GetValue(master) as Dictionary<string, Dictionary<string, string>>;
-			if (rows != null)
-			{
-				SQLiteTool.Utility.Insert(tables[i].Name, rows.Values.ToList());
-			}
-
-			observer.OnNext(start + rate * (i + 1) / tables.Length);
-			yield return 0;
-		}
 	}
 
 	/// <summary>
@@ -174,60 +173,42 @@ public partial class LoginLogic
 	IEnumerator LoadAssetBundles(float start, float rate, IObserver<float> observer)
 	{
 		string baseUrl = AssetBundleHelper.GetAssetBundleUrl("/");
-
-		List<JsonData> fileList = null;
-		yield return GetFileList(baseUrl, list => fileList = list);
-		observer.OnNext(start + rate * 0.1f);
-
-		int hashCode = GetListHashCode(fileList);
-		if (hashCode != PlayerPrefsManager.DlTargetHashCode || baseUrl != PlayerPrefsManager.LastEnvironmentUrl)
+		int hashCode = 0;
+		IEnumerator download = DownloadFileList(baseUrl, start, rate, observer, fileList =>
 		{
-			yield return DownloadFiles(baseUrl, fileList, start + rate * 0.1f, rate * 0.9f, observer);
-			// Stored after the download, so an interrupted one starts again next time.
-			PlayerPrefsManager.DlTargetHashCode = hashCode;
-			PlayerPrefsManager.LastEnvironmentUrl = baseUrl;
-		}
+			hashCode = GetListHashCode(fileList);
+			return hashCode == PlayerPrefsManager.DlTargetHashCode && baseUrl == PlayerPrefsManager.LastEnvironmentUrl;
+		});
+		while (download.MoveNext()) yield return download.Current;
 
+		// Stored after the download, so an interrupted one starts again next time.
+		PlayerPrefsManager.DlTargetHashCode = hashCode;
+		PlayerPrefsManager.LastEnvironmentUrl = baseUrl;
 		observer.OnNext(start + rate);
 	}
 
 	/// <summary>
-	/// Fetches the file list under baseUrl and downloads every file in it.
+	/// ファイルダウンロード
+	/// Reads the file list under baseUrl and, unless isDownloaded says its files are already
+	/// here, downloads each file to persistentDataPath under its FileName, where the sound
+	/// player and the asset bundle manager read it. Progress goes from start to start + rate.
+	/// Failures are thrown from this routine itself.
 	/// </summary>
-	IEnumerator DownloadFileList(string baseUrl, float start, float rate, IObserver<float> observer)
+	IEnumerator DownloadFileList(string baseUrl, float start, float rate, IObserver<float> observer, Func<List<JsonData>, bool> isDownloaded)
 	{
-		List<JsonData> fileList = null;
-		yield return GetFileList(baseUrl, list => fileList = list);
-		yield return DownloadFiles(baseUrl, fileList, start, rate, observer);
-	}
-
-	/// <summary>
-	/// ファイルリスト取得
-	/// </summary>
-	IEnumerator GetFileList(string baseUrl, Action<List<JsonData>> complete)
-	{
-		List<JsonData> fileList = null;
-		yield return Singleton<JsonApiModel>.Instance.GetRequestUrl<List<JsonData>>(baseUrl + FileListName, null, null, null)
-			.StartAsCoroutine(response => fileList = response,
-				exception => { });
-
-		// The error dialog is already shown by JsonApiModel.
-		if (fileList == null)
+		List<JsonData> fileList;
+		using (WWW www = new WWW(baseUrl + FileListName))
 		{
-			throw new Exception(string.Empty);
+			yield return www;
+
+			if (www.error != null)
+			{
+				throw new Exception(www.error);
+			}
+			fileList = JsonConvert.DeserializeObject<List<JsonData>>(www.text);
 		}
 
-		complete(fileList);
-	}
-
-	/// <summary>
-	/// ファイルダウンロード
-	/// Each file goes to persistentDataPath under its FileName, where the sound player and the
-	/// asset bundle manager read it.
-	/// </summary>
-	IEnumerator DownloadFiles(string baseUrl, List<JsonData> fileList, float start, float rate, IObserver<float> observer)
-	{
-		if (fileList.Count == 0)
+		if (isDownloaded(fileList) || fileList.Count == 0)
 		{
 			yield break;
 		}
