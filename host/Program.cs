@@ -1,0 +1,146 @@
+// The short example that does Unity's part for the game: it sets the paths and the host map, starts the game server
+// stand-in (or finds it running), builds each scene the game loads (Scenes.cs), steps frames at the device's pace,
+// prints the scene, window and dialog changes beside the game's log, and takes the player's input from stdin:
+//   tap <object path>          a tap on the object (e.g. MainTransition/TitleTopWindow/TapArea)
+//   type <object path> <text>  text typed into the input field at the path
+//   wait <frames>              lets frames pass before the next command
+//   tree                       prints the objects on screen
+//   quit
+// The run ends at quit, or when the input ends and the last wait is over.
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
+using LANLEDOR.TransitionSystem;
+using Revolve.DataContainer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+
+static class Program
+{
+    static string lastWindows = "", lastDialogs = "";
+
+    static int Main()
+    {
+        int port;
+        if (!int.TryParse(Environment.GetEnvironmentVariable("REVOLVE_SERVER_PORT"), out port)) port = 5080;
+        if (Environment.GetEnvironmentVariable("REVOLVE_HOST_MAP") == null)
+            Environment.SetEnvironmentVariable("REVOLVE_HOST_MAP", "init.example=http://127.0.0.1:" + port);
+        if (Environment.GetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH") == null)
+            Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", FindUp("src/StreamingAssets"));
+
+        GameServer.Server server = null;
+        if (Listening(port)) Console.WriteLine("[host] game server stand-in found on port " + port);
+        else
+        {
+            server = GameServer.Server.Start(port, GameServer.Server.FindDataDir());
+            Console.WriteLine("[host] game server stand-in started on " + server.BaseUrl);
+        }
+        Console.WriteLine("[host] persistent data: " + Application.persistentDataPath);
+
+        Engine.BuildScenes = Enum.GetNames(typeof(Revolve.Utility.SceneNameEnum));
+        Engine.SceneBuilder = Scenes.Build;
+        SceneManager.sceneLoaded += (scene, mode) => OnSceneLoaded(scene.name);
+        Engine.LoadScene(Engine.BuildScenes[0]);
+
+        var commands = new BlockingCollection<string>();
+        new Thread(() =>
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null) commands.Add(line);
+            commands.CompleteAdding();
+        }) { IsBackground = true }.Start();
+
+        var clock = Stopwatch.StartNew();
+        long frames = 0;
+        int waiting = 0;
+        while (!Engine.QuitRequested)
+        {
+            string command;
+            if (waiting == 0 && commands.TryTake(out command))
+            {
+                if (!Run(command.Trim(), ref waiting)) break;
+                continue;
+            }
+            if (waiting == 0 && commands.IsCompleted) break;
+
+            Engine.Step();
+            frames++;
+            if (waiting > 0) waiting--;
+            Report();
+            // Frames keep the device's pace, so replies from the server come after as many frames as on a phone.
+            var ahead = TimeSpan.FromSeconds(frames * Engine.FrameTime) - clock.Elapsed;
+            if (ahead > TimeSpan.Zero) Thread.Sleep(ahead);
+        }
+
+        if (server != null) server.Stop();
+        return 0;
+    }
+
+    static bool Run(string command, ref int waiting)
+    {
+        if (command.Length == 0 || command.StartsWith("#")) return true;
+        Console.WriteLine("> " + command);
+        var parts = command.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+        switch (parts[0])
+        {
+            case "tap": if (parts.Length > 1) Engine.Tap(command.Substring(4).Trim()); break;
+            case "type": if (parts.Length > 2) Engine.Type(parts[1], parts[2]); else if (parts.Length > 1) Engine.Type(parts[1], ""); break;
+            case "wait": int.TryParse(parts.Length > 1 ? parts[1] : "1", out waiting); break;
+            case "tree": Console.Write(Engine.Hierarchy()); break;
+            case "quit": return false;
+            default: Console.WriteLine("[host] commands: tap <path>, type <path> <text>, wait <frames>, tree, quit"); break;
+        }
+        Report();
+        return true;
+    }
+
+    // Prints what changed on screen: each transition system's open windows and the open dialogs with their text.
+    static void Report()
+    {
+        var windows = string.Join(", ", UnityEngine.Object.FindObjectsOfType<TransitionSystem>()
+            .Where(t => t.getCurrentWindow() != null).Select(t => t.name + "/" + t.getCurrentWindow().name));
+        if (windows != lastWindows) { lastWindows = windows; if (windows.Length > 0) Console.WriteLine("[window] " + windows); }
+
+        var dialogs = string.Join(", ", new[] { TransitionSystem.GetDialogObject(false), TransitionSystem.GetDialogObject(true) }
+            .Where(d => d != null).Select(d => PathOf(d.transform) + Message(d)));
+        if (dialogs != lastDialogs) { lastDialogs = dialogs; if (dialogs.Length > 0) Console.WriteLine("[dialog] " + dialogs); }
+    }
+
+    static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
+
+    static string Message(GameObject dialog)
+    {
+        var message = dialog.transform.Find("Message");
+        var text = message == null ? null : message.GetComponent<UnityEngine.UI.Text>();
+        return text == null || text.text.Length == 0 ? "" : " \"" + text.text.Replace("\n", " ") + "\"";
+    }
+
+    static void OnSceneLoaded(string scene)
+    {
+        Console.WriteLine("[scene] " + scene);
+        var data = OutGameDataContainer.Instance;
+        if (scene == "Mypage" && data != null && data.UserModel != null)
+            Console.WriteLine("[user] " + data.UserModel.ModelData.Name + ", player id " + data.UserModel.ModelData.PlayerId
+                + ", cards " + data.UserCardList.Count + " kinds / " + data.UserCardList.Sum(c => c.ModelData.Num));
+    }
+
+    // The game's StreamingAssets folder (src/StreamingAssets), found upwards from the current or program folder.
+    static string FindUp(string path)
+    {
+        foreach (var start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+            for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+                if (Directory.Exists(Path.Combine(dir.FullName, path))) return Path.Combine(dir.FullName, path);
+        return null;
+    }
+
+    static bool Listening(int port)
+    {
+        try { using (var client = new TcpClient()) { client.Connect("127.0.0.1", port); return true; } }
+        catch (SocketException) { return false; }
+    }
+}

@@ -1,0 +1,87 @@
+// The host's scenes: for each scene the game loads, the root objects and components its code finds by type or
+// name (filled by the engine stand-in as a scene would hold them), and the few serialized values it reads.
+// Init holds the title, as nothing in the code moves from Init to Title; Title is the same scene without InitScene.
+using System;
+using LANLEDOR.TransitionSystem;
+using SPFX;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+static class Scenes
+{
+    public static void Build(string scene)
+    {
+        switch (scene)
+        {
+            case "Init":
+            case "Title":
+                Root("RootCanvas", "UnityEngine.UI.CanvasScaler");
+                Root("FrontWindowEffecter", "UnityEngine.Animator");
+                if (scene == "Init") Root("InitScene", "InitScene");
+                Root("AdIDManager", "AdIDManager");
+                Add(new GameObject("CriAtom"), "CriAtom").transform.SetParent(Root("CRISoundPlayer", "Assets.CRISoundPlayer").transform);
+                Root("InitializeDataContainer", "Revolve.DataContainer.InitializeDataContainer");
+                Root("MainTransition", "MainTransition");
+                TitleMovie((TitleAnimationController)Root("Title", "TitleAnimationController"));
+                break;
+            case "Login":
+                Root("RootCanvas", "UnityEngine.UI.CanvasScaler");
+                Root("FrontWindowEffecter", "UnityEngine.Animator");
+                // A transition system of its own finds this scene's canvas for the error dialogs.
+                Root("MainTransition", "LANLEDOR.TransitionSystem.TransitionSystem");
+                Root("OutGameDataContainer", "Revolve.DataContainer.OutGameDataContainer");
+                Root("LoginLogic", "LoginLogic");
+                break;
+            case "Mypage":
+                Root("RootCanvas", "UnityEngine.UI.CanvasScaler");
+                Root("FrontWindowEffecter", "UnityEngine.Animator");
+                Root("DbStart", "DbStart");
+                Set(Root("MainTransition", "MainTransition"), "defaultWindow", "MypageTopWindow");
+                Set(Root("GlobalNaviTransition", "GlobalNaviTransition"), "defaultWindow", "GlobalNaviWindow");
+                break;
+            default:
+                Debug.LogWarning("[host] no objects for scene " + scene);
+                break;
+        }
+    }
+
+    // The title movie as its effect data holds it: the logos, the demo and the title, each skipped by a tap (a trigger)
+    // or reached as the movie runs on; the tap area sends taps to the title's controller.
+    static void TitleMovie(TitleAnimationController title)
+    {
+        var movie = title.GetComponentInChildren<SPFXInstance>(true);
+        movie.IsAutoRun = true;
+        movie.ClipEvents = new[]
+        {
+            Event(0, 0.5f, "tapok", "cri_logo"), Event(0, 2f, "tapok", "demo"), Event(0, 3.5f, "tapok", "tittle"),
+            Event(2, 0.5f, "tapok", "demo"), Event(2, 2f, "tapok", "tittle"),
+            Event(3, 0.5f, "tapok", "tittle"),
+            Event(4, 0.5f, "tapok", "killall"),
+        };
+        Engine.AddComponentFilled<UnityEngine.UI.Button>(title.transform.Find("tapArea").gameObject).onClick.AddListener(title.OnTap);
+    }
+
+    static SPFXClipEvent Event(int trigger, float time, string param1, string param2)
+    {
+        return new SPFXClipEvent { Trigger = trigger, Time = time, StrParam1 = param1, StrParam2 = param2 };
+    }
+
+    static Component Root(string name, string type) { return Add(new GameObject(name), type); }
+
+    static Component Add(GameObject go, string type)
+    {
+        var t = typeof(LoginLogic).Assembly.GetType(type) ?? typeof(GameObject).Assembly.GetType(type);
+        if (t == null) throw new ArgumentException("no component type " + type);
+        return Engine.AddComponentFilled(go, t);
+    }
+
+    // A serialized field the scene sets (private ones too).
+    static void Set(Component c, string field, object value)
+    {
+        for (var t = c.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+            if (f != null) { f.SetValue(c, value); return; }
+        }
+    }
+}
