@@ -8,14 +8,13 @@ using LANLEDOR.TransitionSystem;
 using Revolve.Models;
 using Revolve.Utility.MonoBehaviour;
 using Revolve.DataContainer;
-using Lib.Models;
 using HTTP;
 using Revolve.ApiModels;
 using Revolve.ApiResponseData;
-using Revolve.Utility.HTTP;
 using Assets;
 using System.Linq;
 using UniRx;
+using System;
 using Assets.Revolve.Scripts.Utility.Prefab;
 
 /// <summary>

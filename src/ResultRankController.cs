@@ -2,9 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Revolve.Models;
-using Revolve.Utility.StateMachine;
 using Revolve.Utility.uGui;
 using UniRx;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 

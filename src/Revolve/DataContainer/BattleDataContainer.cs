@@ -1,11 +1,10 @@
 using Revolve.ApiModels;
-using Revolve.Common;
 using Revolve.Models;
-using Revolve.Models.ApiModels.Response;
 using Revolve.Utility.MonoBehaviour;
 using Revolve.Utility.Resource;
 using System.Collections.Generic;
 using UniRx;
+using System;
 using UnityEngine;
 
 namespace Revolve.DataContainer
