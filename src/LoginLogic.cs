@@ -1,7 +1,6 @@
 #region using statements
 using Assets;
 using Assets.Revolve.Scripts.Utility.Assets;
-using DG.Tweening;
 using Revolve.ApiModels;
 using Revolve.ApiResponseData;
 using Revolve.DataContainer;
@@ -18,7 +17,6 @@ using UnityEngine.SceneManagement;
 using UniRx;
 using System.Collections.Generic;
 using System.Linq;
-using EasingData = DG.Tweening.Ease;
 #endregion
 
 public partial class LoginLogic : MonoBehaviour
