@@ -4,9 +4,10 @@ public class BundleVersion
 {
 	public static string GetBundleVersion()
   {
-    // Returned as "0" only if no Java call throws before the assignment.
+    // Returned as "0" where there is no Android Java side to ask.
     var bundleVersion = "0";
     Debug.Log(bundleVersion);
+#if UNITY_ANDROID && !UNITY_EDITOR
     // Each using disposes its Java proxy, releasing the JNI references in reverse order.
     using (var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
     {
@@ -31,6 +32,7 @@ public class BundleVersion
         }
       }
     }
+#endif
     return bundleVersion;
   }
 }

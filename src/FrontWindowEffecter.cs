@@ -14,7 +14,7 @@ public static class FrontWindowEffecter
     /// <summary>
     /// UIに触らせないようにする
     /// </summary>
-    public static void BlockingUi(MonoBehaviour monoObject, BlockingProcess func)
+    public static void BlockingUi(this MonoBehaviour monoObject, BlockingProcess func)
     {
         blockingfunc = func;
         monoObject.StartCoroutine(BlockingWait());

@@ -30,7 +30,7 @@ public class UserPolicyDialog : TitleDialog
         TransitionSystem.openDialog("Dialog/WebViewDialog", string.Empty, true);
         var dialog = TransitionSystem.GetDialogObject().GetComponent<WebViewDialog>();
 
-        dialog.Open("利用規約", UriMapper.ResourceUriToUrl("html/contract.html"), WebViewDialog.DialogSizeMode.Large);
+        dialog.Open("利用規約", UriMapper.ResourceUriToUrl("html/contract.html"));
 
         TransitionSystem.GetDialogPositiveButtonText().text = "閉じる";
         // Closing the web view then runs the callback, which must have been set before this.

@@ -1029,7 +1029,7 @@ namespace LANLEDOR.TransitionSystem
 		/// </summary>
 		/// <param name="dialogName">ダイアログ名</param>
 		/// <param name="system">システムダイアログかどうか</param>
-		public static bool openDialog(string dialogName, string message, bool system=false)
+		public static bool openDialog(string dialogName, string message=null, bool system=false)
 		{
 			bool ret = false;
 			

@@ -640,10 +640,9 @@ namespace LANLEDOR.TransitionSystem
 		/// Asyncs the close window.
 		/// </summary>
 		/// <param name="key">Key.</param>
-        public void asyncCloseWindow(string key) {
+        public void asyncCloseWindow(string key = null) {
             if (string.IsNullOrEmpty(key)) {
-                // Same fallback as closeWindow, but this key has no default value and must be
-                // passed explicitly.
+                // Same fallback as closeWindow.
                 key = this.transform.parent.name;
             }
             TransitionSystem.getInstance(key).asyncBack();
