@@ -1,6 +1,7 @@
-// The short example that does Unity's part for the game: it sets the paths and the host map, starts the game server
-// stand-in (or finds it running), builds each scene the game loads (Scenes.cs), steps frames at the device's pace,
-// prints the scene, window and dialog changes beside the game's log, and takes the player's input from stdin:
+// The short example that does Unity's part for the game: it sets the paths and the host map, finds the game server
+// stand-in running on REVOLVE_SERVER_PORT (or starts it in the background), builds each scene the game loads
+// (Scenes.cs), steps frames at the device's pace, prints the scene, window and dialog changes beside the game's log,
+// and takes the player's input from stdin:
 //   tap <object path>          a tap on the object (e.g. MainTransition/TitleTopWindow/TapArea)
 //   type <object path> <text>  text typed into the input field at the path
 //   wait <frames>              lets frames pass before the next command
@@ -24,8 +25,11 @@ static class Program
 {
     static string lastWindows = "", lastDialogs = "";
 
-    static int Main()
+    static int Main(string[] args)
     {
+        // Server mode: the game server stand-in that StartServer runs in the background.
+        if (args.Length > 0 && args[0] == "--server") { GameServer.Server.Main(new string[0]); return 0; }
+
         int port;
         if (!int.TryParse(Environment.GetEnvironmentVariable("REVOLVE_SERVER_PORT"), out port)) port = 5080;
         if (Environment.GetEnvironmentVariable("REVOLVE_HOST_MAP") == null)
@@ -33,13 +37,8 @@ static class Program
         if (Environment.GetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH") == null)
             Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", FindUp("src/StreamingAssets"));
 
-        GameServer.Server server = null;
         if (Listening(port)) Console.WriteLine("[host] game server stand-in found on port " + port);
-        else
-        {
-            server = GameServer.Server.Start(port, GameServer.Server.FindDataDir());
-            Console.WriteLine("[host] game server stand-in started on " + server.BaseUrl);
-        }
+        else StartServer(port);
         Console.WriteLine("[host] persistent data: " + Application.persistentDataPath);
 
         Engine.BuildScenes = Enum.GetNames(typeof(Revolve.Utility.SceneNameEnum));
@@ -77,7 +76,6 @@ static class Program
             if (ahead > TimeSpan.Zero) Thread.Sleep(ahead);
         }
 
-        if (server != null) server.Stop();
         return 0;
     }
 
@@ -136,6 +134,21 @@ static class Program
             for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
                 if (Directory.Exists(Path.Combine(dir.FullName, path))) return Path.Combine(dir.FullName, path);
         return null;
+    }
+
+    // Starts the game server stand-in as a process of its own, in the background: like a real server it outlives this
+    // run and keeps its accounts, so a later run logs in with the stored account.
+    static void StartServer(int port)
+    {
+        var log = Path.Combine(Path.GetDirectoryName(Application.persistentDataPath), "server.log");
+        var start = new ProcessStartInfo("/bin/sh") { RedirectStandardOutput = true };
+        foreach (var a in new[] { "-c", "dotnet \"$0\" --server </dev/null >\"$1\" 2>&1 & echo $!", typeof(Program).Assembly.Location, log })
+            start.ArgumentList.Add(a);
+        var shell = Process.Start(start);
+        var pid = shell.StandardOutput.ReadLine();
+        shell.WaitForExit();
+        for (int i = 0; i < 200 && !Listening(port); i++) Thread.Sleep(100);
+        Console.WriteLine("[host] game server stand-in started in the background on port " + port + " (pid " + pid + ", log " + log + ")");
     }
 
     static bool Listening(int port)
