@@ -17,7 +17,6 @@ using UnityEngine.SceneManagement;
 using UniRx;
 using System.Collections.Generic;
 using System.Linq;
-using EasingData = DG.Tweening.Ease;
 #endregion
 
 public partial class LoginLogic : MonoBehaviour
