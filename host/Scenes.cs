@@ -7,7 +7,7 @@ using SPFX;
 using UnityEngine;
 using UnityEngine.StandIn;
 
-static class Scenes
+public static class Scenes
 {
     public static void Build(string scene)
     {
