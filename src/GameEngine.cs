@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using Core.Utility;
 using LitJson;
 using SPFX;
-using PostfieldData = Core.Process.Object.battle.Postfield.PostfieldData;
 
 /// <summary>
 /// バトルを統率するゲームエンジン管理クラス
@@ -74,6 +73,50 @@ public class GameEngine : Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<G
 		Lose,
 		Draw,
 		None,
+	}
+
+	/// <summary>
+	/// データツリーのオブジェクト名
+	/// </summary>
+	public enum ObjectKeyEnum
+	{
+		Game,
+		Grave,
+		PlayedCards,
+		System,
+	}
+
+	/// <summary>
+	/// プレイヤーのSystemの値名
+	/// </summary>
+	public enum SystemKeyEnum
+	{
+		RestrictPlayGimmick,
+		RestrictAttackAnima,
+		RestrictCharge,
+		RestrictStartDraw,
+		TurnAttackCount,
+	}
+
+	/// <summary>
+	/// カードのCardStateの値
+	/// </summary>
+	public enum CardStateEnum
+	{
+		Grave,
+		Remove,
+	}
+
+	/// <summary>
+	/// 破壊時のカードのStateの値
+	/// </summary>
+	public enum BreakStateEnum
+	{
+		BattleBreakAnima,
+		BreakAnima,
+		BreakGimmick,
+		AntiBreak,
+		Remove,
 	}
 
 	public ControllerType ControllerName{get{ return BattleData.Controller; }}
@@ -239,7 +282,7 @@ public class GameEngine : Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<G
 				{																		
 					ButtleEndType = ButtleEndTypeEnum.Disconnect;
 					SetGameResult(GameResultEnum.Lose);
-					resultController.Setup(isLocal: true);
+					resultController.Setup(isForceChange: true);
 				});
 			}
 		}

@@ -2,17 +2,12 @@ using System;
 using UnityEngine;
 using Core.Utility;
 using Core.Process;
-using Core.Process.Behavior;
-using Core.Process.Branch;
 using Core.Data;
 using Core.Data.Value;
 using Core.Data.Value.Accessor;
 using Core.Command;
 using Core.Command.Communication;
 using Core.DependencyInjection;
-using Core.Flag;
-using Core.XML;
-using Common.Command;
 
 namespace Game.Battle
 {
@@ -60,7 +55,7 @@ namespace Game.Battle
                     {
                         // Own life is checked before the opponent's, so if both are 0 the result
                         // is a loss.
-                        var myLife = Utility.Singleton<Manager>.Instance.GetValue(GameEngine.Instance.GetControllerType("Mine") + "/Life").ValueToInteger();
+                        var myLife = Core.Utility.Singleton<Manager>.Instance.GetValue(GameEngine.Instance.GetControllerType("Mine") + "/Life").ValueToInteger();
                         if(myLife == 0){
                             GameEngine.Instance.ButtleEndType = GameEngine.ButtleEndTypeEnum.LifeBeat;
 
@@ -76,7 +71,7 @@ namespace Game.Battle
                             return ProcessResult.Finish;
                         }
 
-                        var opLife = Utility.Singleton<Manager>.Instance.GetValue(GameEngine.Instance.GetControllerType("Op") + "/Life").ValueToInteger();
+                        var opLife = Core.Utility.Singleton<Manager>.Instance.GetValue(GameEngine.Instance.GetControllerType("Op") + "/Life").ValueToInteger();
                          if(opLife == 0){
                             var caption_args = new Arguments();
                             caption_args.Add("Text","string","相手");
@@ -108,7 +103,7 @@ namespace Game.Battle
                 // loops back here.
                 this.isCalc = true;
 
-                var battleTemp = Utility.Singleton<Manager>.Instance.GetObject("BattleTemp");
+                var battleTemp = Core.Utility.Singleton<Manager>.Instance.GetObject("BattleTemp");
                 if (battleTemp == null)
                 {
                     Debug.LogError("BattleTemp Error.");

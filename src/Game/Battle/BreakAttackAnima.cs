@@ -2,7 +2,6 @@ using Core.Data;
 using Core.Data.Value;
 using Core.Process;
 using Core.Utility;
-using Revolve.Utility.MonoBehaviour;
 
 namespace Game.Battle
 {
@@ -27,20 +26,20 @@ namespace Game.Battle
 
             // The player's own zero life is checked before the opponent's. If both reach 0 in the
             // same battle, the result is a loss.
-            if (Singleton<Manager>.Instance.GetValue(SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType("Mine") + "/Life").ValueToInteger() == 0)
+            if (Singleton<Manager>.Instance.GetValue(Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType("Mine") + "/Life").ValueToInteger() == 0)
             {
                 param.nextProcess = "BeatLose";
-                SingletonMonoBehaviour<GameEngine>.Instance.ButtleEndType = GameEngine.ButtleEndTypeEnum.LifeBeat;
+                Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<GameEngine>.Instance.ButtleEndType = GameEngine.ButtleEndTypeEnum.LifeBeat;
                 Core.DependencyInjection.Arguments args = new Core.DependencyInjection.Arguments();
                 args.Add("Text", "string", "自分");
                 param.args = new Core.DependencyInjection.ArgumentsContainer();
                 param.args.Set("Caption", args);
                 return ProcessResult.Finish;
             }
-            if (Singleton<Manager>.Instance.GetValue(SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType("Op") + "/Life").ValueToInteger() == 0)
+            if (Singleton<Manager>.Instance.GetValue(Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType("Op") + "/Life").ValueToInteger() == 0)
             {
                 param.nextProcess = "BeatWin";
-                SingletonMonoBehaviour<GameEngine>.Instance.ButtleEndType = GameEngine.ButtleEndTypeEnum.LifeBeat;
+                Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<GameEngine>.Instance.ButtleEndType = GameEngine.ButtleEndTypeEnum.LifeBeat;
                 Core.DependencyInjection.Arguments args = new Core.DependencyInjection.Arguments();
                 args.Add("Text", "string", "相手");
                 param.args = new Core.DependencyInjection.ArgumentsContainer();

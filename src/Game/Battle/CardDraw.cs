@@ -5,7 +5,6 @@ using Core.Data.Value.Accessor;
 using Core.DependencyInjection;
 using Core.Process;
 using Core.Utility;
-using Revolve.Utility.MonoBehaviour;
 using System.Collections.Generic;
 
 namespace Game.Battle
@@ -55,7 +54,7 @@ namespace Game.Battle
                 }
                 // player may contain format placeholders and is then resolved to a controller type
                 // name. That name is the data path of the controller.
-                playerText = SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType(playerText).ToString();
+                playerText = Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType(playerText).ToString();
                 if (!string.IsNullOrEmpty(countString))
                 {
                     // The count is parsed on the first tick so that accessor values are current. A
@@ -102,8 +101,8 @@ namespace Game.Battle
                 {
                     param.nextProcess = "DrawFailed";
                     param.args = new ArgumentsContainer();
-                    SingletonMonoBehaviour<GameEngine>.Instance.ButtleEndType = GameEngine.ButtleEndTypeEnum.LibraryEmpty;
-                    bool mine = SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType("Mine") == SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType(playerText);
+                    Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<GameEngine>.Instance.ButtleEndType = GameEngine.ButtleEndTypeEnum.LibraryEmpty;
+                    bool mine = Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType("Mine") == Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType(playerText);
                     Core.DependencyInjection.Arguments args = new Core.DependencyInjection.Arguments();
                     args.Add("Text", "string", mine ? "自分" : "相手");
                     param.args.Set("Caption", args);
@@ -166,8 +165,8 @@ namespace Game.Battle
                 Singleton<Manager>.Instance.GetValue("Game/BattleGameStatus").Overwrite(new String("EndDraw"));
                 wait = false;
                 param.nextProcess = nextProcess;
-                // Forward is used when a Next process was injected. Otherwise the step finishes.
-                ret = string.IsNullOrEmpty(param.nextProcess) ? ProcessResult.Finish : ProcessResult.Forward;
+                // Running is used when a Next process was injected. Otherwise the step finishes.
+                ret = string.IsNullOrEmpty(param.nextProcess) ? ProcessResult.Finish : ProcessResult.Running;
             }
 
             return ret;
@@ -202,7 +201,7 @@ namespace Game.Battle
                 next = args.GetValue("Player");
                 if (next != null)
                 {
-                    player = SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType(next.ValueToString()).ToString();
+                    player = Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType(next.ValueToString()).ToString();
                 }
             }
         }

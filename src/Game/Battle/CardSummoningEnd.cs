@@ -7,7 +7,6 @@ namespace Game.Battle
   using Core.DependencyInjection;
   using Core.Process;
   using Game.Battle.Effect;
-  using Game.UI;
   using Revolve.Utility.MonoBehaviour;
   using Assets.Revolve.Scripts.Battle.View;
 
@@ -78,7 +77,7 @@ namespace Game.Battle
           {
             // Clears the Summoning marker on every Anima for both players, not only the card that
             // was just summoned.
-            state.Overwrite(new Value.String(string.Empty));
+            state.Overwrite(new Core.Data.Value.String(string.Empty));
           }
         }
       }

@@ -3,7 +3,6 @@ using Core.Data.Value;
 using Core.DependencyInjection;
 using Core.Process;
 using Core.Utility;
-using Revolve.Utility.MonoBehaviour;
 
 namespace Game.Battle
 {

@@ -97,7 +97,7 @@ namespace Game.Battle
 
                 // Only non-offline, non-tutorial modes connect; the process then waits for
                 // "Continue" before loading.
-                if (battleData.BattleMode != Revolve.DataContainer.BattleDataContainer.BattleModeEnum.Offline &&
+                if (battleData.BattleMode != Revolve.DataContainer.BattleDataContainer.BattleModeEnum.Single &&
                     battleData.BattleMode != Revolve.DataContainer.BattleDataContainer.BattleModeEnum.Tutorial)
                 {
                     NetworkEngine.Instance.Connect();
@@ -151,7 +151,7 @@ namespace Game.Battle
                 param.nextProcess = nextProcess;
                 // With no "Next" argument injected, the process finishes instead of chaining to
                 // another one.
-                result = string.IsNullOrEmpty(param.nextProcess) == true ? ProcessResult.Finish : ProcessResult.Next;
+                result = string.IsNullOrEmpty(param.nextProcess) == true ? ProcessResult.Finish : ProcessResult.Running;
             }
 
 
@@ -422,7 +422,7 @@ namespace Game.Battle
                 Assets.CRISoundPlayer.BgmTypeEnum bgmID;
                 bgmID = Assets.CRISoundPlayer.BgmTypeEnum.BGM_04;
 
-                if(GameEngine.Instance.BattleData.BattleMode != Revolve.DataContainer.BattleDataContainer.BattleModeEnum.Offline)
+                if(GameEngine.Instance.BattleData.BattleMode != Revolve.DataContainer.BattleDataContainer.BattleModeEnum.Single)
                 {
                     // The int Range upper bound is exclusive, so idx is always a valid array
                     // index.

@@ -1,11 +1,8 @@
 using System;
 using UnityEngine;
-using Common.Command;
 using Core.Command.Communication;
 using Core.DependencyInjection;
-using Core.Communicator;
 using Core.Process;
-using Core.Process.Behavior;
 using Core.Data;
 using Core.Data.Value;
 using Core.Data.Value.Accessor;

@@ -1,15 +1,10 @@
 using UnityEngine;
-using Revolve.Utility.MonoBehaviour;
-using Core.Map;
 using Core.Data;
 using Core.Data.Value;
 using Core.Process;
-using Core.Process.Behavior;
 using Core.Utility;
 using Core.DependencyInjection;
-using Core.Control;
 using Core.Command.Communication;
-using Game.Card;
 
 namespace Game.Battle
 {

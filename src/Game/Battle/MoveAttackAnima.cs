@@ -1,16 +1,12 @@
 using UnityEngine;
 using Core.Utility;
 using Core.Process;
-using Core.Process.Behavior;
-using Core.Process.Branch;
 using Core.Data;
 using Core.Data.Value;
 using Core.Data.Value.Accessor;
 using Core.Command;
 using Core.Command.Communication;
 using Core.DependencyInjection;
-using Core.Flag;
-using Core.XML;
 
 namespace Game.Battle
 {
@@ -26,7 +22,7 @@ namespace Game.Battle
 		{
 			var result = ProcessResult.Running;
 
-            var battleTemp = Utility.Singleton<Manager>.Instance.GetObject("BattleTemp");
+            var battleTemp = Core.Utility.Singleton<Manager>.Instance.GetObject("BattleTemp");
             if (battleTemp == null)
             {
                 // Without BattleTemp there is no attack recorded, so the step finishes without
@@ -34,10 +30,10 @@ namespace Game.Battle
                 return ProcessResult.Finish;
             }
 
-            var turnPlayer = Utility.Singleton<Manager>.Instance.GetValue("Game/TurnPlayer").ValueToString();
+            var turnPlayer = Core.Utility.Singleton<Manager>.Instance.GetValue("Game/TurnPlayer").ValueToString();
             // SafeGetValue creates TurnAttackCount as Integer 0 when missing, so the first attack
             // makes it 1.
-            var turnAttackCountValue = Utility.Singleton<Manager>.Instance.GetObject(turnPlayer).GetObject("System").SafeGetValue("TurnAttackCount", "Integer", "0");
+            var turnAttackCountValue = Core.Utility.Singleton<Manager>.Instance.GetObject(turnPlayer).GetObject("System").SafeGetValue("TurnAttackCount", "Integer", "0");
             // The count goes up before the field check, so an attack that ends here still counts.
             turnAttackCountValue.Increment();
 
@@ -48,7 +44,7 @@ namespace Game.Battle
             }
 
             var animaAtkPos = battleTemp.GetValue("AttackAnimaPos");
-            var animaAtkObj = Utility.Singleton<Manager>.Instance.GetObject(animaAtkPos.ValueToString());
+            var animaAtkObj = Core.Utility.Singleton<Manager>.Instance.GetObject(animaAtkPos.ValueToString());
             // CurAtkCount drops by one on each pass, for example from 2 to 1.
             animaAtkObj.GetValue("CurAtkCount").Overwrite(animaAtkObj.GetValue("CurAtkCount") - new Integer(1));
 

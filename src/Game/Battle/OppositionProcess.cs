@@ -1,12 +1,9 @@
-using Revolve.Utility.MonoBehaviour;
 using Core.Data;
 using Core.Data.Value;
 using Core.Utility;
 using Core.Command.Communication;
 using Core.DependencyInjection;
-using Core.Map;
 using Core.Process;
-using Core.Process.Behavior;
 
 
 namespace Game.Battle
@@ -49,7 +46,7 @@ namespace Game.Battle
 			var myLifeValue = Singleton<Manager>.Instance.GetValue("Mine/Life");
             if (myLifeValue.ValueToInteger() == 0)
             {
-                var engine = SingletonMonoBehaviour<GameEngine>.Instance;
+                var engine = Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<GameEngine>.Instance;
                 engine.ButtleEndType = GameEngine.ButtleEndTypeEnum.LifeBeat;
 
                 param.nextProcess = "BeatLose";
@@ -65,7 +62,7 @@ namespace Game.Battle
             var opLifeValue = Singleton<Manager>.Instance.GetValue("Op/Life");
             if (opLifeValue.ValueToInteger() == 0)
             {
-                var engine = SingletonMonoBehaviour<GameEngine>.Instance;
+                var engine = Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<GameEngine>.Instance;
                 engine.ButtleEndType = GameEngine.ButtleEndTypeEnum.LifeBeat;
 
                 param.nextProcess = "BeatWin";

@@ -4,9 +4,7 @@ using Core.Data.Value;
 using Core.Utility;
 using Core.Command.Communication;
 using Core.DependencyInjection;
-using Core.Map;
 using Core.Process;
-using Core.Process.Behavior;
 
 
 namespace Game.Battle

@@ -1,14 +1,11 @@
 using UnityEngine;
-using Core.Map;
 using Core.Process;
-using Core.Process.Behavior;
 using Core.Data.Value;
 using System.Collections.Generic;
 using Core.Data;
 using Revolve.Utility.MonoBehaviour;
 using Core.Utility;
 using Core.DependencyInjection;
-using Core.Control;
 using Core.Command.Communication;
 using Core.Data.Value.Accessor;
 

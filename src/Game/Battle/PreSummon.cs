@@ -27,7 +27,7 @@ namespace Game.Battle
       Core.Data.Object cardObj = cardsObj.GetObject(setKeys[setKeys.Length - 1]);
 
       // Marks the card as pre-summoned; PreSummonEnd clears the marker if the summon is cancelled.
-      cardObj.GetValue("State").Overwrite(new Value.String("PreSummon"));
+      cardObj.GetValue("State").Overwrite(new Core.Data.Value.String("PreSummon"));
       return ProcessResult.Running;
     }
 

@@ -7,7 +7,6 @@ namespace Game.Battle
   using Core.DependencyInjection;
   using Core.Process;
   using Game.Battle.Effect;
-  using Game.UI;
   using Revolve.Utility.MonoBehaviour;
   using Assets.Revolve.Scripts.Battle.View;
 
@@ -95,7 +94,7 @@ namespace Game.Battle
           Core.Data.Object cardObj = cardsObj.GetObject(setKeys[setKeys.Length - 1]);
 
           // Clears the PreSummon marker so the card goes back to a normal state.
-          cardObj.GetValue("State").Overwrite(new Value.String(string.Empty));
+          cardObj.GetValue("State").Overwrite(new Core.Data.Value.String(string.Empty));
           result = ProcessResult.Finish;
         }
 

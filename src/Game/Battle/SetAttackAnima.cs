@@ -2,16 +2,12 @@ using System;
 using UnityEngine;
 using Core.Utility;
 using Core.Process;
-using Core.Process.Behavior;
-using Core.Process.Branch;
 using Core.Data;
 using Core.Data.Value;
 using Core.Data.Value.Accessor;
 using Core.Command;
 using Core.Command.Communication;
 using Core.DependencyInjection;
-using Core.Flag;
-using Core.XML;
 
 namespace Game.Battle
 {
@@ -57,7 +53,7 @@ namespace Game.Battle
             }
             else
             {
-                var battleTemp = Utility.Singleton<Manager>.Instance.GetObject("BattleTemp");
+                var battleTemp = Core.Utility.Singleton<Manager>.Instance.GetObject("BattleTemp");
                 if (battleTemp == null)
                 {
                     battleTemp = new Core.Data.Object();
@@ -72,7 +68,7 @@ namespace Game.Battle
                 }
 
                 // From must name an existing object with a State value, or the next line throws.
-                var animaAtkObj = Utility.Singleton<Manager>.Instance.GetObject(this.from);
+                var animaAtkObj = Core.Utility.Singleton<Manager>.Instance.GetObject(this.from);
 
                 animaAtkObj.GetValue("State").Overwrite(new Core.Data.Value.String("BattleAnima"));
                 // Stored under fixed keys that MoveAttackAnima and BattleAttackAnima read later.
@@ -81,7 +77,7 @@ namespace Game.Battle
                 
                 if (!string.IsNullOrEmpty(this.to))
                 {
-                    var animaDmgObj = Utility.Singleton<Manager>.Instance.GetObject(this.to);
+                    var animaDmgObj = Core.Utility.Singleton<Manager>.Instance.GetObject(this.to);
                     animaDmgObj.GetValue("State").Overwrite(new Core.Data.Value.String("BattleAnima"));
                     battleTemp.AddObject("DamageAnima", animaDmgObj);
                     battleTemp.AddValue("DamageAnimaPos", new Core.Data.Value.String(this.to));

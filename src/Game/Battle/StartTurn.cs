@@ -54,7 +54,7 @@ namespace Game.Battle
 					// of 10 or -10 triggers at turn 11, not at turn 10.
 					if ((Mathf.Abs(SingletonMonoBehaviour<GameEngine>.Instance.BattleData.LimitTurn) - turnCount) <= -1) {
 						SingletonMonoBehaviour<GameEngine>.Instance.ButtleEndType = GameEngine.ButtleEndTypeEnum.TurnLimit;
-						if(SingletonMonoBehaviour<GameEngine>.Instance.BattleData.BattleMode == GameEngine.GameMode.GameMode_Single){//シングルの場合
+						if(SingletonMonoBehaviour<GameEngine>.Instance.BattleData.BattleMode == Revolve.DataContainer.BattleDataContainer.BattleModeEnum.Single){//シングルの場合
 							if(SingletonMonoBehaviour<GameEngine>.Instance.BattleData.LimitTurn > 0){//自分が負け
 								MineProcess.Giveup(SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType("Mine").ToString(), param);
 								param.nextProcess = "TurnLimit";

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Assets.Revolve.Scripts.Utility.Network;
-using NetworkEngine;
+using static NetworkEngine;
 using Revolve.Utility.MonoBehaviour;
 using UniRx;
 using UnityEngine;

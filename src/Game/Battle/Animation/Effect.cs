@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Core.Process;
-using Core.Process.Behavior;
 using Core.Data.Value.Accessor;
 using Core.Command.Communication;
 using Core.DependencyInjection;

@@ -10,7 +10,6 @@ using Core.Utility;
 using Core.Data;
 using Core.Data.Value;
 
-using Revolve.Utility.MonoBehaviour;
 
 namespace Game.Battle.Effect
 { 
@@ -109,7 +108,7 @@ namespace Game.Battle.Effect
         {
             // Once a game result is set, this returns Running, which Run treats as done, so the
             // step finishes without doing anything.
-            if (SingletonMonoBehaviour<GameEngine>.Instance.GameResult != GameEngine.GameResultEnum.None)
+            if (Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<GameEngine>.Instance.GameResult != GameEngine.GameResultEnum.None)
                 return ProcessResult.Running;
 
             ProcessResult result = Core.Process.Behavior.ProcessResult.Running;
@@ -124,7 +123,7 @@ namespace Game.Battle.Effect
                 runeffectIndex = 0;
 
             }
-            if (SingletonMonoBehaviour<GameEngine>.Instance.GameResult != GameEngine.GameResultEnum.None)
+            if (Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<GameEngine>.Instance.GameResult != GameEngine.GameResultEnum.None)
                 return ProcessResult.Finish;
 
 
@@ -700,7 +699,7 @@ namespace Game.Battle.Effect
     /// Runs the action only while the condition holds, and exposes localValues as "Local" in the
     /// data manager during processing.
     /// </summary>
-    public class Behavior : Core.Process.Behavior
+    public class EffectBehavior : Core.Process.Behavior
     {
         protected Condition.IModule condition;
         protected Core.Process.Behavior action;
@@ -708,7 +707,7 @@ namespace Game.Battle.Effect
         protected Core.Data.Object localValues;
         protected Core.Process.Behavior.ProcessResult result = Core.Process.Behavior.ProcessResult.Running;
 
-        public Behavior(){}
+        public EffectBehavior(){}
 
         public virtual void AddLocalObject(string name, Core.Data.Object obj)
         {

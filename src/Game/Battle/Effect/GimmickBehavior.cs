@@ -281,9 +281,9 @@ namespace Game.Battle.Effect
             
             if (this.gimmickState == State.Playing)
             {
-                // The action runs once per call until it returns something other than Running.
-                // After that the state stays Finish until ResetGimmick.
-                if(this.ProcessingGimmick(param) != ProcessResult.Running)
+                // The action runs once per call while it returns Break, as a behavior waiting for
+                // a command does. After that the state stays Finish until ResetGimmick.
+                if(this.ProcessingGimmick(param) != ProcessResult.Break)
                 {
                     this.IsGimmickActive = false;
                     this.gimmickState = State.Finish;

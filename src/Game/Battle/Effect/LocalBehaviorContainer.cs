@@ -12,7 +12,7 @@ namespace Game.Battle.Effect
     /// <summary>
     /// ローカル変数を持つ BehaviorContainer
     /// </summary>
-    public class LocalBehaviorContainer : BehaviorContainer
+    public class LocalBehaviorContainer : Core.Process.BehaviorContainer
     {
         /// <summary>
         /// このBehaviorに設定されているローカル変数

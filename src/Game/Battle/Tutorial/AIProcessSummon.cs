@@ -4,11 +4,8 @@ using System.Collections.Generic;
 using Core.Process;
 using Core.Data.Value;
 using Core.Data.Value.Accessor;
-using Core.Log;
-using Core.MessageBus;
 using Core.DependencyInjection;
 using Core.Command;
-using Core.Command.Buffer;
 using Core.Command.Communication;
 
 namespace Game.Battle.Tutorial
@@ -105,7 +102,7 @@ namespace Game.Battle.Tutorial
                         wait = false;
                         result = ProcessResult.Running;
                         // 次プロセスを指定
-                        if (!String.IsNullOrEmpty(_nextProcess))
+                        if (!string.IsNullOrEmpty(_nextProcess))
                         {
                             // Without Next, the default process order applies.
                             param.nextProcess = _nextProcess;

@@ -2,22 +2,11 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Core.Data;
-using Core.Const;
 using Core.Process;
 using Core.Data.Value.Accessor;
 using Core.DependencyInjection;
 
-using Game.Battle.Const;
-using Game.Battle.Player;
-using Game.Battle.Field;
-using Game.Battle.Model;
 using Game.Battle.Animation;
-using Game.Battle.UI;
-using Game.Battle.Server;
-using Game.Battle.Arbitration.Unit;
-using Game.Battle.Arbitration;
-using Game.Battle.Attack;
-using Game.Const.Communication.Content;
 using Game.Battle.Effect.Condition;
 
 namespace Game.Battle.Tutorial

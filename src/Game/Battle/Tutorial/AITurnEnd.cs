@@ -2,27 +2,13 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Core.Data;
-using Core.Const;
 using Core.Process;
 using Core.Command;
-using Core.Command.Communication.Data;
 using Core.Data.Value.Accessor;
 using Core.DependencyInjection;
 
-using Game.Battle.Const;
-using Game.Battle.Player;
-using Game.Battle.Field;
-using Game.Battle.Model;
 using Game.Battle.Animation;
-using Game.Battle.UI;
-using Game.Battle.Server;
-using Game.Battle.Arbitration.Unit;
-using Game.Battle.Arbitration;
-using Game.Battle.Attack;
-using Game.Const.Communication.Content;
 using Game.Battle.Effect.Condition;
-using Game.Battle.Battle;
-using Core.Command.Data;
 using Core.Command.Communication;
 
 namespace Game.Battle.Tutorial

@@ -2,31 +2,14 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Core.Data;
-using Core.Const;
 using Core.Process;
 using Core.Command;
 using Core.Command.Communication;
-using Core.Command.Data.Instance;
 using Core.DependencyInjection;
 using Core.Data.Value.Accessor;
 
-using Game.Data.Value.Command.Data;
-using Game.Battle.Const;
-using Game.Battle.Player;
-using Game.Battle.Field;
-using Game.Battle.Card;
-using Game.Data.Value.Const;
-using Game.Battle.UI;
-using Game.Battle.Server;
-using Game.Battle.Arbitration;
-using Game.Battle.Arbitration.Field;
-using Game.Battle.Arbitration.Operate;
-using Game.Battle.Arbitration.Phase;
-using Game.Battle.Arbitration.Unit;
-using Game.Battle.Attack;
 using Game.Battle.Animation;
 
-using Game.Const.Communication.Content;
 using Game.Battle.Effect.Condition;
 
 namespace Game.Battle.Tutorial

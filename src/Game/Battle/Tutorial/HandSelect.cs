@@ -3,30 +3,14 @@ using System.Linq;
 using System.Collections.Generic;
 
 using Core.Data;
-using Core.Const;
 using Core.Process;
 using Core.Command;
 using Core.Command.Communication;
-using Core.Command.Data.Instance;
 using Core.DependencyInjection;
 using Core.Data.Value.Accessor;
 
-using Game.Battle.Const;
-using Game.Battle.Player;
-using Game.Battle.Field;
-using Game.Battle.Card;
 using Game.Battle.Animation;
-using Game.Battle.UI;
-using Game.Battle.Server;
-using Game.Battle.Arbitration;
-using Game.Battle.Arbitration.Unit;
-using Game.Battle.Arbitration.Field;
-using Game.Battle.Arbitration.Operate;
-using Game.Battle.Attack;
-using Game.Battle.Model;
 
-using Game.Data.Value.Command.Data;
-using Game.Const.Communication.Content;
 
 namespace Game.Battle.Tutorial
 {

@@ -13,7 +13,7 @@ namespace Core.Data.Value.Enum
             if(!int.TryParse(element, out temp))
             {
                 // A name that matches no entry leaves the value at 0.
-                foreach(var pair in Singleton<Core.Data.Value.Enum.Enumerate>.Instance.Element)
+                foreach(var pair in Singleton<Core.Data.Enumerate>.Instance.Element)
                 {
                     if(pair.Value == element)
                     {
@@ -42,7 +42,7 @@ namespace Core.Data.Value.Enum
             // Overwrite matches by number or by name, the same way the constructor does.
             if (!int.TryParse(v.ValueToString(), out temp))
             {
-                foreach (var pair in Singleton<Core.Data.Value.Enum.Enumerate>.Instance.Element)
+                foreach (var pair in Singleton<Core.Data.Enumerate>.Instance.Element)
                 {
                     if (pair.Value == v.ValueToString())
                     {
@@ -61,7 +61,7 @@ namespace Core.Data.Value.Enum
         {
             // Throws KeyNotFoundException for a value that has no name in the table, such as a raw
             // number that was never listed.
-            return Singleton<Core.Data.Value.Enum.Enumerate>.Instance.Element[this.value];
+            return Singleton<Core.Data.Enumerate>.Instance.Element[this.value];
         }
     }
 
@@ -73,7 +73,7 @@ namespace Core.Data.Value.Enum
 
             if (!int.TryParse(race, out temp))
             {
-                foreach (var pair in Singleton<Core.Data.Value.Enum.Enumerate>.Instance.Race)
+                foreach (var pair in Singleton<Core.Data.Enumerate>.Instance.Race)
                 {
                     if (pair.Value == race)
                     {
@@ -101,7 +101,7 @@ namespace Core.Data.Value.Enum
 
             if (!int.TryParse(v.ValueToString(), out temp))
             {
-                foreach (var pair in Singleton<Core.Data.Value.Enum.Enumerate>.Instance.Race)
+                foreach (var pair in Singleton<Core.Data.Enumerate>.Instance.Race)
                 {
                     if (pair.Value == v.ValueToString())
                     {
@@ -119,7 +119,7 @@ namespace Core.Data.Value.Enum
         public override string ValueToString()
         {
             // Throws KeyNotFoundException for a race value that has no name in the table.
-            return Singleton<Core.Data.Value.Enum.Enumerate>.Instance.Race[this.value];
+            return Singleton<Core.Data.Enumerate>.Instance.Race[this.value];
         }
     }
 }

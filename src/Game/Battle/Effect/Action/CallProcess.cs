@@ -6,7 +6,6 @@ namespace Game.Battle.Effect.Action
   using Core.Data.Value.Accessor;
   using Core.Process;
   using Core.DependencyInjection;
-  using Interlude;
 
   /// <summary>
   /// プロセス変更

@@ -7,7 +7,6 @@ namespace Game.Battle.Effect.Action
   using Core.Data.Value.Accessor;
   using Core.DependencyInjection;
   using Core.Process;
-  using Interlude;
 
   /// <summary>
   /// カード確認

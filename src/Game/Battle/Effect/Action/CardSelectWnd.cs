@@ -8,8 +8,6 @@ namespace Game.Battle.Effect.Action
   using Core.Data.Value.Accessor;
   using Core.DependencyInjection;
   using Core.Process;
-  using Game.UI;
-  using Interlude;
 
   /// <summary>
   /// カード選択

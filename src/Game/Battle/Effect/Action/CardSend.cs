@@ -5,7 +5,6 @@ using Core.DependencyInjection;
 using Core.Process;
 using Core.Command.Communication;
 using Core.Utility;
-using Revolve.Utility.MonoBehaviour;
 using System.Linq;
 using Debug = UnityEngine.Debug;
 

@@ -2,7 +2,6 @@ using Core.Data;
 using Core.DependencyInjection;
 using Core.Process;
 using Core.Utility;
-using Revolve.Utility.MonoBehaviour;
 
 namespace Game.Battle.Effect.Action
 {

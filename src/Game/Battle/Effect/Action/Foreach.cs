@@ -4,7 +4,6 @@ using Core.Data.Value.Accessor;
 using Core.DependencyInjection;
 using Core.Process;
 using Core.Utility;
-using Revolve.Utility.MonoBehaviour;
 
 namespace Game.Battle.Effect.Action
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Core.Data;
 using Core.Data.Value;
 using Core.Data.Value.Accessor;
-using Core.Extent;
 using Core.Command.Communication;
 using Core.DependencyInjection;
 using Assets.Revolve.Scripts.Utility.Collections;

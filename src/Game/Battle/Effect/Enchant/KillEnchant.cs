@@ -4,7 +4,6 @@ using Core.Data.Value;
 using Core.Data.Value.Accessor;
 using System.Collections.Generic;
 using Core.Utility;
-using Game.Battle.Enchant;
 
 namespace Game.Battle.Effect.Enchant
 {

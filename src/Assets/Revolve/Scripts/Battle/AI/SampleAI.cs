@@ -72,7 +72,7 @@ namespace Assets.Revolve.Scripts.Battle.AI
                     {
                         // The AI only exists in Manual and Tutorial modes. In any other mode it
                         // removes itself once setup has finished.
-                        if (GameEngine.Instance.BattleData.BattleMode != global::Revolve.DataContainer.BattleDataContainer.BattleModeEnum.Manual && GameEngine.Instance.BattleData.BattleMode != global::Revolve.DataContainer.BattleDataContainer.BattleModeEnum.Tutorial)
+                        if (GameEngine.Instance.BattleData.BattleMode != global::Revolve.DataContainer.BattleDataContainer.BattleModeEnum.Single && GameEngine.Instance.BattleData.BattleMode != global::Revolve.DataContainer.BattleDataContainer.BattleModeEnum.Tutorial)
                         {
                             Destroy(this.gameObject);
                             return;
