@@ -19,7 +19,7 @@ namespace Core.Data
         /// 요소를 DI 한다.
         /// </summary>
         /// <returns>모든 소스가 들어 왔을때 보낸다. => 러프</returns>
-        public IObservable<Unit> Setup(string mapName)
+        public System.IObservable<Unit> Setup(string mapName)
         {
             var injector = new InjectorAssetBundleMapping();
             return injector.LoadAssetBundle(mapName).Do(_=> 

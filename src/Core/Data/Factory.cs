@@ -16,7 +16,7 @@ namespace Core.Data
         ///  요소를 DI 한다.
         /// </summary>
         /// <returns>모든 소스가 들어 왔을때 보낸다. => 러프</returns>
-        public IObservable<Unit> Setup(string mapName)
+        public System.IObservable<Unit> Setup(string mapName)
         {
 			injector = new InjectorAssetBundleMapping();
 			// IsSetup turns true only when the bundle load emits, not when Setup returns.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using CodeStage.AntiCheat.Detectors;
 using Core.Utility;
 using Core.Data.Value.Accessor;
 using Core.Data.Value;

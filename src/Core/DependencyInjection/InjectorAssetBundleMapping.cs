@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using CodeStage.AntiCheat.Detectors;
 using Core.Utility;
 using Core.Data.Value.Accessor;
 using Core.Data.Value;
@@ -20,7 +19,7 @@ namespace Core.DependencyInjection
         /// The XML is parsed inside Do, so nothing loads until the returned observable is
         /// subscribed to.
         /// </summary>
-        public UniRx.IObservable<UniRx.Unit> LoadAssetBundle(string key)
+        public System.IObservable<UniRx.Unit> LoadAssetBundle(string key)
         {
             return AssetBundleHelper.LoadBattleMapping(key)
                                     .Do(textAsset => {
@@ -53,7 +52,7 @@ namespace Core.DependencyInjection
         /// Every text asset in the set is merged into one map, and later files cannot replace a
         /// name already defined.
         /// </summary>
-        public UniRx.IObservable<UniRx.Unit> LoadAssetBundleAll(string key)
+        public System.IObservable<UniRx.Unit> LoadAssetBundleAll(string key)
         {
             return AssetBundleHelper.LoadBattleSkills(key)
                                     .Do(textAssets =>
