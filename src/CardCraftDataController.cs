@@ -12,10 +12,10 @@ using Revolve.DataContainer;
 using Revolve.ApiResponseData;
 using HTTP;
 using Revolve.ApiModels;
-using Revolve.Utility.HTTP;
 using Assets;
 using Assets.Revolve.Scripts.Utility.Prefab;
 using UniRx;
+using System;
 
 /// <summary>
 /// Screen for crafting one card with craft points; keeps one selected card and shows its cost,

@@ -4,17 +4,16 @@ using LANLEDOR.TransitionSystem;
 using Revolve.Models;
 using System.Collections.Generic;
 using UniRx;
+using System;
 using Revolve.ApiModels;
 using Revolve.ApiResponseData;
 using Revolve.DataContainer;
 using Revolve.Utility.Resource;
 using HTTP;
-using Revolve.Battle.Animation;
 using Revolve.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 using Prefab = Assets.Revolve.Scripts.Utility.Prefab;
-using Assets.Revolve.Scripts.Utility.Enum;
 using Assets.Revolve.Scripts.Utility.Prefab;
 
 public class CardSellDataController : UnityEngine.MonoBehaviour

@@ -9,8 +9,8 @@ namespace Revolve.Utility.GuiImput
 		/// Skips the object's own components and visits every ancestor up to the root, nearest
 		/// first. Every matching component on each ancestor is called.
 		/// </summary>
-		public static void DoParentEventSystemHandler<T>(this Transform self, Action<T> action) where T : IEventSystemHandler{
-			for (Transform parent = self.transform.parent; parent != null; parent = parent.parent) {
+		public static void DoParentEventSystemHandler<T>(this UnityEngine.Transform self, Action<T> action) where T : IEventSystemHandler{
+			for (UnityEngine.Transform parent = self.transform.parent; parent != null; parent = parent.parent) {
 				foreach (Component component in parent.GetComponents<Component>()){
 					if(component is T){
 						action((T)(object)component);
@@ -25,7 +25,7 @@ namespace Revolve.Utility.GuiImput
 	/// event, with the same eventData, to every ancestor handler, so outer drag handlers still
 	/// receive it.
 	/// </summary>
-	public class NestedDragEvent : MonoBehaviour, 
+	public class NestedDragEvent : UnityEngine.MonoBehaviour, 
 		IBeginDragHandler,
 		IDragHandler,
 		IEndDragHandler,
@@ -33,44 +33,44 @@ namespace Revolve.Utility.GuiImput
 		IPointerExitHandler
 	{
 		public void OnBeginDrag (PointerEventData eventData){
-			Debug.Log ("NestedDragEvent");
-			Debug.Log (this.gameObject);
-			Debug.Log ("OnBeginDrag");
+			UnityEngine.Debug.Log ("NestedDragEvent");
+			UnityEngine.Debug.Log (this.gameObject);
+			UnityEngine.Debug.Log ("OnBeginDrag");
 			this.transform.DoParentEventSystemHandler<IBeginDragHandler>((parent)=>{
 				parent.OnBeginDrag(eventData);;
 			});
 		}
 		public void OnDrag (PointerEventData eventData)
 		{
-			Debug.Log ("NestedDragEvent");
-			Debug.Log (this.gameObject);
-			Debug.Log ("OnDrag");
+			UnityEngine.Debug.Log ("NestedDragEvent");
+			UnityEngine.Debug.Log (this.gameObject);
+			UnityEngine.Debug.Log ("OnDrag");
 			this.transform.DoParentEventSystemHandler<IDragHandler>((parent)=>{
 				parent.OnDrag(eventData);;
 			});
 		}
 
 		public void OnEndDrag(PointerEventData eventData){
-			Debug.Log ("NestedDragEvent");
-			Debug.Log (this.gameObject);
-			Debug.Log ("OnEndDrag");
+			UnityEngine.Debug.Log ("NestedDragEvent");
+			UnityEngine.Debug.Log (this.gameObject);
+			UnityEngine.Debug.Log ("OnEndDrag");
 			this.transform.DoParentEventSystemHandler<IEndDragHandler>((parent)=>{
 				parent.OnEndDrag(eventData);;
 			});
 		}
 		public void OnInitializePotentialDrag(PointerEventData eventData){
-			Debug.Log ("NestedDragEvent");
-			Debug.Log (this.gameObject);
-			Debug.Log ("OnInitializePotentialDrag");
+			UnityEngine.Debug.Log ("NestedDragEvent");
+			UnityEngine.Debug.Log (this.gameObject);
+			UnityEngine.Debug.Log ("OnInitializePotentialDrag");
 			this.transform.DoParentEventSystemHandler<IInitializePotentialDragHandler>((parent)=>{
 				parent.OnInitializePotentialDrag(eventData);;
 			});
 		}
 
 		public void OnPointerExit(PointerEventData eventData){
-			Debug.Log ("NestedDragEvent");
-			Debug.Log (this.gameObject);
-			Debug.Log ("OnPointerExit");
+			UnityEngine.Debug.Log ("NestedDragEvent");
+			UnityEngine.Debug.Log (this.gameObject);
+			UnityEngine.Debug.Log ("OnPointerExit");
 			this.transform.DoParentEventSystemHandler<IPointerExitHandler>((parent)=>{
 				parent.OnPointerExit(eventData);;
 			});

@@ -6,6 +6,7 @@ using Revolve.DataContainer;
 using Revolve.Models;
 using Revolve.Utility.MonoBehaviour;
 using UniRx;
+using System;
 
 namespace Revolve.Utility.IAP
 {
@@ -125,7 +126,7 @@ namespace Revolve.Utility.IAP
 		{
             if (!IsInitialized)
             {
-                Debug.Log("IAPManager Initialize Fail...");
+                UnityEngine.Debug.Log("IAPManager Initialize Fail...");
                 return;
             }
 
@@ -137,7 +138,7 @@ namespace Revolve.Utility.IAP
             }
             else {
                 ChangePurchaseStateCallback(IAPStateType.PurchaseFailed);
-                Debug.Log("IAPManager productId Fail...");
+                UnityEngine.Debug.Log("IAPManager productId Fail...");
             }
 		}
 

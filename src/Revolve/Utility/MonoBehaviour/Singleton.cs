@@ -16,7 +16,7 @@ namespace Revolve.Utility.MonoBehaviour
 
                 _instance = (T) FindObjectOfType(typeof (T));
 
-                if (_instance == null) Debug.LogWarning(typeof (T) + " is Not instance");
+                if (_instance == null) UnityEngine.Debug.LogWarning(typeof (T) + " is Not instance");
 
                 return _instance;
             }
@@ -53,9 +53,9 @@ namespace Revolve.Utility.MonoBehaviour
         {
         }
 
-        private Transform _DontDestoryObject;
+        private UnityEngine.Transform _DontDestoryObject;
 
-        private Transform DontDestoryObject
+        private UnityEngine.Transform DontDestoryObject
         {
             get
             {
@@ -73,7 +73,7 @@ namespace Revolve.Utility.MonoBehaviour
         }
 
         private bool IsKeep;
-        private Transform OldParent;
+        private UnityEngine.Transform OldParent;
 
         public void KeepDestory()
         {
@@ -114,7 +114,7 @@ namespace Revolve.Utility.MonoBehaviour
 
                 _instance = (T)FindObjectOfType(typeof(T));
 
-                if (_instance == null) Debug.LogWarning(typeof(T) + " is Not instance");
+                if (_instance == null) UnityEngine.Debug.LogWarning(typeof(T) + " is Not instance");
 
                 return _instance;
             }
@@ -146,9 +146,9 @@ namespace Revolve.Utility.MonoBehaviour
         {
         }
 
-        private Transform _DontDestoryObject;
+        private UnityEngine.Transform _DontDestoryObject;
 
-        private Transform DontDestoryObject
+        private UnityEngine.Transform DontDestoryObject
         {
             get
             {
@@ -166,7 +166,7 @@ namespace Revolve.Utility.MonoBehaviour
         }
 
         private bool IsKeep;
-        private Transform OldParent;
+        private UnityEngine.Transform OldParent;
 
         public void KeepDestory()
         {
