@@ -150,9 +150,9 @@ public class PartnerGoodsDataController : MonoBehaviour
             // The response is only captured here. BlockingUi keeps polling the lambda below until
             // response is non-null.
             jsonApi.GetRequest<SuccessResponse>(
-                requestUrl: "partner/medal_change",
-                prms: registerParams,
-                header: sessionModel.GetHeaderData()).Subscribe(res => {
+                uri: "partner/medal_change",
+                param: registerParams,
+                headers: sessionModel.GetHeaderData()).Subscribe(res => {
                     response = res;
                 });
 
@@ -237,9 +237,9 @@ public class PartnerGoodsDataController : MonoBehaviour
         registerParams.Add("partner_id", partnerId);
         SuccessResponse response = null;
         jsonApi.GetRequest<SuccessResponse>(
-            requestUrl: "partner/partner_change",
-            prms: registerParams,
-            header: sessionModel.GetHeaderData()).Subscribe(res => {
+            uri: "partner/partner_change",
+            param: registerParams,
+            headers: sessionModel.GetHeaderData()).Subscribe(res => {
                 response = res;
             });
 
@@ -271,9 +271,9 @@ public class PartnerGoodsDataController : MonoBehaviour
         registerParams.Add("costume_id", costumeId);
         SuccessResponse response = null;
         jsonApi.GetRequest<SuccessResponse>(
-            requestUrl: "partner/costume_change",
-            prms: registerParams,
-            header: sessionModel.GetHeaderData()).Subscribe(res => {
+            uri: "partner/costume_change",
+            param: registerParams,
+            headers: sessionModel.GetHeaderData()).Subscribe(res => {
                 response = res;
             });
 

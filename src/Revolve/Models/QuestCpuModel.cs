@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DbModels = Revolve.DbModels.DbModel;
-using LinqDbModels = Revolve.DbModels.DbModelAsync;
 
 using Revolve.ModelData;
 using Revolve.Models.Abstract;
@@ -27,7 +26,7 @@ namespace Revolve.Models
                 return null;
             }
             
-            var datas = DbModels.SimpleSelect<QuestCpuModelData>(TableName, "cpu_id", cpuId.ToString());
+            var datas = DbModels.DbModel.SimpleSelect<QuestCpuModelData>(TableName, "cpu_id", cpuId.ToString());
             if (datas.Count <= 0)
             {
                 UnityEngine.Debug.LogError("Not Found QuestCpuModel cpu_id = " + cpuId.ToString());
@@ -40,7 +39,7 @@ namespace Revolve.Models
 
         public static List<QuestCpuModel> GetAllQuestCpu()
         {
-            var datas = DbModels.SimpleSelectAll<QuestCpuModelData>(TableName);
+            var datas = DbModels.DbModel.SimpleSelectAll<QuestCpuModelData>(TableName);
             var list = new List<QuestCpuModel>();
 
             foreach (var data in datas)
