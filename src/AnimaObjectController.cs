@@ -337,7 +337,7 @@ public class AnimaObjectController : ObjectControllerBase
             if (Card != null && Card.Card != null)
             {
                 var host = Card.Card.GetValue("HostName").ValueToString();
-                var obj = Manager.Instance.GetObject(host + "/System");
+                var obj = Core.Data.Manager.Instance.GetObject(host + "/System");
                 // Attacking needs both lock counters at 0 or below, on the card and on its host
                 // player, and at least one remaining attack.
                 var loctAtk = Card.Card.GetObject("System").GetValue("LockAttackAnima").ValueToInteger() <= 0;
@@ -630,7 +630,7 @@ public class AnimaObjectController : ObjectControllerBase
                 var IsPlayerOne = (summonData.controllerType ==
                                    GameEngine.Instance.GetControllerType("Mine"));
                 BattleInfoView.Instance.ShowBattleLog(name, ability,
-                    IsPlayerOne ? BattleLogView.BattleIconEnum.Mine : BattleLogView.BattleIconEnum.Cpu,
+                    IsPlayerOne ? BattleLogView.BattleIconEnum.Player : BattleLogView.BattleIconEnum.Enemy,
                     BattleLogView.BattleTitleIconEnum.Anima);
             }
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Core.Data.Value;
-using Revolve.Scripts.Battle;
 using Revolve.Utility.MonoBehaviour;
 
 /// <summary>
@@ -25,7 +24,7 @@ public class BattleInfoView : SingletonMonoBehaviour<BattleInfoView>
         Close();
     }
 
-    public void ShowBattleLog(string title, string text, BattleLogView.BattleIconEnum battleIconEnum = BattleLogView.BattleIconEnum.NONE, BattleLogView.BattleTitleIconEnum battleTitleIconEnum = BattleLogView.BattleTitleIconEnum.NONE, float time = 5f)
+    public void ShowBattleLog(string title, string text, BattleLogView.BattleIconEnum battleIconEnum = BattleLogView.BattleIconEnum.None, BattleLogView.BattleTitleIconEnum battleTitleIconEnum = BattleLogView.BattleTitleIconEnum.None, float time = 5f)
     {
         _battleMonsterInfoView.gameObject.SetActive(false);
 

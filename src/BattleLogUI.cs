@@ -457,7 +457,7 @@ public class BattleLogUI : SingletonMonoBehaviour<BattleLogUI>
             // The target is the side opposite the attacker's controller, for example an attacker
             // owned by Op targets Mine. The resolved type name is also the key of the player data
             // object.
-            GameEngine.ControllerType target = GameEngine.ControllerType.Mine == GameEngine.Instance.GetControllerType(hostPlayer.ValueToString()) ? GameEngine.ControllerType.Op : GameEngine.ControllerType.Mine;
+            GameEngine.ControllerType target = GameEngine.Instance.GetControllerType("Mine") == GameEngine.Instance.GetControllerType(hostPlayer.ValueToString()) ? GameEngine.Instance.GetControllerType("Op") : GameEngine.Instance.GetControllerType("Mine");
             Core.Data.Object player = null;
             player = Core.Utility.Singleton<Core.Data.Manager>.Instance.GetObject(target.ToString());
             logUiCardConf = new LogUiCard.LogUiCardConf();

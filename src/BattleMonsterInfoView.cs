@@ -1,7 +1,7 @@
 using Core.Data;
 using Revolve.ModelData;
-using Revolve.Scripts.Battle;
 using Revolve.Utility;
+using Revolve.Utility.MonoBehaviour;
 using UnityEngine;
 using UnityEngine.UI;
 

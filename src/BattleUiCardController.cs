@@ -37,7 +37,7 @@ public class BattleUiCardController : UICardController
         // The key is passed through unchanged and may be null when the caller gives none.
         Controller.Setup(card, key);
 
-        CardData cardData = new CardData();
+        Revolve.Card.CardData cardData = new Revolve.Card.CardData();
         cardData.Id = card.GetValue("Id").ValueToString();
         cardData.ImageId = card.GetValue("Image").ValueToString();
         cardData.Name = card.GetValue("Name").ValueToString();

@@ -49,8 +49,8 @@ public class CancelPlainController : UnityEngine.MonoBehaviour
                 var ray = mainCamera.ScreenPointToRay(Input.mousePosition);
                 RaycastHit hGui;
                 return Physics.Raycast(ray, out hGui) ?
-                            new sf<bool, RaycastHit>(true, hGui) :
-                            new sf<bool, RaycastHit>(false, hGui);
+                            new { State = true, Hit = hGui } :
+                            new { State = false, Hit = hGui };
 
             })
             .TakeUntilDisable(this)

@@ -126,7 +126,7 @@ public class FieldHandsController : MonoBehaviour {
                 }
                 // Result says whether the state should refresh the hand; MyTurn is true only for
                 // "Turn" when its Host maps to this player's controller type.
-                return new ul<bool,bool>(flg,isMyturn);
+                return new { Result = flg, MyTurn = isMyturn };
             } )
             .Where( x => x.Result )
 	        .Subscribe( x => {
@@ -165,7 +165,7 @@ public class FieldHandsController : MonoBehaviour {
 
             // Amb keeps the first card whose drag state changes; Take(1) with the repeat re-arms
             // the race after each report until this object is destroyed.
-            dragCheckDisposable = dragLists.Amb().Take(1).RepeatUntilDestroy(gameObject).Subscribe(x =>
+            dragCheckDisposable = Observable.Amb(dragLists).Take(1).RepeatUntilDestroy(gameObject).Subscribe(x =>
             {
                 _dragHandCardSubject.OnNext(x);
             });
@@ -244,7 +244,7 @@ public class FieldHandsController : MonoBehaviour {
 		names[ 0 ] = SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType( names[ 0 ] ).ToString();
 		string dataPath = string.Join( "/", names );
 
-		Core.Data.Object hands = Singleton<Core.Data.Manager>.Instance.GetObject( dataPath );		
+		Core.Data.Object hands = Core.Utility.Singleton<Core.Data.Manager>.Instance.GetObject( dataPath );		
 
 		if( hands.ObjectCount > 0 ){
 			List<string> keys = hands.GetObjectKeys().ToList();
@@ -280,7 +280,7 @@ public class FieldHandsController : MonoBehaviour {
 			activeCount = keys.Count;
 			for( int i = 0; i < _cardList.Count; i++ ) {
 				UIHandCardController uiHandC = _cardList[ i ];
-				Core.Data.Object hand = Singleton<Core.Data.Manager>.Instance.GetObject( uiHandC.Key );
+				Core.Data.Object hand = Core.Utility.Singleton<Core.Data.Manager>.Instance.GetObject( uiHandC.Key );
 				// Every remaining view is set up again so it reflects the current turn and data.
 				uiHandC.Setup( myTurn, hand, uiHandC.Key );
 			}

@@ -251,7 +251,7 @@ public class GimmickObjectController : ObjectControllerBase
             {
                 // If the manager no longer has the object, the slot is cleared instead of reading
                 // stale card data.
-                var card = Core.Utility.Singleton<Manager>.Instance.GetObject(Card.Key);
+                var card = Core.Utility.Singleton<Core.Data.Manager>.Instance.GetObject(Card.Key);
                 if (card == null)
                 {
                     Remove();

@@ -356,7 +356,7 @@ public class ObjectController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
             // The key has the form "<controller>/Anima/<slot>", for example "Mine/Anima/1" when
             // the controller type prints as Mine; GetCardObject and GetObjectPosition split on '/'
             // and depend on this layout.
-            mineAnimaObjectControllers[i].Key = String.Format("{0}/Anima/{1}", mine, i);
+            mineAnimaObjectControllers[i].Key = string.Format("{0}/Anima/{1}", mine, i);
         }
 
         for (var i = 0; i < opAnimaObjectControllers.Count; i++) {
@@ -366,18 +366,18 @@ public class ObjectController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
                 opAnimaObjectControllers[i].IsSummon = true;
             }
 
-            opAnimaObjectControllers[i].Key = String.Format("{0}/Anima/{1}", op, i);
+            opAnimaObjectControllers[i].Key = string.Format("{0}/Anima/{1}", op, i);
         }
 
         // ギミックはすべて空に
         for (var i = 0; i < _mineGimmickObjectControllers.Count; i++) {
             _mineGimmickObjectControllers[i].Remove();
-            _mineGimmickObjectControllers[i].Key = String.Format("{0}/Gimmick/{1}", mine, i);
+            _mineGimmickObjectControllers[i].Key = string.Format("{0}/Gimmick/{1}", mine, i);
         }
 
         for (var i = 0; i < _opGimmickObjectControllers.Count; i++) {
             _opGimmickObjectControllers[i].Remove();
-            _opGimmickObjectControllers[i].Key = String.Format("{0}/Gimmick/{1}", op, i);
+            _opGimmickObjectControllers[i].Key = string.Format("{0}/Gimmick/{1}", op, i);
         }
 
         // Passing -1 clears any legend background tint, which is how AttackAnim also resets it

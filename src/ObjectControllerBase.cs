@@ -5,7 +5,6 @@ using UnityEngine.SceneManagement;
 using Core.Command;
 using Core.Command.Communication;
 using Core.Utility;
-using Utage;
 using UniRx;
 using System;
 using UniRx.Triggers;
@@ -51,7 +50,7 @@ public class ObjectControllerBase : UnityEngine.MonoBehaviour {
         {
             // Unity's overloaded bool test treats a destroyed camera as missing, so the lookup
             // runs again until a camera tagged FieldCamera exists; until then this returns null.
-            return (_camera) ? _camera : (_camera = Object.FindObjectsOfType(typeof(Camera)).OfType<Camera>().FirstOrDefault(x => x.tag == "FieldCamera"));
+            return (_camera) ? _camera : (_camera = UnityEngine.Object.FindObjectsOfType(typeof(Camera)).OfType<Camera>().FirstOrDefault(x => x.tag == "FieldCamera"));
         }
     }
     public MeshCollider collider

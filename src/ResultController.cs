@@ -145,7 +145,7 @@ public class ResultController : MonoBehaviour
 
         // ボイス再生
         var cueSheet = SingletonMonoBehaviour<Assets.Revolve.Scripts.Battle.View.PlayerVoice>.Instance.GetCueSheet(SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType("Mine"));
-        SingletonMonoBehaviour<CRISoundPlayer>.Instance.PlayVoice(gameResult == GameEngine.GameResultEnum.Win ? CRISoundPlayer.VoiceTypeEnum.Result_Win : CRISoundPlayer.VoiceTypeEnum.Result_Lose, cueSheet);
+        SingletonMonoBehaviour<CRISoundPlayer>.Instance.PlayVoice(gameResult == GameEngine.GameResultEnum.Win ? CRISoundPlayer.VoiceTypeEnum.Win : CRISoundPlayer.VoiceTypeEnum.Lose, cueSheet);
 
         if (gameResult == GameEngine.GameResultEnum.Win)
         {
@@ -176,7 +176,7 @@ public class ResultController : MonoBehaviour
     {
         // The battle data manager is torn down with this panel, so the result must be read from it
         // before the scene changes.
-        Core.Utility.Singleton<Manager>.Destroy();
+        Core.Utility.Singleton<Core.Data.Manager>.Destroy();
         SingletonMonoBehaviour<CRISoundPlayer>.Instance.BGMStop();
     }
 
@@ -415,7 +415,7 @@ public class ResultController : MonoBehaviour
             // プレイヤーが操作権持ち
             case GameEngine.ControllerType.PlayerOne:
                 SingletonMonoBehaviour<BattleDataContainer>.Instance.ContinuePlayerLifePoint = SingletonMonoBehaviour<BattleDataContainer>.Instance.PlayerLifePoint;
-                SingletonMonoBehaviour<BattleDataContainer>.Instance.ContinueEnemyLifePoint = Core.Utility.Singleton<Manager>.Instance.GetObject(GameEngine.ControllerType.PlayerTwo.ToString()).GetValue("Life").ValueToInteger();
+                SingletonMonoBehaviour<BattleDataContainer>.Instance.ContinueEnemyLifePoint = Core.Utility.Singleton<Core.Data.Manager>.Instance.GetObject(GameEngine.ControllerType.PlayerTwo.ToString()).GetValue("Life").ValueToInteger();
                 // applyEnemyLife holds the controlling side's restored life and is shown as the
                 // value applied in the log card.
                 applyEnemyLife = SingletonMonoBehaviour<BattleDataContainer>.Instance.PlayerLifePoint;
@@ -423,13 +423,13 @@ public class ResultController : MonoBehaviour
             // 敵が操作権持ち
             case GameEngine.ControllerType.PlayerTwo:
                 SingletonMonoBehaviour<BattleDataContainer>.Instance.ContinueEnemyLifePoint = SingletonMonoBehaviour<BattleDataContainer>.Instance.EnemyLifePoint;
-                SingletonMonoBehaviour<BattleDataContainer>.Instance.ContinuePlayerLifePoint = Core.Utility.Singleton<Manager>.Instance.GetObject(GameEngine.ControllerType.PlayerOne.ToString()).GetValue("Life").ValueToInteger();
+                SingletonMonoBehaviour<BattleDataContainer>.Instance.ContinuePlayerLifePoint = Core.Utility.Singleton<Core.Data.Manager>.Instance.GetObject(GameEngine.ControllerType.PlayerOne.ToString()).GetValue("Life").ValueToInteger();
                 applyEnemyLife = SingletonMonoBehaviour<BattleDataContainer>.Instance.EnemyLifePoint;
                 break;
         }
 
         // ログのインセット
-        var operationObject = Core.Utility.Singleton<Manager>.Instance.GetObject(SingletonMonoBehaviour<GameEngine>.Instance.BattleData.Controller.ToString());
+        var operationObject = Core.Utility.Singleton<Core.Data.Manager>.Instance.GetObject(SingletonMonoBehaviour<GameEngine>.Instance.BattleData.Controller.ToString());
         SingletonMonoBehaviour<BattleLogUI>.Instance.AddValueLog("コンテニュー");
         SingletonMonoBehaviour<BattleLogUI>.Instance.AddLogUiCard(
             new LogUiCard.LogUiCardConf()

@@ -149,6 +149,12 @@ namespace Assets
 
             //通常タイトル
             CommuNormal,
+
+            //アニマへの攻撃
+            PowerAttack,
+
+            //ボイスなし
+            None,
         }
         /// <summary>
         /// Playback uses the member name as the cue name, so renaming a member breaks its lookup.
@@ -404,7 +410,15 @@ namespace Assets
             /// <summary>
             /// 開催中のイベント一覧が並び終わった時
             /// </summary>
-            SE_52
+            SE_52,
+            /// <summary>
+            /// 確認ウィンドウの決定
+            /// </summary>
+            SE_SYS_OK,
+            /// <summary>
+            /// 確認ウィンドウのキャンセル
+            /// </summary>
+            SE_SYS_NO
         }
 
         public bool isInit { get; private set; }

@@ -3,5 +3,10 @@ namespace Photon
 {
     public class MonoBehaviour : UnityEngine.MonoBehaviour
     {
+        /// <summary>The PhotonView on this object, added when there is none.</summary>
+        public PhotonView photonView
+        {
+            get { return GetComponent<PhotonView>() ?? gameObject.AddComponent<PhotonView>(); }
+        }
     }
 }

@@ -188,6 +188,13 @@ namespace SPFX
             swappedTextures[name] = texture;
         }
 
+        /// <summary>Puts texture in the effect's texture slot index.</summary>
+        public void SwapTexture(int index, Texture texture)
+        {
+            while (textures.Count <= index) textures.Add(null);
+            textures[index] = texture;
+        }
+
         public void SetTexture(List<Texture> textures)
         {
             this.textures = textures;

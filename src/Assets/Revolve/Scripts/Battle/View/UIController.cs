@@ -30,7 +30,7 @@ namespace Assets.Revolve.Scripts.Battle.View
     /// on the "UI-Engine" channel, are handled one per frame, and are re-published as observables.
     /// Replies go back as JSON commands, mostly "Continue".
     /// </summary>
-    public class UIController : MonoBehaviour
+    public class UIController : UnityEngine.MonoBehaviour
     {
         #region イベント通知
 
@@ -1406,7 +1406,7 @@ namespace Assets.Revolve.Scripts.Battle.View
             var dataSet = new HashSet<Core.Data.Object>();
 
             //カードの情報を取得する
-            var manager = Singleton<Core.Data.Manager>.Instance;
+            var manager = Core.Utility.Singleton<Core.Data.Manager>.Instance;
 
             var recvData = manager.GetObject(jco.GetValue("Data"));
 
@@ -1452,7 +1452,7 @@ namespace Assets.Revolve.Scripts.Battle.View
             var host = jco.GetValue("Host");
             var position = jco.GetValue("Position");
 
-            var hostObj = Singleton<Core.Data.Manager>.Instance.GetObject(host);
+            var hostObj = Core.Utility.Singleton<Core.Data.Manager>.Instance.GetObject(host);
 
             var targetPos = hostObj.GetObject(position);
             var slectIdList = targetPos.GetObjectKeys();
@@ -1475,7 +1475,7 @@ namespace Assets.Revolve.Scripts.Battle.View
             var dataSet = new HashSet<Core.Data.Object>();
 
             //カードの情報を取得する        
-            var manager = Singleton<Core.Data.Manager>.Instance;
+            var manager = Core.Utility.Singleton<Core.Data.Manager>.Instance;
             var stringData = jco.GetValue("Data");
             UnityEngine.Debug.Log("Data:" + stringData);
             var recvData = manager.GetObject(stringData);
@@ -1506,7 +1506,7 @@ namespace Assets.Revolve.Scripts.Battle.View
             var dataSet = new List<string>();
 
             //カードの情報を取得する
-            var manager = Singleton<Core.Data.Manager>.Instance;
+            var manager = Core.Utility.Singleton<Core.Data.Manager>.Instance;
 
             var recvData = manager.GetObject(jco.GetValue("Data"));
             var dataKeys = recvData.GetDataKeys();
@@ -1690,7 +1690,7 @@ namespace Assets.Revolve.Scripts.Battle.View
                                 ImagePool.Instance.GetSprite(string.Format("{0}/1", GameEngine.Instance.GetControllerType("op"))).texture,
                                 _bgChanger.GetBGEffect())
                      .Do(_ => _loadingBackImage.CrossFadeAlpha(0f, 0.3f, true))
-                     .StartAsCoroutine(_ => { });
+                     .StartAsCoroutine((Unit _) => { });
             yield return new WaitForSeconds(0.5f);
             _loadingBackImage.gameObject.SetActive(false);
             // From here on, TurnEnd is allowed. The following "Continue" lets the engine start the
@@ -1804,7 +1804,7 @@ namespace Assets.Revolve.Scripts.Battle.View
             {
                 return null;
             }
-            var card = Singleton<Core.Data.Factory>.Instance.Generate("Card");
+            var card = Core.Utility.Singleton<Core.Data.Factory>.Instance.Generate("Card", 0);
             var dataId = card.GetValue("DataId");
             // The object's "DataId" is set to the given index. CreateToken passes the current card
             // count, so it doubles as the card's key in the list.
@@ -1848,7 +1848,7 @@ namespace Assets.Revolve.Scripts.Battle.View
         /// <returns></returns>
         public static List<string> CreateToken(JSONCommunicateObject jco)
         {
-            var manager = Singleton<Core.Data.Manager>.Instance;
+            var manager = Core.Utility.Singleton<Core.Data.Manager>.Instance;
             List<string> addZoneCardIdList = new List<string>();
 
             string cardId = jco.GetValue("CardId");
