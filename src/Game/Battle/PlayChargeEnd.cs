@@ -3,7 +3,6 @@ using Core.Process;
 using Core.Data.Value;
 using System.Collections.Generic;
 using Core.Data;
-using Revolve.Utility.MonoBehaviour;
 using Core.Utility;
 using Core.DependencyInjection;
 using Core.Command.Communication;

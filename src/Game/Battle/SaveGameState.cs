@@ -1,5 +1,4 @@
 using UnityEngine;
-using Revolve.Utility.MonoBehaviour;
 using Core.Data;
 using Core.Data.Value;
 using Core.Process;

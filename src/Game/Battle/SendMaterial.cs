@@ -2,7 +2,6 @@ using UnityEngine;
 using Core.Process;
 using Core.Data.Value;
 using Core.Data;
-using Revolve.Utility.MonoBehaviour;
 using Core.Utility;
 using Core.DependencyInjection;
 using Core.Command.Communication;

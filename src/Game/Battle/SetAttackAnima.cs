@@ -53,7 +53,7 @@ namespace Game.Battle
             }
             else
             {
-                var battleTemp = Utility.Singleton<Manager>.Instance.GetObject("BattleTemp");
+                var battleTemp = Core.Utility.Singleton<Manager>.Instance.GetObject("BattleTemp");
                 if (battleTemp == null)
                 {
                     battleTemp = new Core.Data.Object();
@@ -68,7 +68,7 @@ namespace Game.Battle
                 }
 
                 // From must name an existing object with a State value, or the next line throws.
-                var animaAtkObj = Utility.Singleton<Manager>.Instance.GetObject(this.from);
+                var animaAtkObj = Core.Utility.Singleton<Manager>.Instance.GetObject(this.from);
 
                 animaAtkObj.GetValue("State").Overwrite(new Core.Data.Value.String("BattleAnima"));
                 // Stored under fixed keys that MoveAttackAnima and BattleAttackAnima read later.
@@ -77,7 +77,7 @@ namespace Game.Battle
                 
                 if (!string.IsNullOrEmpty(this.to))
                 {
-                    var animaDmgObj = Utility.Singleton<Manager>.Instance.GetObject(this.to);
+                    var animaDmgObj = Core.Utility.Singleton<Manager>.Instance.GetObject(this.to);
                     animaDmgObj.GetValue("State").Overwrite(new Core.Data.Value.String("BattleAnima"));
                     battleTemp.AddObject("DamageAnima", animaDmgObj);
                     battleTemp.AddValue("DamageAnimaPos", new Core.Data.Value.String(this.to));

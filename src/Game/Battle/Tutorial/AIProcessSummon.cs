@@ -102,7 +102,7 @@ namespace Game.Battle.Tutorial
                         wait = false;
                         result = ProcessResult.Running;
                         // 次プロセスを指定
-                        if (!String.IsNullOrEmpty(_nextProcess))
+                        if (!string.IsNullOrEmpty(_nextProcess))
                         {
                             // Without Next, the default process order applies.
                             param.nextProcess = _nextProcess;
