@@ -23,7 +23,7 @@ using UnityEngine.StandIn;
 
 static class Program
 {
-    static string lastWindows = "", lastDialogs = "";
+    static string lastScene = "", lastWindows = "", lastDialogs = "";
 
     static int Main(string[] args)
     {
@@ -43,7 +43,6 @@ static class Program
 
         Engine.BuildScenes = Enum.GetNames(typeof(Revolve.Utility.SceneNameEnum));
         Engine.SceneBuilder = Scenes.Build;
-        SceneManager.sceneLoaded += (scene, mode) => OnSceneLoaded(scene.name);
         Engine.LoadScene(Engine.BuildScenes[0]);
 
         var commands = new BlockingCollection<string>();
@@ -97,9 +96,12 @@ static class Program
         return true;
     }
 
-    // Prints what changed on screen: each transition system's open windows and the open dialogs with their text.
+    // Prints what changed on screen: the scene, each transition system's open window, the open dialogs with their text.
     static void Report()
     {
+        var scene = SceneManager.GetActiveScene().name;
+        if (scene != lastScene) { lastScene = scene; OnSceneLoaded(scene); }
+
         var windows = string.Join(", ", UnityEngine.Object.FindObjectsOfType<TransitionSystem>()
             .Where(t => t.getCurrentWindow() != null).Select(t => t.name + "/" + t.getCurrentWindow().name));
         if (windows != lastWindows) { lastWindows = windows; if (windows.Length > 0) Console.WriteLine("[window] " + windows); }
@@ -121,8 +123,9 @@ static class Program
     static void OnSceneLoaded(string scene)
     {
         Console.WriteLine("[scene] " + scene);
+        if (scene != "Mypage") return;
         var data = OutGameDataContainer.Instance;
-        if (scene == "Mypage" && data != null && data.UserModel != null)
+        if (data != null && data.UserModel != null)
             Console.WriteLine("[user] " + data.UserModel.ModelData.Name + ", player id " + data.UserModel.ModelData.PlayerId
                 + ", cards " + data.UserCardList.Count + " kinds / " + data.UserCardList.Sum(c => c.ModelData.Num));
     }

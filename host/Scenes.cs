@@ -35,9 +35,8 @@ public static class Scenes
             case "Mypage":
                 Root("RootCanvas", "UnityEngine.UI.CanvasScaler");
                 Root("FrontWindowEffecter", "UnityEngine.Animator");
-                Root("DbStart", "DbStart");
+                Root("IAPManager", "Revolve.Utility.IAP.IAPManager");
                 Set(Root("MainTransition", "MainTransition"), "defaultWindow", "MypageTopWindow");
-                Set(Root("GlobalNaviTransition", "GlobalNaviTransition"), "defaultWindow", "GlobalNaviWindow");
                 break;
             default:
                 Debug.LogWarning("[host] no objects for scene " + scene);
@@ -49,7 +48,7 @@ public static class Scenes
     // or reached as the movie runs on; the tap area sends taps to the title's controller.
     static void TitleMovie(TitleAnimationController title)
     {
-        var movie = title.GetComponentInChildren<SPFXInstance>(true);
+        var movie = title.GetComponentInChildren<SPFXInstance>();
         movie.IsAutoRun = true;
         movie.ClipEvents = new[]
         {

@@ -298,7 +298,7 @@ public class CardIconSimple : SelectableObject
 
         // Drag and pointer events go to this icon and then on to the parents that handle them, so
         // a list can still scroll when a drag starts on a card.
-        GuiImput.FindInterface.DoParentEventSystemHandler<UnityEngine.EventSystems.IBeginDragHandler>(this.transform, parent =>
+        Revolve.Utility.GuiImput.FindInterface.DoParentEventSystemHandler<UnityEngine.EventSystems.IBeginDragHandler>(this.transform, parent =>
         {
             parent.OnBeginDrag(eventData);
         });
@@ -308,7 +308,7 @@ public class CardIconSimple : SelectableObject
     {
         base.OnDrag(eventData);
 
-        GuiImput.FindInterface.DoParentEventSystemHandler<UnityEngine.EventSystems.IDragHandler>(this.transform, parent =>
+        Revolve.Utility.GuiImput.FindInterface.DoParentEventSystemHandler<UnityEngine.EventSystems.IDragHandler>(this.transform, parent =>
         {
             parent.OnDrag(eventData);
         });
@@ -318,7 +318,7 @@ public class CardIconSimple : SelectableObject
     {
         base.OnEndDrag(eventData);
 
-        GuiImput.FindInterface.DoParentEventSystemHandler<UnityEngine.EventSystems.IEndDragHandler>(this.transform, parent =>
+        Revolve.Utility.GuiImput.FindInterface.DoParentEventSystemHandler<UnityEngine.EventSystems.IEndDragHandler>(this.transform, parent =>
         {
             parent.OnEndDrag(eventData);
         });
@@ -328,7 +328,7 @@ public class CardIconSimple : SelectableObject
     {
         base.OnInitializePotentialDrag(eventData);
 
-        GuiImput.FindInterface.DoParentEventSystemHandler<UnityEngine.EventSystems.IInitializePotentialDragHandler>(this.transform, parent =>
+        Revolve.Utility.GuiImput.FindInterface.DoParentEventSystemHandler<UnityEngine.EventSystems.IInitializePotentialDragHandler>(this.transform, parent =>
         {
             parent.OnInitializePotentialDrag(eventData);
         });
@@ -338,7 +338,7 @@ public class CardIconSimple : SelectableObject
     {
         base.OnPointerUp(eventData);
 
-        GuiImput.FindInterface.DoParentEventSystemHandler<UnityEngine.EventSystems.IPointerUpHandler>(this.transform, parent =>
+        Revolve.Utility.GuiImput.FindInterface.DoParentEventSystemHandler<UnityEngine.EventSystems.IPointerUpHandler>(this.transform, parent =>
         {
             parent.OnPointerUp(eventData);
         });

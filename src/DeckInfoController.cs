@@ -102,39 +102,39 @@ public class DeckInfoController : MonoBehaviour {
         //火属性の枚数
         var fire = deckCardList
             .Where(x => x != null)
-            .Where(cardModel => cardModel.ModelData.Element == (int)Utility.Element.Fire).Count();
-        // Elements are compared as int casts of Utility.Element. A card with any other element
+            .Where(cardModel => cardModel.ModelData.Element == (int)Revolve.Utility.Element.Fire).Count();
+        // Elements are compared as int casts of Revolve.Utility.Element. A card with any other element
         // value appears in no element count.
         elementFireText.text = fire.ToString();
 
         //水属性の枚数
         var water = deckCardList
             .Where(x => x != null)
-            .Where(cardModel => cardModel.ModelData.Element == (int)Utility.Element.Water).Count();
+            .Where(cardModel => cardModel.ModelData.Element == (int)Revolve.Utility.Element.Water).Count();
         elementWaterText.text = water.ToString();
 
         //風属性の枚数
         var wind = deckCardList
             .Where(x => x != null)
-            .Where(cardModel => cardModel.ModelData.Element == (int)Utility.Element.Wind).Count();
+            .Where(cardModel => cardModel.ModelData.Element == (int)Revolve.Utility.Element.Wind).Count();
         elementWindText.text = wind.ToString();
 
         //土の枚数
         var earth = deckCardList
             .Where(x => x != null)
-            .Where(cardModel => cardModel.ModelData.Element == (int)Utility.Element.Earth).Count();
+            .Where(cardModel => cardModel.ModelData.Element == (int)Revolve.Utility.Element.Earth).Count();
         elementEarthText.text = earth.ToString();
 
         //闇の枚数
         var dark = deckCardList
             .Where(x => x != null)
-            .Where(cardModel => cardModel.ModelData.Element == (int)Utility.Element.Dark).Count();
+            .Where(cardModel => cardModel.ModelData.Element == (int)Revolve.Utility.Element.Dark).Count();
         elementDarkText.text = dark.ToString();
 
         //光の枚数
         var light = deckCardList
             .Where(x => x != null)
-            .Where(cardModel => cardModel.ModelData.Element == (int)Utility.Element.Light).Count();
+            .Where(cardModel => cardModel.ModelData.Element == (int)Revolve.Utility.Element.Light).Count();
         elementLightText.text = light.ToString();
     }
 

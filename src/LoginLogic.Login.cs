@@ -26,7 +26,8 @@ using UniRx;
 public partial class LoginLogic
 {
 	/// <summary>
-	/// Name of the file list that each download folder holds: a JSON array of JsonData.
+	/// Name of the file list that each download folder holds: a JSON array of JsonData (for the
+	/// assets, the bundle names and hashes).
 	/// </summary>
 	private const string FileListName = "filelist.json";
 
@@ -128,7 +129,7 @@ public partial class LoginLogic
 		// アドベンチャーデータダウンロード
 		if (initData.versionAdv != PlayerPrefsManager.AdvVerSion)
 		{
-			step = DownloadFileList(string.Format("{0}{1}/", initData.urlAdv, initData.versionAdv), progress, PRAdvDownload, observer, list => false);
+			step = DownloadFileList(string.Format("{0}{1}/", initData.urlAdv, initData.versionAdv), progress, PRAdvDownload, observer);
 			while (step.MoveNext()) yield return step.Current;
 			PlayerPrefsManager.SetAdvVersion(initData.versionAdv);
 		}
@@ -139,7 +140,7 @@ public partial class LoginLogic
 		// サウンドデータダウンロード
 		if (initData.versionSound != PlayerPrefsManager.InitializeDataVersionSound)
 		{
-			step = DownloadFileList(string.Format("{0}{1}/", initData.urlSound, initData.versionSound), progress, PRSoundDownload, observer, list => false);
+			step = DownloadFileList(string.Format("{0}{1}/", initData.urlSound, initData.versionSound), progress, PRSoundDownload, observer);
 			while (step.MoveNext()) yield return step.Current;
 			PlayerPrefsManager.InitializeDataVersionSound = initData.versionSound;
 		}
@@ -167,36 +168,55 @@ public partial class LoginLogic
 
 	/// <summary>
 	/// アセットダウンロード
-	/// The asset files are fetched again only when their list or the asset URL changed since the
-	/// last complete download. Progress goes from start to start + rate.
+	/// The asset list names every bundle with its hash: AssetBundleHelper loads the bundles by
+	/// these hashes, and the bundles are fetched into the cache again only when the list or the
+	/// asset URL changed since the last complete download. Progress goes from start to
+	/// start + rate.
 	/// </summary>
 	IEnumerator LoadAssetBundles(float start, float rate, IObserver<float> observer)
 	{
 		string baseUrl = AssetBundleHelper.GetAssetBundleUrl("/");
-		int hashCode = 0;
-		IEnumerator download = DownloadFileList(baseUrl, start, rate, observer, fileList =>
-		{
-			hashCode = GetListHashCode(fileList);
-			return hashCode == PlayerPrefsManager.DlTargetHashCode && baseUrl == PlayerPrefsManager.LastEnvironmentUrl;
-		});
-		while (download.MoveNext()) yield return download.Current;
+		List<JsonData> fileList = null;
+		IEnumerator read = ReadFileList(baseUrl, list => fileList = list);
+		while (read.MoveNext()) yield return read.Current;
 
-		// Stored after the download, so an interrupted one starts again next time.
-		PlayerPrefsManager.DlTargetHashCode = hashCode;
-		PlayerPrefsManager.LastEnvironmentUrl = baseUrl;
+		// As the manifest gives them: keyed by the last part of the bundle name.
+		AssetBundleHelper.assetDictionary = fileList.ToDictionary(data => data.FileName.Split('/').Last(), data => Hash128.Parse(data.Hash));
+
+		int hashCode = GetListHashCode(fileList);
+		if (hashCode != PlayerPrefsManager.DlTargetHashCode || baseUrl != PlayerPrefsManager.LastEnvironmentUrl)
+		{
+			for (int i = 0; i < fileList.Count; i++)
+			{
+				using (WWW www = WWW.LoadFromCacheOrDownload(baseUrl + fileList[i].FileName, Hash128.Parse(fileList[i].Hash)))
+				{
+					while (!www.isDone)
+					{
+						observer.OnNext(start + rate * (i + www.progress) / fileList.Count);
+						yield return null;
+					}
+					if (www.error != null)
+					{
+						throw new Exception(www.error);
+					}
+					// Only the cached copy is wanted here.
+					www.assetBundle.Unload(false);
+				}
+			}
+			// Stored after the download, so an interrupted one starts again next time.
+			PlayerPrefsManager.DlTargetHashCode = hashCode;
+			PlayerPrefsManager.LastEnvironmentUrl = baseUrl;
+		}
+
 		observer.OnNext(start + rate);
 	}
 
 	/// <summary>
-	/// ファイルダウンロード
-	/// Reads the file list under baseUrl and, unless isDownloaded says its files are already
-	/// here, downloads each file to persistentDataPath under its FileName, where the sound
-	/// player and the asset bundle manager read it. Progress goes from start to start + rate.
-	/// Failures are thrown from this routine itself.
+	/// ファイルリスト取得
+	/// Reads the file list under baseUrl. Failures are thrown from this routine itself.
 	/// </summary>
-	IEnumerator DownloadFileList(string baseUrl, float start, float rate, IObserver<float> observer, Func<List<JsonData>, bool> isDownloaded)
+	IEnumerator ReadFileList(string baseUrl, Action<List<JsonData>> complete)
 	{
-		List<JsonData> fileList;
 		using (WWW www = new WWW(baseUrl + FileListName))
 		{
 			yield return www;
@@ -205,10 +225,23 @@ public partial class LoginLogic
 			{
 				throw new Exception(www.error);
 			}
-			fileList = JsonConvert.DeserializeObject<List<JsonData>>(www.text);
+			complete(JsonConvert.DeserializeObject<List<JsonData>>(www.text));
 		}
+	}
 
-		if (isDownloaded(fileList) || fileList.Count == 0)
+	/// <summary>
+	/// ファイルダウンロード
+	/// Downloads each file of the list under baseUrl to persistentDataPath under its FileName,
+	/// where the sound player reads it. Progress goes from start to start + rate. Failures are
+	/// thrown from this routine itself.
+	/// </summary>
+	IEnumerator DownloadFileList(string baseUrl, float start, float rate, IObserver<float> observer)
+	{
+		List<JsonData> fileList = null;
+		IEnumerator read = ReadFileList(baseUrl, list => fileList = list);
+		while (read.MoveNext()) yield return read.Current;
+
+		if (fileList.Count == 0)
 		{
 			yield break;
 		}

@@ -46,7 +46,7 @@ public class PreBattleAction
         // The battle fields are named from the viewpoint of the side that moves first: when the
         // human goes first the local user fills the user slots, otherwise the local user fills the
         // enemy slots and the CPU fills the user slots.
-        if (precedingUser == ControllerType.eHuman)
+        if (precedingUser == ControllerType.PlayerOne)
         {
             bc.SetUserData(userId);
             bc.SetUserDeckCardList(playerCardList);
@@ -132,7 +132,7 @@ public class PreBattleAction
         bc.IsContinuable = false;
         // Only the local user's side is filled here; the other side's data is not set by this
         // method.
-        if (type == ControllerType.eHuman)
+        if (type == ControllerType.PlayerOne)
         {
             bc.SetUserDeckCardList(playerCardList);
             bc.SetUserData(userId);
@@ -175,7 +175,7 @@ public class PreBattleAction
         bc.IsUserShuffle = true;
         bc.IsEnemyShuffle = true;
         bc.IsContinuable = false;
-        if (type == ControllerType.eHuman)
+        if (type == ControllerType.PlayerOne)
         {
             bc.SetUserDeckCardList(playerCardList);
             bc.SetUserData(userId);
@@ -218,7 +218,7 @@ public class PreBattleAction
 		bc.IsUserShuffle = true;
 		bc.IsEnemyShuffle = true;
 		bc.IsContinuable = false;
-		if (type == ControllerType.eHuman)
+		if (type == ControllerType.PlayerOne)
 		{
 			bc.SetUserDeckCardList(playerCardList);
 			bc.SetUserData(userId);

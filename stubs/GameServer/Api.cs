@@ -270,6 +270,7 @@ namespace GameServer
                 PartnerId = (string)template["partner_id"],
                 TitleId = (string)template["title_id"],
                 MainCardId = (string)template["main_card_id"],
+                TutorialState = (int?)template["tutorial_state"] ?? 0,
                 MonthlyAt = DateTime.Now,
             };
             a.LoginId = a.UserId;
