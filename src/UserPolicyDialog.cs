@@ -25,16 +25,16 @@ public class UserPolicyDialog : TitleDialog
 
     public void OnUserPolicyButton()
     {
-        // The web view is opened before this dialog closes, so the new dialog can be fetched as
-        // the current one.
+        // The web view opens as the system dialog while this dialog still holds the normal slot,
+        // and this dialog closes last.
         TransitionSystem.openDialog("Dialog/WebViewDialog", string.Empty, true);
-        var dialog = TransitionSystem.GetDialogObject().GetComponent<WebViewDialog>();
+        var dialog = TransitionSystem.GetDialogObject(true).GetComponent<WebViewDialog>();
 
         dialog.Open("利用規約", UriMapper.ResourceUriToUrl("html/contract.html"));
 
-        TransitionSystem.GetDialogPositiveButtonText().text = "閉じる";
+        TransitionSystem.GetDialogPositiveButtonText(true).text = "閉じる";
         // Closing the web view then runs the callback, which must have been set before this.
-        TransitionSystem.bindDialogPositiveButton(() => { dialog.Close(); openUserPolicyFunc(); });
+        TransitionSystem.bindDialogPositiveButton(() => { dialog.Close(); openUserPolicyFunc(); }, true);
         TransitionSystem.closeDialog(gameObject);
     }
 }

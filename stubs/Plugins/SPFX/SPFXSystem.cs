@@ -96,7 +96,7 @@ namespace SPFX
         public float PlaySpeed = 1f;
         public float Opacity = 1f;
         public Color Color = Color.white;
-        public Transform TargetTransform;
+        public Transform TargetTransform { get; set; }
 
         readonly Dictionary<string, Texture> swappedTextures = new Dictionary<string, Texture>();
         readonly List<SPFXClipEvent> pending = new List<SPFXClipEvent>();
