@@ -14,10 +14,7 @@ using Xunit;
 
 namespace Revolve.Tests
 {
-    /// <summary>
-    /// The jobs that go through JsonApiModel and OutGameDataContainer. Out of the test build until those compile
-    /// (OutGameDataContainer needs MatchRoom, JsonApiModel's error path needs FadeSceneTransition); see the README.
-    /// </summary>
+    /// <summary>The jobs that go through JsonApiModel and OutGameDataContainer.</summary>
     [Collection("server")]
     public class OutGameDataTests : IDisposable
     {
