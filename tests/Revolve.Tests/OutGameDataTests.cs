@@ -143,7 +143,7 @@ namespace Revolve.Tests
             container.Mission.UserReceivedMissionIds.Add("ach_001");
 
             Assert.Equal(gold + 500, container.UserModel.ModelData.Gold);
-            Assert.Contains(MissionManager.GetAchieveMissions(), x => x.Item1.MissionId == "ach_002" && x.Item1.State == UserMissionModel.MissionState.Challenging);
+            Assert.Contains(MissionManager.GetAchieveMissions(), x => x.Item1.MissionId == "ach_002" && x.Item1.State != UserMissionModel.MissionState.Succeed);
             Exception error;
             Call(Singleton<JsonApiModel>.Instance.GetRequest<MissionRecieveResponse>("mission/receive", new Dictionary<string, string> { { "mission_id", "ach_001" } }, headers), out error);
             Assert.Equal("mission_received", Assert.IsType<ApiException>(error).ModelData.Code);

@@ -13,12 +13,8 @@ namespace Revolve.Models
         /// </summary>
         public static class MissionState
         {
-            /// <summary>挑戦中</summary>
-            public const int Challenging = 1;
             /// <summary>達成中(報酬受け取り未)</summary>
             public const int Succeed = 2;
-            /// <summary>受け取り済み</summary>
-            public const int Received = 3;
         }
     }
 }
