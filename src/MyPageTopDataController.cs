@@ -295,8 +295,8 @@ class MyPageTopDataController : MonoBehaviour
 
         // The mission badge shows "!" rather than the number of finished missions.
         if (missionCount > 0) {
-            MissionCountObject.GetComponentInChildren<Text>().text = "!";
             MissionCountObject.SetActive(true);
+            MissionCountObject.GetComponentInChildren<Text>().text = "!";
         }
 
         /**--------------------------

@@ -38,14 +38,14 @@ namespace UnityEngine
         public static string persistentDataPath { get { return Folder("UNITY_PERSISTENT_DATA_PATH", "persistent"); } }
         public static string streamingAssetsPath { get { return Folder("UNITY_STREAMING_ASSETS_PATH", "streaming"); } }
         // Beside persistentDataPath, so a run (or test) with its own data folder also has its own cache.
-        public static string temporaryCachePath
+        public static string temporaryCachePath { get { return Beside("cache"); } }
+        // The device keeps PlayerPrefs and its id outside the app's files, so clearing those leaves them.
+        internal static string prefsPath { get { return Beside("prefs"); } }
+        static string Beside(string name)
         {
-            get
-            {
-                var path = Path.Combine(Path.GetDirectoryName(persistentDataPath.TrimEnd(Path.DirectorySeparatorChar)), "cache");
-                Directory.CreateDirectory(path);
-                return path;
-            }
+            var path = Path.Combine(Path.GetDirectoryName(persistentDataPath.TrimEnd(Path.DirectorySeparatorChar)), name);
+            Directory.CreateDirectory(path);
+            return path;
         }
         public static string version { get { return Setting("UNITY_APP_VERSION", "1.0.0"); } }
         public static string productName { get { return "Revolve"; } }
@@ -102,11 +102,11 @@ namespace UnityEngine
         public static void LogException(Exception exception, Object context) { LogException(exception); }
     }
 
-    // PlayerPrefs: a small JSON key/value file under persistentDataPath, written on each change.
+    // PlayerPrefs: a small JSON key/value file beside persistentDataPath, written on each change.
     public static class PlayerPrefs
     {
         static Dictionary<string, object> s_Values;
-        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
+        static string FilePath { get { return Path.Combine(Application.prefsPath, "PlayerPrefs.json"); } }
         static Dictionary<string, object> Values
         {
             get
@@ -168,7 +168,7 @@ namespace UnityEngine
         {
             get
             {
-                var path = Path.Combine(Application.persistentDataPath, "device-id");
+                var path = Path.Combine(Application.prefsPath, "device-id");
                 if (!File.Exists(path)) File.WriteAllText(path, Guid.NewGuid().ToString("N"));
                 return File.ReadAllText(path).Trim();
             }

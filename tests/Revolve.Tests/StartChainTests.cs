@@ -72,13 +72,12 @@ namespace Revolve.Tests
         {
             typeof(InitScene).GetField("isFirstSetup", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
             PlayerPrefs.SetInt(PlayerPrefsManager.PrefsHighQualityMode, 1);
-            File.Delete(Path.Combine(Application.persistentDataPath, "device-id"));
 
             Engine.LoadScene("Init");
             DataLayerTests.Run(() => CRISoundPlayer.Instance.isInit);
 
             Assert.Equal(60, Application.targetFrameRate);
-            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "device-id")));
+            Assert.Equal(24, DeviceIDManager.GetDeviceID().Length);
             Assert.NotNull(CriAtom.GetCueSheet("Title"));
             Assert.NotNull(CriAtom.GetCueSheet("SE"));
         }
