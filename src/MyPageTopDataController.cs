@@ -295,8 +295,8 @@ class MyPageTopDataController : MonoBehaviour
 
         // The mission badge shows "!" rather than the number of finished missions.
         if (missionCount > 0) {
+            MissionCountObject.GetComponentInChildren<Text>(true).text = "!";
             MissionCountObject.SetActive(true);
-            MissionCountObject.GetComponentInChildren<Text>().text = "!";
         }
 
         /**--------------------------
@@ -448,7 +448,7 @@ class MyPageTopDataController : MonoBehaviour
             buttons[0].SetActive(true);
             buttons[1].SetActive(false);
 
-            count.GetComponentInChildren<Text>().text = txt;
+            count.GetComponentInChildren<Text>(true).text = txt;
             count.SetActive(true);
         }
     }
