@@ -41,7 +41,7 @@ public class ClearRewardItem : MonoBehaviour
         // This component runs the coroutine, so disabling or destroying it stops the animation.
         base.StartCoroutine(this.iconController.StartResultOpenAnimation(delegate
         {
-            SingletonMonoBehaviour<CRISoundPlayer>.Instance.PlaySe(CRISoundPlayer.SeTypeEnum.SE_35, 0.0001f);
+            SingletonMonoBehaviour<CRISoundPlayer>.Instance.PlaySe(CRISoundPlayer.SeTypeEnum.SE_35);
         }, delegate
         {
         }));

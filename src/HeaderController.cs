@@ -60,7 +60,7 @@ public class HeaderController : MonoBehaviour
 
         // 次のランクとの距離と現在のUI数値
         var nowRankModel = UserRankModel.GetUserRankModel(userData.Rank);
-        var nextRankModel = nowRankModel.GetNextRankModel(TargetRankEnum.NEXT);
+        var nextRankModel = nowRankModel.GetNextRankModel((int)TargetRankEnum.NEXT);
         // Exp range of the current rank, for example 1500 − 1000 = 500.
         var tailNumber = nextRankModel.ModelData.TotalExp - nowRankModel.ModelData.TotalExp;
 

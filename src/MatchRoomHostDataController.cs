@@ -11,7 +11,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using Window = LANLEDOR.TransitionSystem.Window;
-using Window2 = CommonWindow.Window2;
 
 /// <summary>
 /// ルームマッチ向けの対戦待ち受けウィンドウのコントローラー
@@ -203,7 +202,7 @@ public class MatchRoomHostDataController : MatchRoom
         // dialog.
         dialog = null;
         TransitionSystem.openDialog("Dialog/SearchDialog", R_M.Msg("8_1_2"));
-        Text posBtnText = TransitionSystem.GetDialogPositiveButtonText(isMessageBoxFront: false);
+        Text posBtnText = TransitionSystem.GetDialogPositiveButtonText(system: false);
         if (posBtnText != null)
         {
             // The positive button of the search dialog is reused as the cancel button.

@@ -157,7 +157,7 @@ public class MatchRoomRematchDataController : MatchRoom
         // Cleared so StartConnection never disables a dialog from an earlier attempt.
         dialog = null;
         TransitionSystem.openDialog("Dialog/SearchDialog", R_M.Msg("1_5_1"));
-        Text posBtnText = TransitionSystem.GetDialogPositiveButtonText(isMessageBoxFront: false);
+        Text posBtnText = TransitionSystem.GetDialogPositiveButtonText(system: false);
         if (posBtnText != null)
         {
             posBtnText.text = "キャンセル";
@@ -244,7 +244,7 @@ public class MatchRoomRematchDataController : MatchRoom
         dialog = null;
         // The guest search dialog uses a different message from the host's.
         TransitionSystem.openDialog("Dialog/SearchDialog", R_M.Msg("8_1_3"));
-        Text posBtnText = TransitionSystem.GetDialogPositiveButtonText(isMessageBoxFront: false);
+        Text posBtnText = TransitionSystem.GetDialogPositiveButtonText(system: false);
         if (posBtnText != null)
         {
             posBtnText.text = "キャンセル";

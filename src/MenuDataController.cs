@@ -8,7 +8,6 @@ using Revolve.Utility.MonoBehaviour;
 using Assets.Revolve.Scripts.Utility.Prefab;
 using Revolve.ApiModels;
 using Window = LANLEDOR.TransitionSystem.Window;
-using Window2 = CommonWindow.Window2;
 
 /// <summary>
 /// メニューdynamicウィンドウ用コントローラー

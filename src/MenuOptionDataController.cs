@@ -3,7 +3,6 @@ using LANLEDOR.TransitionSystem;
 using Revolve.Utility;
 using Assets.Revolve.Scripts.Utility.Prefab;
 using Window = LANLEDOR.TransitionSystem.Window;
-using Window2 = CommonWindow.Window2;
 
 /// <summary>
 /// 設定確認dynamicウィンドウ用コントローラー

@@ -6,7 +6,6 @@ using Assets.Revolve.Scripts.Utility.Prefab;
 using Revolve.DataContainer;
 using Revolve.ApiModels;
 using Window = LANLEDOR.TransitionSystem.Window;
-using Window2 = CommonWindow.Window2;
 
 /// <summary>
 /// 設定確認dynamicウィンドウ用コントローラー

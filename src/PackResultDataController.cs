@@ -56,6 +56,29 @@ public partial class PackResultDataController : MonoBehaviour
 		SingletonMonoBehaviour<PackResultDataContainer>.Instance.UnKeepDestory();
 	}
 
+	/// <summary>
+	/// 獲得カードのアイコンを生成する
+	/// One icon per card of GetCards under IconParent; a card whose index is in ChangeIndices opens
+	/// with the special motion. The reveal starts once every icon is registered.
+	/// </summary>
+	private void RegistIconController()
+	{
+		PackResultDataContainer container = SingletonMonoBehaviour<PackResultDataContainer>.Instance;
+		for (int i = 0; i < container.GetCards.Count; i++)
+		{
+			GameObject icon = Instantiate(ClonePrefab);
+			icon.transform.SetParent(IconParent.transform, false);
+			EffectOpenIconController controller = icon.GetComponent<EffectOpenIconController>();
+			controller.StartPackFirstAnimation(CardModel.GetCardModel(container.GetCards[i]), container.ChangeIndices.Contains(i), delegate(CardModel card)
+			{
+				CardDetailAction.OpenCardDetail(card, null, false);
+			});
+			IconControllers.Add(controller);
+		}
+		isRegistFinish = true;
+		StartCoroutine(OpenIconController());
+	}
+
 	private IEnumerator OpenIconController()
 	{
 		List<string> getList = new List<string>();

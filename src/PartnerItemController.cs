@@ -1,5 +1,6 @@
 using Revolve.DataContainer;
 using Revolve.Models;
+using Revolve.Utility.MonoBehaviour;
 using Revolve.Utility.Resource;
 using System;
 using LANLEDOR.TransitionSystem;

@@ -90,7 +90,7 @@ public class SelectDeck : MonoBehaviour
                 }
                 // Min and Max are parsed with int.Parse, which throws on a missing or non-numeric
                 // value.
-                return new vr<Core.Data.Object[], int, int>(ids.ToArray(), int.Parse(x.GetValue("Min")), int.Parse(x.GetValue("Max")));
+                return new { Card = ids.ToArray(), Min = int.Parse(x.GetValue("Min")), Max = int.Parse(x.GetValue("Max")) };
             })
             .DelayFrame(1)
             .Subscribe(x =>

@@ -79,6 +79,7 @@ namespace UnityEngine.Events
 
         protected void Add(Delegate d) { if (d != null) m_Listeners.Add(d); }
         protected void Remove(Delegate d) { var i = m_Listeners.LastIndexOf(d); if (i >= 0) m_Listeners.RemoveAt(i); }
+        public void RemoveAllListeners() { m_Listeners.Clear(); }
 
         // Persistent calls run first, then the listeners added at run time, as in Unity.
         protected void InvokeAll(params object[] args)

@@ -5,9 +5,7 @@ using Core.Command;
 using Core.Command.Communication;
 using Core.Data;
 using Core.Utility;
-using ResourceLoader = Core.Resource.ResourceLoader;
 
-using Utage;
 using UniRx;
 using Revolve.Utility.MonoBehaviour;
 using Revolve.Scripts.Battle;
@@ -47,7 +45,7 @@ namespace Assets.Controller
             // card GameObjects.
             var obj = global::Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<ObjectController>.Instance
                 .GetCardObject(
-                    Core.Utility.Singleton<Manager>.Instance.GetObject(objctKey));
+                    Core.Utility.Singleton<Core.Data.Manager>.Instance.GetObject(objctKey));
 
             // SPFXプレハブのロードリソースチェック
             GameObject prefabObj = null;
@@ -62,7 +60,7 @@ namespace Assets.Controller
             }
 
             // SPFX用のインスタンス生成
-            var spfxObj = Object.Instantiate(prefabObj);
+            var spfxObj = UnityEngine.Object.Instantiate(prefabObj);
             // Cardの子に追加
             spfxObj.transform.SetParent(obj.transform, false);
             // 自身の位置を中央にセット
@@ -76,7 +74,7 @@ namespace Assets.Controller
                 // エフェクトの移動先、カード移動先取得
                 var moveToObj = global::Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<ObjectController>.Instance
                     .GetCardObject(
-                        Core.Utility.Singleton<Manager>.Instance.GetObject(moveTo));
+                        Core.Utility.Singleton<Core.Data.Manager>.Instance.GetObject(moveTo));
                 // No null check here: a MoveTo key that resolves to no card object throws.
                 spfxInst.TargetTransform = moveToObj.transform;
             }
