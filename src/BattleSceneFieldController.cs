@@ -29,7 +29,7 @@ public class BattleSceneFieldController : MonoBehaviour
 
 		// Anima entries are read from the table of this player's controller type, keyed by id
 		// string.
-		var table = Singleton<Manager>.Instance.GetObject(SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType(player).ToString());
+		var table = Core.Utility.Singleton<Manager>.Instance.GetObject(SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType(player).ToString());
 		var animaAll = table.GetObject("Anima");
 		var animaIds = animaAll.GetObjectKeys();
 		if (animaIds != null) {

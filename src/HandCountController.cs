@@ -45,7 +45,7 @@ public class HandCountController : MonoBehaviour {
 	}
 
 	public void UpdateTurn(){
-		Core.Data.Manager dataManager = Singleton<Core.Data.Manager>.Instance;
+		Core.Data.Manager dataManager = Core.Utility.Singleton<Core.Data.Manager>.Instance;
 		Core.Data.Object hands = dataManager.GetObject( Path );
 		// Shows the number of child objects under the hand path.
 		TextObject.text = hands.ObjectCount.ToString();

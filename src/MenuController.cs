@@ -48,9 +48,9 @@ public class MenuController : SingletonMonoBehaviour<MenuController>
                 {
                     winButton.interactable = false;
                     givupButton.interactable = false;
-                    // Outside NORMAL mode the surrender goes over the network; in NORMAL it is
+                    // Outside Single mode the surrender goes over the network; in Single it is
                     // recorded locally and the flow resumed if it is waiting.
-                    if (GameEngine.Instance.BattleData.BattleMode != BattleMode.NORMAL)
+                    if (GameEngine.Instance.BattleData.BattleMode != Revolve.DataContainer.BattleDataContainer.BattleModeEnum.Single)
                     {
                         NetworkEngine.Instance.SendGiveup(GameEngine.Instance.GetControllerType("Mine").ToString());
                     }
@@ -77,7 +77,7 @@ public class MenuController : SingletonMonoBehaviour<MenuController>
     {
         winButton.interactable = false;
         givupButton.interactable = false;
-        if (GameEngine.Instance.BattleData.BattleMode != BattleMode.NORMAL)
+        if (GameEngine.Instance.BattleData.BattleMode != Revolve.DataContainer.BattleDataContainer.BattleModeEnum.Single)
         {
             NetworkEngine.Instance.SendGiveup(GameEngine.Instance.GetControllerType("Op").ToString());
         } else

@@ -73,7 +73,7 @@ public class PlayerState : MonoBehaviour
 
     void UpdateHandCard()
     {
-        var manager = Singleton<Core.Data.Manager>.Instance;
+        var manager = Core.Utility.Singleton<Core.Data.Manager>.Instance;
 
         var handData = manager.GetObject($"{Player}/Hand");
         
@@ -82,7 +82,7 @@ public class PlayerState : MonoBehaviour
 
     void UpdatePlayerTurn()
     {
-        var manager = Singleton<Core.Data.Manager>.Instance;
+        var manager = Core.Utility.Singleton<Core.Data.Manager>.Instance;
 
         // The turn player is stored as a name and converted with the same lookup as Player so both
         // compare as ControllerType.

@@ -45,7 +45,7 @@ public class TurnHexController : MonoBehaviour
 
     private void Setup(JSONCommunicateObject jco)
     {
-        SingletonMonoBehaviour<CRISoundPlayer>.Instance.PlaySe(CRISoundPlayer.SeTypeEnum.SE_12);
+        SingletonMonoBehaviour<Assets.CRISoundPlayer>.Instance.PlaySe(Assets.CRISoundPlayer.SeTypeEnum.SE_12);
 
         var playerName = jco.GetValue("Player");
         var controllerType = GameEngine.Instance.GetControllerType(playerName);
@@ -80,7 +80,7 @@ public class TurnHexController : MonoBehaviour
         var spfx = gmObj.GetComponent<SPFXInstance>();
         spfx.SwapTexture("partner_001_001_001_bl", playerTexture);
 
-        var game = Singleton<Manager>.Instance.GetObject("Game");
+        var game = Core.Utility.Singleton<Manager>.Instance.GetObject("Game");
         var turn = game.GetValue("TurnCount").ValueToInteger();
 
         var telopType = TurnTelopType.None;

@@ -1,5 +1,5 @@
 // Stand-in for DOTween (DG.Tweening): the tweens the game starts. Each tween moves its value from where it starts to
-// its end over its duration as frames pass (linear), then calls its OnComplete callback.
+// its end over its duration as frames pass (linear, or along the ease set on it), then calls its OnComplete callback.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,10 +8,31 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
+    public enum Ease
+    {
+        InOutSine,
+        OutExpo,
+    }
+
     public abstract class Tween
     {
         internal TweenCallback onComplete;
         internal bool isComplete;
+        internal Ease? ease;
+
+        // Where the value stands at time t (0..1) along the ease.
+        internal float Evaluate(float t)
+        {
+            switch (ease)
+            {
+                case Ease.InOutSine:
+                    return -0.5f * (Mathf.Cos(Mathf.PI * t) - 1f);
+                case Ease.OutExpo:
+                    return t >= 1f ? 1f : 1f - (float)Math.Pow(2, -10 * t);
+                default:
+                    return t;
+            }
+        }
     }
 
     public sealed class Tweener : Tween
@@ -32,7 +53,7 @@ namespace DG.Tweening
         {
             elapsed += deltaTime;
             var t = duration <= 0f ? 1f : Mathf.Clamp01(elapsed / duration);
-            apply(t);
+            apply(Evaluate(t));
             if (t < 1f)
             {
                 return false;
@@ -51,6 +72,12 @@ namespace DG.Tweening
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
             t.onComplete = action;
+            return t;
+        }
+
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween
+        {
+            t.ease = ease;
             return t;
         }
     }
@@ -76,6 +103,28 @@ namespace DG.Tweening
                 if (target == null) return;
                 if (start == null) start = target.alpha;
                 target.alpha = Mathf.Lerp(start.Value, endValue, t);
+            }, duration);
+        }
+
+        public static Tweener DOAnchorPosX(this RectTransform target, float endValue, float duration)
+        {
+            float? start = null;
+            return new Tweener(t =>
+            {
+                if (target == null) return;
+                if (start == null) start = target.anchoredPosition.x;
+                target.anchoredPosition = new Vector2(Mathf.Lerp(start.Value, endValue, t), target.anchoredPosition.y);
+            }, duration);
+        }
+
+        public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration)
+        {
+            float? start = null;
+            return new Tweener(t =>
+            {
+                if (target == null) return;
+                if (start == null) start = target.anchoredPosition.y;
+                target.anchoredPosition = new Vector2(target.anchoredPosition.x, Mathf.Lerp(start.Value, endValue, t));
             }, duration);
         }
     }

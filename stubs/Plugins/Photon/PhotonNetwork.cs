@@ -1,7 +1,7 @@
 // Stand-in for Photon Unity Networking (a relay service): the network API the battle's network engine, UI and
-// matchmaking call. There is no Photon server to reach: connecting fails, so the client stays disconnected, outside
-// any lobby and room, and lobby/room requests are refused. Custom properties live on the local player, and an RPC
-// reaches the local object's [PunRPC] methods when it targets the local client.
+// matchmaking call. There is no Photon server to reach: connecting fails (reported a frame later as a failed connect),
+// so the client stays disconnected, outside any lobby and room, and lobby/room requests are refused. Custom properties
+// live on the local player, and an RPC reaches the local object's [PunRPC] methods when it targets the local client.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -65,6 +65,11 @@ public enum PeerStateValue : byte
     Disconnecting = 4,
 }
 
+public enum DisconnectCause
+{
+    ExceptionOnConnect,
+}
+
 public enum PhotonLogLevel
 {
     ErrorsOnly,
@@ -83,6 +88,8 @@ public enum CloudRegionCode
 
 public class TypedLobby
 {
+    public static readonly TypedLobby Default = new TypedLobby();
+
     public string Name;
     public LobbyType Type;
 
@@ -150,6 +157,7 @@ public class NetworkingPeer
     {
         Server = type;
         PeerState = PeerStateValue.Disconnected;
+        Observable.NextFrame().Subscribe(_ => PhotonNetwork.FailedToConnectToPhoton.OnNext(DisconnectCause.ExceptionOnConnect));
         return false;
     }
 
@@ -198,6 +206,15 @@ public class PhotonPlayer
         }
         PhotonNetwork.PlayerPropertiesChanged.OnNext(new object[] { this, propertiesToSet });
     }
+}
+
+/// <summary>A room as listed in a lobby.</summary>
+public class RoomInfo
+{
+    public string Name;
+    public bool IsOpen;
+    public bool IsVisible;
+    public readonly Hashtable CustomProperties = new Hashtable();
 }
 
 public class Room
@@ -285,9 +302,15 @@ public static class PhotonNetwork
     internal static readonly Subject<Unit> LeftLobby = new Subject<Unit>();
     internal static readonly Subject<object[]> RandomJoinFailed = new Subject<object[]>();
     internal static readonly Subject<object[]> CreateRoomFailed = new Subject<object[]>();
+    internal static readonly Subject<object[]> JoinRoomFailed = new Subject<object[]>();
+    internal static readonly Subject<Unit> JoinedLobby = new Subject<Unit>();
+    internal static readonly Subject<Unit> ConnectedToMaster = new Subject<Unit>();
+    internal static readonly Subject<DisconnectCause> FailedToConnectToPhoton = new Subject<DisconnectCause>();
+    internal static readonly Subject<DisconnectCause> ConnectionFail = new Subject<DisconnectCause>();
 
     public static bool isMessageQueueRunning = true;
     public static bool offlineMode;
+    public static bool autoJoinLobby = true;
     public static PhotonLogLevel logLevel = PhotonLogLevel.ErrorsOnly;
     public static readonly NetworkingPeer networkingPeer = new NetworkingPeer();
 
@@ -320,6 +343,19 @@ public static class PhotonNetwork
 
     public static bool inRoom { get { return room != null; } }
 
+    public static bool isMasterClient { get { return player.IsMasterClient; } }
+
+    /// <summary>The rooms listed in the current lobby; outside a lobby there are none.</summary>
+    public static RoomInfo[] GetRoomList()
+    {
+        return new RoomInfo[0];
+    }
+
+    public static bool ConnectUsingSettings(string gameVersion)
+    {
+        return networkingPeer.Connect(networkingPeer.MasterServerAddress, ServerConnection.MasterServer);
+    }
+
     public static PhotonPlayer[] playerList { get { return room == null ? new[] { player } : room.Players.ToArray(); } }
 
     public static bool JoinLobby(TypedLobby typedLobby)
@@ -329,6 +365,7 @@ public static class PhotonNetwork
             return false;
         }
         lobby = typedLobby;
+        JoinedLobby.OnNext(Unit.Default);
         return true;
     }
 
@@ -340,6 +377,17 @@ public static class PhotonNetwork
     public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
     {
         return false;
+    }
+
+    public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
+    {
+        return false;
+    }
+
+    /// <summary>Only the master client in a room makes scene objects; outside a room none is made.</summary>
+    public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
+    {
+        return null;
     }
 
     public static void SwitchToProtocol(ExitGames.Client.Photon.ConnectionProtocol protocol)

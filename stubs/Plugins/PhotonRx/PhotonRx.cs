@@ -56,5 +56,30 @@ namespace PhotonRx
         {
             return PhotonNetwork.PlayerPropertiesChanged.TakeUntilDestroy(component);
         }
+
+        public static System.IObservable<object[]> OnPhotonJoinRoomFailedAsObservable(this Component component)
+        {
+            return PhotonNetwork.JoinRoomFailed.TakeUntilDestroy(component);
+        }
+
+        public static System.IObservable<Unit> OnJoinedLobbyAsObservable(this Component component)
+        {
+            return PhotonNetwork.JoinedLobby.TakeUntilDestroy(component);
+        }
+
+        public static System.IObservable<Unit> OnConnectedToMasterAsObservable(this Component component)
+        {
+            return PhotonNetwork.ConnectedToMaster.TakeUntilDestroy(component);
+        }
+
+        public static System.IObservable<DisconnectCause> OnFailedToConnectToPhotonAsObservable(this Component component)
+        {
+            return PhotonNetwork.FailedToConnectToPhoton.TakeUntilDestroy(component);
+        }
+
+        public static System.IObservable<DisconnectCause> OnConnectionFailAsObservable(this Component component)
+        {
+            return PhotonNetwork.ConnectionFail.TakeUntilDestroy(component);
+        }
     }
 }
