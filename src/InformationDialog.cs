@@ -7,7 +7,6 @@ using Revolve.Utility.Resource;
 using LANLEDOR.TransitionSystem;
 using UniRx;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 
 /// <summary>

@@ -8,7 +8,6 @@ using LANLEDOR.TransitionSystem;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 

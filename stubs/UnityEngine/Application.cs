@@ -8,9 +8,9 @@ using Newtonsoft.Json;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Application
     {
@@ -183,8 +183,8 @@ namespace UnityEngine
         public static bool SupportsRenderTextureFormat(RenderTextureFormat format) { return true; }
     }
 
-    public enum KeyCode { None = 0, Escape = 27, Space = 32, Z = 122 }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum KeyCode { Z = 122 }
+    public enum TouchPhase { Began }
     public struct Touch
     {
         public int fingerId { get; set; }
@@ -245,7 +245,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    public enum GraphicsDeviceType { OpenGLES2 = 8, OpenGLES3 = 11, Vulkan = 21, Null = 4 }
+    public enum GraphicsDeviceType { OpenGLES2 = 8, OpenGLES3 = 11, Null = 4 }
 }
 
 namespace UnityEngine.CrashLog
@@ -256,8 +256,3 @@ namespace UnityEngine.CrashLog
         public static void Init(string appId, string version = "", string userId = "") { }
     }
 }
-
-// Namespaces the code names in a using directive only: a namespace exists for the compiler once it holds a type.
-namespace UnityEngine.Networking { internal static class NamespaceMarker { } }
-namespace UnityEngine.Video { internal static class NamespaceMarker { } }
-namespace UnityEngine.SocialPlatforms { internal static class NamespaceMarker { } }

@@ -29,9 +29,9 @@ namespace UnityEngine
         public override string ToString() { return text; }
     }
 
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureFormat { Alpha8 = 1, ARGB32 = 5, RGB24 = 3, RGBA32 = 4, DXT1 = 10, DXT5 = 12 }
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, RFloat = 14, RHalf = 15 }
+    public enum FilterMode { Point, Bilinear }
+    public enum TextureFormat { DXT1 = 10 }
+    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, RFloat = 14, RHalf = 15 }
 
     public class Texture : Object
     {

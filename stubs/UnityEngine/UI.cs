@@ -41,9 +41,9 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-        public enum OriginHorizontal { Left, Right }
+        public enum Type { Simple, Filled }
+        public enum FillMethod { Horizontal, Radial360 }
+        public enum OriginHorizontal { Left }
         [SerializeField] Sprite m_Sprite;
         [SerializeField] Type m_Type;
         [SerializeField] float m_FillAmount = 1f;
@@ -264,5 +264,3 @@ namespace UnityEngine.UI
         public virtual void OnScroll(PointerEventData data) { }
     }
 }
-
-namespace UnityEngine.UI.Extensions { internal static class NamespaceMarker { } }

@@ -16,22 +16,15 @@ namespace BestHTTP
     public enum HTTPMethods
     {
         Get,
-        Head,
         Post,
-        Put,
-        Delete,
-        Patch,
     }
 
     public enum HTTPRequestStates
     {
         Initial,
-        Queued,
         Processing,
         Finished,
         Error,
-        Aborted,
-        ConnectionTimedOut,
         TimedOut,
     }
 

@@ -8,14 +8,9 @@ namespace BestHTTP.SocketIO
 {
     public enum SocketIOEventTypes
     {
-        Unknown = -1,
         Connect = 0,
         Disconnect = 1,
-        Event = 2,
-        Ack = 3,
         Error = 4,
-        BinaryEvent = 5,
-        BinaryAck = 6,
     }
 
     public sealed class Packet
@@ -74,8 +69,6 @@ namespace BestHTTP.SocketIO
             Closed,
             Opening,
             Open,
-            Paused,
-            Reconnecting,
         }
 
         public readonly Uri Uri;

@@ -131,7 +131,7 @@ public struct CriAtomExPlayback
 /// <summary>A player bound to one cue sheet; it plays one cue at a time.</summary>
 public class CriAtomSource : MonoBehaviour
 {
-    public enum Status { Stop, Prep, Playing, PlayEnd, Error }
+    public enum Status { Stop, Playing, PlayEnd }
 
     public string cueSheet = string.Empty;
     public bool loop;

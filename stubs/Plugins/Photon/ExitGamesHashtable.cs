@@ -7,18 +7,11 @@ namespace ExitGames.Client.Photon
     public enum ConnectionProtocol : byte
     {
         Udp = 0,
-        Tcp = 1,
-        WebSocket = 4,
-        WebSocketSecure = 5,
     }
 
     public enum DebugLevel : byte
     {
-        OFF = 0,
         ERROR = 1,
-        WARNING = 2,
-        INFO = 3,
-        ALL = 5,
     }
 
     public class Hashtable : Dictionary<object, object>

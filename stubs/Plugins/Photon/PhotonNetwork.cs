@@ -13,10 +13,7 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 public enum ConnectionState
 {
     Disconnected,
-    Connecting,
     Connected,
-    Disconnecting,
-    InitializingApplication,
 }
 
 public enum PhotonTargets
@@ -24,10 +21,7 @@ public enum PhotonTargets
     All,
     Others,
     MasterClient,
-    AllBuffered,
     OthersBuffered,
-    AllViaServer,
-    AllBufferedViaServer,
 }
 
 [AttributeUsage(AttributeTargets.Method)]
@@ -38,31 +32,22 @@ public class PunRPC : Attribute
 public enum LobbyType : byte
 {
     Default = 0,
-    SqlLobby = 2,
-    AsyncRandomLobby = 3,
 }
 
 public enum MatchmakingMode : byte
 {
     FillRoom = 0,
-    SerialMatching = 1,
-    RandomMatching = 2,
 }
 
 public enum ServerConnection
 {
     MasterServer,
-    GameServer,
-    NameServer,
 }
 
 public enum PeerStateValue : byte
 {
     Disconnected = 0,
-    Connecting = 1,
-    InitializingApplication = 10,
     Connected = 3,
-    Disconnecting = 4,
 }
 
 public enum DisconnectCause
@@ -73,16 +58,10 @@ public enum DisconnectCause
 public enum PhotonLogLevel
 {
     ErrorsOnly,
-    Informational,
-    Full,
 }
 
 public enum CloudRegionCode
 {
-    eu = 0,
-    us = 1,
-    asia = 2,
-    jp = 3,
     none = 4,
 }
 
@@ -121,7 +100,6 @@ public class ServerSettings : ScriptableObject
     public enum HostingOption
     {
         NotSet = 0,
-        PhotonCloud = 1,
         SelfHosted = 2,
         OfflineMode = 3,
         BestRegion = 4,

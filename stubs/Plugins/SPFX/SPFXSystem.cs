@@ -10,9 +10,7 @@ namespace SPFX
 {
     public enum eDrawLayer
     {
-        PreTransparent,
-        Transparent,
-        PostTransparent
+        PreTransparent
     }
 
     public enum eDebugInfoType
