@@ -56,7 +56,7 @@ static class Program
         var clock = Stopwatch.StartNew();
         long frames = 0;
         int waiting = 0;
-        while (!Engine.QuitRequested)
+        while (true)
         {
             string command;
             if (waiting == 0 && commands.TryTake(out command))

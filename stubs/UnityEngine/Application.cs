@@ -56,11 +56,9 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static int targetFrameRate { get; set; } = -1;
 
-        public static void Quit() { StandIn.Engine.Quit(); }
         public static void OpenURL(string url) { Debug.Log("[Application.OpenURL] " + url); }
         [Obsolete] public static void CaptureScreenshot(string filename, int superSize) { Debug.Log("[Application.CaptureScreenshot] " + filename + " (no renderer: nothing written)"); }
         [Obsolete] public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
-        [Obsolete] public static void LoadLevel(int index) { SceneManagement.SceneManager.LoadScene(index); }
         // No advertising identifier on this machine: the request is not sent, as Unity answers on platforms without one.
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod) { return false; }
     }
@@ -128,9 +126,7 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { Set(key, value); }
         public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value); }
-        public static int GetInt(string key) { return Get(key, 0); }
         public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-        public static float GetFloat(string key) { return Get(key, 0f); }
         public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
         public static string GetString(string key) { return Get(key, ""); }
         public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
@@ -188,7 +184,6 @@ namespace UnityEngine
     public struct Touch
     {
         public int fingerId { get; set; }
-        public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
     }
 

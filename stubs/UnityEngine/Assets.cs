@@ -13,8 +13,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] m_Bytes;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(string name, byte[] bytes) { this.name = name; m_Bytes = bytes; }
         public string text
         {
@@ -44,8 +42,6 @@ namespace UnityEngine
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
-        public bool LoadImage(byte[] data) { return ImageSize(data, this); }
-        public void Apply() { }
         // Reads the size from a PNG or JPEG header; no pixels are decoded.
         internal static bool ImageSize(byte[] d, Texture tex)
         {
@@ -84,7 +80,6 @@ namespace UnityEngine
         [SerializeField] Texture2D m_Texture;
         [SerializeField] Rect m_Rect;
         public Texture2D texture { get { return m_Texture; } }
-        public Rect rect { get { return m_Rect; } }
         public Vector2 pivot { get; private set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
@@ -94,7 +89,6 @@ namespace UnityEngine
 
     public class Shader : Object
     {
-        public static Shader Find(string name) { return new Shader { name = name }; }
     }
 
     public class Material : Object
@@ -117,7 +111,6 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value) { m_Props[name] = value; }
         public Texture GetTexture(string name) { return Get<Texture>(name, null); }
         public void SetFloat(string name, float value) { m_Props[name] = value; }
-        public float GetFloat(string name) { return Get(name, 0f); }
     }
 
     public class Mesh : Object
@@ -173,20 +166,12 @@ namespace UnityEngine
             if (asset != null) s_Cache[key] = asset;
             return asset;
         }
-        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
         public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
         public static ResourceRequest LoadAsync(string path, Type type)
         {
             var req = new ResourceRequest();
             Runtime.NextFrame(() => { req.m_Asset = Load(path, type); req.Finish(); });
             return req;
-        }
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            var dir = Path.Combine(Root, path);
-            if (!Directory.Exists(dir)) return new T[0];
-            return Directory.GetFiles(dir).Select(f => Path.GetFileName(f)).Where(f => !f.EndsWith(".meta"))
-                .Select(f => Load<T>(path.TrimEnd('/') + "/" + AssetFiles.StripExtension(f))).Where(a => a != null).Distinct().ToArray();
         }
         public static void UnloadAsset(Object assetToUnload) { }
         public static AsyncOperation UnloadUnusedAssets()
@@ -273,14 +258,11 @@ namespace UnityEngine
     public struct Hash128
     {
         readonly string m_Hex;
-        public Hash128(uint u0, uint u1, uint u2, uint u3) { m_Hex = string.Format("{0:x8}{1:x8}{2:x8}{3:x8}", u0, u1, u2, u3); }
         Hash128(string hex) { m_Hex = hex; }
         public static Hash128 Parse(string hashString) { return new Hash128((hashString ?? "").Trim().ToLowerInvariant()); }
         public override string ToString() { return m_Hex ?? "00000000000000000000000000000000"; }
         public override bool Equals(object o) { return o is Hash128 && ((Hash128)o).ToString() == ToString(); }
         public override int GetHashCode() { return ToString().GetHashCode(); }
-        public static bool operator ==(Hash128 a, Hash128 b) { return a.Equals(b); }
-        public static bool operator !=(Hash128 a, Hash128 b) { return !a.Equals(b); }
     }
 
     // A manifest: a JSON object {"bundle name": "hash", ...} (see FORMATS.md).
@@ -356,8 +338,6 @@ namespace UnityEngine
 
         public Object mainAsset { get { return m_Manifest ?? (m_Files.Length == 0 ? null : LoadFile(m_Files[0], typeof(Object))); } }
         public string[] GetAllAssetNames() { return m_Files.Select(f => f.ToLowerInvariant()).ToArray(); }
-        public bool Contains(string name) { return Match(name) != null; }
-        public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
         public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
         public Object LoadAsset(string name, Type type)
         {
@@ -365,15 +345,12 @@ namespace UnityEngine
             var file = Match(name);
             return file == null ? null : LoadFile(file, type);
         }
-        public Object[] LoadAllAssets() { return m_Files.Select(f => LoadFile(f, typeof(Object))).Where(o => o != null).ToArray(); }
-        public T[] LoadAllAssets<T>() where T : Object { return m_Files.Select(f => LoadFile(f, typeof(T)) as T).Where(o => o != null).ToArray(); }
         public void Unload(bool unloadAllLoadedObjects)
         {
             if (unloadAllLoadedObjects) foreach (var o in m_Loaded.Values) if (o != null) o.m_Destroyed = true;
             m_Loaded.Clear();
             m_Destroyed = true;
         }
-        public void Unload() { Unload(false); }
 
         public static AssetBundleCreateRequest LoadFromFileAsync(string path)
         {
@@ -402,12 +379,6 @@ namespace UnityEngine
         {
             if (obj == null) return "";
             return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, s_Settings);
-        }
-        public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
-        public static object FromJson(string json, Type type)
-        {
-            if (string.IsNullOrEmpty(json)) return null;
-            return JsonConvert.DeserializeObject(json, type, s_Settings);
         }
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {

@@ -27,8 +27,6 @@ namespace UnityEngine.EventSystems
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
-        public bool used { get; private set; }
-        public void Use() { used = true; }
     }
     public class AxisEventData : BaseEventData
     {
@@ -40,9 +38,7 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
         public Vector2 pressPosition { get; set; }
-        public Vector2 delta { get; set; }
         public InputButton button { get; set; }
-        public bool dragging { get; set; }
     }
 
     public class UIBehaviour : MonoBehaviour
@@ -60,7 +56,6 @@ namespace UnityEngine.EventSystems
             set { s_Current = value; }
         }
         // No pointer hovers anything between the host's taps.
-        public bool IsPointerOverGameObject() { return false; }
         public bool IsPointerOverGameObject(int pointerId) { return false; }
     }
 

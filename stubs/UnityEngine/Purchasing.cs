@@ -61,10 +61,7 @@ namespace UnityEngine.Purchasing
     public interface IStoreController
     {
         ProductCollection products { get; }
-        void InitiatePurchase(Product product, string payload);
         void InitiatePurchase(string productId, string payload);
-        void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
         void ConfirmPendingPurchase(Product product);
     }
     public interface IStoreListener
@@ -88,7 +85,6 @@ namespace UnityEngine.Purchasing
         internal readonly List<ProductDefinition> m_Products = new List<ProductDefinition>();
         ConfigurationBuilder() { }
         public static ConfigurationBuilder Instance(StandardPurchasingModule module) { return new ConfigurationBuilder(); }
-        public ConfigurationBuilder AddProduct(string id, ProductType type) { return AddProduct(id, type, null); }
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
             m_Products.RemoveAll(p => p.id == id);
@@ -118,9 +114,7 @@ namespace UnityEngine.Purchasing
             public ProductCollection products { get; private set; }
             public Store(IStoreListener listener, List<Product> list) { m_Listener = listener; products = new ProductCollection(list); }
 
-            public void InitiatePurchase(string productId) { InitiatePurchase(products.WithID(productId), ""); }
             public void InitiatePurchase(string productId, string payload) { InitiatePurchase(products.WithID(productId), payload); }
-            public void InitiatePurchase(Product product) { InitiatePurchase(product, ""); }
             public void InitiatePurchase(Product product, string payload)
             {
                 Runtime.NextFrame(() =>

@@ -13,7 +13,6 @@ namespace UnityEngine
         }
         public float fieldOfView { get; set; } = 60f;
         public float orthographicSize { get; set; } = 5f;
-        public float depth { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public void ResetAspect() { }
         public void SetTargetBuffers(RenderBuffer colorBuffer, RenderBuffer depthBuffer) { }
@@ -47,7 +46,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh { get; set; }
-        public Mesh mesh { get { return sharedMesh ?? (sharedMesh = new Mesh()); } set { sharedMesh = value; } }
     }
     public class TextMesh : Component
     {
@@ -59,7 +57,6 @@ namespace UnityEngine
     {
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
     }
     public class CanvasGroup : Behaviour
     {
@@ -82,7 +79,6 @@ namespace UnityEngine
     {
         // No physics: rays hit nothing.
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(); return false; }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
     }
 
@@ -140,14 +136,10 @@ namespace UnityEngine
             }
         }
         public void Play(string stateName) { Play(StringToHash(stateName)); }
-        public void Play(string stateName, int layer) { Play(stateName); }
-        public void Play(string stateName, int layer, float normalizedTime) { Play(stateName); }
         public void Play(int stateNameHash) { m_State = stateNameHash; m_Started = Time.time; }
         public void SetTrigger(string name) { m_Params[StringToHash(name)] = true; }
         public void SetBool(string name, bool value) { m_Params[StringToHash(name)] = value; }
-        public bool GetBool(string name) { object v; return m_Params.TryGetValue(StringToHash(name), out v) && v is bool && (bool)v; }
         public void SetInteger(string name, int value) { m_Params[StringToHash(name)] = value; }
-        public void SetFloat(string name, float value) { m_Params[StringToHash(name)] = value; }
         // normalizedTime counts state lengths since the last Play; each state lasts one frame.
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -191,7 +183,6 @@ namespace UnityEngine
         public bool isPlaying { get { return m_Current != null && Time.time - m_Current.m_Started < m_Current.length / Math.Max(Math.Abs(m_Current.speed), 1e-3f); } }
         public bool Play() { return Play(clip != null ? clip.name : ""); }
         public bool Play(string animation) { m_Current = this[animation]; m_Current.m_Started = Time.time; return true; }
-        public void Stop() { m_Current = null; }
     }
 
     // ---- immediate-mode GUI and gizmos: nothing is drawn, no button is ever pressed ----
@@ -221,7 +212,6 @@ namespace UnityEngine
     {
         public static RenderBuffer activeColorBuffer { get { return new RenderBuffer(); } }
         public static RenderBuffer activeDepthBuffer { get { return new RenderBuffer(); } }
-        public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
         public static void Blit(Texture source, Material mat) { }
         public static void SetRenderTarget(RenderBuffer colorBuffer, RenderBuffer depthBuffer) { }

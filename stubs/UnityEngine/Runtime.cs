@@ -18,10 +18,8 @@ namespace UnityEngine
             var routine = Messages.Call(this, methodName, value, true, -1) as IEnumerator;
             return routine == null ? null : Runtime.StartCoroutine(this, routine, methodName);
         }
-        public void StopCoroutine(IEnumerator routine) { Runtime.StopCoroutines(this, c => c.m_Routine == routine); }
         public void StopCoroutine(Coroutine routine) { Runtime.StopCoroutines(this, c => c == routine); }
         public void StopCoroutine(string methodName) { Runtime.StopCoroutines(this, c => c.m_Method == methodName); }
-        public void StopAllCoroutines() { Runtime.StopCoroutines(this, c => true); }
 
         public void Invoke(string methodName, float time) { Runtime.AddInvoke(this, methodName, time); }
     }
@@ -74,7 +72,6 @@ namespace UnityEngine
         public bool isDone { get { return m_Done; } }
         public float progress { get { return m_Done ? 1f : m_Progress; } }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         internal void Finish()
         {

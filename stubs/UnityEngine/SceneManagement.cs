@@ -27,7 +27,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName) { Load(sceneName, null); }
         public static void LoadScene(int sceneBuildIndex) { Load(NameOf(sceneBuildIndex), null); }
         public static AsyncOperation LoadSceneAsync(string sceneName) { var op = new AsyncOperation(); op.m_Progress = 0.9f; Load(sceneName, op); return op; }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(NameOf(sceneBuildIndex)); }
 
         // The switch happens at the end of the frame; an asynchronous load waits for allowSceneActivation.
         static void Load(string name, AsyncOperation op)

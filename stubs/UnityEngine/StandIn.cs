@@ -13,27 +13,13 @@ namespace UnityEngine.StandIn
     {
         // Builds the root objects of the named scene (called when the game loads a scene).
         public static Action<string> SceneBuilder;
-        // Scene names by build index, for SceneManager.LoadScene(int) and Application.LoadLevel(int).
+        // Scene names by build index, for SceneManager.LoadScene(int).
         public static string[] BuildScenes = new string[0];
-        public static bool QuitRequested { get; private set; }
 
         // Seconds each frame lasts (Time.deltaTime at timeScale 1).
         public static float FrameTime { get { return Time.s_FrameTime; } set { Time.s_FrameTime = value; } }
-        // Real milliseconds each frame sleeps so that other threads (thread-pool work, sockets) move on; 0 runs flat out.
-        public static int FramePause { get { return Runtime.s_FramePause; } set { Runtime.s_FramePause = value; } }
 
         public static void Step() { Runtime.Step(); }
-        public static void Step(int frames) { for (int i = 0; i < frames; i++) Runtime.Step(); }
-        // Steps until the condition holds (checked before each frame); false if maxFrames passed first.
-        public static bool RunUntil(Func<bool> condition, int maxFrames)
-        {
-            for (int i = 0; i < maxFrames; i++)
-            {
-                if (condition()) return true;
-                Runtime.Step();
-            }
-            return condition();
-        }
 
         // Loads a scene now, as the player loads the first scene at start.
         public static void LoadScene(string name) { SceneManager.Switch(name); }
@@ -104,22 +90,10 @@ namespace UnityEngine.StandIn
             return sb.ToString();
         }
 
-        // The application goes to the background (true) or comes back (false).
-        public static void Pause(bool paused) { foreach (var mb in Runtime.LiveBehaviours()) Messages.Send(mb, "OnApplicationPause", paused, 1); }
-
-        // Application.Quit: OnApplicationQuit goes to every behaviour; the host ends the run when it sees QuitRequested.
-        public static void Quit()
-        {
-            if (QuitRequested) return;
-            QuitRequested = true;
-            foreach (var mb in Runtime.LiveBehaviours()) Messages.Send(mb, "OnApplicationQuit", null);
-        }
-
         // Back to a fresh start for test isolation: every object is destroyed and the stand-in's own state cleared.
         public static void Reset()
         {
             Runtime.Reset();
-            QuitRequested = false;
             SceneManager.s_Active = new Scene();
             Resources.Forget();
             PlayerPrefs.Forget();

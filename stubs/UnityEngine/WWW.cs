@@ -49,7 +49,6 @@ namespace UnityEngine
         public byte[] bytes { get { return m_Bytes; } }
         public string text { get { return TextAssetText(m_Bytes); } }
         public Dictionary<string, string> responseHeaders { get { return m_Headers; } }
-        public Texture2D texture { get { var t = new Texture2D(4, 4); Texture2D.ImageSize(m_Bytes, t); return t; } }
         public void LoadImageIntoTexture(Texture2D tex) { Texture2D.ImageSize(m_Bytes, tex); }
         public AssetBundle assetBundle
         {
@@ -135,9 +134,7 @@ namespace UnityEngine
         readonly string m_Boundary = "StandInBoundary" + Guid.NewGuid().ToString("N");
 
         public void AddField(string fieldName, string value) { m_Fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
         public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, "file.dat", "application/octet-stream"); }
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, "application/octet-stream"); }
         public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
         {
             m_Files.Add(Tuple.Create(fieldName, contents ?? new byte[0], fileName ?? "file.dat", mimeType ?? "application/octet-stream"));

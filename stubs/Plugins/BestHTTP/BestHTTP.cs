@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -36,16 +35,8 @@ namespace BestHTTP
     {
         public int StatusCode { get; internal set; }
         public string Message { get; internal set; }
-        public bool IsSuccess { get { return StatusCode >= 200 && StatusCode < 300; } }
         public byte[] Data { get; internal set; }
         public string DataAsText { get { return Data == null ? null : Encoding.UTF8.GetString(Data); } }
-        internal Dictionary<string, List<string>> Headers = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
-
-        public string GetFirstHeaderValue(string name)
-        {
-            List<string> values;
-            return Headers.TryGetValue(name, out values) ? values.FirstOrDefault() : null;
-        }
     }
 
     public sealed class HTTPRequest
@@ -145,8 +136,6 @@ namespace BestHTTP
                         Message = reply.ReasonPhrase,
                         Data = await reply.Content.ReadAsByteArrayAsync(),
                     };
-                    foreach (var header in reply.Headers.Concat(reply.Content.Headers))
-                        response.Headers[header.Key] = header.Value.ToList();
                     request.Response = response;
                     request.State = HTTPRequestStates.Finished;
                 }

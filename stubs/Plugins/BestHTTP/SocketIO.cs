@@ -15,7 +15,6 @@ namespace BestHTTP.SocketIO
 
     public sealed class Packet
     {
-        public string EventName;
     }
 
     public delegate void SocketIOCallback(Socket socket, Packet packet, params object[] args);

@@ -64,12 +64,6 @@ public class CriAtom : MonoBehaviour
     {
         categoryVolumes[name] = volume;
     }
-
-    public static float GetCategoryVolume(string name)
-    {
-        float volume;
-        return categoryVolumes.TryGetValue(name, out volume) ? volume : 1f;
-    }
 }
 
 public static class CriAtomEx

@@ -219,18 +219,6 @@ public class PhotonMessageInfo
 
 public class PhotonStream
 {
-    readonly Queue<object> data = new Queue<object>();
-
-    public bool isWriting { get; private set; }
-
-    public PhotonStream(bool write)
-    {
-        isWriting = write;
-    }
-
-    public void SendNext(object obj) { data.Enqueue(obj); }
-
-    public object ReceiveNext() { return data.Dequeue(); }
 }
 
 public class PhotonView : MonoBehaviour
