@@ -78,12 +78,10 @@ namespace UnityEngine
     public class Sprite : Object
     {
         [SerializeField] Texture2D m_Texture;
-        [SerializeField] Rect m_Rect;
         public Texture2D texture { get { return m_Texture; } }
-        public Vector2 pivot { get; private set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { m_Texture = texture, m_Rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
+            return new Sprite { m_Texture = texture, name = texture != null ? texture.name : "" };
         }
     }
 

@@ -16,7 +16,7 @@ namespace UnityEngine
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public void ResetAspect() { }
         public void SetTargetBuffers(RenderBuffer colorBuffer, RenderBuffer depthBuffer) { }
-        public Ray ScreenPointToRay(Vector3 pos) { return new Ray(ScreenToWorldPoint(pos), transform.forward); }
+        public Ray ScreenPointToRay(Vector3 pos) { return new Ray(); }
         public Vector3 ScreenToWorldPoint(Vector3 pos)
         {
             // A plain mapping: the screen centre is the camera position, one unit per pixel scaled by the view height.
@@ -55,8 +55,7 @@ namespace UnityEngine
     public class Light : Behaviour { }
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
+        public void Play() { }
     }
     public class CanvasGroup : Behaviour
     {
@@ -85,9 +84,8 @@ namespace UnityEngine
     // ---- animation: states are remembered, nothing is evaluated; a state plays out in one frame ----
     public class AnimationClip : Object
     {
-        internal readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
         public float length { get; set; } = 1f / 30f;
-        public void AddEvent(AnimationEvent evt) { m_Events.Add(evt); }
+        public void AddEvent(AnimationEvent evt) { }
     }
     public class AnimationEvent
     {
@@ -113,16 +111,13 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal int m_Hash;
         internal float m_Time;
         public float normalizedTime { get { return m_Time; } }
     }
 
     public class Animator : Behaviour
     {
-        int m_State;
         float m_Started;
-        readonly Dictionary<int, object> m_Params = new Dictionary<int, object>();
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed { get; set; } = 1f;
 
@@ -136,14 +131,14 @@ namespace UnityEngine
             }
         }
         public void Play(string stateName) { Play(StringToHash(stateName)); }
-        public void Play(int stateNameHash) { m_State = stateNameHash; m_Started = Time.time; }
-        public void SetTrigger(string name) { m_Params[StringToHash(name)] = true; }
-        public void SetBool(string name, bool value) { m_Params[StringToHash(name)] = value; }
-        public void SetInteger(string name, int value) { m_Params[StringToHash(name)] = value; }
+        public void Play(int stateNameHash) { m_Started = Time.time; }
+        public void SetTrigger(string name) { }
+        public void SetBool(string name, bool value) { }
+        public void SetInteger(string name, int value) { }
         // normalizedTime counts state lengths since the last Play; each state lasts one frame.
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo { m_Hash = m_State, m_Time = (Time.time - m_Started) * speed / Time.s_FrameTime };
+            return new AnimatorStateInfo { m_Time = (Time.time - m_Started) * speed / Time.s_FrameTime };
         }
     }
 
@@ -161,7 +156,6 @@ namespace UnityEngine
     public class AnimationState
     {
         internal float m_Started = float.NegativeInfinity;
-        public string name { get; internal set; }
         public float speed { get; set; } = 1f;
         public float length { get; internal set; } = 1f / 30f;
     }
@@ -176,7 +170,7 @@ namespace UnityEngine
             get
             {
                 AnimationState s;
-                if (!m_States.TryGetValue(name, out s)) m_States[name] = s = new AnimationState { name = name };
+                if (!m_States.TryGetValue(name, out s)) m_States[name] = s = new AnimationState();
                 return s;
             }
         }

@@ -29,7 +29,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_Owner;
-        internal IEnumerator m_Routine;
         internal string m_Method;
         internal Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal bool m_Done;
@@ -90,7 +89,6 @@ namespace UnityEngine
         public static float time { get { return s_Time; } }
         public static float unscaledTime { get { return s_Unscaled; } }
         public static float fixedTime { get { return s_Time; } }
-        public static float realtimeSinceStartup { get { return s_Unscaled; } }
         public static int frameCount { get { return s_Frame; } }
     }
 
@@ -248,7 +246,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + (Object.IsNull(owner) ? "null" : owner.name) + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { m_Owner = owner, m_Routine = routine, m_Method = method };
+            var co = new Coroutine { m_Owner = owner, m_Method = method };
             co.m_Stack.Push(routine);
             s_Coroutines.Add(co);
             Advance(co);

@@ -8,7 +8,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         internal string m_Name;
-        internal int m_Index;
         public string name { get { return m_Name ?? ""; } }
     }
 
@@ -44,8 +43,7 @@ namespace UnityEngine.SceneManagement
         internal static void Switch(string name)
         {
             Runtime.DestroyRoots(false);
-            var scenes = StandIn.Engine.BuildScenes;
-            s_Active = new Scene { m_Name = name, m_Index = scenes == null ? -1 : Array.IndexOf(scenes, name) };
+            s_Active = new Scene { m_Name = name };
             var build = StandIn.Engine.SceneBuilder;
             if (build == null) Debug.LogWarning("No scene builder is set: scene " + name + " is empty.");
             else build(name);

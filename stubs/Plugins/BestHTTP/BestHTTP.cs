@@ -34,7 +34,6 @@ namespace BestHTTP
     public sealed class HTTPResponse
     {
         public int StatusCode { get; internal set; }
-        public string Message { get; internal set; }
         public byte[] Data { get; internal set; }
         public string DataAsText { get { return Data == null ? null : Encoding.UTF8.GetString(Data); } }
     }
@@ -133,7 +132,6 @@ namespace BestHTTP
                     var response = new HTTPResponse
                     {
                         StatusCode = (int)reply.StatusCode,
-                        Message = reply.ReasonPhrase,
                         Data = await reply.Content.ReadAsByteArrayAsync(),
                     };
                     request.Response = response;

@@ -1,8 +1,7 @@
 // Stand-in for BestHTTP's Socket.IO client (BestHTTP.SocketIO): the manager, socket and event names the game's
 // socket.io wrapper calls. There is no Socket.IO server to reach: a manager that is opened stays Opening, events
-// emitted before the socket is open are dropped, and handlers are kept per event name until Off.
+// emitted before the socket is open are dropped, and no handler is ever called.
 using System;
-using System.Collections.Generic;
 
 namespace BestHTTP.SocketIO
 {
@@ -27,7 +26,6 @@ namespace BestHTTP.SocketIO
     public sealed class Socket
     {
         readonly SocketManager manager;
-        readonly Dictionary<string, List<SocketIOCallback>> handlers = new Dictionary<string, List<SocketIOCallback>>();
 
         internal Socket(SocketManager manager)
         {
@@ -36,17 +34,10 @@ namespace BestHTTP.SocketIO
 
         public void On(string eventName, SocketIOCallback callback)
         {
-            List<SocketIOCallback> list;
-            if (!handlers.TryGetValue(eventName, out list))
-            {
-                handlers[eventName] = list = new List<SocketIOCallback>();
-            }
-            list.Add(callback);
         }
 
         public void Off()
         {
-            handlers.Clear();
         }
 
         public Socket Emit(string eventName, params object[] args)
@@ -70,15 +61,11 @@ namespace BestHTTP.SocketIO
             Open,
         }
 
-        public readonly Uri Uri;
-        public readonly SocketOptions Options;
         public States State { get; private set; }
         public Socket Socket { get; private set; }
 
         public SocketManager(Uri uri, SocketOptions options)
         {
-            Uri = uri;
-            Options = options;
             State = States.Initial;
             Socket = new Socket(this);
             if (options.AutoConnect)

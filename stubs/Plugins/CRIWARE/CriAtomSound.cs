@@ -2,33 +2,29 @@
 // CriAtomExPlayback), written from the game's calls. There is no sound device: a cue sheet loads
 // from a plain text .acb file (one cue a line: "<cue name> [<length in seconds>]"; a relative path
 // is read under Application.streamingAssetsPath, as CRIWARE does), a playback keeps the status the
-// game polls, and volumes are only stored.
+// game polls, and volumes are taken and dropped.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using UnityEngine;
 
-/// <summary>A loaded cue sheet: its files and the cues found in its .acb file.</summary>
+/// <summary>A loaded cue sheet: the cues found in its .acb file.</summary>
 public class CriAtomCueSheet
 {
-    public string name;
-    public string acbFile;
-    public string awbFile;
     internal readonly Dictionary<string, float> cues = new Dictionary<string, float>();
 }
 
-/// <summary>The library component: ACF setting, cue sheet registry and category volumes.</summary>
+/// <summary>The library component: ACF setting and cue sheet registry.</summary>
 public class CriAtom : MonoBehaviour
 {
     public string acfFile = string.Empty;
 
     static readonly Dictionary<string, CriAtomCueSheet> cueSheets = new Dictionary<string, CriAtomCueSheet>();
-    static readonly Dictionary<string, float> categoryVolumes = new Dictionary<string, float>();
 
     public static CriAtomCueSheet AddCueSheet(string name, string acbFile, string awbFile, object binder = null)
     {
-        var sheet = new CriAtomCueSheet { name = name, acbFile = acbFile, awbFile = awbFile };
+        var sheet = new CriAtomCueSheet();
         var path = Path.IsPathRooted(acbFile) ? acbFile : Path.Combine(Application.streamingAssetsPath, acbFile);
         if (File.Exists(path))
         {
@@ -62,18 +58,14 @@ public class CriAtom : MonoBehaviour
 
     public static void SetCategoryVolume(string name, float volume)
     {
-        categoryVolumes[name] = volume;
     }
 }
 
 public static class CriAtomEx
 {
-    /// <summary>The registered ACF file; it only names the categories, which need nothing here.</summary>
-    public static string acfPath { get; private set; }
-
+    /// <summary>The ACF file only names the categories, which need nothing here.</summary>
     public static void RegisterAcf(object binder, string acfPath)
     {
-        CriAtomEx.acfPath = acfPath;
     }
 }
 

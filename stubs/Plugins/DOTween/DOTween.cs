@@ -17,7 +17,6 @@ namespace DG.Tweening
     public abstract class Tween
     {
         internal TweenCallback onComplete;
-        internal bool isComplete;
         internal Ease? ease;
 
         // Where the value stands at time t (0..1) along the ease.
@@ -58,7 +57,6 @@ namespace DG.Tweening
             {
                 return false;
             }
-            isComplete = true;
             if (onComplete != null)
             {
                 onComplete();

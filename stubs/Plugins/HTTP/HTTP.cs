@@ -46,9 +46,6 @@ namespace HTTP
 
     public class Response
     {
-        public int status;
-        public string message;
-        public Headers headers = new Headers();
         public byte[] Bytes;
 
         public string Text
@@ -114,11 +111,7 @@ namespace HTTP
                 }
                 using (var reply = await client.SendAsync(message))
                 {
-                    var result = new Response { status = (int)reply.StatusCode, message = reply.ReasonPhrase, Bytes = await reply.Content.ReadAsByteArrayAsync() };
-                    foreach (var header in reply.Headers.Concat(reply.Content.Headers))
-                        foreach (var value in header.Value)
-                            result.headers.Add(header.Key, value);
-                    response = result;
+                    response = new Response { Bytes = await reply.Content.ReadAsByteArrayAsync() };
                 }
             }
             catch (Exception e)

@@ -122,13 +122,9 @@ public class NetworkingPeer
     public bool IsInitialConnect;
     public bool IsUsingNameServer;
     public string MasterServerAddress;
-    public string AppId { get; private set; }
-    public string AppVersion { get; private set; }
 
     public void SetApp(string appId, string gameVersion)
     {
-        AppId = appId;
-        AppVersion = gameVersion;
     }
 
     public bool Connect(string serverAddress, ServerConnection type)
@@ -207,14 +203,6 @@ public class Room
 
 public class PhotonMessageInfo
 {
-    public readonly PhotonPlayer sender;
-    public readonly double timestamp;
-
-    public PhotonMessageInfo(PhotonPlayer sender, double timestamp)
-    {
-        this.sender = sender;
-        this.timestamp = timestamp;
-    }
 }
 
 public class PhotonStream
@@ -236,7 +224,7 @@ public class PhotonView : MonoBehaviour
         {
             return;
         }
-        var info = new PhotonMessageInfo(local, Time.realtimeSinceStartup);
+        var info = new PhotonMessageInfo();
         foreach (var component in GetComponents<MonoBehaviour>())
         {
             var method = component.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);

@@ -44,23 +44,16 @@ namespace SPFX
 
         public static ClipEventEvent ClipEventEventCallback;
 
-        static readonly List<Camera> billboardCameras = new List<Camera>();
-
-        public static bool IsInitialized { get; private set; }
-
         public static void Initialize()
         {
-            IsInitialized = true;
         }
 
         public static void PushBillboardCamera(Camera camera)
         {
-            billboardCameras.Add(camera);
         }
 
         public static void PopBillboardCamera(Camera camera)
         {
-            billboardCameras.Remove(camera);
         }
 
         /// <summary>No renderer: drawing is left out.</summary>
@@ -96,14 +89,10 @@ namespace SPFX
         public Color Color = Color.white;
         public Transform TargetTransform { get; set; }
 
-        readonly Dictionary<string, Texture> swappedTextures = new Dictionary<string, Texture>();
         readonly List<SPFXClipEvent> pending = new List<SPFXClipEvent>();
-        List<Texture> textures = new List<Texture>();
         float playTime;
         float triggerTime;
         bool playing;
-
-        public bool Loaded { get; private set; }
 
         public bool Playing { get { return playing; } }
 
@@ -154,7 +143,6 @@ namespace SPFX
 
         public void Load()
         {
-            Loaded = true;
         }
 
         public void Play()
@@ -181,21 +169,17 @@ namespace SPFX
             pending.Sort((a, b) => a.Time.CompareTo(b.Time));
         }
 
+        /// <summary>No renderer: textures are not drawn.</summary>
         public void SwapTexture(string name, Texture texture)
         {
-            swappedTextures[name] = texture;
         }
 
-        /// <summary>Puts texture in the effect's texture slot index.</summary>
         public void SwapTexture(int index, Texture texture)
         {
-            while (textures.Count <= index) textures.Add(null);
-            textures[index] = texture;
         }
 
         public void SetTexture(List<Texture> textures)
         {
-            this.textures = textures;
         }
     }
 }
