@@ -75,6 +75,7 @@ static class Program
             if (ahead > TimeSpan.Zero) Thread.Sleep(ahead);
         }
 
+        Engine.Quit();
         return 0;
     }
 

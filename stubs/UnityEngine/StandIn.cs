@@ -90,6 +90,9 @@ namespace UnityEngine.StandIn
             return sb.ToString();
         }
 
+        // The player quits: OnApplicationQuit goes to every behaviour, as in Unity.
+        public static void Quit() { foreach (var mb in Runtime.LiveBehaviours().ToArray()) Messages.Call(mb, "OnApplicationQuit", null); }
+
         // Back to a fresh start for test isolation: every object is destroyed and the stand-in's own state cleared.
         public static void Reset()
         {
