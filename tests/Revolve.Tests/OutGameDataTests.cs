@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using LANLEDOR.TransitionSystem;
 using Revolve.ApiModels;
 using Revolve.ApiResponseData;
 using Revolve.DataContainer;
@@ -111,16 +112,21 @@ namespace Revolve.Tests
         public void ApiErrorAndTimeout_ReachWindowErrorHandle()
         {
             var container = Start("errors");
+            new GameObject("RootCanvas");
+            UnityEngine.StandIn.Engine.AddComponentFilled<TransitionSystem>(new GameObject("MainTransition"));
+            Func<string> dialog = () => TransitionSystem.GetDialogObject(true).transform.Find("Message").GetComponent<UnityEngine.UI.Text>().text;
             Exception error;
             Call(Singleton<JsonApiModel>.Instance.GetRequest<SuccessResponse>("user/title_change?title_id=title_999", container.SessionModel.GetHeaderData()), out error);
             var api = Assert.IsType<ApiException>(error);
             Assert.Equal("title_not_owned", api.ModelData.Code);
-            Assert.Equal("その称号は持っていません。", api.Message);
+            Assert.Equal("その称号は持っていません。", dialog());
             Assert.Equal(ApiException.TransitionCodeMyPage, api.ModelData.TransitionCode);
+            TransitionSystem.closeDialog(true);
 
             fixture.Server.ApiDelay = TimeSpan.FromSeconds(5);
             Call(new JsonApiModel { TimeOutSecond = 1 }.GetRequest<MyPageResponse>("main/interval", container.SessionModel.GetHeaderData()), out error);
             Assert.Equal("999", Assert.IsType<ApiException>(error).ModelData.Code);
+            Assert.Equal("通信に失敗しました。", dialog());
         }
 
         [Fact]
