@@ -37,6 +37,11 @@ public static class Scenes
                 Root("FrontWindowEffecter", "UnityEngine.Animator");
                 Root("IAPManager", "Revolve.Utility.IAP.IAPManager");
                 Set(Root("MainTransition", "MainTransition"), "defaultWindow", "MypageTopWindow");
+                // The navi (header and footer) opens only when OutGameDataContainer.IsCreateGlobalNavi is set.
+                Set(Root("GlobalNaviTransition", "GlobalNaviTransition"), "defaultWindow", "GlobalNaviWindow");
+                Root("PhotonMatchingController", "PhotonMatchingController");
+                Root("PackResultDataContainer", "Revolve.DataContainer.PackResultDataContainer");
+                Root("BattleDataContainer", "Revolve.DataContainer.BattleDataContainer");
                 break;
             default:
                 Debug.LogWarning("[host] no objects for scene " + scene);
