@@ -17,13 +17,13 @@ namespace Revolve.Tests
     /// on my page with the navi; and the taps and looks at windows and dialogs the tests make.
     /// </summary>
     [Collection("server")]
-    public abstract class Screen : IDisposable
+    public abstract class ScreenTest : IDisposable
     {
         protected readonly ServerFixture fixture;
         protected readonly SessionModel session;
         protected readonly string api;
 
-        protected Screen(ServerFixture fixture)
+        protected ScreenTest(ServerFixture fixture)
         {
             this.fixture = fixture;
             Engine.Reset();
