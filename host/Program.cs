@@ -90,8 +90,10 @@ static class Program
             case "type": if (parts.Length > 2) Engine.Type(parts[1], parts[2]); else if (parts.Length > 1) Engine.Type(parts[1], ""); break;
             case "wait": int.TryParse(parts.Length > 1 ? parts[1] : "1", out waiting); break;
             case "tree": Console.Write(Engine.Hierarchy()); break;
+            // A scene loaded by name, as the debug scenes load one (e.g. Battle without out-game data: the test battle).
+            case "scene": if (parts.Length > 1) UnityEngine.SceneManagement.SceneManager.LoadScene(parts[1]); break;
             case "quit": return false;
-            default: Console.WriteLine("[host] commands: tap <path>, type <path> <text>, wait <frames>, tree, quit"); break;
+            default: Console.WriteLine("[host] commands: tap <path>, type <path> <text>, wait <frames>, tree, scene <name>, quit"); break;
         }
         Report();
         return true;

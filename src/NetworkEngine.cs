@@ -157,7 +157,8 @@ public class NetworkEngine : PhotonSingleton<NetworkEngine>
 		Observable.Create<Unit>(observer =>
 		{
 			// 1フレームにコマンドを1つだけしか受け取らない仕様のため、1フレームに複数のコマンドの受取は不要
-			if (this.communicator.HasCommand)
+			// The communicator exists only once Connect has run (online battles).
+			if (this.communicator != null && this.communicator.HasCommand)
 			{
 				var command = this.communicator.GetCommand();
 				var json = new JSONCommunicateObject();

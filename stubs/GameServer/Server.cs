@@ -133,6 +133,8 @@ namespace GameServer
                 }
                 catch (Exception) { }
             }
+            // One line for each request answered.
+            Console.WriteLine("{0} {1} {2}", context.Request.HttpMethod, context.Request.Url.PathAndQuery, res.StatusCode);
         }
 
         static void NotFound(HttpListenerResponse res)
