@@ -43,20 +43,6 @@ public static class Scenes
                 Root("PackResultDataContainer", "Revolve.DataContainer.PackResultDataContainer");
                 Root("BattleDataContainer", "Revolve.DataContainer.BattleDataContainer");
                 break;
-            case "Battle":
-                Root("RootCanvas", "UnityEngine.UI.CanvasScaler");
-                Root("FrontWindowEffecter", "UnityEngine.Animator");
-                Root("BattleMouseInput", "Revolve.Scripts.Battle.BattleMouseInput");
-                Root("GameEngine", "GameEngine");
-                Root("NetworkEngine", "NetworkEngine");
-                Root("UIController", "Assets.Revolve.Scripts.Battle.View.UIController");
-                Root("ObjectController", "ObjectController");
-                Root("SampleAI", "Assets.Revolve.Scripts.Battle.AI.SampleAI");
-                Root("ImagePool", "ImagePool");
-                Root("BattleInfoView", "BattleInfoView");
-                Root("BattleLogUI", "BattleLogUI");
-                Root("ResultController", "ResultController");
-                break;
             default:
                 Debug.LogWarning("[host] no objects for scene " + scene);
                 break;
