@@ -43,6 +43,20 @@ public static class Scenes
                 Root("PackResultDataContainer", "Revolve.DataContainer.PackResultDataContainer");
                 Root("BattleDataContainer", "Revolve.DataContainer.BattleDataContainer");
                 break;
+            case "Battle":
+                Root("RootCanvas", "UnityEngine.UI.CanvasScaler");
+                Root("FrontWindowEffecter", "UnityEngine.Animator");
+                Root("BattleMouseInput", "Revolve.Scripts.Battle.BattleMouseInput");
+                Root("FieldCamera", "UnityEngine.Camera").tag = "FieldCamera";
+                Root("GameEngine", "GameEngine");
+                Root("NetworkEngine", "NetworkEngine");
+                Battle();
+                Root("SampleAI", "Assets.Revolve.Scripts.Battle.AI.SampleAI");
+                Root("ImagePool", "ImagePool");
+                Root("BattleInfoView", "BattleInfoView");
+                Root("BattleLogUI", "BattleLogUI");
+                Root("ResultController", "ResultController");
+                break;
             default:
                 Debug.LogWarning("[host] no objects for scene " + scene);
                 break;
@@ -63,6 +77,46 @@ public static class Scenes
             Event(4, 0.5f, "tapok", "killall"),
         };
         Engine.AddComponentFilled<UnityEngine.UI.Button>(title.transform.Find("tapArea").gameObject).onClick.AddListener(title.OnTap);
+    }
+
+    // The battle field: the UI's card prefabs, and each side's hand, deck, material pile, anima and gimmick zones with the
+    // data paths they show ("Mine"/"Op" and the player's object in the data tree).
+    static void Battle()
+    {
+        var ui = Root("UIController", "Assets.Revolve.Scripts.Battle.View.UIController");
+        foreach (var prefab in new[] { "_cardUiPrefab", "_cardUiHandPrefab" })
+        {
+            var card = Prefab(ui, prefab, "UIHandCardController");
+            card.AddComponent<RectTransform>().sizeDelta = new Vector2(120, 170);
+        }
+        Prefab(ui, "_vsScreenPrefab", "VSController");
+        var objects = Root("ObjectController", "ObjectController");
+        foreach (var side in new[] { "mine", "op" })
+        {
+            var owner = side == "mine" ? "Mine/" : "Op/";
+            Set(Field<Component>(objects, "_" + side + "HandsController"), "dataPath", owner + "Hand");
+            Set(Field<Component>(objects, "_" + side + "MaterialCardController"), "DataPath", owner + "Grave");
+            Set(Field<Component>(objects, "_" + side + "DeckCardController"), "DataPath", owner + "Library");
+        }
+    }
+
+    // A prefab the scene references, with its component filled.
+    static GameObject Prefab(Component owner, string field, string type)
+    {
+        var prefab = Engine.NewPrefab(field);
+        Add(prefab, type);
+        Set(owner, field, prefab);
+        return prefab;
+    }
+
+    static T Field<T>(Component c, string field) where T : class
+    {
+        for (var t = c.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+            if (f != null) return f.GetValue(c) as T;
+        }
+        return null;
     }
 
     static SPFXClipEvent Event(int trigger, float time, string param1, string param2)

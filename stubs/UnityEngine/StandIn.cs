@@ -28,6 +28,9 @@ namespace UnityEngine.StandIn
         public static Component AddComponentFilled(GameObject go, Type type) { return Views.AddFilled(go, type); }
         public static T AddComponentFilled<T>(GameObject go) where T : Component { return (T)Views.AddFilled(go, typeof(T)); }
 
+        // A prefab (an asset object, out of the scene) for a host's scene to reference; Instantiate makes its copies.
+        public static GameObject NewPrefab(string name) { return new GameObject(name, true); }
+
         // An object by path from a scene root ("Root/Child/..."), inactive ones too.
         public static GameObject Find(string path)
         {
