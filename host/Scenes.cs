@@ -2,6 +2,7 @@
 // name (filled by the engine stand-in as a scene would hold them), and the few serialized values it reads.
 // Init holds the title, as nothing in the code moves from Init to Title; Title is the same scene without InitScene.
 using System;
+using System.Linq;
 using LANLEDOR.TransitionSystem;
 using SPFX;
 using UnityEngine;
@@ -83,14 +84,36 @@ public static class Scenes
     // data paths they show ("Mine"/"Op" and the player's object in the data tree).
     static void Battle()
     {
+        // One background for the UI and the field, its colour effect under GBColorObject.
+        var bg = Root("BG", "BGChanger");
+        Add(Field<GameObject>(bg, "GBColorObject"), "SPFX.SPFXInstance");
         var ui = Root("UIController", "Assets.Revolve.Scripts.Battle.View.UIController");
+        Set(ui, "_bgChanger", bg);
         foreach (var prefab in new[] { "_cardUiPrefab", "_cardUiHandPrefab" })
         {
             var card = Prefab(ui, prefab, "UIHandCardController");
             card.AddComponent<RectTransform>().sizeDelta = new Vector2(120, 170);
         }
-        Prefab(ui, "_vsScreenPrefab", "VSController");
+        Set(Prefab(ui, "_vsScreenPrefab", "VSController").GetComponent<VSController>(), "spfxEffectPrefab", new[] { "vs_1p", "vs_2p" });
         var objects = Root("ObjectController", "ObjectController");
+        Set(objects, "_bgChanger", bg);
+        // The views that follow the battle on their own (each listens to the UI's commands and answers the animated ones).
+        foreach (var view in new[] { "StartMessageView", "BattleLoadingWaitController", "CaptionController", "ChargeController",
+            "BattleSceneController", "PlayerState", "BattleCardLog", "AttackAnimController", "SelectCardController",
+            "SelectAnimaController", "EmotionPaletController", "PlaySoundController", "TurnHexController", "MenuController",
+            "ShowTurn", "LimitTurnView", "CardPlayController", "GimmickBlock", "CardPreviewController", "BreakAnime",
+            "GimmickWaitController", "CardDrawController", "SelectHandController", "SelectGimmickController",
+            "UIEffectController", "Assets.Revolve.Scripts.Battle.View.PlayerVoice", "CardCheckController", "SelectDeck" })
+            Root(view.Split('.').Last(), view);
+        foreach (var player in new[] { "Mine", "Op" })
+        {
+            Set(Root(player + "Hand", "HandCountController"), "path", player + "/Hand");
+            Set(Root(player + "Deck", "CardMountController"), "objectPath", player + "/Library");
+            Set(Root(player + "Image", "PlayerImageUI"), "player", player);
+            Set(Root(player + "Emotion", "EmotionController"), "PlayerType", player);
+            Set(Root(player + "Damage", "ShowDamage"), "Player", player);
+            Set(Root(player + "Field", "FieldController"), "player", player);
+        }
         foreach (var side in new[] { "mine", "op" })
         {
             var owner = side == "mine" ? "Mine/" : "Op/";

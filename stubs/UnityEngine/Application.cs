@@ -81,7 +81,7 @@ namespace UnityEngine
 
         static void Write(LogType type, string text, string stack)
         {
-            if (type == LogType.Log && !s_Logger.logEnabled) return;
+            if (type == LogType.Log && !s_Logger.logEnabled && Environment.GetEnvironmentVariable("TMPLOG") == null) return;
             var line = type == LogType.Log ? text : "[" + type + "] " + text;
             if (type == LogType.Log || type == LogType.Warning) Console.Out.WriteLine(line);
             else Console.Error.WriteLine(line + (string.IsNullOrEmpty(stack) ? "" : "\n" + stack));
