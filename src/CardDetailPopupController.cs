@@ -1,11 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// Destroys itself on click; the card setup comes from CardIcon.
+/// Hides itself on click, so the list can show it again; the card setup comes from CardIcon.
 /// </summary>
 public class CardDetailPopupController : CardIcon {
   public void OnClick()
   {
-    Destroy(this.gameObject);
+    this.gameObject.SetActive(false);
   }
 }

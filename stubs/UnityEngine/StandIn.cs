@@ -28,14 +28,27 @@ namespace UnityEngine.StandIn
         public static Component AddComponentFilled(GameObject go, Type type) { return Views.AddFilled(go, type); }
         public static T AddComponentFilled<T>(GameObject go) where T : Component { return (T)Views.AddFilled(go, typeof(T)); }
 
-        // An object by path from a scene root ("Root/Child/..."), inactive ones too.
+        // An object by path from a scene root ("Root/Child/..."), inactive ones too. A name may itself hold slashes (a
+        // list item named after its prefab path, "Card/CardBox/BoxUserCard").
         public static GameObject Find(string path)
         {
             var parts = path.TrimStart('/').Split(new[] { '/' }, 2);
             foreach (var root in Runtime.SceneObjects().Where(g => g.transform.m_Parent == null && g.name == parts[0]))
             {
-                var t = parts.Length > 1 ? root.transform.Find(parts[1]) : root.transform;
+                var t = parts.Length > 1 ? FindBelow(root.transform, parts[1]) : root.transform;
                 if (t != null) return t.gameObject;
+            }
+            return null;
+        }
+        static Transform FindBelow(Transform t, string path)
+        {
+            var found = t.Find(path);
+            if (found != null) return found;
+            foreach (var c in t.m_Children)
+            {
+                var name = c.gameObject.name;
+                if (name == path) return c;
+                if (path.StartsWith(name + "/") && (found = FindBelow(c, path.Substring(name.Length + 1))) != null) return found;
             }
             return null;
         }
