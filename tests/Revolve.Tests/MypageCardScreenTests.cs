@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using LANLEDOR.TransitionSystem;
@@ -14,7 +15,7 @@ using Xunit;
 namespace Revolve.Tests
 {
     /// <summary>My page (header, badges, the main buttons, the first-visit dialog) and the card menu: card box, card book, card detail.</summary>
-    public class MypageCardScreenTests : ScreenTest
+    public class MypageCardScreenTests : ScreenTest, IDisposable
     {
         const string Top = "MainTransition/MypageTopWindow/";
         const string Box = "MainTransition/CardBoxWindow/";
@@ -24,6 +25,13 @@ namespace Revolve.Tests
             // My page has opened (its texts set) and the navi filled its header on its first frame.
             Run(() => Text(Top + "DeckName") != "");
             Frames(2);
+        }
+
+        /// <summary>The login leaves the master version in PlayerPrefs, which other tests' logins would send: cleared.</summary>
+        void IDisposable.Dispose()
+        {
+            Dispose();
+            PlayerPrefs.DeleteAll();
         }
 
         static void Frames(int count)
