@@ -6,6 +6,7 @@ using Revolve.DataContainer;
 using Revolve.Models;
 using Revolve.Utility;
 using Revolve.Utility.IAP;
+using Revolve.Utility.Resource;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
@@ -27,11 +28,16 @@ namespace Revolve.Tests
             Frames(2);
         }
 
-        /// <summary>The login leaves the master version in PlayerPrefs, which other tests' logins would send: cleared.</summary>
+        /// <summary>
+        /// What outlives the test: the master version the login left in PlayerPrefs (other tests' logins would send it),
+        /// and the bundle loads still running when the frames stop (a later load of the same bundle would wait on them).
+        /// </summary>
         void IDisposable.Dispose()
         {
             Dispose();
             PlayerPrefs.DeleteAll();
+            AssetBundleHelper.LoadingBundles.Clear();
+            AssetBundleHelper.LoadingBundleFolders.Clear();
         }
 
         static void Frames(int count)
@@ -105,6 +111,10 @@ namespace Revolve.Tests
             Assert.Equal("3000", Text("GlobalNaviTransition/GlobalNaviWindow/Header/Gold"));
             Assert.True(Active("GlobalNaviTransition/GlobalNaviWindow/Footer/Home/Active"));
             Assert.Equal("デッキ1", Text(Top + "DeckName"));
+            // The leader's large thumbnail, from its asset bundle.
+            var leader = Engine.Find(Top + "DeckLeader").GetComponent<Image>();
+            Run(() => leader.sprite != null);
+            Assert.Contains(OutGameDataContainer.Instance.GetCurrentDeck().GetLeaderCard().ModelData.CardImageId + "_l", leader.sprite.name);
             Assert.Equal("リリィ", Text(Top + "PartnerName"));
             // The new account's presents are unclaimed: the badge variant of the button and a "!".
             Assert.True(Active(Top + "Buttons/PresentBadge"));
