@@ -186,6 +186,25 @@ namespace Revolve.Tests
         }
 
         [Fact]
+        public void NoticeBadge_ShowsWhileANoticeStartedAfterTheLastRead()
+        {
+            PlayerPrefsManager.SetInfoLastReadDate(DateTime.Now);
+            Section("Card", "CardMenuWindow");
+            Section("Home", "MypageTopWindow");
+            Run(() => Text(Top + "DeckName") != "");
+            Assert.True(Active(Top + "Buttons/Notice"));
+            Assert.False(Active(Top + "Buttons/NoticeBadge"));
+
+            // The second notice starts on 2020-01-02.
+            PlayerPrefsManager.SetInfoLastReadDate(new DateTime(2020, 1, 1, 12, 0, 0));
+            Section("Card", "CardMenuWindow");
+            Section("Home", "MypageTopWindow");
+            Run(() => Text(Top + "DeckName") != "");
+            Assert.True(Active(Top + "Buttons/NoticeBadge"));
+            Assert.False(Active(Top + "Buttons/Notice"));
+        }
+
+        [Fact]
         public void CardBoxSort_OrdersByTheChosenOption_KeptInPlayerPrefs_AndCancelKeepsIt()
         {
             Section("Card", "CardMenuWindow");
