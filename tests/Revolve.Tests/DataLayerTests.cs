@@ -24,7 +24,7 @@ namespace Revolve.Tests
     public sealed class ServerFixture : IDisposable
     {
         public readonly GameServer.Server Server;
-        public readonly string Persistent = Path.Combine(Path.GetTempPath(), "revolve-data-" + Guid.NewGuid().ToString("N"));
+        public readonly string Persistent = Path.Combine(Path.GetTempPath(), "revolve-" + Guid.NewGuid().ToString("N"), "persistent");
 
         public ServerFixture()
         {

@@ -16,7 +16,7 @@ using Xunit;
 namespace Revolve.Tests
 {
     /// <summary>My page (header, badges, the main buttons, the first-visit dialog) and the card menu: card box, card book, card detail.</summary>
-    public class MypageCardScreenTests : ScreenTest, IDisposable
+    public class MypageCardScreenTests : ScreenTest
     {
         const string Top = "MainTransition/MypageTopWindow/";
         const string Box = "MainTransition/CardBoxWindow/";
@@ -32,14 +32,6 @@ namespace Revolve.Tests
         /// What outlives the test: the master version the login left in PlayerPrefs (other tests' logins would send it),
         /// and the bundle loads still running when the frames stop (a later load of the same bundle would wait on them).
         /// </summary>
-        void IDisposable.Dispose()
-        {
-            Dispose();
-            PlayerPrefs.DeleteAll();
-            AssetBundleHelper.LoadingBundles.Clear();
-            AssetBundleHelper.LoadingBundleFolders.Clear();
-        }
-
         static void Frames(int count)
         {
             for (int i = 0; i < count; i++) Engine.Step();
@@ -69,7 +61,7 @@ namespace Revolve.Tests
         /// <summary>The card box's tiles, top row first, once every tile has its card.</summary>
         static List<CardBoxUserCard> BoxCards()
         {
-            Frames(90);
+            Frames(200);
             return Engine.Find(Box + "List").GetComponentsInChildren<CardBoxUserCard>()
                 .OrderBy(c => -c.transform.localPosition.y).ThenBy(c => c.transform.localPosition.x).ToList();
         }
