@@ -28,14 +28,30 @@ namespace UnityEngine.StandIn
         public static Component AddComponentFilled(GameObject go, Type type) { return Views.AddFilled(go, type); }
         public static T AddComponentFilled<T>(GameObject go) where T : Component { return (T)Views.AddFilled(go, typeof(T)); }
 
-        // An object by path from a scene root ("Root/Child/..."), inactive ones too.
+        // An object by path from a scene root ("Root/Child/..."), inactive ones too. A name may hold '/' (a list item
+        // is named after its prefab's path), and "Name#n" is the n-th child of that name, from 0.
         public static GameObject Find(string path)
         {
-            var parts = path.TrimStart('/').Split(new[] { '/' }, 2);
+            var parts = path.TrimStart('/').Split('/');
             foreach (var root in Runtime.SceneObjects().Where(g => g.transform.m_Parent == null && g.name == parts[0]))
             {
-                var t = parts.Length > 1 ? root.transform.Find(parts[1]) : root.transform;
+                var t = FindIn(root.transform, parts, 1);
                 if (t != null) return t.gameObject;
+            }
+            return null;
+        }
+        static Transform FindIn(Transform t, string[] parts, int i)
+        {
+            if (i == parts.Length) return t;
+            for (var j = i + 1; j <= parts.Length; j++)
+            {
+                var name = string.Join("/", parts, i, j - i);
+                var hash = name.LastIndexOf('#');
+                int n;
+                if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out n)) n = 0; else name = name.Substring(0, hash);
+                var child = t.m_Children.Where(c => c.gameObject.name == name).Skip(n).FirstOrDefault();
+                var found = child == null ? null : FindIn(child, parts, j);
+                if (found != null) return found;
             }
             return null;
         }
