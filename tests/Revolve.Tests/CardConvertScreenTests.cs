@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using LANLEDOR.TransitionSystem;
 using Revolve.ApiResponseData;
@@ -14,9 +15,17 @@ namespace Revolve.Tests
     /// server stand-in. The new player owns spare copies (beyond what the decks hold) of card_0002 (a common) and card_0005
     /// (a rare), and the materials of recipe 2 (card_0002 ×2, card_0006, item_002 ×3, 2000 gold) but not of recipe 1.
     /// </summary>
-    public class CardConvertScreenTests : ScreenTest
+    public class CardConvertScreenTests : ScreenTest, IDisposable
     {
         public CardConvertScreenTests(ServerFixture fixture) : base(fixture) { }
+
+        /// <summary>The logged-in player's prefs go too: a later test's login would send their master version and be
+        /// answered without the tables.</summary>
+        public new void Dispose()
+        {
+            base.Dispose();
+            PlayerPrefs.DeleteAll();
+        }
 
         static OutGameDataContainer Data { get { return OutGameDataContainer.Instance; } }
 
