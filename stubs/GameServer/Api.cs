@@ -1024,7 +1024,9 @@ namespace GameServer
             var half = Param(p, "half") == "1";
             var shared = Param(p, "flag") == "1";
             DateTime used;
-            if (half && a.HalfPackUsed.TryGetValue(id, out used) && used.Date == DateTime.Now.Date) throw Fail("pack_half_used", "本日の半額購入は終了しました。");
+            // The game's day starts at 4:00 (the client's TimeHelper border), so 03:30 still belongs to the day before.
+            var border = TimeSpan.FromHours(4);
+            if (half && a.HalfPackUsed.TryGetValue(id, out used) && (used - border).Date == (DateTime.Now - border).Date) throw Fail("pack_half_used", "本日の半額購入は終了しました。");
             var price = Master.Int(pack, half ? "half_price" : box ? "box_price" : "price") * Math.Max(1, IntParam(p, "num"));
             if ((shared ? a.Gem : a.GemFree) < price) throw Fail("gem_shortage", "石が足りません。");
             if (shared) a.Gem -= price;
