@@ -15,13 +15,23 @@ namespace Revolve.Tests
     /// Packs (the list from the schedule, details, buying with free and paid stones, the opening and the result) and the
     /// shop (age group, stone items, a purchase the store declines, the legal notice), tapped from my page.
     /// </summary>
-    public class PackShopScreenTests : ScreenTest
+    public class PackShopScreenTests : ScreenTest, IDisposable
     {
         const string Pack = "MainTransition/PackWindow/ScrollArea/Contents/PackButton(Clone)";
         const string Items = "MainTransition/ShopWindow/List/Items";
 
         public PackShopScreenTests(ServerFixture fixture) : base(fixture)
         {
+        }
+
+        /// <summary>
+        /// Also forgets the game's PlayerPrefs, which the login left (the master version among them): a later test in
+        /// the same run that asks master/master would otherwise get the version only, without the tables.
+        /// </summary>
+        public new void Dispose()
+        {
+            base.Dispose();
+            PlayerPrefs.DeleteAll();
         }
 
         static Revolve.ModelData.UserModelData User { get { return OutGameDataContainer.Instance.UserModel.ModelData; } }
