@@ -28,14 +28,28 @@ namespace UnityEngine.StandIn
         public static Component AddComponentFilled(GameObject go, Type type) { return Views.AddFilled(go, type); }
         public static T AddComponentFilled<T>(GameObject go) where T : Component { return (T)Views.AddFilled(go, typeof(T)); }
 
-        // An object by path from a scene root ("Root/Child/..."), inactive ones too.
+        // An object by path from a scene root ("Root/Child/..."), inactive ones too. A name may hold '/' (a list item
+        // named after its prefab path, "Card/Deck/DeckUserCard"); "Name[n]" is the n-th (from 0) of the same-named siblings.
         public static GameObject Find(string path)
         {
-            var parts = path.TrimStart('/').Split(new[] { '/' }, 2);
-            foreach (var root in Runtime.SceneObjects().Where(g => g.transform.m_Parent == null && g.name == parts[0]))
+            var t = Find(Runtime.SceneObjects().Where(g => g.transform.m_Parent == null).Select(g => g.transform), path.TrimStart('/'));
+            return t == null ? null : t.gameObject;
+        }
+        static Transform Find(IEnumerable<Transform> candidates, string path)
+        {
+            var seen = new Dictionary<string, int>();
+            foreach (var c in candidates.ToArray())
             {
-                var t = parts.Length > 1 ? root.transform.Find(parts[1]) : root.transform;
-                if (t != null) return t.gameObject;
+                var name = c.gameObject.name;
+                int n;
+                seen.TryGetValue(name, out n);
+                seen[name] = n + 1;
+                foreach (var key in new[] { name, name + "[" + n + "]" })
+                {
+                    if (path == key) return c;
+                    var t = path.StartsWith(key + "/") ? Find(c.m_Children, path.Substring(key.Length + 1)) : null;
+                    if (t != null) return t;
+                }
             }
             return null;
         }
