@@ -39,6 +39,8 @@ namespace Revolve.Tests
         [Fact]
         public void TheChosenDeckBecomesCurrentAndMyPageShowsIt()
         {
+            // Deck 1 by element: card_0005 (5, light) ×2, card_0006 and card_0008 (6, dark) ×2 each.
+            Assert.Equal(new[] { "2", "4" }, new[] { Text(Menu + "DeckInfo/Light"), Text(Menu + "DeckInfo/Dark") });
             Tap(Menu + "Right");
             Run(() => Text(Menu + "DeckInfo/Name") == "デッキ2" && Idle());
             Tap(Menu + "Select");
@@ -147,6 +149,25 @@ namespace Revolve.Tests
             Assert.True(Engine.Find(UserTile(5) + "/GrayOut").activeSelf);
             Engine.Tap(UserTile(5));
             Assert.Equal("21", Text(Edit + "Count/Now"));
+        }
+
+        [Fact]
+        public void ADeckWithACardUnderMaintenanceIsNotSaved()
+        {
+            SQLiteWrapper.GetInstance.ExecuteNonQuery("UPDATE card_master SET maintenance = 1 WHERE card_id = ?", new List<object> { "card_0008" });
+            try
+            {
+                OpenEdit();
+                Assert.True(Engine.Find(DeckCard + "[19]/Maintenance").activeSelf);
+                Tap(Edit + "Enter");
+                Tap("RootCanvas/TwoButtonDialog(Clone)/PositiveButton");
+                Assert.Equal("メンテナンス中のカードがデッキに入っています。", Dialog(true));
+                Assert.Equal("CardDeckEditWindow", Window());
+            }
+            finally
+            {
+                SQLiteWrapper.GetInstance.ExecuteNonQuery("UPDATE card_master SET maintenance = 0 WHERE card_id = ?", new List<object> { "card_0008" });
+            }
         }
 
         [Fact]

@@ -8,9 +8,9 @@ namespace Revolve.Utility
     {
         Fire = 1,
         Water,
-        Wind,
-        Earth,
-        Dark,
-        Light
+        Wind = 4,
+        Earth = 3,
+        Dark = 6,
+        Light = 5
     }
 }
