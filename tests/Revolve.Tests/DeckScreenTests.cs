@@ -18,7 +18,7 @@ namespace Revolve.Tests
     /// cards, and owns one card_0005 more than they hold.
     /// </summary>
     [Collection("server")]
-    public class DeckScreenTests : ScreenTest
+    public class DeckScreenTests : ScreenTest, System.IDisposable
     {
         const string Menu = "MainTransition/CardDeckMenuWindow/";
         const string Edit = "MainTransition/CardDeckEditWindow/";
@@ -199,6 +199,13 @@ namespace Revolve.Tests
         }
 
         // ---- helpers ----
+
+        /// <summary>The login's PlayerPrefs (the master version above all) go, so that later tests load the master.</summary>
+        public new void Dispose()
+        {
+            PlayerPrefs.DeleteAll();
+            base.Dispose();
+        }
 
         static void OpenEdit()
         {
