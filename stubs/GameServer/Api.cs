@@ -79,7 +79,7 @@ namespace GameServer
                 { "user/menu", (a, p, h) => History(a) },
                 { "user/get_takeover_code", (a, p, h) => TakeoverCode(a) },
                 { "deck/edit", (a, p, h) => DeckEdit(a, p) },
-                { "deck/name_change", (a, p, h) => { var d = FindDeck(a, p); d.Name = Param(p, "name"); return Success(); } },
+                { "deck/name_change", (a, p, h) => DeckNameChange(a, p) },
                 { "deck/leader_card_change", (a, p, h) => LeaderChange(a, p) },
                 { "card/sell", (a, p, h) => CardConvert(a, p, "price", "card_sell_flag") },
                 { "card/analysis", (a, p, h) => CardConvert(a, p, "ether", "card_analysis_flag") },
@@ -582,6 +582,15 @@ namespace GameServer
             deck.Leader = leader;
             a.Action["deck_change_flag"] = 1;
             return new { };
+        }
+
+        object DeckNameChange(Account a, Dictionary<string, string> p)
+        {
+            var deck = FindDeck(a, p);
+            var name = Param(p, "name");
+            if (name.Trim().Length == 0 || name.Length > 10) return new { success = false };
+            deck.Name = name;
+            return Success();
         }
 
         object LeaderChange(Account a, Dictionary<string, string> p)

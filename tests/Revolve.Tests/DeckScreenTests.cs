@@ -171,6 +171,22 @@ namespace Revolve.Tests
         }
 
         [Fact]
+        public void ANameTheServerRefusesLeavesTheDeckAsItWas()
+        {
+            Tap(Menu + "DeckInfo/NameEdit");
+            Assert.True(Engine.Type("RootCanvas/InputFieldDialog(Clone)/InputField", "とても長いデッキの名前です"));
+            Tap("RootCanvas/InputFieldDialog(Clone)/PositiveButton");
+            Run(() => Dialog(true) != null && Idle());
+            Assert.Equal("デッキ名を変更できませんでした。", Dialog(true));
+            Tap("RootCanvas/SingleButtonDialog(Clone)/PositiveButton");
+            Frames(2);
+            Run(() => Engine.Find("RootCanvas/InputFieldDialog(Clone)") != null);
+
+            Assert.Equal("デッキ1", Text(Menu + "DeckInfo/Name"));
+            Assert.Equal("デッキ1", ServerDeck(1).Name);
+        }
+
+        [Fact]
         public void BackFromAChangedDeckAsksBeforeDiscarding()
         {
             // Unchanged: back closes at once.
