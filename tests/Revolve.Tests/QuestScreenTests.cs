@@ -16,11 +16,19 @@ namespace Revolve.Tests
     /// <summary>
     /// The solo quests (solo top, story/event/partner lists, quest info, start) and the result after a quest.
     /// </summary>
-    public class QuestScreenTests : ScreenTest
+    public class QuestScreenTests : ScreenTest, IDisposable
     {
         const string Main = "MainTransition/";
 
         public QuestScreenTests(ServerFixture fixture) : base(fixture) { }
+
+        // The prefs a login leaves behind (the master version among them) would have the next test's master request
+        // answered with the version alone.
+        void IDisposable.Dispose()
+        {
+            Dispose();
+            PlayerPrefs.DeleteAll();
+        }
 
         [Fact]
         public void EventQuest_InfoDeckPreview_StartHandsOverToBattle()
@@ -175,6 +183,41 @@ namespace Revolve.Tests
             Assert.Equal(3, data.Quests.EventQuests["event1_1"].WinCount);
         }
 
+        [Fact]
+        public void StoryQuestWithItsStory_ThenTheExQuestItOpens()
+        {
+            // The quest before it, won on the server (as the tutorial does) and in the data a login brings.
+            var headers = OutGameDataContainer.Instance.SessionModel.GetHeaderData();
+            DataLayerTests.Send(api + "quest/quest_start?quest_id=story1_0&deck_id=1&main_card_id=card_0001&partner_id=", null, headers);
+            DataLayerTests.Send(api + "quest/quest_finish?quest_id=story1_0&deck_id=1&result=1&clear_turn=3", null, headers);
+            OutGameDataContainer.Instance.Quests.StoryQuests["story1_0"] = new UserQuestModelData { QuestId = "story1_0", WinCount = 1 };
+
+            QuestTop();
+            OpenList("Story", "QuestSoloStoryWindow");
+            TapFirstRow("QuestSoloStoryWindow");
+            Tap(Main + "MatchQuestWindow/Match");
+            // Its story first, then the battle.
+            Run(() => SceneManager.GetActiveScene().name == "Adv", 30);
+            Assert.Equal("story1_1_s", OutGameDataContainer.Instance.DequeueAdvLabel());
+            NextScene(OutGameDataContainer.Instance.GetNextSceneNameEnum());
+            Run(() => SceneManager.GetActiveScene().name == "Battle", 30);
+            FinishBattle(GameEngine.GameResultEnum.Win, 6);
+            Run(() => SceneManager.GetActiveScene().name == "Mypage" && Window() == "ResultWindow" && TitleShown(), 30);
+
+            const string result = Main + "ResultWindow/";
+            TapThrough(result, "DropResult");
+            TapThrough(result, "StatusResult");
+            TapThrough(result, "ExResult");
+            Assert.False(Engine.Find(result + "TapArea").activeSelf);
+            Tap(result + "ExResult/Button");
+            Run(() => SceneManager.GetActiveScene().name == "Mypage" && Window("GlobalNaviTransition") == "GlobalNaviWindow", 30);
+            WaitQuestTop();
+            Assert.Equal("ex1_1", OutGameDataContainer.Instance.Quests.stockExQuestId);
+            Tap(Main + "QuestSoloWindow/Ex");
+            Run(() => Window() == "MatchQuestWindow");
+            Assert.Equal("6000", Text(Main + "MatchQuestWindow/Info/Hp"));
+        }
+
         // ---- helpers ----
 
         static string Text(string path)
@@ -260,10 +303,16 @@ namespace Revolve.Tests
             container.BattlEndType = GameEngine.ButtleEndTypeEnum.LifeBeat;
             container.BattleResult = result;
             container.BattleTurn = turn;
+            var data = OutGameDataContainer.Instance;
+            NextScene(result == GameEngine.GameResultEnum.Win ? data.GetNextSceneNameEnum() : data.GetLoseNextSceneNameEnum());
+        }
+
+        /// <summary>The end of a scene the host does not build (Battle, Adv): its load's fade lifted, then the next scene.</summary>
+        static void NextScene(SceneNameEnum scene)
+        {
             FadeSceneTransition.Instance.EndSceneLoading();
             Run(() => !FadeSceneTransition.Instance.IsFading.Value);
-            var data = OutGameDataContainer.Instance;
-            FadeSceneTransition.Instance.FadeChangeScene(result == GameEngine.GameResultEnum.Win ? data.GetNextSceneNameEnum() : data.GetLoseNextSceneNameEnum());
+            FadeSceneTransition.Instance.FadeChangeScene(scene);
         }
 
         static bool TitleShown()
