@@ -218,6 +218,28 @@ namespace Revolve.Tests
             Assert.Equal("6000", Text(Main + "MatchQuestWindow/Info/Hp"));
         }
 
+        [Fact]
+        public void PartnerChoice_AnUnownedPartnerLeadsToThePartnerQuests()
+        {
+            QuestTop();
+            OpenList("Event", "QuestSoloEventWindow");
+            TapFirstRow("QuestSoloEventWindow");
+            Tap(Main + "MatchQuestWindow/Partner");
+            const string dialog = "RootCanvas/PartnerSelectDialog(Clone)/";
+            Assert.Equal("リリィ", Text(dialog + "Name"));
+            // The second partner is not the player's: picked, then picked again to confirm.
+            var icon = Engine.Find(dialog + "Icons").transform.GetChild(1).gameObject;
+            Click(icon);
+            Assert.Equal("？？？", Text(dialog + "Name"));
+            Click(icon);
+            Run(() => Engine.Find("RootCanvas/TwoButtonDialog(Clone)") != null);
+            Assert.Equal("パートナーが獲得できるクエストに移動しますか？", Dialog());
+            Tap("RootCanvas/TwoButtonDialog(Clone)/PositiveButton");
+            Run(() => Window() == "QuestSoloPartnerWindow");
+            Assert.Equal(new[] { "相棒との特訓" }, Rows("QuestSoloPartnerWindow"));
+            Assert.Equal("partner_001", OutGameDataContainer.Instance.UserModel.ModelData.PartnerId);
+        }
+
         // ---- helpers ----
 
         static string Text(string path)
@@ -332,6 +354,13 @@ namespace Revolve.Tests
                 return false;
             }, 30);
             for (var i = 0; i < 120; i++) Engine.Step();
+        }
+
+        /// <summary>A click on a list item that has no path of its own (its siblings share its name).</summary>
+        static void Click(GameObject item)
+        {
+            item.GetComponent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+            for (var i = 0; i < 5; i++) Engine.Step();
         }
 
         static void Schedule(string table, string questId, DateTime start, string openHour, string coolTime, DateTime? end = null)
