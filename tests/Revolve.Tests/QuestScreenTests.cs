@@ -240,6 +240,23 @@ namespace Revolve.Tests
             Assert.Equal("partner_001", OutGameDataContainer.Instance.UserModel.ModelData.PartnerId);
         }
 
+        [Fact]
+        public void ACardUnderMaintenanceInTheDeck_RefusesTheStart()
+        {
+            var cards = SQLiteTool.Utility.GetDictionary("select * from card_master")
+                .Select(row => row.ToDictionary(x => x.Key, x => x.Key == "maintenance" && (string)row["card_id"] == "card_0007" ? "1" : Convert.ToString(x.Value)))
+                .ToList();
+            SQLiteTool.Utility.Insert("card_master", cards);
+            QuestTop();
+            OpenList("Event", "QuestSoloEventWindow");
+            TapFirstRow("QuestSoloEventWindow");
+            Tap(Main + "MatchQuestWindow/Match");
+            Assert.Equal("デッキにメンテナンス中のカードがあります。\nデッキを変更してください。", Dialog(true));
+            for (var i = 0; i < 30; i++) Engine.Step();
+            Assert.Equal("Mypage", SceneManager.GetActiveScene().name);
+            Assert.Null(OutGameDataContainer.Instance.CurrentPlayQuest);
+        }
+
         // ---- helpers ----
 
         static string Text(string path)
