@@ -16,19 +16,11 @@ namespace Revolve.Tests
     /// <summary>
     /// The solo quests (solo top, story/event/partner lists, quest info, start) and the result after a quest.
     /// </summary>
-    public class QuestScreenTests : ScreenTest, IDisposable
+    public class QuestScreenTests : ScreenTest
     {
         const string Main = "MainTransition/";
 
         public QuestScreenTests(ServerFixture fixture) : base(fixture) { }
-
-        // The prefs a login leaves behind (the master version among them) would have the next test's master request
-        // answered with the version alone.
-        void IDisposable.Dispose()
-        {
-            Dispose();
-            PlayerPrefs.DeleteAll();
-        }
 
         [Fact]
         public void EventQuest_InfoDeckPreview_StartHandsOverToBattle()
