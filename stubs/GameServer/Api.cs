@@ -283,7 +283,10 @@ namespace GameServer
             foreach (JObject deck in template["decks"])
                 a.Decks.Add(new Deck { Id = (int)deck["id"], Cards = (string)deck["cards"], Name = (string)deck["deck_name"], Leader = (string)deck["leader_card_id"] });
             foreach (JObject present in template["presents"])
+            {
                 GivePresent(a, (string)present["title"], (string)present["item_id"], (int)present["num"], (string)present["description"]);
+                a.Presents[a.Presents.Count - 1].CreatedAt -= TimeSpan.FromHours((int?)present["hours_ago"] ?? 0);
+            }
             var slots = (int)template["normal_mission_slots"];
             foreach (var row in Master.Rows("normal_mission").Take(slots))
                 a.NormalMissions.Add(new NormalMission { MissionId = Master.Get(row, "mission_id"), State = 1 });
