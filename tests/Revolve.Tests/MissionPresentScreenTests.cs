@@ -16,7 +16,7 @@ using Xunit;
 namespace Revolve.Tests
 {
     /// <summary>Missions, presents and notices from my page: their windows, rows and dialogs against the server stand-in.</summary>
-    public class MissionPresentScreenTests : ScreenTest
+    public class MissionPresentScreenTests : ScreenTest, IDisposable
     {
         const string Missions = "MainTransition/MissionWindow/";
         const string MissionRow = Missions + "List/Mission/MissionItem/Content/ReceiveButton";
@@ -25,6 +25,13 @@ namespace Revolve.Tests
         const string PresentDialog = "RootCanvas/PresentDialog(Clone)/";
 
         public MissionPresentScreenTests(ServerFixture fixture) : base(fixture) { }
+
+        /// <summary>The login left the master version in PlayerPrefs: cleared, so that later tests load the master anew.</summary>
+        public new void Dispose()
+        {
+            base.Dispose();
+            PlayerPrefs.DeleteAll();
+        }
 
         static OutGameDataContainer Data { get { return OutGameDataContainer.Instance; } }
 
