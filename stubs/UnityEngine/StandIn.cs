@@ -28,28 +28,28 @@ namespace UnityEngine.StandIn
         public static Component AddComponentFilled(GameObject go, Type type) { return Views.AddFilled(go, type); }
         public static T AddComponentFilled<T>(GameObject go) where T : Component { return (T)Views.AddFilled(go, typeof(T)); }
 
-        // An object by path from a scene root ("Root/Child/..."), inactive ones too. A name may hold '/' (a list row
-        // named after its view, "Mission/MissionItem"): then the segments that make up a child's name match it.
+        // An object by path from a scene root ("Root/Child/..."), inactive ones too. A name may itself hold slashes (a
+        // list item named after its prefab path, "Card/CardBox/BoxUserCard").
         public static GameObject Find(string path)
         {
             var parts = path.TrimStart('/').Split(new[] { '/' }, 2);
             foreach (var root in Runtime.SceneObjects().Where(g => g.transform.m_Parent == null && g.name == parts[0]))
             {
-                var t = parts.Length > 1 ? root.transform.Find(parts[1]) ?? FindNamed(root.transform, parts[1].Split('/'), 0) : root.transform;
+                var t = parts.Length > 1 ? FindBelow(root.transform, parts[1]) : root.transform;
                 if (t != null) return t.gameObject;
             }
             return null;
         }
-        static Transform FindNamed(Transform t, string[] parts, int i)
+        static Transform FindBelow(Transform t, string path)
         {
-            if (i == parts.Length) return t;
-            for (var j = parts.Length; j > i; j--)
-                foreach (var c in t.m_Children)
-                    if (c.gameObject.name == string.Join("/", parts, i, j - i))
-                    {
-                        var found = FindNamed(c, parts, j);
-                        if (found != null) return found;
-                    }
+            var found = t.Find(path);
+            if (found != null) return found;
+            foreach (var c in t.m_Children)
+            {
+                var name = c.gameObject.name;
+                if (name == path) return c;
+                if (path.StartsWith(name + "/") && (found = FindBelow(c, path.Substring(name.Length + 1))) != null) return found;
+            }
             return null;
         }
 

@@ -7,6 +7,7 @@ using Revolve.ApiResponseData;
 using Revolve.DataContainer;
 using Revolve.Utility;
 using Revolve.Utility.MonoBehaviour;
+using Revolve.Utility.Resource;
 using UniRx;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -26,11 +27,16 @@ namespace Revolve.Tests
 
         public MissionPresentScreenTests(ServerFixture fixture) : base(fixture) { }
 
-        /// <summary>The login left the master version in PlayerPrefs: cleared, so that later tests load the master anew.</summary>
-        public new void Dispose()
+        /// <summary>
+        /// What outlives the test: the master version the login left in PlayerPrefs (other tests' logins would send it),
+        /// and the bundle loads (partner, reward icons) still running when the frames stop.
+        /// </summary>
+        void IDisposable.Dispose()
         {
-            base.Dispose();
+            Dispose();
             PlayerPrefs.DeleteAll();
+            AssetBundleHelper.LoadingBundles.Clear();
+            AssetBundleHelper.LoadingBundleFolders.Clear();
         }
 
         static OutGameDataContainer Data { get { return OutGameDataContainer.Instance; } }
