@@ -28,15 +28,27 @@ namespace UnityEngine.StandIn
         public static Component AddComponentFilled(GameObject go, Type type) { return Views.AddFilled(go, type); }
         public static T AddComponentFilled<T>(GameObject go) where T : Component { return (T)Views.AddFilled(go, typeof(T)); }
 
-        // An object by path from a scene root ("Root/Child/..."), inactive ones too.
+        // An object by path from a scene root ("Root/Child/..."), inactive ones too. A name may hold a slash, as a list
+        // item named after its view path ("List/Friend/FriendUserProfilePlate/TapArea").
         public static GameObject Find(string path)
         {
             var parts = path.TrimStart('/').Split(new[] { '/' }, 2);
             foreach (var root in Runtime.SceneObjects().Where(g => g.transform.m_Parent == null && g.name == parts[0]))
             {
-                var t = parts.Length > 1 ? root.transform.Find(parts[1]) : root.transform;
+                var t = parts.Length > 1 ? Below(root.transform, parts[1]) : root.transform;
                 if (t != null) return t.gameObject;
             }
+            return null;
+        }
+        static Transform Below(Transform t, string path)
+        {
+            if (path.Length == 0) return t;
+            foreach (var c in t.m_Children)
+                if (path == c.gameObject.name || path.StartsWith(c.gameObject.name + "/"))
+                {
+                    var found = Below(c, path.Substring(Math.Min(path.Length, c.gameObject.name.Length + 1)));
+                    if (found != null) return found;
+                }
             return null;
         }
 
