@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using LANLEDOR.TransitionSystem;
 using Revolve.ApiResponseData;
@@ -16,12 +17,20 @@ namespace Revolve.Tests
     /// The friend screens (the hub, search by player id, follow and unfollow, the follow, follower and mutual lists)
     /// and the transfer code (issued from the menu, taken over on a second device's title).
     /// </summary>
-    public class FriendTransferScreenTests : ScreenTest
+    public class FriendTransferScreenTests : ScreenTest, IDisposable
     {
         const string Search = "MainTransition/FriendIdSearchWindow/";
 
         public FriendTransferScreenTests(ServerFixture fixture) : base(fixture)
         {
+        }
+
+        /// <summary>Leaves no prefs behind: the master version stored by the login would make the collection's later
+        /// master/master calls answer the version only.</summary>
+        void IDisposable.Dispose()
+        {
+            Dispose();
+            PlayerPrefs.DeleteAll();
         }
 
         string MyId { get { return OutGameDataContainer.Instance.UserModel.ModelData.PlayerId; } }
