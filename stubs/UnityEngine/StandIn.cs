@@ -35,7 +35,7 @@ namespace UnityEngine.StandIn
             var parts = path.TrimStart('/').Split(new[] { '/' }, 2);
             foreach (var root in Runtime.SceneObjects().Where(g => g.transform.m_Parent == null && g.name == parts[0]))
             {
-                var t = parts.Length > 1 ? Below(root.transform, parts[1]) : root.transform;
+                var t = parts.Length > 1 ? root.transform.Find(parts[1]) ?? Below(root.transform, parts[1]) : root.transform;
                 if (t != null) return t.gameObject;
             }
             return null;
