@@ -3,9 +3,11 @@
 // (Scenes.cs), steps frames at the device's pace, prints the scene, window and dialog changes beside the game's log,
 // and takes the player's input from stdin:
 //   tap <object path>          a tap on the object (e.g. MainTransition/TitleTopWindow/TapArea)
+//   press / release <path>     a finger put on the object and lifted from it (a long tap: press, wait, release)
 //   type <object path> <text>  text typed into the input field at the path
 //   wait <frames>              lets frames pass before the next command
 //   tree                       prints the objects on screen
+//   scene <name>               loads a scene by name, as the debug scenes do
 //   quit
 // The run ends at quit, or when the input ends and the last wait is over.
 using System;
@@ -87,13 +89,15 @@ static class Program
         switch (parts[0])
         {
             case "tap": if (parts.Length > 1) Engine.Tap(command.Substring(4).Trim()); break;
+            case "press": if (parts.Length > 1) Engine.Press(command.Substring(6).Trim()); break;
+            case "release": if (parts.Length > 1) Engine.Release(command.Substring(8).Trim()); break;
             case "type": if (parts.Length > 2) Engine.Type(parts[1], parts[2]); else if (parts.Length > 1) Engine.Type(parts[1], ""); break;
             case "wait": int.TryParse(parts.Length > 1 ? parts[1] : "1", out waiting); break;
             case "tree": Console.Write(Engine.Hierarchy()); break;
             // A scene loaded by name, as the debug scenes load one (e.g. Battle without out-game data: the test battle).
             case "scene": if (parts.Length > 1) UnityEngine.SceneManagement.SceneManager.LoadScene(parts[1]); break;
             case "quit": return false;
-            default: Console.WriteLine("[host] commands: tap <path>, type <path> <text>, wait <frames>, tree, scene <name>, quit"); break;
+            default: Console.WriteLine("[host] commands: tap <path>, press <path>, release <path>, type <path> <text>, wait <frames>, tree, scene <name>, quit"); break;
         }
         Report();
         return true;

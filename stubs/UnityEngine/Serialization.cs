@@ -84,7 +84,10 @@ namespace UnityEngine
             }
         }
 
-        // What a built prefab would hold: each reference left unset gets an object. A GameObject field gets a blank
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<FieldInfo>> s_None = new System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<FieldInfo>>();
+        internal static void KeepNone(object holder, FieldInfo field) { s_None.GetOrCreateValue(holder).Add(field); }
+
+        // What a built prefab would hold: each reference left unset gets an object (unless the view set it to None). A GameObject field gets a blank
         // child, a component field a child holding that component (named after the field); the fill recurses into them.
         internal static void Fill(object holder, GameObject owner, int depth, List<Type> stack)
         {
@@ -102,6 +105,8 @@ namespace UnityEngine
                     continue;
                 }
                 if (!typeof(Object).IsAssignableFrom(ft) || value as Object != null) continue;
+                HashSet<FieldInfo> none;
+                if (s_None.TryGetValue(holder, out none) && none.Contains(f)) continue;
                 if (ft != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(ft) || ft.IsAbstract || stack.Contains(ft))) continue;
                 var child = new GameObject(f.Name.StartsWith("m_") ? f.Name.Substring(2) : f.Name, owner.m_IsAsset);
                 child.transform.m_Parent = owner.transform;

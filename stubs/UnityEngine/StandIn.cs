@@ -60,16 +60,41 @@ namespace UnityEngine.StandIn
         // sends them (a Button clicks only while active and interactable). False if nothing took the click.
         public static bool Tap(string path)
         {
-            var go = Find(path);
-            if (go == null) { Debug.LogWarning("Tap: no object " + path); return false; }
-            if (!go.activeInHierarchy) { Debug.LogWarning("Tap: " + path + " is inactive"); return false; }
-            var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pressPosition = Input.mousePosition };
+            return Press(path) && Release(path);
+        }
+
+        // A finger put on the object at path (pointer enter and down) and left there: a long tap is a press, frames, a release.
+        public static bool Press(string path)
+        {
+            var go = Pointed(path);
+            if (go == null) return false;
+            var data = Pointer();
             Send<IPointerEnterHandler>(go, h => h.OnPointerEnter(data));
             Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+            return true;
+        }
+
+        // The finger lifted from the object at path: pointer up, click and exit. False if nothing took the click.
+        public static bool Release(string path)
+        {
+            var go = Pointed(path);
+            if (go == null) return false;
+            var data = Pointer();
             Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
             var clicked = Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
             Send<IPointerExitHandler>(go, h => h.OnPointerExit(data));
             return clicked;
+        }
+        static GameObject Pointed(string path)
+        {
+            var go = Find(path);
+            if (go == null) { Debug.LogWarning("Tap: no object " + path); return null; }
+            if (!go.activeInHierarchy) { Debug.LogWarning("Tap: " + path + " is inactive"); return null; }
+            return go;
+        }
+        static PointerEventData Pointer()
+        {
+            return new PointerEventData(EventSystem.current) { position = Input.mousePosition, pressPosition = Input.mousePosition };
         }
         static bool Send<T>(GameObject go, Action<T> call) where T : IEventSystemHandler
         {

@@ -103,6 +103,8 @@ namespace UnityEngine
             PropertyInfo prop = field != null ? null : type.GetProperty(key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (field == null && (prop == null || !prop.CanWrite)) { Debug.LogWarning("View: " + type.Name + " has no member " + key); return; }
             var memberType = field != null ? field.FieldType : prop.PropertyType;
+            // null: a reference the prefab leaves at None, which the fill below does not give an object.
+            if (value.Type == JTokenType.Null && field != null) { Serialization.KeepNone(target, field); return; }
             Action<object> set = v => { if (field != null) field.SetValue(target, v); else prop.SetValue(target, v); };
             if (typeof(UnityEventBase).IsAssignableFrom(memberType) && value is JArray)
             {
