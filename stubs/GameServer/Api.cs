@@ -280,6 +280,7 @@ namespace GameServer
             foreach (var pair in (JObject)template["items"]) a.Items[pair.Key] = (int)pair.Value;
             foreach (var pair in (JObject)template["costume_item"]) a.Costumes[pair.Key] = (int)pair.Value;
             foreach (var id in template["partners"].Values<string>()) Credit(a, id, 1);
+            Credit(a, "medal", (int?)template["medal"] ?? 0);
             foreach (JObject deck in template["decks"])
                 a.Decks.Add(new Deck { Id = (int)deck["id"], Cards = (string)deck["cards"], Name = (string)deck["deck_name"], Leader = (string)deck["leader_card_id"] });
             foreach (JObject present in template["presents"])
@@ -443,11 +444,19 @@ namespace GameServer
         object History(Account a)
         {
             var act = a.Action;
-            var rankMatch = a.RankPoints.Keys.LastOrDefault();
+            // The rank in the rank match running now, and the points still needed for the next rank of its group.
+            DateTime start, end;
+            var rankMatch = Master.Get(Master.Rows("rank_match_schedule").FirstOrDefault(r => DateTime.TryParse(Master.Get(r, "start_at"), out start)
+                && DateTime.TryParse(Master.Get(r, "end_at"), out end) && start <= DateTime.Now && DateTime.Now <= end), "rank_match_id");
+            int point;
+            a.RankPoints.TryGetValue(rankMatch ?? string.Empty, out point);
+            var rank = rankMatch == null ? 0 : int.Parse(BattleRank(rankMatch, point));
+            var group = Master.Get(Master.Row("rank_match_schedule", "rank_match_id", rankMatch), "battle_rank_group_id");
+            var next = Master.Rows("battle_rank").Where(r => Master.Get(r, "group_id") == group && Master.Int(r, "rank") == rank + 1).FirstOrDefault();
             return new
             {
-                arena_rank = rankMatch == null ? 0 : int.Parse(BattleRank(rankMatch, a.RankPoints[rankMatch])),
-                arena_next_exp = 0, arena_highest_rank = act["highest_rank"], follower_num = Followers(a).Count(),
+                arena_rank = rank,
+                arena_next_exp = next == null ? 0 : Master.Int(next, "need_point") - point, arena_highest_rank = act["highest_rank"], follower_num = Followers(a).Count(),
                 mutual_follower_num = Follows(a).Intersect(Followers(a)).Count(), login_succession = act["login_succession"],
                 login_count = act["login_count"], total_gold = act["total_gold"], exp = a.Exp, total_play_count = act["play_count"],
                 total_win_count = act["win_count"], no_continue_count = act["no_continue_count"], free_win_count = act["free_win_count"],
