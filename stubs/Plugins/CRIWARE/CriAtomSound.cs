@@ -2,7 +2,7 @@
 // CriAtomExPlayback), written from the game's calls. There is no sound device: a cue sheet loads
 // from a plain text .acb file (one cue a line: "<cue name> [<length in seconds>]"; a relative path
 // is read under Application.streamingAssetsPath, as CRIWARE does), a playback keeps the status the
-// game polls, and volumes are taken and dropped.
+// game polls, and a category's volume is kept as set.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -56,8 +56,17 @@ public class CriAtom : MonoBehaviour
         cueSheets.Remove(name);
     }
 
+    static readonly Dictionary<string, float> categoryVolumes = new Dictionary<string, float>();
+
     public static void SetCategoryVolume(string name, float volume)
     {
+        categoryVolumes[name] = volume;
+    }
+
+    public static float GetCategoryVolume(string name)
+    {
+        float volume;
+        return categoryVolumes.TryGetValue(name, out volume) ? volume : 1f;
     }
 }
 
