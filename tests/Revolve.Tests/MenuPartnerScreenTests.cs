@@ -1,8 +1,10 @@
+using System;
 using System.Linq;
 using LANLEDOR.TransitionSystem;
 using Revolve.ApiResponseData;
 using Revolve.DataContainer;
 using Revolve.Utility;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -15,12 +17,19 @@ namespace Revolve.Tests
     /// screens (goods and medal exchange, partner and costume change, the scenario list), tapped from my page against
     /// the server stand-in. A new account has two partners, 4 medals for the first, her second costume and two titles.
     /// </summary>
-    public class MenuPartnerScreenTests : ScreenTest
+    public class MenuPartnerScreenTests : ScreenTest, IDisposable
     {
         const string Goods = "MainTransition/PartnerGoodsWindow/";
         const string Content = "MainTransition/UserOptionWindow/Scroll/Content/";
 
         public MenuPartnerScreenTests(ServerFixture fixture) : base(fixture) { }
+
+        /// <summary>The login left the master version in PlayerPrefs: the tests after these ones ask for the master anew.</summary>
+        public new void Dispose()
+        {
+            PlayerPrefs.DeleteAll();
+            base.Dispose();
+        }
 
         class Reply
         {
