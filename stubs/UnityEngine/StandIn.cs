@@ -28,32 +28,36 @@ namespace UnityEngine.StandIn
         public static Component AddComponentFilled(GameObject go, Type type) { return Views.AddFilled(go, type); }
         public static T AddComponentFilled<T>(GameObject go) where T : Component { return (T)Views.AddFilled(go, typeof(T)); }
 
-        // An object by path from a scene root ("Root/Child/..."), inactive ones too. "Name[n]" is the n-th (from 0) of
-        // the children named Name, as a list's items share their name.
+        // An object by path from a scene root ("Root/Child/..."), inactive ones too. A name may itself hold slashes (a
+        // list item named after its prefab path, "Card/CardBox/BoxUserCard"); "Name[n]" is the n-th (from 0) of the
+        // children named Name, as a list's items share their name.
         public static GameObject Find(string path)
         {
             var parts = path.TrimStart('/').Split(new[] { '/' }, 2);
             foreach (var root in Runtime.SceneObjects().Where(g => g.transform.m_Parent == null && g.name == parts[0]))
             {
-                var t = parts.Length > 1 ? (parts[1].Contains("[") ? Nth(root.transform, parts[1]) : root.transform.Find(parts[1])) : root.transform;
+                var t = parts.Length > 1 ? FindBelow(root.transform, parts[1]) : root.transform;
                 if (t != null) return t.gameObject;
             }
             return null;
         }
-
-        static Transform Nth(Transform t, string path)
+        static Transform FindBelow(Transform t, string path)
         {
-            foreach (var part in path.Split('/'))
+            var found = t.Find(path);
+            if (found != null) return found;
+            var seen = new Dictionary<string, int>();
+            foreach (var c in t.m_Children)
             {
-                var name = part;
-                var n = 0;
-                var open = part.LastIndexOf('[');
-                if (open > 0 && part.EndsWith("]") && int.TryParse(part.Substring(open + 1, part.Length - open - 2), out n)) name = part.Substring(0, open);
-                var next = t.m_Children.Where(c => c.gameObject.name == name).Skip(n).FirstOrDefault();
-                if (next == null) return null;
-                t = next;
+                int n;
+                seen.TryGetValue(c.gameObject.name, out n);
+                seen[c.gameObject.name] = n + 1;
+                foreach (var name in new[] { c.gameObject.name, c.gameObject.name + "[" + n + "]" })
+                {
+                    if (name == path) return c;
+                    if (path.StartsWith(name + "/") && (found = FindBelow(c, path.Substring(name.Length + 1))) != null) return found;
+                }
             }
-            return t;
+            return null;
         }
 
         // The player's tap on the object at path: pointer down, up and click go to their handlers, as the event system

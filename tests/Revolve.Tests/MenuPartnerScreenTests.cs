@@ -56,7 +56,7 @@ namespace Revolve.Tests
 
         static void Back(string window, string to)
         {
-            Open("MainTransition/" + window + "/Header/WindowHeader(Clone)/Left", to);
+            Open("MainTransition/" + window + "/Header/WindowHeader(Clone)/LeftButton", to);
         }
 
         /// <summary>The player's state on the server (main/main, with the session of the login).</summary>
@@ -127,7 +127,7 @@ namespace Revolve.Tests
             Tap("RootCanvas/CostumeSelectDialog(Clone)/Icons/SimpleIcon(Clone)[0]");
             Run(() => OutGameDataContainer.Instance.GetUserPartner("partner_001").ModelData.CostumeId == "costume_001_002" && Window() == "PartnerGoodsWindow" && Idle());
 
-            Tap(Goods + "Header/WindowHeader(Clone)/Right");
+            Tap(Goods + "Header/WindowHeader(Clone)/RightButton");
             Tap("RootCanvas/PartnerSelectDialog(Clone)/Icons/SimpleIcon(Clone)[1]");
             Tap("RootCanvas/PartnerSelectDialog(Clone)/Return");
             Run(() => Window() == "PartnerGoodsWindow" && Idle() && Text(Goods + "Status/PartnerStatus(Clone)/Name") == "アイリス");
