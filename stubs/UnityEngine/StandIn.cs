@@ -28,34 +28,30 @@ namespace UnityEngine.StandIn
         public static Component AddComponentFilled(GameObject go, Type type) { return Views.AddFilled(go, type); }
         public static T AddComponentFilled<T>(GameObject go) where T : Component { return (T)Views.AddFilled(go, typeof(T)); }
 
-        // An object by path from a scene root ("Root/Child/..."), inactive ones too. A name may itself hold slashes (a
-        // list item named after its prefab path, "Card/CardBox/BoxUserCard"); "Name[n]" is the n-th (from 0) of the
-        // children named Name, as a list's items share their name.
+        // An object by path from a scene root ("Root/Child/..."), inactive ones too. A name may hold '/' (a list item
+        // is named after its prefab's path), and "Name#n" is the n-th child of that name, from 0.
         public static GameObject Find(string path)
         {
-            var parts = path.TrimStart('/').Split(new[] { '/' }, 2);
+            var parts = path.TrimStart('/').Split('/');
             foreach (var root in Runtime.SceneObjects().Where(g => g.transform.m_Parent == null && g.name == parts[0]))
             {
-                var t = parts.Length > 1 ? FindBelow(root.transform, parts[1]) : root.transform;
+                var t = FindIn(root.transform, parts, 1);
                 if (t != null) return t.gameObject;
             }
             return null;
         }
-        static Transform FindBelow(Transform t, string path)
+        static Transform FindIn(Transform t, string[] parts, int i)
         {
-            var found = t.Find(path);
-            if (found != null) return found;
-            var seen = new Dictionary<string, int>();
-            foreach (var c in t.m_Children)
+            if (i == parts.Length) return t;
+            for (var j = i + 1; j <= parts.Length; j++)
             {
+                var name = string.Join("/", parts, i, j - i);
+                var hash = name.LastIndexOf('#');
                 int n;
-                seen.TryGetValue(c.gameObject.name, out n);
-                seen[c.gameObject.name] = n + 1;
-                foreach (var name in new[] { c.gameObject.name, c.gameObject.name + "[" + n + "]" })
-                {
-                    if (name == path) return c;
-                    if (path.StartsWith(name + "/") && (found = FindBelow(c, path.Substring(name.Length + 1))) != null) return found;
-                }
+                if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out n)) n = 0; else name = name.Substring(0, hash);
+                var child = t.m_Children.Where(c => c.gameObject.name == name).Skip(n).FirstOrDefault();
+                var found = child == null ? null : FindIn(child, parts, j);
+                if (found != null) return found;
             }
             return null;
         }

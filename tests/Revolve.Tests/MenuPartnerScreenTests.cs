@@ -1,10 +1,8 @@
-using System;
 using System.Linq;
 using LANLEDOR.TransitionSystem;
 using Revolve.ApiResponseData;
 using Revolve.DataContainer;
 using Revolve.Utility;
-using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -17,19 +15,12 @@ namespace Revolve.Tests
     /// screens (goods and medal exchange, partner and costume change, the scenario list), tapped from my page against
     /// the server stand-in. A new account has two partners, 4 medals for the first, her second costume and two titles.
     /// </summary>
-    public class MenuPartnerScreenTests : ScreenTest, IDisposable
+    public class MenuPartnerScreenTests : ScreenTest
     {
         const string Goods = "MainTransition/PartnerGoodsWindow/";
         const string Content = "MainTransition/UserOptionWindow/Scroll/Content/";
 
         public MenuPartnerScreenTests(ServerFixture fixture) : base(fixture) { }
-
-        /// <summary>The login left the master version in PlayerPrefs: the tests after these ones ask for the master anew.</summary>
-        public new void Dispose()
-        {
-            PlayerPrefs.DeleteAll();
-            base.Dispose();
-        }
 
         class Reply
         {
@@ -91,7 +82,7 @@ namespace Revolve.Tests
 
             Open(Content + "TitleRow/Change", "UserTitleChangeWindow");
             // A title tile takes the tap as pointer down and up (no click).
-            Engine.Tap("MainTransition/UserTitleChangeWindow/Scroll/Content/UserTitleButton(Clone)[3]");
+            Engine.Tap("MainTransition/UserTitleChangeWindow/Scroll/Content/UserTitleButton(Clone)#3");
             Back("UserTitleChangeWindow", "UserOptionWindow");
             Assert.Equal("新人", Text("MainTransition/UserOptionWindow/UserTitle"));
             Assert.Equal("title_004", Profile().user.TitleId);
@@ -123,12 +114,12 @@ namespace Revolve.Tests
             Assert.Equal("1/1", Text(Goods + "Goods2/PartnerItem(Clone)/Count"));
 
             Tap(Goods + "Costume");
-            Tap("RootCanvas/CostumeSelectDialog(Clone)/Icons/SimpleIcon(Clone)[0]");
-            Tap("RootCanvas/CostumeSelectDialog(Clone)/Icons/SimpleIcon(Clone)[0]");
+            Tap("RootCanvas/CostumeSelectDialog(Clone)/Icons/SimpleIcon(Clone)#0");
+            Tap("RootCanvas/CostumeSelectDialog(Clone)/Icons/SimpleIcon(Clone)#0");
             Run(() => OutGameDataContainer.Instance.GetUserPartner("partner_001").ModelData.CostumeId == "costume_001_002" && Window() == "PartnerGoodsWindow" && Idle());
 
             Tap(Goods + "Header/WindowHeader(Clone)/RightButton");
-            Tap("RootCanvas/PartnerSelectDialog(Clone)/Icons/SimpleIcon(Clone)[1]");
+            Tap("RootCanvas/PartnerSelectDialog(Clone)/Icons/SimpleIcon(Clone)#1");
             Tap("RootCanvas/PartnerSelectDialog(Clone)/Return");
             Run(() => Window() == "PartnerGoodsWindow" && Idle() && Text(Goods + "Status/PartnerStatus(Clone)/Name") == "アイリス");
             var profile = Profile();
@@ -139,7 +130,7 @@ namespace Revolve.Tests
             Assert.Equal(1, profile.userExchangeList.Single(x => x.ExchangeId == "exch_003").Count);
 
             Tap(Goods + "Status/PartnerStatus(Clone)");
-            Tap("RootCanvas/PartnerSelectDialog(Clone)/Icons/SimpleIcon(Clone)[0]");
+            Tap("RootCanvas/PartnerSelectDialog(Clone)/Icons/SimpleIcon(Clone)#0");
             Tap("RootCanvas/PartnerSelectDialog(Clone)/Return");
             Run(() => Window() == "PartnerGoodsWindow" && Idle() && Text(Goods + "Status/PartnerStatus(Clone)/Name") == "リリィ");
             Open(Goods + "Scenario", "PartnerScenarioWindow");

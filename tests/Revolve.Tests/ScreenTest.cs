@@ -5,6 +5,7 @@ using Revolve.ApiResponseData;
 using Revolve.DataContainer;
 using Revolve.Models;
 using Revolve.Utility;
+using Revolve.Utility.Resource;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
@@ -55,9 +56,13 @@ namespace Revolve.Tests
             Run(() => SceneManager.GetActiveScene().name == "Mypage" && Window() == "MypageTopWindow" && Window("GlobalNaviTransition") == "GlobalNaviWindow", 60);
         }
 
+        // The next test starts clean: no stored master version, no image loads cut off by this test's end.
         public void Dispose()
         {
             Engine.Reset();
+            PlayerPrefs.DeleteAll();
+            AssetBundleHelper.LoadingBundles.Clear();
+            AssetBundleHelper.LoadingBundleFolders.Clear();
         }
 
         protected static void Run(Func<bool> condition, int seconds = 20)
