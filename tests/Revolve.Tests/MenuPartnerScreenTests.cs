@@ -66,7 +66,6 @@ namespace Revolve.Tests
         [Fact]
         public void Menu_UserInfo_Rename_TitleChange_Pages_BackToTitle()
         {
-            Run(Idle);
             Navi("Menu", "MenuWindow");
             Open("MainTransition/MenuWindow/UserInfo", "UserOptionWindow");
             var rows = Engine.Find(Content.TrimEnd('/')).GetComponentsInChildren<UserHistoryData>()
@@ -147,7 +146,6 @@ namespace Revolve.Tests
         [Fact]
         public void SoundOptions_KeepTheVolumes_AndApplyThem()
         {
-            Run(Idle);
             Navi("Menu", "MenuWindow");
             Open("MainTransition/MenuWindow/Option", "MenuOptionWindow");
             Open("MainTransition/MenuOptionWindow/Sound", "SoundOptionWindow");
@@ -166,7 +164,6 @@ namespace Revolve.Tests
         [Fact]
         public void Rename_RefusesAnEmptyName_AndTheServerATooLongOne()
         {
-            Run(Idle);
             Navi("Menu", "MenuWindow");
             Open("MainTransition/MenuWindow/UserInfo", "UserOptionWindow");
             Tap(Content + "UserName/Edit");

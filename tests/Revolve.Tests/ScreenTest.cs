@@ -91,11 +91,12 @@ namespace Revolve.Tests
             Assert.True(Engine.Tap(path), "tap " + path);
         }
 
-        /// <summary>A footer button of the navi, then the frames until its window is open.</summary>
+        /// <summary>A footer button of the navi once no transition runs, then the frames until its window is open and still.</summary>
         protected static void Navi(string section, string window)
         {
+            Run(() => !TransitionSystem.getInstance("MainTransition").getLockState());
             Tap("GlobalNaviTransition/GlobalNaviWindow/Footer/" + section + "/Button");
-            Run(() => Window() == window);
+            Run(() => Window() == window && !TransitionSystem.getInstance("MainTransition").getLockState());
         }
     }
 }
