@@ -173,9 +173,10 @@ namespace Revolve.Tests
             Tap("RootCanvas/SingleButtonDialog(Clone)/PositiveButton");
             Run(() => Dialog() == "新しいユーザー名を入力してください。");
 
+            // Over 10 letters: the server answers no success, the client says the change failed (the row deck renames share).
             Engine.Type("RootCanvas/InputFieldDialog(Clone)/InputField", "とても長すぎる名前ですね");
             Tap("RootCanvas/InputFieldDialog(Clone)/PositiveButton");
-            Run(() => Dialog(true) == "通信に失敗しました。もう一度お試しください。");
+            Run(() => Dialog(true) == R_M.Msg("2_1_4_2"));
             Assert.Equal("Player", Text(Content + "UserName/Name"));
             Assert.Equal("Player", Profile().user.Name);
         }
