@@ -213,6 +213,8 @@ namespace Revolve.Tests
         [Fact]
         public void PartnerChoice_AnUnownedPartnerLeadsToThePartnerQuests()
         {
+            // A player who has only the first partner.
+            OutGameDataContainer.Instance.UserPartners.Remove("partner_002");
             QuestTop();
             OpenList("Event", "QuestSoloEventWindow");
             TapFirstRow("QuestSoloEventWindow");
