@@ -103,7 +103,7 @@ public static class Scenes
             "SelectAnimaController", "EmotionPaletController", "PlaySoundController", "TurnHexController", "MenuController",
             "ShowTurn", "LimitTurnView", "CardPlayController", "GimmickBlock", "CardPreviewController", "BreakAnime",
             "GimmickWaitController", "CardDrawController", "SelectHandController", "SelectGimmickController",
-            "UIEffectController", "Assets.Revolve.Scripts.Battle.View.PlayerVoice", "CardCheckController", "SelectDeck" })
+            "Assets.Controller.UIEffectController", "Assets.Revolve.Scripts.Battle.View.PlayerVoice", "CardCheckController", "SelectDeck" })
             Root(view.Split('.').Last(), view);
         foreach (var player in new[] { "Mine", "Op" })
         {

@@ -79,7 +79,7 @@ namespace GameServer
                 { "user/menu", (a, p, h) => History(a) },
                 { "user/get_takeover_code", (a, p, h) => TakeoverCode(a) },
                 { "deck/edit", (a, p, h) => DeckEdit(a, p) },
-                { "deck/name_change", (a, p, h) => { var d = FindDeck(a, p); d.Name = Param(p, "name"); return Success(); } },
+                { "deck/name_change", (a, p, h) => DeckNameChange(a, p) },
                 { "deck/leader_card_change", (a, p, h) => LeaderChange(a, p) },
                 { "card/sell", (a, p, h) => CardConvert(a, p, "price", "card_sell_flag") },
                 { "card/analysis", (a, p, h) => CardConvert(a, p, "ether", "card_analysis_flag") },
@@ -280,10 +280,14 @@ namespace GameServer
             foreach (var pair in (JObject)template["items"]) a.Items[pair.Key] = (int)pair.Value;
             foreach (var pair in (JObject)template["costume_item"]) a.Costumes[pair.Key] = (int)pair.Value;
             foreach (var id in template["partners"].Values<string>()) Credit(a, id, 1);
+            Credit(a, "medal", (int?)template["medal"] ?? 0);
             foreach (JObject deck in template["decks"])
                 a.Decks.Add(new Deck { Id = (int)deck["id"], Cards = (string)deck["cards"], Name = (string)deck["deck_name"], Leader = (string)deck["leader_card_id"] });
             foreach (JObject present in template["presents"])
+            {
                 GivePresent(a, (string)present["title"], (string)present["item_id"], (int)present["num"], (string)present["description"]);
+                a.Presents[a.Presents.Count - 1].CreatedAt -= TimeSpan.FromHours((int?)present["hours_ago"] ?? 0);
+            }
             var slots = (int)template["normal_mission_slots"];
             foreach (var row in Master.Rows("normal_mission").Take(slots))
                 a.NormalMissions.Add(new NormalMission { MissionId = Master.Get(row, "mission_id"), State = 1 });
@@ -443,11 +447,19 @@ namespace GameServer
         object History(Account a)
         {
             var act = a.Action;
-            var rankMatch = a.RankPoints.Keys.LastOrDefault();
+            // The rank in the rank match running now, and the points still needed for the next rank of its group.
+            DateTime start, end;
+            var rankMatch = Master.Get(Master.Rows("rank_match_schedule").FirstOrDefault(r => DateTime.TryParse(Master.Get(r, "start_at"), out start)
+                && DateTime.TryParse(Master.Get(r, "end_at"), out end) && start <= DateTime.Now && DateTime.Now <= end), "rank_match_id");
+            int point;
+            a.RankPoints.TryGetValue(rankMatch ?? string.Empty, out point);
+            var rank = rankMatch == null ? 0 : int.Parse(BattleRank(rankMatch, point));
+            var group = Master.Get(Master.Row("rank_match_schedule", "rank_match_id", rankMatch), "battle_rank_group_id");
+            var next = Master.Rows("battle_rank").Where(r => Master.Get(r, "group_id") == group && Master.Int(r, "rank") == rank + 1).FirstOrDefault();
             return new
             {
-                arena_rank = rankMatch == null ? 0 : int.Parse(BattleRank(rankMatch, a.RankPoints[rankMatch])),
-                arena_next_exp = 0, arena_highest_rank = act["highest_rank"], follower_num = Followers(a).Count(),
+                arena_rank = rank,
+                arena_next_exp = next == null ? 0 : Master.Int(next, "need_point") - point, arena_highest_rank = act["highest_rank"], follower_num = Followers(a).Count(),
                 mutual_follower_num = Follows(a).Intersect(Followers(a)).Count(), login_succession = act["login_succession"],
                 login_count = act["login_count"], total_gold = act["total_gold"], exp = a.Exp, total_play_count = act["play_count"],
                 total_win_count = act["win_count"], no_continue_count = act["no_continue_count"], free_win_count = act["free_win_count"],
@@ -582,6 +594,15 @@ namespace GameServer
             deck.Leader = leader;
             a.Action["deck_change_flag"] = 1;
             return new { };
+        }
+
+        object DeckNameChange(Account a, Dictionary<string, string> p)
+        {
+            var deck = FindDeck(a, p);
+            var name = Param(p, "name");
+            if (name.Trim().Length == 0 || name.Length > 10) return new { success = false };
+            deck.Name = name;
+            return Success();
         }
 
         object LeaderChange(Account a, Dictionary<string, string> p)
@@ -1024,7 +1045,9 @@ namespace GameServer
             var half = Param(p, "half") == "1";
             var shared = Param(p, "flag") == "1";
             DateTime used;
-            if (half && a.HalfPackUsed.TryGetValue(id, out used) && used.Date == DateTime.Now.Date) throw Fail("pack_half_used", "本日の半額購入は終了しました。");
+            // The game's day starts at 4:00 (the client's TimeHelper border), so 03:30 still belongs to the day before.
+            var border = TimeSpan.FromHours(4);
+            if (half && a.HalfPackUsed.TryGetValue(id, out used) && (used - border).Date == (DateTime.Now - border).Date) throw Fail("pack_half_used", "本日の半額購入は終了しました。");
             var price = Master.Int(pack, half ? "half_price" : box ? "box_price" : "price") * Math.Max(1, IntParam(p, "num"));
             if ((shared ? a.Gem : a.GemFree) < price) throw Fail("gem_shortage", "石が足りません。");
             if (shared) a.Gem -= price;

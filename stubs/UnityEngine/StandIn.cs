@@ -31,14 +31,30 @@ namespace UnityEngine.StandIn
         // A prefab (an asset object, out of the scene) for a host's scene to reference; Instantiate makes its copies.
         public static GameObject NewPrefab(string name) { return new GameObject(name, true); }
 
-        // An object by path from a scene root ("Root/Child/..."), inactive ones too.
+        // An object by path from a scene root ("Root/Child/..."), inactive ones too. A name may hold '/' (a list item
+        // is named after its prefab's path), and "Name#n" is the n-th child of that name, from 0.
         public static GameObject Find(string path)
         {
-            var parts = path.TrimStart('/').Split(new[] { '/' }, 2);
+            var parts = path.TrimStart('/').Split('/');
             foreach (var root in Runtime.SceneObjects().Where(g => g.transform.m_Parent == null && g.name == parts[0]))
             {
-                var t = parts.Length > 1 ? root.transform.Find(parts[1]) : root.transform;
+                var t = FindIn(root.transform, parts, 1);
                 if (t != null) return t.gameObject;
+            }
+            return null;
+        }
+        static Transform FindIn(Transform t, string[] parts, int i)
+        {
+            if (i == parts.Length) return t;
+            for (var j = i + 1; j <= parts.Length; j++)
+            {
+                var name = string.Join("/", parts, i, j - i);
+                var hash = name.LastIndexOf('#');
+                int n;
+                if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out n)) n = 0; else name = name.Substring(0, hash);
+                var child = t.m_Children.Where(c => c.gameObject.name == name).Skip(n).FirstOrDefault();
+                var found = child == null ? null : FindIn(child, parts, j);
+                if (found != null) return found;
             }
             return null;
         }
@@ -47,16 +63,41 @@ namespace UnityEngine.StandIn
         // sends them (a Button clicks only while active and interactable). False if nothing took the click.
         public static bool Tap(string path)
         {
-            var go = Find(path);
-            if (go == null) { Debug.LogWarning("Tap: no object " + path); return false; }
-            if (!go.activeInHierarchy) { Debug.LogWarning("Tap: " + path + " is inactive"); return false; }
-            var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pressPosition = Input.mousePosition };
+            return Press(path) && Release(path);
+        }
+
+        // A finger put on the object at path (pointer enter and down) and left there: a long tap is a press, frames, a release.
+        public static bool Press(string path)
+        {
+            var go = Pointed(path);
+            if (go == null) return false;
+            var data = Pointer();
             Send<IPointerEnterHandler>(go, h => h.OnPointerEnter(data));
             Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+            return true;
+        }
+
+        // The finger lifted from the object at path: pointer up, click and exit. False if nothing took the click.
+        public static bool Release(string path)
+        {
+            var go = Pointed(path);
+            if (go == null) return false;
+            var data = Pointer();
             Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
             var clicked = Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
             Send<IPointerExitHandler>(go, h => h.OnPointerExit(data));
             return clicked;
+        }
+        static GameObject Pointed(string path)
+        {
+            var go = Find(path);
+            if (go == null) { Debug.LogWarning("Tap: no object " + path); return null; }
+            if (!go.activeInHierarchy) { Debug.LogWarning("Tap: " + path + " is inactive"); return null; }
+            return go;
+        }
+        static PointerEventData Pointer()
+        {
+            return new PointerEventData(EventSystem.current) { position = Input.mousePosition, pressPosition = Input.mousePosition };
         }
         static bool Send<T>(GameObject go, Action<T> call) where T : IEventSystemHandler
         {

@@ -5,6 +5,7 @@ using Revolve.ApiResponseData;
 using Revolve.DataContainer;
 using Revolve.Models;
 using Revolve.Utility;
+using Revolve.Utility.Resource;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
@@ -55,9 +56,13 @@ namespace Revolve.Tests
             Run(() => SceneManager.GetActiveScene().name == "Mypage" && Window() == "MypageTopWindow" && Window("GlobalNaviTransition") == "GlobalNaviWindow", 60);
         }
 
+        // The next test starts clean: no stored master version, no image loads cut off by this test's end.
         public void Dispose()
         {
             Engine.Reset();
+            PlayerPrefs.DeleteAll();
+            AssetBundleHelper.LoadingBundles.Clear();
+            AssetBundleHelper.LoadingBundleFolders.Clear();
         }
 
         protected static void Run(Func<bool> condition, int seconds = 20)
@@ -86,11 +91,12 @@ namespace Revolve.Tests
             Assert.True(Engine.Tap(path), "tap " + path);
         }
 
-        /// <summary>A footer button of the navi, then the frames until its window is open.</summary>
+        /// <summary>A footer button of the navi once no transition runs, then the frames until its window is open and still.</summary>
         protected static void Navi(string section, string window)
         {
+            Run(() => !TransitionSystem.getInstance("MainTransition").getLockState());
             Tap("GlobalNaviTransition/GlobalNaviWindow/Footer/" + section + "/Button");
-            Run(() => Window() == window);
+            Run(() => Window() == window && !TransitionSystem.getInstance("MainTransition").getLockState());
         }
     }
 }
