@@ -98,13 +98,16 @@ public static class Scenes
         var objects = Root("ObjectController", "ObjectController");
         Set(objects, "_bgChanger", bg);
         // The views that follow the battle on their own (each listens to the UI's commands and answers the animated ones).
+        Root("PlayerVoice", "Assets.Revolve.Scripts.Battle.View.PlayerVoice");
         foreach (var view in new[] { "StartMessageView", "BattleLoadingWaitController", "CaptionController", "ChargeController",
             "BattleSceneController", "PlayerState", "BattleCardLog", "AttackAnimController", "SelectCardController",
             "SelectAnimaController", "EmotionPaletController", "PlaySoundController", "TurnHexController", "MenuController",
             "ShowTurn", "LimitTurnView", "CardPlayController", "GimmickBlock", "CardPreviewController", "BreakAnime",
             "GimmickWaitController", "CardDrawController", "SelectHandController", "SelectGimmickController",
-            "Assets.Controller.UIEffectController", "Assets.Revolve.Scripts.Battle.View.PlayerVoice", "CardCheckController", "SelectDeck" })
+            "Assets.Controller.UIEffectController", "CardCheckController", "SelectDeck" })
             Root(view.Split('.').Last(), view);
+        // The sound views set the voices up on the scene's one PlayerVoice.
+        Set(GameObject.Find("PlaySoundController").GetComponent<PlaySoundController>(), "_playerVoice", GameObject.Find("PlayerVoice").GetComponent<Assets.Revolve.Scripts.Battle.View.PlayerVoice>());
         foreach (var player in new[] { "Mine", "Op" })
         {
             Set(Root(player + "Hand", "HandCountController"), "path", player + "/Hand");
