@@ -46,11 +46,6 @@ namespace Revolve.Tests
             Engine.Tap(path);
         }
 
-        static string Text(string path)
-        {
-            return Engine.Find("MainTransition/" + path).GetComponent<Text>().text;
-        }
-
         /// <summary>OK on the dialog in the slot, then the frames until it is gone.</summary>
         static void Ok(bool system = false)
         {
@@ -68,7 +63,7 @@ namespace Revolve.Tests
         public void Craft_TheChosenCard_ForItsCraftPoints()
         {
             Open("Craft", "CardCraftWindow");
-            Assert.Equal("20", Text("CardCraftWindow/Data/NeedCraftPoint"));
+            Assert.Equal("20", Text("MainTransition/CardCraftWindow/Data/NeedCraftPoint"));
 
             Tap("MainTransition/CardCraftWindow/Craft");
             Expect("このカードを作成しますか？");
@@ -78,7 +73,7 @@ namespace Revolve.Tests
             Expect("カードを作成しました。", true);
 
             Assert.Equal(280, Data.UserModel.ModelData.CraftPoint);
-            Assert.Equal("6", Text("CardCraftWindow/Data/HaveNum"));
+            Assert.Equal("6", Text("MainTransition/CardCraftWindow/Data/HaveNum"));
             var server = ServerUser();
             Assert.Equal(280, server.user.CraftPoint);
             Assert.Equal(6, ServerCards(server, "card_0002"));
@@ -90,7 +85,7 @@ namespace Revolve.Tests
             Open("CraftPoint", "CardToCraftPointWindow");
             TapCard("CardToCraftPointWindow", "Sell/SellUserCard", 0);
             TapCard("CardToCraftPointWindow", "Sell/SellUserCard", 0);
-            Assert.Equal("5", Text("CardToCraftPointWindow/Subtotal"));
+            Assert.Equal("5", Text("MainTransition/CardToCraftPointWindow/Subtotal"));
 
             Tap("MainTransition/CardToCraftPointWindow/Sell");
             Expect("選択したカードをBメタルに変換しますか？");
@@ -128,7 +123,7 @@ namespace Revolve.Tests
         {
             Open("Alchemy", "CardAlchemyWindow");
             TapCard("CardAlchemyWindow", "Alchemy/AlchemyUserCard", 1);
-            Assert.Equal("2000", Text("CardAlchemyWindow/Area/Gold"));
+            Assert.Equal("2000", Text("MainTransition/CardAlchemyWindow/Area/Gold"));
 
             Tap("MainTransition/CardAlchemyWindow/Alchemy");
             Expect("カードを進化しますか？");
@@ -154,13 +149,13 @@ namespace Revolve.Tests
             TapCard("CardSellWindow", "Sell/SellUserCard", 1);
             TapCard("CardSellWindow", "Sell/SellUserCard", 0);
             TapCard("CardSellWindow", "Sell/SellUserCard", 0);
-            Assert.Equal("210", Text("CardSellWindow/Subtotal"));
+            Assert.Equal("210", Text("MainTransition/CardSellWindow/Subtotal"));
 
             Engine.Tap("MainTransition/CardSellWindow/SellArea/Card1");
-            Assert.Equal("110", Text("CardSellWindow/Subtotal"));
+            Assert.Equal("110", Text("MainTransition/CardSellWindow/Subtotal"));
 
             Tap("MainTransition/CardSellWindow/Reset");
-            Assert.Equal("0", Text("CardSellWindow/Subtotal"));
+            Assert.Equal("0", Text("MainTransition/CardSellWindow/Subtotal"));
         }
 
         [Fact]
@@ -168,7 +163,7 @@ namespace Revolve.Tests
         {
             Open("Craft", "CardCraftWindow");
             TapCard("CardCraftWindow", "Craft/CraftCard", 6);
-            Assert.Equal("600", Text("CardCraftWindow/Data/NeedCraftPoint"));
+            Assert.Equal("600", Text("MainTransition/CardCraftWindow/Data/NeedCraftPoint"));
 
             Tap("MainTransition/CardCraftWindow/Craft");
             Ok();
@@ -189,7 +184,7 @@ namespace Revolve.Tests
             // card_0005: 4 owned, 2 in a deck; the third copy is refused and the subtotal stays at two.
             for (var i = 0; i < 4; i++) TapCard("CardSellWindow", "Sell/SellUserCard", 1);
             Expect("デッキで使用しているため、これ以上売却できません。");
-            Assert.Equal("200", Text("CardSellWindow/Subtotal"));
+            Assert.Equal("200", Text("MainTransition/CardSellWindow/Subtotal"));
             Ok();
 
             Tap("MainTransition/CardSellWindow/Header/WindowHeader(Clone)/LeftButton");

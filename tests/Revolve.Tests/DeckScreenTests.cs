@@ -237,22 +237,6 @@ namespace Revolve.Tests
             Engine.Tap(path);
         }
 
-        static bool Idle()
-        {
-            return !TransitionSystem.getInstance("MainTransition").getLockState();
-        }
-
-        static void Frames(int count)
-        {
-            for (var i = 0; i < count; i++) Engine.Step();
-        }
-
-        static string Text(string path)
-        {
-            var go = Engine.Find(path);
-            return go == null ? null : go.GetComponent<Text>().text;
-        }
-
         static OutGameDataContainer Container()
         {
             return OutGameDataContainer.Instance;

@@ -56,11 +56,6 @@ namespace Revolve.Tests
             Engine.Step();
         }
 
-        static string Text(string path)
-        {
-            return Engine.Find(path).GetComponent<Text>().text;
-        }
-
         /// <summary>Taps the open dialog's positive button (the system one if open), then waits for it to close.</summary>
         static void Ok()
         {

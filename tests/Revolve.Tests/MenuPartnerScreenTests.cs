@@ -27,16 +27,6 @@ namespace Revolve.Tests
             public bool success;
         }
 
-        static string Text(string path)
-        {
-            return Engine.Find(path).GetComponent<Text>().text;
-        }
-
-        static bool Idle()
-        {
-            return !TransitionSystem.getInstance("MainTransition").getLockState();
-        }
-
         /// <summary>A tap once the last transition is over, then the frames until the window is open.</summary>
         static void Open(string path, string window)
         {

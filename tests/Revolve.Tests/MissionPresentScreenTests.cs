@@ -29,11 +29,6 @@ namespace Revolve.Tests
 
         static OutGameDataContainer Data { get { return OutGameDataContainer.Instance; } }
 
-        static void Frames(int n)
-        {
-            Run(() => n-- <= 0);
-        }
-
         /// <summary>The rows a list shows, top first, once the list has filled them.</summary>
         static List<GameObject> Rows(string list, string item)
         {

@@ -28,20 +28,6 @@ namespace Revolve.Tests
             Frames(2);
         }
 
-        /// <summary>
-        /// What outlives the test: the master version the login left in PlayerPrefs (other tests' logins would send it),
-        /// and the bundle loads still running when the frames stop (a later load of the same bundle would wait on them).
-        /// </summary>
-        static void Frames(int count)
-        {
-            for (int i = 0; i < count; i++) Engine.Step();
-        }
-
-        static string Text(string path)
-        {
-            return Engine.Find(path).GetComponent<Text>().text;
-        }
-
         static bool Active(string path)
         {
             var go = Engine.Find(path);

@@ -253,11 +253,6 @@ namespace Revolve.Tests
 
         // ---- helpers ----
 
-        static string Text(string path)
-        {
-            return Engine.Find(path).GetComponent<Text>().text;
-        }
-
         /// <summary>
         /// The quest top from the navi, until its banner has loaded and it is open (a banner load cut off by the end of
         /// a test would hold every later load of the same banner).

@@ -86,6 +86,25 @@ namespace Revolve.Tests
             return message == null ? "" : message.GetComponent<UnityEngine.UI.Text>().text;
         }
 
+        /// <summary>The text of the Text at path, or null while nothing is there.</summary>
+        protected static string Text(string path)
+        {
+            var go = Engine.Find(path);
+            return go == null ? null : go.GetComponent<UnityEngine.UI.Text>().text;
+        }
+
+        /// <summary>Frames passing at the tests' pace (as Run steps them), so that replies from the server can come in.</summary>
+        protected static void Frames(int count)
+        {
+            Run(() => count-- <= 0);
+        }
+
+        /// <summary>No window transition is running.</summary>
+        protected static bool Idle()
+        {
+            return !TransitionSystem.getInstance("MainTransition").getLockState();
+        }
+
         protected static void Tap(string path)
         {
             Assert.True(Engine.Tap(path), "tap " + path);
@@ -94,9 +113,9 @@ namespace Revolve.Tests
         /// <summary>A footer button of the navi once no transition runs, then the frames until its window is open and still.</summary>
         protected static void Navi(string section, string window)
         {
-            Run(() => !TransitionSystem.getInstance("MainTransition").getLockState());
+            Run(Idle);
             Tap("GlobalNaviTransition/GlobalNaviWindow/Footer/" + section + "/Button");
-            Run(() => Window() == window && !TransitionSystem.getInstance("MainTransition").getLockState());
+            Run(() => Window() == window && Idle());
         }
     }
 }
