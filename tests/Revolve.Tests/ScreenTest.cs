@@ -45,13 +45,8 @@ namespace Revolve.Tests
             Engine.Reset();
             ServerFixture.PointAt(fixture.Server);
 
-            Engine.LoadScene("Init");
-            Run(() =>
-            {
-                var tapArea = Engine.Find("Title/tapArea");
-                if (tapArea != null && tapArea.activeSelf) Engine.Tap("Title/tapArea");
-                return Window() == "TitleTopWindow" && InitializeDataContainer.Instance.isInit;
-            });
+            StartChainTests.ToTitle();
+            Run(() => InitializeDataContainer.Instance.isInit);
             Tap("MainTransition/TitleTopWindow/TapArea");
             Run(() => SceneManager.GetActiveScene().name == "Mypage" && Window() == "MypageTopWindow" && Window("GlobalNaviTransition") == "GlobalNaviWindow", 60);
         }

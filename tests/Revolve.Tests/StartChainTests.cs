@@ -56,7 +56,7 @@ namespace Revolve.Tests
         }
 
         /// <summary>Starts the game at Init and taps through the title movie to the title window.</summary>
-        static void ToTitle()
+        internal static void ToTitle()
         {
             Engine.LoadScene("Init");
             DataLayerTests.Run(() =>
