@@ -2,6 +2,7 @@
 // name (filled by the engine stand-in as a scene would hold them), and the few serialized values it reads.
 // Init holds the title, as nothing in the code moves from Init to Title; Title is the same scene without InitScene.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using LANLEDOR.TransitionSystem;
 using SPFX;
@@ -52,10 +53,19 @@ public static class Scenes
                 Root("GameEngine", "GameEngine");
                 Root("NetworkEngine", "NetworkEngine");
                 Battle();
-                Root("SampleAI", "Assets.Revolve.Scripts.Battle.AI.SampleAI");
+                // The CPU plays the opponent; the player's own auto-play is switched by PlayerAIController (SROptions.PlayerAI).
+                Set(Root("SampleAI", "Assets.Revolve.Scripts.Battle.AI.SampleAI"), "Controller", "Op");
+                var auto = Root("PlayerAI", "Assets.Revolve.Scripts.Battle.AI.SampleAI");
+                Set(auto, "Controller", "Mine");
+                Set(auto.gameObject.AddComponent<PlayerAIController>(), "_sampleAi", auto);
                 Root("ImagePool", "ImagePool");
                 Root("BattleInfoView", "BattleInfoView");
-                Root("BattleLogUI", "BattleLogUI");
+                // The log's two sides (own, opponent) and its icons (BattleLogUI.LogIconEnum).
+        var log = Root("BattleLogUI", "BattleLogUI");
+        Set(log, "ControllerColors", new[] { Color.white, Color.white });
+        Set(log, "CardPlayerImageSprites", new Sprite[2]);
+        Set(log, "CardDetailBg", new Sprite[2]);
+        Set(log, "logIcons", new Sprite[Enum.GetValues(typeof(BattleLogUI.LogIconEnum)).Length]);
                 Root("ResultController", "ResultController");
                 break;
             default:
@@ -89,14 +99,27 @@ public static class Scenes
         Add(Field<GameObject>(bg, "GBColorObject"), "SPFX.SPFXInstance");
         var ui = Root("UIController", "Assets.Revolve.Scripts.Battle.View.UIController");
         Set(ui, "_bgChanger", bg);
+        // The UI's sprite sets: emotes (voices Emo_01..07), costs by level, elements, damage/heal digits, turn telops.
+        Set(ui, "EmotionIds", Enumerable.Range(1, 7).ToArray());
+        Set(ui, "EmotionIcons", new Sprite[7]);
+        Set(ui, "CostIcons", new Sprite[11]);
+        Set(ui, "TypeIcons", new Sprite[6]);
+        Set(ui, "DamageTextSprites", new Sprite[10]);
+        Set(ui, "HealTextSprites", new Sprite[10]);
+        Set(ui, "TurnTelopTextures", new Texture2D[6]);
         foreach (var prefab in new[] { "_cardUiPrefab", "_cardUiHandPrefab" })
         {
             var card = Prefab(ui, prefab, "UIHandCardController");
             card.AddComponent<RectTransform>().sizeDelta = new Vector2(120, 170);
+            card.AddComponent<UnityEngine.UI.Button>();
+            Add(Field<Component>(card.GetComponent<UIHandCardController>(), "CopyImage").gameObject, "AlphaScaleImage");
         }
         Set(Prefab(ui, "_vsScreenPrefab", "VSController").GetComponent<VSController>(), "spfxEffectPrefab", new[] { "vs_1p", "vs_2p" });
         var objects = Root("ObjectController", "ObjectController");
         Set(objects, "_bgChanger", bg);
+        // One cut-in for the start message and the field's summons.
+        var cutin = Root("Cutin", "CutinController");
+        Set(objects, "cutinController", cutin);
         // The views that follow the battle on their own (each listens to the UI's commands and answers the animated ones).
         Root("PlayerVoice", "Assets.Revolve.Scripts.Battle.View.PlayerVoice");
         foreach (var view in new[] { "StartMessageView", "BattleLoadingWaitController", "CaptionController", "ChargeController",
@@ -104,8 +127,15 @@ public static class Scenes
             "SelectAnimaController", "EmotionPaletController", "PlaySoundController", "TurnHexController", "MenuController",
             "ShowTurn", "LimitTurnView", "CardPlayController", "GimmickBlock", "CardPreviewController", "BreakAnime",
             "GimmickWaitController", "CardDrawController", "SelectHandController", "SelectGimmickController",
-            "Assets.Controller.UIEffectController", "CardCheckController", "SelectDeck" })
+            "Assets.Controller.UIEffectController", "CardCheckController", "SelectDeck", "Assets.AttackCursor" })
             Root(view.Split('.').Last(), view);
+        // The emote palette's button template: a button with its icon as first child.
+        var emote = Field<GameObject>(GameObject.Find("EmotionPaletController").GetComponent<EmotionPaletController>(), "baseGameObject");
+        emote.AddComponent<RectTransform>();
+        emote.AddComponent<UnityEngine.UI.Button>();
+        Add(GameObject.Find("AttackCursor"), "Assets.Revolve.Scripts.Battle.View.AttackMesh");
+        new GameObject("Icon").AddComponent<UnityEngine.UI.Image>().transform.SetParent(emote.transform, false);
+        Set(GameObject.Find("StartMessageView").GetComponent<StartMessageView>(), "cutinController", cutin);
         // The sound views set the voices up on the scene's one PlayerVoice.
         Set(GameObject.Find("PlaySoundController").GetComponent<PlaySoundController>(), "_playerVoice", GameObject.Find("PlayerVoice").GetComponent<Assets.Revolve.Scripts.Battle.View.PlayerVoice>());
         foreach (var player in new[] { "Mine", "Op" })
@@ -120,10 +150,25 @@ public static class Scenes
         foreach (var side in new[] { "mine", "op" })
         {
             var owner = side == "mine" ? "Mine/" : "Op/";
+            // The field: anima slots 0-2 and the leader in 3, three gimmick slots; the code keys them "<player>/Anima/<i>".
+            var anima = new List<AnimaObjectController>();
+            var gimmicks = new List<GimmickObjectController>();
+            for (var i = 0; i < 4; i++) anima.Add((AnimaObjectController)Child(objects, owner.Replace("/", "Anima") + i, "AnimaObjectController"));
+            for (var i = 0; i < 3; i++) gimmicks.Add((GimmickObjectController)Child(objects, owner.Replace("/", "Gimmick") + i, "GimmickObjectController"));
+            Set(objects, side + "AnimaObjectControllers", anima);
+            Set(objects, "_" + side + "GimmickObjectControllers", gimmicks);
             Set(Field<Component>(objects, "_" + side + "HandsController"), "dataPath", owner + "Hand");
             Set(Field<Component>(objects, "_" + side + "MaterialCardController"), "DataPath", owner + "Grave");
             Set(Field<Component>(objects, "_" + side + "DeckCardController"), "DataPath", owner + "Library");
         }
+    }
+
+    static Component Child(Component parent, string name, string type)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        go.AddComponent<MeshCollider>();
+        return Add(go, type);
     }
 
     // A prefab the scene references, with its component filled.
@@ -165,7 +210,7 @@ public static class Scenes
         for (var t = c.GetType(); t != null; t = t.BaseType)
         {
             var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-            if (f != null) { f.SetValue(c, value); return; }
+            if (f != null) { f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, (string)value) : value); return; }
         }
     }
 }

@@ -30,10 +30,10 @@ namespace UnityEngine
         Material m_Material;
         public bool enabled { get; set; } = true;
         public Material sharedMaterial { get; set; }
-        // As in Unity, reading material gives this renderer its own copy.
+        // As in Unity, reading material gives this renderer its own copy (a renderer in a scene always holds one).
         public Material material
         {
-            get { if (m_Material == null && sharedMaterial != null) m_Material = new Material(sharedMaterial); return m_Material ?? sharedMaterial; }
+            get { if (m_Material == null) m_Material = sharedMaterial != null ? new Material(sharedMaterial) : new Material((Shader)null); return m_Material; }
             set { m_Material = value; sharedMaterial = value; }
         }
     }
