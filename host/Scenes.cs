@@ -117,6 +117,16 @@ public static class Scenes
         Set(Prefab(ui, "_vsScreenPrefab", "VSController").GetComponent<VSController>(), "spfxEffectPrefab", new[] { "vs_1p", "vs_2p" });
         var objects = Root("ObjectController", "ObjectController");
         Set(objects, "_bgChanger", bg);
+        // The summoned card and the monster standing on its slot: each a mesh the card's image is put on.
+        foreach (var prefab in new[] { "CaradObjectPrefab", "_monsterObjectPrefab" })
+        {
+            var model = Engine.NewPrefab(prefab);
+            new GameObject("Mesh").AddComponent<MeshRenderer>().transform.SetParent(model.transform, false);
+            Set(objects, prefab, model);
+        }
+        // The charge: each charged card's copy plays its clip (the charge, then its end).
+        foreach (var charge in new[] { "_mainChageAnimation", "_opChageAnimation" })
+            Clip(Field<Component>(Field<Component>(objects, charge), "chageBaseObject").gameObject, "OnChage@0.3", "OnAnimeEnd@0.5");
         // One cut-in for the start message and the field's summons.
         var cutin = Root("Cutin", "CutinController");
         Set(objects, "cutinController", cutin);
@@ -153,7 +163,14 @@ public static class Scenes
             // The field: anima slots 0-2 and the leader in 3, three gimmick slots; the code keys them "<player>/Anima/<i>".
             var anima = new List<AnimaObjectController>();
             var gimmicks = new List<GimmickObjectController>();
-            for (var i = 0; i < 4; i++) anima.Add((AnimaObjectController)Child(objects, owner.Replace("/", "Anima") + i, "AnimaObjectController"));
+            for (var i = 0; i < 4; i++)
+            {
+                // The power text sits in a plate that is hidden while the slot is empty.
+                anima.Add((AnimaObjectController)Child(objects, owner.Replace("/", "Anima") + i, "AnimaObjectController"));
+                var plate = new GameObject("Power");
+                plate.transform.SetParent(anima[i].transform, false);
+                Field<Component>(anima[i], "PowerMesh").transform.SetParent(plate.transform, false);
+            }
             for (var i = 0; i < 3; i++) gimmicks.Add((GimmickObjectController)Child(objects, owner.Replace("/", "Gimmick") + i, "GimmickObjectController"));
             Set(objects, side + "AnimaObjectControllers", anima);
             Set(objects, "_" + side + "GimmickObjectControllers", gimmicks);
@@ -169,6 +186,13 @@ public static class Scenes
         go.transform.SetParent(parent.transform, false);
         go.AddComponent<MeshCollider>();
         return Add(go, type);
+    }
+
+    // An animator whose clip calls the object's functions at their times ("Function@seconds").
+    static void Clip(GameObject go, params string[] events)
+    {
+        Set(go.AddComponent<Animator>(), "m_Events", events.Select(e => e.Split('@'))
+            .Select(e => new AnimationEvent { functionName = e[0], time = float.Parse(e[1], System.Globalization.CultureInfo.InvariantCulture) }).ToArray());
     }
 
     // A prefab the scene references, with its component filled.

@@ -424,7 +424,7 @@ public class AnimaObjectController : ObjectControllerBase
         _cardObject.transform.localPosition = Vector3.zero;
         _cardObject.transform.localRotation = Quaternion.identity;
         _cardObject.transform.localScale = Vector3.one;
-        var mesh = _cardObject.GetComponentInChildren<MeshRenderer>();
+        var mesh = _cardObject.GetComponentInChildren<MeshRenderer>(true);
         var material = mesh.material;
         material.SetColor("_Color", new Color(1, 1, 1, 1));
         material.mainTexture = texture;
@@ -469,7 +469,7 @@ public class AnimaObjectController : ObjectControllerBase
         card1Object.transform.localPosition = Vector3.zero;
         card1Object.transform.localRotation = Quaternion.identity;
         card1Object.transform.localScale = Vector3.one;
-        var card1Meshr = card1Object.GetComponentInChildren<MeshRenderer>();
+        var card1Meshr = card1Object.GetComponentInChildren<MeshRenderer>(true);
         var cadInMaterial = card1Meshr.material;
 
         cadInMaterial.mainTexture =
@@ -485,7 +485,7 @@ public class AnimaObjectController : ObjectControllerBase
         float g = ((silhouetteColor >> 8) & 0xff) / 255f;
         float b = ((silhouetteColor >> 0) & 0xff) / 255f;
         var SummonColor = new Color(r, g, b, 1);
-        var mesh = _cardObject.GetComponentInChildren<MeshRenderer>();
+        var mesh = _cardObject.GetComponentInChildren<MeshRenderer>(true);
         var material = mesh.material;
         // Starts fully transparent in the silhouette color. AlphaTo fades the alpha to 1 over 0.3
         // s.

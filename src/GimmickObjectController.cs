@@ -424,7 +424,7 @@ public class GimmickObjectController : ObjectControllerBase
         _cardObject.transform.localRotation = Quaternion.identity;
         _cardObject.transform.localScale = Vector3.one;
 
-        var mesh = _cardObject.GetComponentInChildren<MeshRenderer>();
+        var mesh = _cardObject.GetComponentInChildren<MeshRenderer>(true);
         var material = mesh.material;
         material.color = new Color(1f, 1f, 1f, 0f);
         material.mainTexture = MonsterTexture;

@@ -87,11 +87,12 @@ namespace UnityEngine
         public float length { get; set; } = 1f / 30f;
         public void AddEvent(AnimationEvent evt) { }
     }
+    [Serializable]
     public class AnimationEvent
     {
-        public string functionName { get; set; }
-        public string stringParameter { get; set; }
-        public float time { get; set; }
+        public string functionName;
+        public string stringParameter;
+        public float time;
     }
     public class RuntimeAnimatorController : Object
     {
@@ -120,6 +121,22 @@ namespace UnityEngine
         float m_Started;
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed { get; set; } = 1f;
+        // The animation events of the state that plays when the object is enabled (set by a scene or a view): each
+        // calls its function on the object's behaviours once its time has passed.
+        [SerializeField] AnimationEvent[] m_Events = new AnimationEvent[0];
+        float m_EnabledAt = -1f;
+        int m_Fired;
+
+        internal void StepEvents(bool live)
+        {
+            if (!live) { m_EnabledAt = -1f; return; }
+            if (m_EnabledAt < 0f) { m_EnabledAt = Time.time; m_Fired = 0; }
+            while (m_Fired < m_Events.Length && Time.time - m_EnabledAt >= m_Events[m_Fired].time)
+            {
+                var e = m_Events[m_Fired++];
+                gameObject.SendMessage(e.functionName, e.stringParameter);
+            }
+        }
 
         public static int StringToHash(string name)
         {

@@ -222,6 +222,9 @@ namespace UnityEngine
                     if (r != null) StartCoroutine(mb, r, null);
                 }
             foreach (var mb in LiveBehaviours()) if (mb.m_Started && mb.m_Live) Messages.Call(mb, "Update", null);
+            foreach (var go in s_Objects.ToArray())
+                if (!go.m_Destroyed)
+                    foreach (var a in go.m_Components.OfType<Animator>().ToArray()) a.StepEvents(go.activeInHierarchy && a.enabled);
             RunInvokes();
             ResumeCoroutines(PhaseUpdate);
             foreach (var mb in LiveBehaviours()) if (mb.m_Started && mb.m_Live) Messages.Call(mb, "LateUpdate", null);
