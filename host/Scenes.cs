@@ -147,13 +147,18 @@ public static class Scenes
         new GameObject("Icon").AddComponent<UnityEngine.UI.Image>().transform.SetParent(emote.transform, false);
         Set(GameObject.Find("StartMessageView").GetComponent<StartMessageView>(), "cutinController", cutin);
         // The sound views set the voices up on the scene's one PlayerVoice.
-        Set(GameObject.Find("PlaySoundController").GetComponent<PlaySoundController>(), "_playerVoice", GameObject.Find("PlayerVoice").GetComponent<Assets.Revolve.Scripts.Battle.View.PlayerVoice>());
+        var voice = GameObject.Find("PlayerVoice").GetComponent<Assets.Revolve.Scripts.Battle.View.PlayerVoice>();
+        Set(GameObject.Find("PlaySoundController").GetComponent<PlaySoundController>(), "_playerVoice", voice);
+        Set(GameObject.Find("AttackAnimController").GetComponent<AttackAnimController>(), "_playerVoice", voice);
+        Set(GameObject.Find("AttackCursor").GetComponent<Assets.Revolve.Scripts.Battle.View.AttackMesh>(), "_mat", new Material((Shader)null));
         foreach (var player in new[] { "Mine", "Op" })
         {
             Set(Root(player + "Hand", "HandCountController"), "path", player + "/Hand");
             Set(Root(player + "Deck", "CardMountController"), "objectPath", player + "/Library");
             Set(Root(player + "Image", "PlayerImageUI"), "player", player);
-            Set(Root(player + "Emotion", "EmotionController"), "PlayerType", player);
+            var emotion = Root(player + "Emotion", "EmotionController");
+            Set(emotion, "PlayerType", player);
+            Set(emotion, "_playerVoice", voice);
             Set(Root(player + "Damage", "ShowDamage"), "Player", player);
             Set(Root(player + "Field", "FieldController"), "player", player);
         }
@@ -234,7 +239,13 @@ public static class Scenes
         for (var t = c.GetType(); t != null; t = t.BaseType)
         {
             var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-            if (f != null) { f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, (string)value) : value); return; }
+            if (f == null) continue;
+            // A reference pointed at a shared object no longer holds the child the engine filled it with.
+            var filled = f.GetValue(c) is Component ? ((Component)f.GetValue(c)).gameObject : f.GetValue(c) as GameObject;
+            if (filled != null && filled.transform.parent == c.transform && !ReferenceEquals(filled, value) && !(value is Component && ((Component)value).gameObject == filled))
+                UnityEngine.Object.DestroyImmediate(filled);
+            f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, (string)value) : value);
+            return;
         }
     }
 }
