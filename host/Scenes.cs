@@ -66,7 +66,13 @@ public static class Scenes
         Set(log, "CardPlayerImageSprites", new Sprite[2]);
         Set(log, "CardDetailBg", new Sprite[2]);
         Set(log, "logIcons", new Sprite[Enum.GetValues(typeof(BattleLogUI.LogIconEnum)).Length]);
-                Root("ResultController", "ResultController");
+                // One result for the engine, the network and the end of the battle, waiting on both lives.
+                var result = Root("ResultController", "ResultController");
+                result.GetComponent<ResultController>().uiButton.onClick.AddListener(result.GetComponent<ResultController>().Close);
+                Set(GameObject.Find("GameEngine").GetComponent<GameEngine>(), "resultController", result);
+                Set(GameObject.Find("NetworkEngine").GetComponent<NetworkEngine>(), "resultController", result);
+                var field = GameObject.Find("ObjectController").GetComponent<ObjectController>();
+                Set(result, "_lifeControllers", new[] { Field<LifeController>(field, "_mineLifeController"), Field<LifeController>(field, "_opLifeController") });
                 break;
             default:
                 Debug.LogWarning("[host] no objects for scene " + scene);
@@ -115,6 +121,9 @@ public static class Scenes
             Add(Field<Component>(card.GetComponent<UIHandCardController>(), "CopyImage").gameObject, "AlphaScaleImage");
         }
         Set(Prefab(ui, "_vsScreenPrefab", "VSController").GetComponent<VSController>(), "spfxEffectPrefab", new[] { "vs_1p", "vs_2p" });
+        // The turn end button asks TurnEndButton (its confirmation when the player could still act).
+        var turnEnd = Field<UnityEngine.UI.Button>(ui, "turnEndButton");
+        turnEnd.onClick.AddListener(turnEnd.gameObject.AddComponent<TurnEndButton>().OnButton);
         var objects = Root("ObjectController", "ObjectController");
         Set(objects, "_bgChanger", bg);
         // The summoned card and the monster standing on its slot: each a mesh the card's image is put on.
@@ -159,7 +168,10 @@ public static class Scenes
             var emotion = Root(player + "Emotion", "EmotionController");
             Set(emotion, "PlayerType", player);
             Set(emotion, "_playerVoice", voice);
-            Set(Root(player + "Damage", "ShowDamage"), "Player", player);
+            // Damage and heal show up to three digits.
+            var damage = Root(player + "Damage", "ShowDamage");
+            Set(damage, "Player", player);
+            Set(damage, "texts", Enumerable.Range(0, 3).Select(i => (UnityEngine.UI.Image)Child(damage, "Digit" + i, "UnityEngine.UI.Image")).ToArray());
             Set(Root(player + "Field", "FieldController"), "player", player);
         }
         foreach (var side in new[] { "mine", "op" })
@@ -172,14 +184,20 @@ public static class Scenes
             {
                 // The power text sits in a plate that is hidden while the slot is empty.
                 anima.Add((AnimaObjectController)Child(objects, owner.Replace("/", "Anima") + i, "AnimaObjectController"));
+                anima[i].gameObject.AddComponent<MeshCollider>();
                 var plate = new GameObject("Power");
                 plate.transform.SetParent(anima[i].transform, false);
                 Field<Component>(anima[i], "PowerMesh").transform.SetParent(plate.transform, false);
             }
-            for (var i = 0; i < 3; i++) gimmicks.Add((GimmickObjectController)Child(objects, owner.Replace("/", "Gimmick") + i, "GimmickObjectController"));
+            for (var i = 0; i < 3; i++)
+            {
+                gimmicks.Add((GimmickObjectController)Child(objects, owner.Replace("/", "Gimmick") + i, "GimmickObjectController"));
+                gimmicks[i].gameObject.AddComponent<MeshCollider>();
+            }
             Set(objects, side + "AnimaObjectControllers", anima);
             Set(objects, "_" + side + "GimmickObjectControllers", gimmicks);
             Set(Field<Component>(objects, "_" + side + "HandsController"), "dataPath", owner + "Hand");
+            Set(Field<Component>(objects, "_" + side + "HandsController"), "FieldCtrl", GameObject.Find(owner.Replace("/", "Field")).GetComponent<FieldController>());
             Set(Field<Component>(objects, "_" + side + "MaterialCardController"), "DataPath", owner + "Grave");
             Set(Field<Component>(objects, "_" + side + "DeckCardController"), "DataPath", owner + "Library");
         }
@@ -189,7 +207,6 @@ public static class Scenes
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent.transform, false);
-        go.AddComponent<MeshCollider>();
         return Add(go, type);
     }
 

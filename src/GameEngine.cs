@@ -299,7 +299,6 @@ public class GameEngine : Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<G
 		if (_communicator.HasCommand)
 		{
 			var command = _communicator.GetCommand();
-			UnityEngine.Debug.Log("TMPBUS " + Time.frameCount + " " + command);
 			// Commands before the "State" command with Name "Setup" are dropped, so the log always
 			// starts at the battle setup.
 			if (!isBattleStart)

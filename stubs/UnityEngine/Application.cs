@@ -81,7 +81,7 @@ namespace UnityEngine
 
         static void Write(LogType type, string text, string stack)
         {
-            if (type == LogType.Log && !s_Logger.logEnabled && Environment.GetEnvironmentVariable("TMPLOG") == null) return;
+            if (type == LogType.Log && !s_Logger.logEnabled) return;
             var line = type == LogType.Log ? text : "[" + type + "] " + text;
             if (type == LogType.Log || type == LogType.Warning) Console.Out.WriteLine(line);
             else Console.Error.WriteLine(line + (string.IsNullOrEmpty(stack) ? "" : "\n" + stack));
@@ -196,9 +196,14 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return false; }
         public static bool GetButtonDown(string buttonName) { return false; }
         public static bool GetButtonUp(string buttonName) { return false; }
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
+        // The finger of the host's press/release: down the frame after a press, held until a release, up the frame after
+        // it; rays from the screen hit the object it was put on.
+        internal static GameObject s_Pointed;
+        internal static bool s_Held;
+        internal static int s_DownFrame = -1, s_UpFrame = -1;
+        public static bool GetMouseButton(int button) { return button == 0 && s_Held; }
+        public static bool GetMouseButtonDown(int button) { return button == 0 && Time.frameCount == s_DownFrame; }
+        public static bool GetMouseButtonUp(int button) { return button == 0 && Time.frameCount == s_UpFrame; }
     }
 
     public static class QualitySettings

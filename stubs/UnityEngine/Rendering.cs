@@ -76,9 +76,15 @@ namespace UnityEngine
     public class Collision2D { }
     public static class Physics
     {
-        // No physics: rays hit nothing.
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
+        // No geometry: a ray from the screen hits the enabled collider of the object the finger is on, if its layer is in the mask.
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, ~0); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            var go = Input.s_Pointed;
+            var collider = Object.IsNull(go) || !go.activeInHierarchy ? null : go.GetComponent<Collider>();
+            hitInfo = new RaycastHit { collider = collider != null && collider.enabled && (layerMask & 1 << go.layer) != 0 ? collider : null };
+            return hitInfo.collider != null;
+        }
     }
 
     // ---- animation: states are remembered, nothing is evaluated; a state plays out in one frame ----

@@ -71,6 +71,9 @@ namespace UnityEngine.StandIn
         {
             var go = Pointed(path);
             if (go == null) return false;
+            Input.s_Pointed = go;
+            Input.s_Held = true;
+            Input.s_DownFrame = Time.frameCount + 1;
             var data = Pointer();
             Send<IPointerEnterHandler>(go, h => h.OnPointerEnter(data));
             Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
@@ -82,6 +85,8 @@ namespace UnityEngine.StandIn
         {
             var go = Pointed(path);
             if (go == null) return false;
+            Input.s_Held = false;
+            Input.s_UpFrame = Math.Max(Time.frameCount, Input.s_DownFrame) + 1;
             var data = Pointer();
             Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
             var clicked = Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));

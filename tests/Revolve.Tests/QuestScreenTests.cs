@@ -310,7 +310,7 @@ namespace Revolve.Tests
         }
 
         /// <summary>From the quest top (or my page) through the event list to the Battle scene.</summary>
-        void PlayEvent()
+        internal static void PlayEvent()
         {
             QuestTop();
             OpenList("Event", "QuestSoloEventWindow");
