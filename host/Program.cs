@@ -3,11 +3,13 @@
 // (Scenes.cs), steps frames at the device's pace, prints the scene, window and dialog changes beside the game's log,
 // and takes the player's input from stdin:
 //   tap <object path>          a tap on the object (e.g. MainTransition/TitleTopWindow/TapArea)
-//   press / release <path>     a finger put on the object and lifted from it (a long tap: press, wait, release)
+//   press / release <path>     a finger put on the object and lifted from it (a long tap: press, wait, release); on a 3D
+//                              object of the battle field the camera's ray hits it (taps on cards and slots)
 //   type <object path> <text>  text typed into the input field at the path
 //   wait <frames>              lets frames pass before the next command
 //   tree                       prints the objects on screen
 //   scene <name>               loads a scene by name, as the debug scenes do
+//   option <name> <value>      sets a debug option (SROptions), e.g. option PlayerAI true
 //   quit
 // The run ends at quit, or when the input ends and the last wait is over.
 using System;
@@ -25,7 +27,7 @@ using UnityEngine.StandIn;
 
 static class Program
 {
-    static string lastScene = "", lastWindows = "", lastDialogs = "";
+    static string lastScene = "", lastWindows = "", lastDialogs = "", lastTurn = "";
 
     static int Main(string[] args)
     {
@@ -96,8 +98,13 @@ static class Program
             case "tree": Console.Write(Engine.Hierarchy()); break;
             // A scene loaded by name, as the debug scenes load one (e.g. Battle without out-game data: the test battle).
             case "scene": if (parts.Length > 1) UnityEngine.SceneManagement.SceneManager.LoadScene(parts[1]); break;
+            // A debug option set as the debugger's options panel sets it (e.g. PlayerAI true: the battle plays the player's side).
+            case "option":
+                var option = parts.Length > 2 ? typeof(SROptions).GetProperty(parts[1]) : null;
+                if (option != null) option.SetValue(SROptions.Current, Convert.ChangeType(parts[2], option.PropertyType, System.Globalization.CultureInfo.InvariantCulture));
+                break;
             case "quit": return false;
-            default: Console.WriteLine("[host] commands: tap <path>, press <path>, release <path>, type <path> <text>, wait <frames>, tree, scene <name>, quit"); break;
+            default: Console.WriteLine("[host] commands: tap <path>, press <path>, release <path>, type <path> <text>, wait <frames>, tree, scene <name>, option <name> <value>, quit"); break;
         }
         Report();
         return true;
@@ -112,6 +119,14 @@ static class Program
         var windows = string.Join(", ", UnityEngine.Object.FindObjectsOfType<TransitionSystem>()
             .Where(t => t.getCurrentWindow() != null).Select(t => t.name + "/" + t.getCurrentWindow().name));
         if (windows != lastWindows) { lastWindows = windows; if (windows.Length > 0) Console.WriteLine("[window] " + windows); }
+
+        // In a battle: each turn with its player and both lives, and the result.
+        var manager = scene == "Battle" ? Core.Utility.Singleton<Core.Data.Manager>.Instance : null;
+        var turn = manager == null || manager.GetValue("Game/TurnCount") == null ? "" : string.Format("turn {0}: {1} (life {2} / {3}){4}",
+            manager.GetValue("Game/TurnCount").ValueToString(), manager.GetValue("Game/TurnPlayer").ValueToString(),
+            manager.GetValue("PlayerOne/Life").ValueToString(), manager.GetValue("PlayerTwo/Life").ValueToString(),
+            GameEngine.Instance == null || GameEngine.Instance.GameResult == GameEngine.GameResultEnum.None ? "" : ", " + GameEngine.Instance.GameResult);
+        if (turn != lastTurn) { lastTurn = turn; if (turn.Length > 0) Console.WriteLine("[battle] " + turn); }
 
         var dialogs = string.Join(", ", new[] { TransitionSystem.GetDialogObject(false), TransitionSystem.GetDialogObject(true) }
             .Where(d => d != null).Select(d => PathOf(d.transform) + Message(d)));

@@ -48,6 +48,7 @@ public static class Scenes
             case "Battle":
                 Root("RootCanvas", "UnityEngine.UI.CanvasScaler");
                 Root("FrontWindowEffecter", "UnityEngine.Animator");
+                Root("EventSystem", "UnityEngine.EventSystems.EventSystem");
                 Root("BattleMouseInput", "Revolve.Scripts.Battle.BattleMouseInput");
                 Root("FieldCamera", "UnityEngine.Camera").tag = "FieldCamera";
                 Root("GameEngine", "GameEngine");
@@ -168,10 +169,10 @@ public static class Scenes
             var emotion = Root(player + "Emotion", "EmotionController");
             Set(emotion, "PlayerType", player);
             Set(emotion, "_playerVoice", voice);
-            // Damage and heal show up to three digits.
+            // Damage and heal digits: four (the cards' powers reach the thousands).
             var damage = Root(player + "Damage", "ShowDamage");
             Set(damage, "Player", player);
-            Set(damage, "texts", Enumerable.Range(0, 3).Select(i => (UnityEngine.UI.Image)Child(damage, "Digit" + i, "UnityEngine.UI.Image")).ToArray());
+            Set(damage, "texts", Enumerable.Range(0, 4).Select(i => (UnityEngine.UI.Image)Child(damage, "Digit" + i, "UnityEngine.UI.Image")).ToArray());
             Set(Root(player + "Field", "FieldController"), "player", player);
         }
         foreach (var side in new[] { "mine", "op" })
@@ -185,6 +186,7 @@ public static class Scenes
                 // The power text sits in a plate that is hidden while the slot is empty.
                 anima.Add((AnimaObjectController)Child(objects, owner.Replace("/", "Anima") + i, "AnimaObjectController"));
                 anima[i].gameObject.AddComponent<MeshCollider>();
+                anima[i].Index = i;
                 var plate = new GameObject("Power");
                 plate.transform.SetParent(anima[i].transform, false);
                 Field<Component>(anima[i], "PowerMesh").transform.SetParent(plate.transform, false);
@@ -199,6 +201,7 @@ public static class Scenes
             Set(Field<Component>(objects, "_" + side + "HandsController"), "dataPath", owner + "Hand");
             Set(Field<Component>(objects, "_" + side + "HandsController"), "FieldCtrl", GameObject.Find(owner.Replace("/", "Field")).GetComponent<FieldController>());
             Set(Field<Component>(objects, "_" + side + "MaterialCardController"), "DataPath", owner + "Grave");
+            Field<Component>(objects, "_" + side + "MaterialCardController").gameObject.AddComponent<MeshCollider>();
             Set(Field<Component>(objects, "_" + side + "DeckCardController"), "DataPath", owner + "Library");
         }
     }

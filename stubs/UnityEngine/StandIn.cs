@@ -153,6 +153,9 @@ namespace UnityEngine.StandIn
             Application.ClearHandlers();
             Debug.unityLogger.logEnabled = true;
             EventSystems.EventSystem.current = null;
+            Input.s_Pointed = null;
+            Input.s_Held = false;
+            Input.s_DownFrame = Input.s_UpFrame = -1;
             // UniRx's dispatcher remembers a quit; a fresh start forgets it.
             var dispatcher = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("UniRx.MainThreadDispatcher")).FirstOrDefault(t => t != null);
             var quitting = dispatcher == null ? null : dispatcher.GetField("isQuitting", BindingFlags.Static | BindingFlags.NonPublic);

@@ -1,0 +1,115 @@
+using System.Linq;
+using Assets.Revolve.Scripts.Battle.View;
+using Revolve.DataContainer;
+using Revolve.Utility.MonoBehaviour;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Revolve.Tests
+{
+    /// <summary>
+    /// The Battle scene as the host builds it: a quest from my page played by the CPU and the player's auto-play to its
+    /// result, a typed turn end, and the debug test battle the scene builds without out-game data.
+    /// </summary>
+    public class BattleSceneTests : ScreenTest
+    {
+        public BattleSceneTests(ServerFixture fixture) : base(fixture) { }
+
+        [Fact]
+        public void QuestBattle_AutoPlayedToTheResult_FinishesTheQuestWithItsTurns()
+        {
+            SROptions.Current.PlayerAI = true;
+            try
+            {
+                QuestScreenTests.PlayEvent();
+                var result = Engine.Find("ResultController");
+                Run(() => result.activeSelf && SingletonMonoBehaviour<GameEngine>.Instance.GameResult != GameEngine.GameResultEnum.None, 240);
+                var won = SingletonMonoBehaviour<GameEngine>.Instance.GameResult == GameEngine.GameResultEnum.Win;
+                var turns = Core.Utility.Singleton<Core.Data.Manager>.Instance.GetValue("Game/TurnCount").ValueToInteger();
+                // The result takes the tap once its effects have played.
+                Run(() => { Engine.Tap("ResultController/uiButton"); return ResultDataContainer.Instance != null; }, 30);
+                Assert.Equal(turns, ResultDataContainer.Instance.BattleTurn);
+                Assert.Equal(BattleDataContainer.BattleModeEnum.Single, ResultDataContainer.Instance.BattleMode);
+                if (won) Run(() => SceneManager.GetActiveScene().name == "Mypage" && Window() == "ResultWindow", 60);
+                else Run(() => Dialog() != null && TransitionSystemDialog() == "GameContinueDialog(Clone)", 30);
+            }
+            finally
+            {
+                SROptions.Current.PlayerAI = false;
+            }
+        }
+
+        [Fact]
+        public void TypedMoves_DiscardSummonWithChargeEndTheTurnAndAttackTheOpponent()
+        {
+            const string hand = "ObjectController/_mineHandsController/_elements/_cardUiHandPrefab(Clone)";
+            QuestScreenTests.PlayEvent();
+            // The first turn is either side's (the server draws it).
+            Run(() => UIController.Instance != null && UIController.Instance.TurnEndState, 60);
+            var first = Turn();
+            // The side that moves first is PlayerOne: the player's data is under its own side's name.
+            var me = GameEngine.Instance.ControllerName.ToString();
+            var op = GameEngine.Instance.GetControllerType("Op").ToString();
+            var grave = Count(me + "/Grave");
+            // A tap on a hand card the player can play, then (once the card waits for its place) on where it goes.
+            Engine.Tap(hand + "#" + Playable(c => c.CheckMaterial()));
+            Frames(30);
+            Engine.Tap("ObjectController/_mineMaterialCardController");
+            Run(() => Count(me + "/Grave") == grave + 1, 30);
+            // Once the material is in the pile, a card of level 1 can be summoned with its charge.
+            var card = Playable(c => c.CheckAnima() && c.Card.GetValue("Level").ValueToInteger() == 1);
+            Engine.Tap(hand + "#" + card);
+            Frames(30);
+            Engine.Tap("ObjectController/MineAnima0");
+            Run(() => Count(me + "/Anima") == 1 && Count(me + "/Grave") == grave && UIController.Instance.TurnEndState, 30);
+
+            Engine.Tap("UIController/turnEndButton");
+            Run(() => Turn() == first + 2 && UIController.Instance.TurnEndState, 120);
+            var life = Life(op);
+            var attacker = Engine.Find("ObjectController/MineAnima0").GetComponent<AnimaObjectController>();
+            var power = attacker.Power;
+            Engine.Tap("ObjectController/MineAnima0");
+            Run(() => attacker.AttackFlag, 10);
+            Engine.Tap("ObjectController/OpAnima3");
+            Run(() => Life(op) == life - power, 30);
+        }
+
+        [Fact]
+        public void WithoutOutGameData_TheSceneBuildsItsTestBattle()
+        {
+            Engine.LoadScene("Battle");
+            Run(() => UIController.Instance != null && UIController.Instance.IsSetup, 60);
+            var battle = BattleDataContainer.Instance;
+            Assert.Equal(BattleDataContainer.BattleModeEnum.Single, battle.BattleMode);
+            Assert.Equal(GameEngine.ControllerType.PlayerOne, battle.Controller);
+            Run(() => Turn() == 1 && UIController.Instance.TurnEndState, 60);
+        }
+
+        static int Turn()
+        {
+            var manager = Core.Utility.Singleton<Core.Data.Manager>.Instance;
+            var turn = manager == null ? null : manager.GetValue("Game/TurnCount");
+            return turn == null ? 0 : turn.ValueToInteger();
+        }
+
+        /// <summary>The index among the hand's cards of one the player can play as asked, once there is one.</summary>
+        static int Playable(System.Func<UIHandCardController, bool> can)
+        {
+            var index = -1;
+            Run(() => (index = System.Array.FindLastIndex(Engine.Find("ObjectController/_mineHandsController/_elements").GetComponentsInChildren<UIHandCardController>(), c => !c.isLock && can(c))) >= 0, 30);
+            return index;
+        }
+
+        static int Count(string path) { return Core.Utility.Singleton<Core.Data.Manager>.Instance.GetObject(path).ObjectCount; }
+
+        static int Life(string player) { return Core.Utility.Singleton<Core.Data.Manager>.Instance.GetValue(player + "/Life").ValueToInteger(); }
+
+        static string TransitionSystemDialog()
+        {
+            var dialog = LANLEDOR.TransitionSystem.TransitionSystem.GetDialogObject(false);
+            return dialog == null ? null : dialog.name;
+        }
+    }
+}
