@@ -389,7 +389,8 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            DestroyRoots(true);
+            // Objects made while others go (a tween runner started from an OnDisable) go too.
+            for (var pass = 0; pass < 3 && s_Objects.Any(g => !g.m_Destroyed && g.transform.m_Parent == null); pass++) DestroyRoots(true);
             s_Objects.Clear();
             s_Coroutines.Clear();
             s_Invokes.Clear();
