@@ -43,6 +43,33 @@ public static class Scenes
                 Root("PackResultDataContainer", "Revolve.DataContainer.PackResultDataContainer");
                 Root("BattleDataContainer", "Revolve.DataContainer.BattleDataContainer");
                 break;
+            case "Adv":
+                // Utage's engine (a tap on it ends the page shown) with the game's bundle loader for its textures;
+                // the telop, which the scenario's SendMessage commands reach through RecieveMessage on the engine's
+                // object; the backlog filter and the message log, which find the engine; the character graphic a
+                // pulse plays on; the scene's controller.
+                var adv = (Utage.AdvEngine)Plain(new GameObject("AdvEngine"), "Utage.AdvEngine");
+                adv.nameText = (UnityEngine.UI.Text)Add(new GameObject("Name"), "UnityEngine.UI.Text");
+                adv.nameText.transform.SetParent(adv.transform);
+                adv.messageText = (Utage.UguiNovelText)Add(new GameObject("Message"), "Utage.UguiNovelText");
+                adv.messageText.transform.SetParent(adv.transform);
+                Plain(adv.gameObject, "Utage.AssetBundleForUtage");
+                Plain(adv.gameObject, "Utage.AdvBackLogFilter");
+                Set(Root("MessageWindowTelop", "MessageWindowTelop"), "moveAnimationCurve", Linear());
+                Plain(adv.gameObject, "RecieveMessage");
+                adv.sendMessageTarget = adv.gameObject;
+                var log = Plain(new GameObject("MessageLog"), "MessageLog");
+                Set(log, "itemPrefab", Resources.Load<GameObject>("Adv/MessageLogItem"));
+                var logRoot = new GameObject("Log");
+                logRoot.transform.SetParent(log.transform);
+                Set(log, "targetRoot", logRoot.transform);
+                var graphic = new GameObject("Graphic");
+                graphic.transform.SetParent(new GameObject("Character").transform);
+                Add(graphic, "UnityEngine.SpriteRenderer");
+                Add(graphic, "Utage.AssetFileReference");
+                Add(graphic, "Utage.Node2D");
+                Set(Plain(new GameObject("AdvSceneController"), "AdvSceneController"), "engine", adv);
+                break;
             default:
                 Debug.LogWarning("[host] no objects for scene " + scene);
                 break;
@@ -77,6 +104,18 @@ public static class Scenes
         var t = typeof(LoginLogic).Assembly.GetType(type) ?? typeof(GameObject).Assembly.GetType(type);
         if (t == null) throw new ArgumentException("no component type " + type);
         return Engine.AddComponentFilled(go, t);
+    }
+
+    // A component whose references the scene sets itself (added unfilled: one that looks its engine up in Awake finds
+    // the scene's).
+    static Component Plain(GameObject go, string type)
+    {
+        return go.AddComponent(typeof(LoginLogic).Assembly.GetType(type));
+    }
+
+    static AnimationCurve Linear()
+    {
+        return new AnimationCurve { keys = new[] { new Keyframe { time = 0, value = 0 }, new Keyframe { time = 1, value = 1 } } };
     }
 
     // A serialized field the scene sets (private ones too).

@@ -1,8 +1,13 @@
 // Stand-in for Utage (a novel/scenario engine), written from the game's calls: the engine object and its page,
 // backlog and message window parts with the events the game listens to, the send-message command, the pulse effect
 // data, the asset file types the game's bundle loader plugs into, the string grid rows of the scenario sheets and the
-// helpers the game calls. No scenario is run; the helpers do their plain work (cell parsing, child prefabs, sprites,
-// sort order) and the rest only holds what is set.
+// helpers the game calls. The helpers do their plain work (cell parsing, child prefabs, sprites, sort order).
+// The engine plays one label of a plain scenario file, `<label>.txt` among the downloaded ADV files in
+// persistentDataPath: one row a line, tab-separated `Command<TAB>Arg1<TAB>Arg2<TAB>Text` as a scenario sheet holds
+// them (`#` starts a comment). An empty command is a text page (Arg1 the speaker, Text the text); `SendMessage` sends
+// Arg1 (the name) and Arg2 to the send-message target (OnDoCommand, then OnWait each frame while it waits); `Pulse`
+// plays a pulse on the object named Arg1 for Arg2 seconds. The label ends at the file's end. A tap on the engine's
+// object ends the page shown; the page's speaker and text are in the engine's name and message texts.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,16 +19,110 @@ using UnityEngine.UI;
 
 namespace Utage
 {
-    /// <summary>The scenario engine: its current page, backlog and message windows.</summary>
-    public class AdvEngine : MonoBehaviour
+    /// <summary>The scenario engine: its current page, backlog and message windows; plays a label's rows.</summary>
+    public class AdvEngine : MonoBehaviour, UnityEngine.EventSystems.IPointerClickHandler
     {
         AdvPage page;
         readonly AdvBacklogManager backlogManager = new AdvBacklogManager();
         readonly AdvMessageWindowManager messageWindowManager = new AdvMessageWindowManager();
 
+        /// <summary>The object the SendMessage command calls (OnDoCommand, OnWait).</summary>
+        public GameObject sendMessageTarget;
+
+        /// <summary>The message window: the speaker's name and the page's text.</summary>
+        public Text nameText;
+        public UguiNovelText messageText;
+
+        bool isEndScenario = true;
+        bool input;
+
         public AdvPage Page { get { return page ?? (page = new AdvPage(this)); } }
         public AdvBacklogManager BacklogManager { get { return backlogManager; } }
         public AdvMessageWindowManager MessageWindowManager { get { return messageWindowManager; } }
+
+        /// <summary>False from a jump until the label's last row is done.</summary>
+        public bool IsEndScenario { get { return isEndScenario; } }
+
+        /// <summary>Plays the label from its first row.</summary>
+        public void JumpScenario(string label)
+        {
+            isEndScenario = false;
+            StartCoroutine(CoPlay(label));
+        }
+
+        public void OnPointerClick(UnityEngine.EventSystems.PointerEventData eventData)
+        {
+            input = true;
+        }
+
+        IEnumerator CoPlay(string label)
+        {
+            var path = Path.Combine(Application.persistentDataPath, label + ".txt");
+            if (!File.Exists(path))
+            {
+                Debug.LogError("[Utage] no scenario " + label);
+                isEndScenario = true;
+                yield break;
+            }
+            messageWindowManager.CurrentWindow = new AdvMessageWindow { Name = "MessageWindow" };
+            foreach (var line in File.ReadAllLines(path))
+            {
+                if (line.Trim().Length == 0 || line.StartsWith("#"))
+                {
+                    continue;
+                }
+                var cells = line.Split('\t');
+                var command = cells[0];
+                var arg1 = cells.Length > 1 ? cells[1] : "";
+                var arg2 = cells.Length > 2 ? cells[2] : "";
+                var text = cells.Length > 3 ? cells[3] : "";
+                switch (command)
+                {
+                    case "":
+                        Page.CurrentData = new AdvScenarioPageData { IsEmptyText = text.Length == 0 };
+                        backlogManager.IgnoreLog = false;
+                        backlogManager.OnAddPage.Invoke(backlogManager);
+                        if (!backlogManager.IgnoreLog)
+                        {
+                            backlogManager.LastLog = new AdvBacklog { Text = text, MainCharacterNameText = arg1 };
+                        }
+                        nameText.text = arg1;
+                        messageText.text = text;
+                        Page.OnChangeText.Invoke(Page);
+                        input = false;
+                        while (!input)
+                        {
+                            yield return null;
+                        }
+                        Page.OnEndPage.Invoke(Page);
+                        break;
+                    case "SendMessage":
+                        var message = new AdvCommandSendMessage { Name = arg1, Arg2 = arg2 };
+                        sendMessageTarget.SendMessage("OnDoCommand", message);
+                        do
+                        {
+                            yield return null;
+                            sendMessageTarget.SendMessage("OnWait", message);
+                        } while (message.IsWait);
+                        break;
+                    case "Pulse":
+                        var done = false;
+                        var time = float.Parse(arg2, CultureInfo.InvariantCulture);
+                        var pulse = GameObject.Find(arg1).AddComponent<AdvPulsePlayer>();
+                        pulse.Init(new AdvEffectDataPulse { initScale = Vector3.one, endScale = new Vector3(1.2f, 1.2f, 1), initColor = Color.white, endColor = new Color(1, 1, 1, 0), timeSpan = time / 2, playTime = time, isWait = true }, _ => done = true);
+                        pulse.Play();
+                        while (!done)
+                        {
+                            yield return null;
+                        }
+                        break;
+                    default:
+                        Debug.LogWarning("[Utage] unknown command " + command);
+                        break;
+                }
+            }
+            isEndScenario = true;
+        }
     }
 
     /// <summary>The page being shown, with the events of its text.</summary>
