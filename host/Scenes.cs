@@ -70,6 +70,43 @@ public static class Scenes
                 Add(graphic, "Utage.Node2D");
                 Set(Plain(new GameObject("AdvSceneController"), "AdvSceneController"), "engine", adv);
                 break;
+            case "AdvDebug":
+                // The label list (a button row from its prefab for each label) and the way back to the title; the
+                // out-game container the rows queue their labels in, when none was kept from a login.
+                Root("OutGameDataContainer", "Revolve.DataContainer.OutGameDataContainer");
+                var advDebug = Plain(new GameObject("AdvDebug"), "AdvDebug");
+                Set(advDebug, "advDebugButtonPrefab", Resources.Load<GameObject>("Debug/AdvDebugButton"));
+                Set(advDebug, "contents", Plain(RectChild(advDebug.transform, "Contents"), "FlexibleContent"));
+                Button(advDebug, "TitleButton", "OnTitleButton");
+                break;
+            case "WebTool":
+                // The admin web view's login: a transition system of its own for the connecting dialog.
+                Root("RootCanvas", "UnityEngine.UI.CanvasScaler");
+                Root("FrontWindowEffecter", "UnityEngine.Animator");
+                Root("MainTransition", "LANLEDOR.TransitionSystem.TransitionSystem");
+                Button(Root("WebToolController", "WebToolController"), "Back", "BackToTitle");
+                break;
+            case "SocketIODebug":
+                // The room and message buttons (copies of a hidden template) and the socket's manager.
+                Root("SocketIOManager", "Assets.Revolve.Scripts.Utility.Network.SocketIOManager");
+                var socketDebug = Plain(new GameObject("SocketIODebug"), "SocketIODebug");
+                Set(socketDebug, "ButtonObject", Resources.Load<GameObject>("Debug/SocketIODebugButton"));
+                Set(socketDebug, "RoomsParent", RectChild(socketDebug.transform, "Rooms").gameObject);
+                Set(socketDebug, "MessagesParent", RectChild(socketDebug.transform, "Messages").gameObject);
+                Set(socketDebug, "MessageField", Add(RectChild(socketDebug.transform, "MessageField"), "UnityEngine.UI.Text"));
+                Set(socketDebug, "RoomName", Add(RectChild(socketDebug.transform, "RoomName"), "UnityEngine.UI.Text"));
+                break;
+            case "IAPDemo":
+                // No code of the game names what this scene holds.
+                break;
+            case "MultiDebug":
+                // The side and mode choices, the room id and the start button; a transition system of its own for
+                // the connecting and error dialogs.
+                Root("RootCanvas", "UnityEngine.UI.CanvasScaler");
+                Root("FrontWindowEffecter", "UnityEngine.Animator");
+                Root("MainTransition", "LANLEDOR.TransitionSystem.TransitionSystem");
+                Root("MultiDebug", "MultiDebug");
+                break;
             default:
                 Debug.LogWarning("[host] no objects for scene " + scene);
                 break;
@@ -111,6 +148,23 @@ public static class Scenes
     static Component Plain(GameObject go, string type)
     {
         return go.AddComponent(typeof(LoginLogic).Assembly.GetType(type));
+    }
+
+    // A child object with a RectTransform, as a UI object under a canvas has.
+    static GameObject RectChild(Transform parent, string name)
+    {
+        var go = new GameObject(name);
+        go.AddComponent<RectTransform>();
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    // A button under the component's object whose click calls the component's method, as the scene binds it.
+    static void Button(Component target, string name, string method)
+    {
+        var button = Engine.AddComponentFilled<UnityEngine.UI.Button>(RectChild(target.transform, name));
+        var call = target.GetType().GetMethod(method);
+        button.onClick.AddListener(() => call.Invoke(target, null));
     }
 
     static AnimationCurve Linear()

@@ -111,7 +111,7 @@ namespace GameServer
                         .Replace("{data}", new Uri(DataDir + "/").AbsoluteUri.TrimEnd('/'));
                     Write(res, "application/json", Encoding.UTF8.GetBytes(text));
                 }
-                else if (path == "/android/ini.json" || path.StartsWith("/resource/"))
+                else if (path == "/android/ini.json" || path.StartsWith("/resource/") || path.StartsWith("/admin/") || path == "/testfile")
                 {
                     var relative = Uri.UnescapeDataString(path.TrimStart('/'));
                     var file = Path.GetFullPath(Path.Combine(DataDir, relative));

@@ -102,10 +102,17 @@ namespace UnityEngine.StandIn
             return target != null && ExecuteEvents.Execute<T>(target, null, (h, d) => call(h));
         }
 
-        // Types text into the InputField at path (onValueChanged), then ends the edit (onEndEdit).
+        // Types text into the InputField at path (onValueChanged), then ends the edit (onEndEdit); a Dropdown at path
+        // takes the option of that text, as a tap on it in the opened list would.
         public static bool Type(string path, string text)
         {
             var go = Find(path);
+            var dropdown = go == null ? null : go.GetComponent<UI.Dropdown>();
+            if (dropdown != null && dropdown.IsActive() && dropdown.IsInteractable() && dropdown.options.Exists(o => o.text == text))
+            {
+                dropdown.value = dropdown.options.FindIndex(o => o.text == text);
+                return true;
+            }
             var field = go == null ? null : go.GetComponent<UI.InputField>();
             if (field == null || !field.IsActive() || !field.IsInteractable()) { Debug.LogWarning("Type: no usable InputField at " + path); return false; }
             field.text = text;

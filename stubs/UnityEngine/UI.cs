@@ -196,6 +196,7 @@ namespace UnityEngine.UI
                 m_OnValueChanged.Invoke(v);
             }
         }
+        public List<OptionData> options { get { return m_Options; } set { m_Options = value; } }
         public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); }
         public void ClearOptions() { m_Options.Clear(); m_Value = 0; }
     }
