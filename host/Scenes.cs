@@ -87,14 +87,15 @@ public static class Scenes
                 Button(Root("WebToolController", "WebToolController"), "Back", "BackToTitle");
                 break;
             case "SocketIODebug":
-                // The room and message buttons (copies of a hidden template) and the socket's manager.
-                Root("SocketIOManager", "Assets.Revolve.Scripts.Utility.Network.SocketIOManager");
+                // The room and message buttons (copies of a hidden template) and the socket's manager (after it, so
+                // that the test, leaving first, still finds the manager).
                 var socketDebug = Plain(new GameObject("SocketIODebug"), "SocketIODebug");
                 Set(socketDebug, "ButtonObject", Resources.Load<GameObject>("Debug/SocketIODebugButton"));
                 Set(socketDebug, "RoomsParent", RectChild(socketDebug.transform, "Rooms").gameObject);
                 Set(socketDebug, "MessagesParent", RectChild(socketDebug.transform, "Messages").gameObject);
                 Set(socketDebug, "MessageField", Add(RectChild(socketDebug.transform, "MessageField"), "UnityEngine.UI.Text"));
                 Set(socketDebug, "RoomName", Add(RectChild(socketDebug.transform, "RoomName"), "UnityEngine.UI.Text"));
+                Root("SocketIOManager", "Assets.Revolve.Scripts.Utility.Network.SocketIOManager");
                 break;
             case "IAPDemo":
                 // No code of the game names what this scene holds.
