@@ -188,10 +188,12 @@ namespace Revolve.Tests
             OpenList("Story", "QuestSoloStoryWindow");
             TapFirstRow("QuestSoloStoryWindow");
             Tap(Main + "MatchQuestWindow/Match");
-            // Its story first, then the battle.
-            Run(() => SceneManager.GetActiveScene().name == "Adv", 30);
-            Assert.Equal("story1_1_s", OutGameDataContainer.Instance.DequeueAdvLabel());
-            NextScene(OutGameDataContainer.Instance.GetNextSceneNameEnum());
+            // Its story first (the Adv scene: two pages, a tap each), then the battle.
+            foreach (var page in new[] { "森の奥から、何かの気配がする。", "気をつけて。この森の主は手強いわよ。" })
+            {
+                Run(() => SceneManager.GetActiveScene().name == "Adv" && Text("AdvEngine/Message") == page, 30);
+                Tap("AdvEngine");
+            }
             Run(() => SceneManager.GetActiveScene().name == "Battle", 30);
             FinishBattle(GameEngine.GameResultEnum.Win, 6);
             Run(() => SceneManager.GetActiveScene().name == "Mypage" && Window() == "ResultWindow" && TitleShown(), 30);
