@@ -855,7 +855,8 @@ namespace GameServer
             a.Quests[kind][questId].Lose++;
             a.Action["play_count"]++;
             if (kind != "scenario") a.PartnerCounters(a.PlayingPartner)[kind + "_use_count"]++;
-            return new { drop = drops, preceding = 1 + random.Next(2) };
+            // The tutorial (play mode 1) follows its script: the player moves first.
+            return new { drop = drops, preceding = Master.Get(difficult, "play_mode") == "1" ? 1 : 1 + random.Next(2) };
         }
 
         object QuestContinue(Account a, Dictionary<string, string> p)

@@ -195,8 +195,11 @@ namespace Revolve.Tests
         [Fact]
         public void Script_GuidesTheFirstTurn_ThenPlaysTheOpponentsTurn()
         {
-            var deck = Enumerable.Repeat("card_0003", 20).ToArray();
-            var battle = new BattleRun(deck, deck, 3000, 3000);
+            // The tutorial quest's decks (qdeck_tutorial, qdeck_001), not shuffled.
+            var battle = new BattleRun(
+                new[] { "card_0001", "card_0001", "card_0001", "card_0002", "card_0002", "card_0002", "card_0003", "card_0003", "card_0003", "card_0004", "card_0004", "card_0004", "card_0005", "card_0005", "card_0005", "card_0006", "card_0006", "card_0006", "card_0007", "card_0008" },
+                new[] { "card_0001", "card_0001", "card_0002", "card_0002", "card_0003", "card_0003", "card_0003", "card_0004", "card_0004", "card_0004", "card_0005", "card_0005", "card_0006", "card_0006", "card_0001", "card_0002", "card_0003", "card_0004", "card_0005", "card_0006" },
+                4000, 2000);
             var loaded = false;
             script.Setup("DITutorialMap", "UI-Tutorial").Subscribe(_ => loaded = true);
             ui = Communicator.CreateLocalCommunicator();
@@ -207,23 +210,40 @@ namespace Revolve.Tests
             battle.RunToTurn("PlayerOne");
             Assert.Contains("\"true\"", Step("TapGuard"));
             Step("Help");
+            // The player's moves as the hand and the field send them once tapped where the steps show.
+            Assert.Contains("card_0001", Step("HandSelect"));
+            Assert.Contains("PlayerOne/Grave", Step("SelectFieldZone"));
+            battle.SendMaterial("PlayerOne", 0);
+            battle.RunToTurn("PlayerOne");
             Assert.Contains("card_0001", Step("HandSelect"));
             Assert.Contains("PlayerOne/Anima/0", Step("SelectFieldZone"));
+            battle.Set("PlayerOne", "Anima", 1);
+            battle.RunToTurn("PlayerOne");
+            Assert.NotNull(BattleRun.Data.GetObject("PlayerOne/Anima/1"));
             Step("Help");
             Step("TurnEndState");
             // The opponent's steps wait for its turn.
             Assert.Null(Next(30));
-
             battle.End("PlayerOne");
             battle.RunToTurn("PlayerTwo");
-            Step("AISendMaterial");
-            Assert.Contains("Anima", Step("AISummon"));
-            Step("AIAttackAnima");
+
+            // The opponent's moves as TutorialAI sends them.
+            Assert.Contains("PlayerTwo/Hand/20", Step("AISendMaterial"));
+            battle.SendMaterial("PlayerTwo", 20);
+            battle.RunToTurn("PlayerTwo");
+            Assert.Contains("PlayerTwo/Hand/21", Step("AISummon"));
+            battle.Set("PlayerTwo", "Anima", 21);
+            battle.RunToTurn("PlayerTwo");
+            Assert.NotNull(BattleRun.Data.GetObject("PlayerTwo/Anima/21"));
+            Assert.Contains("PlayerOne/Anima/1", Step("AIAttackAnima"));
+            battle.Attack("PlayerTwo/Anima/21", "PlayerOne/Anima/1");
+            battle.RunToTurn("PlayerTwo");
+            Assert.Contains(battle.Log, x => BattleRun.IsPlay(x, "Battle"));
             Step("AITurnEnd");
             Assert.Null(Next(30));
-
             battle.End("PlayerTwo");
             battle.RunToTurn("PlayerOne");
+
             Step("Help");
             Assert.Contains("\"false\"", Step("TapGuard"));
             Assert.Null(Next(30));
