@@ -87,8 +87,8 @@ public static class Scenes
                 Button(Root("WebToolController", "WebToolController"), "Back", "BackToTitle");
                 break;
             case "SocketIODebug":
-                // The room and message buttons (copies of a hidden template) and the socket's manager (after it, so
-                // that the test, leaving first, still finds the manager).
+                // The room and message buttons (copies of a hidden template), then the socket's manager: built after
+                // the debug component, which is the first to leave the scene and still finds the manager then.
                 var socketDebug = Plain(new GameObject("SocketIODebug"), "SocketIODebug");
                 Set(socketDebug, "ButtonObject", Resources.Load<GameObject>("Debug/SocketIODebugButton"));
                 Set(socketDebug, "RoomsParent", RectChild(socketDebug.transform, "Rooms").gameObject);
