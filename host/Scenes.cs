@@ -62,11 +62,11 @@ public static class Scenes
                 Root("ImagePool", "ImagePool");
                 Root("BattleInfoView", "BattleInfoView");
                 // The log's two sides (own, opponent) and its icons (BattleLogUI.LogIconEnum).
-        var log = Root("BattleLogUI", "BattleLogUI");
-        Set(log, "ControllerColors", new[] { Color.white, Color.white });
-        Set(log, "CardPlayerImageSprites", new Sprite[2]);
-        Set(log, "CardDetailBg", new Sprite[2]);
-        Set(log, "logIcons", new Sprite[Enum.GetValues(typeof(BattleLogUI.LogIconEnum)).Length]);
+                var battleLog = Root("BattleLogUI", "BattleLogUI");
+                Set(battleLog, "ControllerColors", new[] { Color.white, Color.white });
+                Set(battleLog, "CardPlayerImageSprites", new Sprite[2]);
+                Set(battleLog, "CardDetailBg", new Sprite[2]);
+                Set(battleLog, "logIcons", new Sprite[Enum.GetValues(typeof(BattleLogUI.LogIconEnum)).Length]);
                 // One result for the engine, the network and the end of the battle, waiting on both lives.
                 var result = Root("ResultController", "ResultController");
                 result.GetComponent<ResultController>().uiButton.onClick.AddListener(result.GetComponent<ResultController>().Close);
@@ -74,6 +74,71 @@ public static class Scenes
                 Set(GameObject.Find("NetworkEngine").GetComponent<NetworkEngine>(), "resultController", result);
                 var field = GameObject.Find("ObjectController").GetComponent<ObjectController>();
                 Set(result, "_lifeControllers", new[] { Field<LifeController>(field, "_mineLifeController"), Field<LifeController>(field, "_opLifeController") });
+                break;
+            case "Adv":
+                // Utage's engine (a tap on it ends the page shown) with the game's bundle loader for its textures;
+                // the telop, which the scenario's SendMessage commands reach through RecieveMessage on the engine's
+                // object; the backlog filter and the message log, which find the engine; the character graphic a
+                // pulse plays on; the scene's controller.
+                var adv = (Utage.AdvEngine)Plain(new GameObject("AdvEngine"), "Utage.AdvEngine");
+                adv.nameText = (UnityEngine.UI.Text)Add(new GameObject("Name"), "UnityEngine.UI.Text");
+                adv.nameText.transform.SetParent(adv.transform);
+                adv.messageText = (Utage.UguiNovelText)Add(new GameObject("Message"), "Utage.UguiNovelText");
+                adv.messageText.transform.SetParent(adv.transform);
+                Plain(adv.gameObject, "Utage.AssetBundleForUtage");
+                Plain(adv.gameObject, "Utage.AdvBackLogFilter");
+                Set(Root("MessageWindowTelop", "MessageWindowTelop"), "moveAnimationCurve", Linear());
+                Plain(adv.gameObject, "RecieveMessage");
+                adv.sendMessageTarget = adv.gameObject;
+                var log = Plain(new GameObject("MessageLog"), "MessageLog");
+                Set(log, "itemPrefab", Resources.Load<GameObject>("Adv/MessageLogItem"));
+                var logRoot = new GameObject("Log");
+                logRoot.transform.SetParent(log.transform);
+                Set(log, "targetRoot", logRoot.transform);
+                var graphic = new GameObject("Graphic");
+                graphic.transform.SetParent(new GameObject("Character").transform);
+                Add(graphic, "UnityEngine.SpriteRenderer");
+                Add(graphic, "Utage.AssetFileReference");
+                Add(graphic, "Utage.Node2D");
+                Set(Plain(new GameObject("AdvSceneController"), "AdvSceneController"), "engine", adv);
+                break;
+            case "AdvDebug":
+                // The label list (a button row from its prefab for each label) and the way back to the title; the
+                // out-game container the rows queue their labels in, when none was kept from a login.
+                Root("OutGameDataContainer", "Revolve.DataContainer.OutGameDataContainer");
+                var advDebug = Plain(new GameObject("AdvDebug"), "AdvDebug");
+                Set(advDebug, "advDebugButtonPrefab", Resources.Load<GameObject>("Debug/AdvDebugButton"));
+                Set(advDebug, "contents", Plain(RectChild(advDebug.transform, "Contents"), "FlexibleContent"));
+                Button(advDebug, "TitleButton", "OnTitleButton");
+                break;
+            case "WebTool":
+                // The admin web view's login: a transition system of its own for the connecting dialog.
+                Root("RootCanvas", "UnityEngine.UI.CanvasScaler");
+                Root("FrontWindowEffecter", "UnityEngine.Animator");
+                Root("MainTransition", "LANLEDOR.TransitionSystem.TransitionSystem");
+                Button(Root("WebToolController", "WebToolController"), "Back", "BackToTitle");
+                break;
+            case "SocketIODebug":
+                // The room and message buttons (copies of a hidden template), then the socket's manager: built after
+                // the debug component, which is the first to leave the scene and still finds the manager then.
+                var socketDebug = Plain(new GameObject("SocketIODebug"), "SocketIODebug");
+                Set(socketDebug, "ButtonObject", Resources.Load<GameObject>("Debug/SocketIODebugButton"));
+                Set(socketDebug, "RoomsParent", RectChild(socketDebug.transform, "Rooms").gameObject);
+                Set(socketDebug, "MessagesParent", RectChild(socketDebug.transform, "Messages").gameObject);
+                Set(socketDebug, "MessageField", Add(RectChild(socketDebug.transform, "MessageField"), "UnityEngine.UI.Text"));
+                Set(socketDebug, "RoomName", Add(RectChild(socketDebug.transform, "RoomName"), "UnityEngine.UI.Text"));
+                Root("SocketIOManager", "Assets.Revolve.Scripts.Utility.Network.SocketIOManager");
+                break;
+            case "IAPDemo":
+                // No code of the game names what this scene holds.
+                break;
+            case "MultiDebug":
+                // The side and mode choices, the room id and the start button; a transition system of its own for
+                // the connecting and error dialogs.
+                Root("RootCanvas", "UnityEngine.UI.CanvasScaler");
+                Root("FrontWindowEffecter", "UnityEngine.Animator");
+                Root("MainTransition", "LANLEDOR.TransitionSystem.TransitionSystem");
+                Root("MultiDebug", "MultiDebug");
                 break;
             default:
                 Debug.LogWarning("[host] no objects for scene " + scene);
@@ -251,6 +316,35 @@ public static class Scenes
         var t = typeof(LoginLogic).Assembly.GetType(type) ?? typeof(GameObject).Assembly.GetType(type);
         if (t == null) throw new ArgumentException("no component type " + type);
         return Engine.AddComponentFilled(go, t);
+    }
+
+    // A component whose references the scene sets itself (added unfilled: one that looks its engine up in Awake finds
+    // the scene's).
+    static Component Plain(GameObject go, string type)
+    {
+        return go.AddComponent(typeof(LoginLogic).Assembly.GetType(type));
+    }
+
+    // A child object with a RectTransform, as a UI object under a canvas has.
+    static GameObject RectChild(Transform parent, string name)
+    {
+        var go = new GameObject(name);
+        go.AddComponent<RectTransform>();
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    // A button under the component's object whose click calls the component's method, as the scene binds it.
+    static void Button(Component target, string name, string method)
+    {
+        var button = Engine.AddComponentFilled<UnityEngine.UI.Button>(RectChild(target.transform, name));
+        var call = target.GetType().GetMethod(method);
+        button.onClick.AddListener(() => call.Invoke(target, null));
+    }
+
+    static AnimationCurve Linear()
+    {
+        return new AnimationCurve { keys = new[] { new Keyframe { time = 0, value = 0 }, new Keyframe { time = 1, value = 1 } } };
     }
 
     // A serialized field the scene sets (private ones too).
