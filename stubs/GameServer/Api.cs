@@ -95,7 +95,7 @@ namespace GameServer
                 { "friend/mutual_follower_list", (a, p, h) => new { mutual_follower_list = Follows(a).Intersect(Followers(a)).Select(x => ProfileJson(a, x)) } },
                 { "friend/follow_request", (a, p, h) => FollowRequest(a, p) },
                 { "friend/follow_delete", (a, p, h) => { a.Follows.Remove(FindPlayer(Param(p, "request_player_id")).UserId); return Success(); } },
-                { "room/create_room", (a, p, h) => new { room_id = random.Next(100000, 1000000).ToString() } },
+                { "room/create_room", (a, p, h) => new { room_id = random.Next(10000, 100000).ToString() } },
                 { "room/host_start", (a, p, h) => RoomStart(a, p, true) },
                 { "room/guest_start", (a, p, h) => RoomStart(a, p, false) },
                 { "room/multi_result", (a, p, h) => RoomEnd(a, p) },

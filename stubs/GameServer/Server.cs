@@ -1,6 +1,7 @@
 // Game server stand-in: the HTTP side. A plain HttpListener on 127.0.0.1 that serves the bootstrap files
 // (ini.json and the version file, written per request so its URLs point at this server), the resource files
-// (tips.json, html pages, banners) and the game API under /api/ (see Api.cs). Data comes from a data folder.
+// (tips.json, html pages, banners), the game API under /api/ (see Api.cs) and the Photon relay's WebSocket on /photon/
+// (Relay.cs). Data comes from a data folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,6 +26,8 @@ namespace GameServer
         public TimeSpan ApiDelay = TimeSpan.Zero;
 
         public readonly Api Api;
+        /// <summary>The Photon relay on /photon/ (Relay.cs).</summary>
+        public readonly Relay Relay = new Relay();
         readonly HttpListener listener = new HttpListener();
 
         Server(int port, string dataDir)
@@ -93,6 +96,11 @@ namespace GameServer
             try
             {
                 var path = context.Request.Url.AbsolutePath;
+                if (path == "/photon/" && context.Request.IsWebSocketRequest)
+                {
+                    await Relay.Serve(context);
+                    return;
+                }
                 if (path.StartsWith("/api/"))
                 {
                     if (ApiDelay > TimeSpan.Zero) await Task.Delay(ApiDelay);
