@@ -408,7 +408,9 @@ namespace GameServer
                 },
                 achieve_mission = Master.Rows("achieve_mission").Select(r => Master.Get(r, "mission_id")).Where(received.Contains).Select(x => new { mission_id = x }),
                 event_mission = Master.Rows("event_mission").Select(r => Master.Get(r, "mission_id")).Where(received.Contains).Select(x => new { mission_id = x }),
-                rank_match_data = a.RankPoints.Select(x => new { rank_match_id = x.Key, point = x.Value, rank = BattleRank(x.Key, x.Value) }),
+                // Every scheduled rank match, from 0 points until the player has some.
+                rank_match_data = Master.Rows("rank_match_schedule").Select(r => Master.Get(r, "rank_match_id")).Union(a.RankPoints.Keys)
+                    .Select(id => { int point; a.RankPoints.TryGetValue(id, out point); return new { rank_match_id = id, point = point, rank = BattleRank(id, point) }; }),
                 present_list = a.Presents.Where(x => x.State != 4).Select(PresentJson),
                 information_list = Information(),
                 ex_stock_quest_list = a.StockExQuests.Select(x => new { quest_id = x }),
