@@ -34,8 +34,10 @@ static class Program
 
         int port;
         if (!int.TryParse(Environment.GetEnvironmentVariable("REVOLVE_SERVER_PORT"), out port)) port = 5080;
+        // The node server (socket.io) of Config's node address: the socket.io server stand-in, on REVOLVE_NODE_PORT.
+        var nodePort = Environment.GetEnvironmentVariable("REVOLVE_NODE_PORT") ?? "3000";
         if (Environment.GetEnvironmentVariable("REVOLVE_HOST_MAP") == null)
-            Environment.SetEnvironmentVariable("REVOLVE_HOST_MAP", "init.example=http://127.0.0.1:" + port);
+            Environment.SetEnvironmentVariable("REVOLVE_HOST_MAP", "init.example=http://127.0.0.1:" + port + ",dev-node.example=http://127.0.0.1:" + nodePort);
         if (Environment.GetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH") == null)
             Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", FindUp("src/StreamingAssets"));
 

@@ -3,8 +3,13 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
+using Assets.Revolve.Scripts.Utility.Network;
 using Revolve.DataContainer;
+using UnityEngine;
+using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
@@ -135,6 +140,45 @@ namespace Revolve.Tests
                 Paced(() => Scene() == "Battle", 60);
                 Paced(() => other.Saw("[scene] Battle"), 30);
                 Assert.Equal(mode, BattleDataContainer.Instance.BattleMode);
+            }
+        }
+
+        [Fact]
+        public void SocketIODebugJoinsARoomAndShowsTheRelayedMessage()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var start = new ProcessStartInfo("node") { RedirectStandardOutput = true, UseShellExecute = false };
+            start.ArgumentList.Add(Path.Combine(Path.GetDirectoryName(GameServer.Server.FindDataDir()), "..", "SocketIOServer", "server.js"));
+            start.Environment["REVOLVE_NODE_PORT"] = port.ToString();
+            using (var node = Process.Start(start))
+            {
+                try
+                {
+                    Assert.Contains("socket.io server stand-in", node.StandardOutput.ReadLine());
+                    Environment.SetEnvironmentVariable("REVOLVE_HOST_MAP", "init.example=" + fixture.Server.BaseUrl + ",dev-node.example=http://127.0.0.1:" + port);
+                    new GameObject("SocketIOManager").AddComponent<SocketIOManager>();
+                    var debug = Engine.AddComponentFilled<SocketIODebug>(new GameObject("SocketIODebug"));
+                    // The scene's button template: a button with its label.
+                    var template = (GameObject)typeof(SocketIODebug).GetField("ButtonObject", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(debug);
+                    template.AddComponent<Text>();
+                    template.AddComponent<Button>();
+
+                    Paced(() => SocketIOManager.Instance.IsConnect, 20);
+                    Tap("SocketIODebug/RoomsParent/ButtonObject(Clone)#2");
+                    var me = Text("SocketIODebug/RoomName").Split(':')[1];
+                    Assert.Equal("AAAA/MyName:" + me, Text("SocketIODebug/RoomName"));
+                    Tap("SocketIODebug/MessagesParent/ButtonObject(Clone)#3");
+                    Paced(() => Text("SocketIODebug/MessageField") != "", 10);
+                    Assert.Equal(me + ":Message => 3", Text("SocketIODebug/MessageField"));
+                }
+                finally
+                {
+                    node.Kill();
+                    ServerFixture.PointAt(fixture.Server);
+                }
             }
         }
     }

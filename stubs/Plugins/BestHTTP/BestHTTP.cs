@@ -90,6 +90,8 @@ namespace BestHTTP
         static HttpClient client;
         static readonly ConcurrentQueue<HTTPRequest> finished = new ConcurrentQueue<HTTPRequest>();
         static GameObject delegator;
+        /// <summary>What the socket.io stand-in received, run on the main thread as OnUpdate comes.</summary>
+        internal static readonly ConcurrentQueue<Action> Heartbeats = new ConcurrentQueue<Action>();
 
         static HTTPManager()
         {
@@ -99,18 +101,23 @@ namespace BestHTTP
 
         internal static void SendRequest(HTTPRequest request)
         {
-            if (delegator == null)
-            {
-                delegator = new GameObject("HTTP Update Delegator");
-                delegator.AddComponent<HTTPUpdateDelegator>();
-                UnityEngine.Object.DontDestroyOnLoad(delegator);
-            }
+            Setup();
             if (client == null)
             {
                 client = new HttpClient(new SocketsHttpHandler { ConnectTimeout = ConnectTimeout }) { Timeout = RequestTimeout };
             }
             request.State = HTTPRequestStates.Processing;
             Task.Run(() => Process(request));
+        }
+
+        internal static void Setup()
+        {
+            if (delegator == null)
+            {
+                delegator = new GameObject("HTTP Update Delegator");
+                delegator.AddComponent<HTTPUpdateDelegator>();
+                UnityEngine.Object.DontDestroyOnLoad(delegator);
+            }
         }
 
         static async Task Process(HTTPRequest request)
@@ -157,6 +164,9 @@ namespace BestHTTP
                 if (request.Callback != null)
                     request.Callback(request, request.Response);
             }
+            Action heartbeat;
+            while (Heartbeats.TryDequeue(out heartbeat))
+                heartbeat();
         }
     }
 
