@@ -1,12 +1,18 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Net.WebSockets;
+using System.Text;
 using System.Threading;
 using Assets.Revolve.Scripts.Utility.Network;
+using LitJson;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Revolve.DataContainer;
 using UnityEngine;
 using UnityEngine.UI;
@@ -180,6 +186,184 @@ namespace Revolve.Tests
                     ServerFixture.PointAt(fixture.Server);
                 }
             }
+        }
+    }
+
+    /// <summary>
+    /// The battle's network engine in an online battle (a room battle run as the battle scene runs it, BattleRun),
+    /// in a Photon room of the relay with the other player, played here by a plain relay client that sends and takes
+    /// what the other player's network engine would: its player properties and its commands by RPC.
+    /// </summary>
+    [Collection("server")]
+    public class NetworkEngineTests : IDisposable
+    {
+        readonly ServerFixture fixture;
+        readonly string debugBuild = Environment.GetEnvironmentVariable("UNITY_DEBUG_BUILD");
+        readonly ClientWebSocket peer = new ClientWebSocket();
+        readonly ConcurrentQueue<JObject> received = new ConcurrentQueue<JObject>();
+        readonly BattleRun battle;
+
+        public NetworkEngineTests(ServerFixture fixture)
+        {
+            this.fixture = fixture;
+            ServerFixture.PointAt(fixture.Server);
+            Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", "true");
+            var deck = Enumerable.Repeat("card_0003", 7).ToArray();
+            battle = new BattleRun(deck, deck, 3000, 3000);
+            BattleDataContainer.Instance.BattleMode = BattleDataContainer.BattleModeEnum.Room;
+            UnityEngine.Object.FindObjectOfType<NetworkEngine>().enabled = true;
+            new GameObject("UIController").AddComponent<Assets.Revolve.Scripts.Battle.View.UIController>().enabled = false;
+            // The battle starts once both players are in the room.
+            battle.Engine.gameObject.SetActive(false);
+            PhotonNetwork.networkingPeer.Connect(fixture.Server.BaseUrl + "/photon/", ServerConnection.MasterServer);
+            Paced(() => PhotonNetwork.connectedAndReady);
+            PhotonNetwork.CreateRoom("battle", new RoomOptions { MaxPlayers = 2 }, null);
+            Paced(() => PhotonNetwork.inRoom);
+
+            peer.ConnectAsync(new Uri(fixture.Server.BaseUrl.Replace("http://", "ws://") + "/photon/"), CancellationToken.None).Wait();
+            System.Threading.Tasks.Task.Run(Receive);
+            Send(new JObject
+            {
+                { "op", "join_or_create" }, { "name", "battle" },
+                { "player_props", new JObject
+                    {
+                        { "PlayerId", new JArray("s", "PlayerTwo") }, { "Uid", new JArray("i", 2) }, { "Costume", new JArray("s", "001") },
+                        { "UserName", new JArray("s", "Two") }, { "Deck", new JArray("s", string.Join(",", deck)) },
+                    } },
+            });
+            Paced(() => PhotonNetwork.room.PlayerCount == 2);
+            battle.Engine.gameObject.SetActive(true);
+        }
+
+        public void Dispose()
+        {
+            peer.Dispose();
+            UnityEngine.StandIn.Engine.Reset();
+            Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", debugBuild);
+        }
+
+        async System.Threading.Tasks.Task Receive()
+        {
+            var buffer = new byte[65536];
+            try
+            {
+                while (peer.State == WebSocketState.Open)
+                {
+                    var got = await peer.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+                    if (got.MessageType == WebSocketMessageType.Close) return;
+                    received.Enqueue(JObject.Parse(Encoding.UTF8.GetString(buffer, 0, got.Count)));
+                }
+            }
+            catch (Exception) { }
+        }
+
+        void Send(JObject op)
+        {
+            peer.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(op.ToString(Formatting.None))), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
+        }
+
+        /// <summary>A command as the other player's network engine sends it: by the RPC ReceiveRPC, with its sequence index.</summary>
+        void SendCommand(int index, string command, bool wait, List<NetworkEngine.PlayerData> playerData = null)
+        {
+            var message = new Dictionary<string, object>
+            {
+                { "Type", "Command" }, { "Encrypt", "False" },
+                { "Message", JsonMapper.ToJson(new NetworkEngine.SendMessageData(command, playerData, wait, index)) },
+                { "PlayerData", JsonConvert.SerializeObject(playerData) },
+            };
+            var data = JsonConvert.SerializeObject(new Dictionary<string, object> { { "message", JsonConvert.SerializeObject(message) }, { "name", "PlayerTwo" } });
+            Send(new JObject { { "op", "rpc" }, { "view", "NetworkEngine" }, { "method", "ReceiveRPC" }, { "target", "Others" }, { "args", new JArray { new JArray("s", data) } } });
+        }
+
+        static string Command(string name, string host)
+        {
+            var jco = new Core.Command.Communication.JSONCommunicateObject();
+            jco.SetName(name);
+            jco.SetValue("Host", host);
+            return jco.ConvertToJson();
+        }
+
+        /// <summary>What this side's network engine sent the other player (ReceiveRPC), decoded to its message.</summary>
+        List<Dictionary<string, object>> Relayed()
+        {
+            return received.Where(x => (string)x["ev"] == "rpc" && (string)x["method"] == "ReceiveRPC")
+                .Select(x => JsonConvert.DeserializeObject<Dictionary<string, object>>((string)x["args"][0][1]))
+                .Select(x => JsonConvert.DeserializeObject<Dictionary<string, object>>((string)x["message"])).ToList();
+        }
+
+        static void Paced(Func<bool> condition, int seconds = 20)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < end, "timed out");
+                UnityEngine.StandIn.Engine.Step();
+                Thread.Sleep(5);
+            }
+        }
+
+        /// <summary>BattleRun.RunTo with time for the relay: frames until the engine sends what stop accepts.</summary>
+        Core.Command.Communication.JSONCommunicateObject RunTo(Func<Core.Command.Communication.JSONCommunicateObject, bool> stop, int seconds = 20)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (true)
+            {
+                try { return battle.RunTo(stop, 10); }
+                catch (Exception) { Assert.True(DateTime.Now < end, "timed out"); Thread.Sleep(5); }
+            }
+        }
+
+        [Fact]
+        public void CommandsGoBothWaysAndReplayInSequenceIndexOrder()
+        {
+            // Both players' properties are exchanged: the other's deck is rebuilt as PlayerTwo's.
+            RunTo(x => BattleRun.IsState(x, "Turn") && x.GetValue("Host") == "PlayerOne");
+            Assert.Equal(2, BattleDataContainer.Instance.EnemyData.UserId);
+            Assert.Equal("Two", BattleDataContainer.Instance.EnemyData.UserName);
+
+            // This player's turn end goes to the other with index 0.
+            battle.End("PlayerOne");
+            RunTo(x => BattleRun.IsState(x, "Turn") && x.GetValue("Host") == "PlayerTwo");
+            Paced(() => Relayed().Any(x => (string)x["Type"] == "Command"));
+            var sent = JsonMapper.ToObject<NetworkEngine.SendMessageData>((string)Relayed().First(x => (string)x["Type"] == "Command")["Message"]);
+            Assert.Equal(0, sent.Index);
+            Assert.Contains("\"End\"", sent.command);
+
+            // The other's commands come out of order: index 1 is held until index 0 has been replayed.
+            battle.Log.Clear();
+            SendCommand(1, Command("End", "PlayerOne"), true);
+            SendCommand(0, Command("End", "PlayerTwo"), true);
+            RunTo(x => x.name == "End" && x.GetValue("Host") == "PlayerOne");
+            Assert.Equal(new[] { "PlayerTwo", "PlayerOne" }, battle.Log.Where(x => x.name == "End").Select(x => x.GetValue("Host")));
+            RunTo(x => BattleRun.IsState(x, "Turn") && x.GetValue("Host") == "PlayerTwo");
+        }
+
+        [Fact]
+        public void AMoveWhoseCountsDifferEndsTheBattleAsADataMismatch()
+        {
+            RunTo(x => BattleRun.IsState(x, "Turn") && x.GetValue("Host") == "PlayerOne");
+            battle.End("PlayerOne");
+            RunTo(x => BattleRun.IsState(x, "Turn") && x.GetValue("Host") == "PlayerTwo");
+            var counts = new[] { GameEngine.ControllerType.PlayerOne, GameEngine.ControllerType.PlayerTwo }
+                .Select(p => new NetworkEngine.PlayerData { Player = p, Life = 3000, Deck = 5, Hand = 2 }).ToList();
+            counts[1].Life = 2000;
+            SendCommand(0, Command("End", "PlayerTwo"), true, counts);
+            Paced(() => Relayed().Any(x => (string)x["Type"] == "DataMismatch"));
+            Assert.Contains("Life:3000=2000", (string)Relayed().First(x => (string)x["Type"] == "DataMismatch")["Message"]);
+            Assert.Equal("PlayerTwo", BattleRun.Data.GetValue("Game/TurnPlayer").ValueToString());
+        }
+
+        [Theory]
+        [InlineData(true, GameEngine.GameResultEnum.Win)]
+        [InlineData(false, GameEngine.GameResultEnum.Lose)]
+        public void ADisconnectWinsForWhoIsStillInTheRoom(bool otherLeaves, GameEngine.GameResultEnum result)
+        {
+            RunTo(x => BattleRun.IsState(x, "Turn") && x.GetValue("Host") == "PlayerOne");
+            if (otherLeaves) peer.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None).Wait();
+            else PhotonNetwork.Disconnect();
+            Paced(() => battle.Engine.GameResult != GameEngine.GameResultEnum.None);
+            Assert.Equal(result, battle.Engine.GameResult);
+            Assert.Equal(GameEngine.ButtleEndTypeEnum.Disconnect, battle.Engine.ButtleEndType);
         }
     }
 }
