@@ -11,6 +11,7 @@ using System.Text;
 using System.Threading;
 using Assets.Revolve.Scripts.Utility.Network;
 using LitJson;
+using UniRx;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Revolve.DataContainer;
@@ -351,6 +352,26 @@ namespace Revolve.Tests
             Paced(() => Relayed().Any(x => (string)x["Type"] == "DataMismatch"));
             Assert.Contains("Life:3000=2000", (string)Relayed().First(x => (string)x["Type"] == "DataMismatch")["Message"]);
             Assert.Equal("PlayerTwo", BattleRun.Data.GetValue("Game/TurnPlayer").ValueToString());
+        }
+
+        [Fact]
+        public void EmotesGoToBothAndTheOthersGiveUpEndsTheBattle()
+        {
+            RunTo(x => BattleRun.IsState(x, "Turn") && x.GetValue("Host") == "PlayerOne");
+            var shown = new List<string>();
+            Assets.Revolve.Scripts.Battle.View.UIController.Instance.EmotionShowSubject.Subscribe(x => shown.Add(x.ControllerType + " " + x.EmotionId));
+            NetworkEngine.Instance.SendEmotionRPC("PlayerOne", 2);
+            Send(new JObject { { "op", "rpc" }, { "view", "NetworkEngine" }, { "method", "EmotionRpc" }, { "target", "All" }, { "args", new JArray { new JArray("s", "{\"Player\":\"PlayerTwo\",\"SendId\":\"3\"}") } } });
+            Paced(() => shown.Count == 2 && received.Any(x => (string)x["method"] == "EmotionRpc"));
+            Assert.Equal(new[] { "PlayerOne 2", "PlayerTwo 3" }, shown);
+
+            Send(new JObject { { "op", "rpc" }, { "view", "NetworkEngine" }, { "method", "UserGiveup" }, { "target", "All" }, { "args", new JArray { new JArray("s", "{\"Player\":\"PlayerTwo\"}") } } });
+            Paced(() => battle.Engine.GiveupControllerType == "PlayerTwo");
+            // The battle UI, waiting for this player's move, lets the engine go on (UIController.SendContinue).
+            battle.Send("Continue");
+            RunTo(x => BattleRun.IsState(x, "GameSet"));
+            Assert.Equal(GameEngine.ButtleEndTypeEnum.Giveup, battle.Engine.ButtleEndType);
+            Assert.Equal(GameEngine.GameResultEnum.Win, battle.Engine.GameResult);
         }
 
         [Theory]
