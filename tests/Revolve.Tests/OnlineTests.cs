@@ -180,6 +180,9 @@ namespace Revolve.Tests
                     Tap("SocketIODebug/MessagesParent/ButtonObject(Clone)#3");
                     Paced(() => Text("SocketIODebug/MessageField") != "", 10);
                     Assert.Equal(me + ":Message => 3", Text("SocketIODebug/MessageField"));
+                    // The scene is left: the debug scene disconnects while the manager is there.
+                    UnityEngine.Object.Destroy(debug.gameObject);
+                    Frames(1);
                 }
                 finally
                 {
@@ -239,6 +242,15 @@ namespace Revolve.Tests
         public void Dispose()
         {
             peer.Dispose();
+            // The network engine reads each command on a pool thread (NetworkEngine.Update), where it needs the battle:
+            // it stops taking commands, and what it took is read, before the battle goes.
+            var network = UnityEngine.Object.FindObjectOfType<NetworkEngine>();
+            if (network != null)
+            {
+                network.enabled = false;
+                typeof(NetworkEngine).GetField("communicator", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(network, null);
+                Thread.Sleep(200);
+            }
             UnityEngine.StandIn.Engine.Reset();
             Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", debugBuild);
         }

@@ -5,9 +5,10 @@
 // between the clients of a room. Nothing blocks the frame loop: requests are sent in the background, and what comes
 // back is taken in on the main thread during frames by a hidden "PhotonMono" object (as PUN's PhotonHandler does),
 // held while isMessageQueueRunning is false, and reported through the callbacks' observables (PhotonRx) a frame or
-// more after the request. An RPC goes to the PhotonView at the same object path on the other clients (scene objects
-// have the same view on every client); a value sent (properties, RPC arguments) is a string, number, bool, byte, an
-// array of these or a Hashtable. No cloud: a region or best-server connect fails a frame later, as a failed connect.
+// more after the request (the local player's own property change is told at once, as PUN does). An RPC goes to the
+// object at the same path on the other clients, to its PhotonView (added when it has none yet: the scene holds the
+// same view on every client); a value sent (properties, RPC arguments) is a string, number, bool, byte, an array of
+// these or a Hashtable. No cloud: a region or best-server connect fails a frame later, as a failed connect.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for PhotonRx (Photon callbacks as UniRx observables): the callbacks the network engine and UI observe,
-// fed by the Photon stand-in's local events.
+// fed by the Photon stand-in as the relay's messages come in.
 using UniRx;
 using UnityEngine;
 
