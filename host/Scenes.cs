@@ -48,6 +48,8 @@ public static class Scenes
             case "Battle":
                 Root("RootCanvas", "UnityEngine.UI.CanvasScaler");
                 Root("FrontWindowEffecter", "UnityEngine.Animator");
+                // A plain transition system, which finds this scene's canvas for the dialogs (the continue, errors).
+                Root("MainTransition", "LANLEDOR.TransitionSystem.TransitionSystem");
                 Root("EventSystem", "UnityEngine.EventSystems.EventSystem");
                 Root("BattleMouseInput", "Revolve.Scripts.Battle.BattleMouseInput");
                 Root("FieldCamera", "UnityEngine.Camera").tag = "FieldCamera";
@@ -187,6 +189,8 @@ public static class Scenes
             Add(Field<Component>(card.GetComponent<UIHandCardController>(), "CopyImage").gameObject, "AlphaScaleImage");
         }
         Set(Prefab(ui, "_vsScreenPrefab", "VSController").GetComponent<VSController>(), "spfxEffectPrefab", new[] { "vs_1p", "vs_2p" });
+        // The battle's popups (give up, the turn end's confirmation).
+        Prefab(ui, "battlePopWindowPrefab", "BattlePopWindow").AddComponent<RectTransform>();
         // The turn end button asks TurnEndButton (its confirmation when the player could still act).
         var turnEnd = Field<UnityEngine.UI.Button>(ui, "turnEndButton");
         turnEnd.onClick.AddListener(turnEnd.gameObject.AddComponent<TurnEndButton>().OnButton);
@@ -214,6 +218,22 @@ public static class Scenes
             "GimmickWaitController", "CardDrawController", "SelectHandController", "SelectGimmickController",
             "Assets.Controller.UIEffectController", "CardCheckController", "SelectDeck", "Assets.AttackCursor" })
             Root(view.Split('.').Last(), view);
+        // The battle menu, opened by its button: give up, the battle options (a prefab of BattleMenu), close.
+        var menu = GameObject.Find("MenuController").GetComponent<MenuController>();
+        menu.givupButton.onClick.AddListener(menu.Givup);
+        menu.winButton.onClick.AddListener(menu.ForceWin);
+        Set(menu, "debugObjects", new[] { menu.winButton.gameObject });
+        Set(menu, "battleConfigPrefab", Engine.NewPrefab("battleConfigPrefab"));
+        Add(menu.battleConfigPrefab, "BattleMenu");
+        foreach (var item in new[] { "Settings", "Close" })
+        {
+            var button = new GameObject(item).AddComponent<UnityEngine.UI.Button>();
+            button.transform.SetParent(menu.transform, false);
+            button.onClick.AddListener(item == "Settings" ? (UnityEngine.Events.UnityAction)menu.ShowSettings : menu.Close);
+        }
+        var menuButton = Root("MenuButton", "UnityEngine.UI.Button").GetComponent<UnityEngine.UI.Button>();
+        menuButton.onClick.AddListener(menu.ShowMenu);
+        menu.gameObject.SetActive(false);
         // The emote palette's button template: a button with its icon as first child.
         var emote = Field<GameObject>(GameObject.Find("EmotionPaletController").GetComponent<EmotionPaletController>(), "baseGameObject");
         emote.AddComponent<RectTransform>();

@@ -77,6 +77,39 @@ namespace Revolve.Tests
         }
 
         [Fact]
+        public void GiveUpFromTheMenu_IsALossWithoutTheContinue()
+        {
+            QuestScreenTests.PlayEvent();
+            Run(() => UIController.Instance != null && UIController.Instance.TurnEndState, 60);
+            Engine.Tap("MenuButton");
+            Engine.Tap("MenuController/givupButton");
+            Run(() => Engine.Tap("UIController/SystemCanvasRoot/battlePopWindowPrefab(Clone)/okButton"), 10);
+            Run(() => GameEngine.Instance.GameResult == GameEngine.GameResultEnum.Lose, 60);
+            Assert.Equal(GameEngine.ButtleEndTypeEnum.Giveup, GameEngine.Instance.ButtleEndType);
+            Run(() => { Engine.Tap("ResultController/uiButton"); return SceneManager.GetActiveScene().name == "Mypage"; }, 30);
+        }
+
+        [Fact]
+        public void ALossByLife_OffersTheContinue_WhichReloadsTheBattleWithTheEnemysLifeKept()
+        {
+            // The player only ends its turns; the CPU's attacks end the battle.
+            QuestScreenTests.PlayEvent();
+            Run(() =>
+            {
+                if (UIController.Instance != null && UIController.Instance.TurnEndState) Engine.Tap("UIController/turnEndButton");
+                return GameEngine.Instance != null && GameEngine.Instance.GameResult == GameEngine.GameResultEnum.Lose;
+            }, 240);
+            Assert.Equal(GameEngine.ButtleEndTypeEnum.LifeBeat, GameEngine.Instance.ButtleEndType);
+            var enemy = Life(GameEngine.Instance.GetControllerType("Op").ToString());
+
+            Run(() => { Engine.Tap("ResultController/uiButton"); return TransitionSystemDialog() == "GameContinueDialog(Clone)"; }, 30);
+            Engine.Tap("RootCanvas/GameContinueDialog(Clone)/PositiveButton");
+            Run(() => BattleDataContainer.Instance.ContinueCount == 1 && SceneManager.GetActiveScene().name == "Battle"
+                && UIController.Instance != null && UIController.Instance.IsSetup, 60);
+            Assert.Equal(enemy, Life(GameEngine.Instance.GetControllerType("Op").ToString()));
+        }
+
+        [Fact]
         public void WithoutOutGameData_TheSceneBuildsItsTestBattle()
         {
             Engine.LoadScene("Battle");
