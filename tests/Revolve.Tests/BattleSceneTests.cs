@@ -90,6 +90,26 @@ namespace Revolve.Tests
         }
 
         [Fact]
+        public void TurnEndCheck_SetInTheBattleOptions_AsksBeforeEndingATurnThePlayerCouldStillAct()
+        {
+            QuestScreenTests.PlayEvent();
+            Run(() => UIController.Instance != null && UIController.Instance.TurnEndState, 60);
+            Engine.Tap("MenuButton");
+            Engine.Tap("MenuController/Settings");
+            Engine.Tap("battleConfigPrefab(Clone)/turnEndCheckToggle");
+            Assert.True(Revolve.Utility.PlayerPrefsManager.BattleTurnEndCheck);
+
+            var turn = Turn();
+            Engine.Tap("UIController/turnEndButton");
+            const string popup = "UIController/SystemCanvasRoot/battlePopWindowPrefab(Clone)/";
+            Run(() => Engine.Find(popup + "okButton") != null, 10);
+            Frames(60);
+            Assert.Equal(turn, Turn());
+            Engine.Tap(popup + "okButton");
+            Run(() => Turn() == turn + 1, 30);
+        }
+
+        [Fact]
         public void ALossByLife_OffersTheContinue_WhichReloadsTheBattleWithTheEnemysLifeKept()
         {
             // The player only ends its turns; the CPU's attacks end the battle.
