@@ -316,10 +316,17 @@ public static class Scenes
 
     static T Field<T>(Component c, string field) where T : class
     {
+        var f = FieldOf(c, field);
+        return f == null ? null : f.GetValue(c) as T;
+    }
+
+    // A serialized field of the component's class or a base class (private ones too).
+    static System.Reflection.FieldInfo FieldOf(Component c, string field)
+    {
         for (var t = c.GetType(); t != null; t = t.BaseType)
         {
             var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-            if (f != null) return f.GetValue(c) as T;
+            if (f != null) return f;
         }
         return null;
     }
@@ -370,16 +377,13 @@ public static class Scenes
     // A serialized field the scene sets (private ones too).
     static void Set(Component c, string field, object value)
     {
-        for (var t = c.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-            if (f == null) continue;
-            // A reference pointed at a shared object no longer holds the child the engine filled it with.
-            var filled = f.GetValue(c) is Component ? ((Component)f.GetValue(c)).gameObject : f.GetValue(c) as GameObject;
-            if (filled != null && filled.transform.parent == c.transform && !ReferenceEquals(filled, value) && !(value is Component && ((Component)value).gameObject == filled))
-                UnityEngine.Object.DestroyImmediate(filled);
-            f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, (string)value) : value);
-            return;
-        }
+        var f = FieldOf(c, field);
+        if (f == null) return;
+        // A reference pointed at a shared object no longer holds the child the engine filled it with.
+        var held = f.GetValue(c);
+        var filled = held is Component ? ((Component)held).gameObject : held as GameObject;
+        if (filled != null && filled.transform.parent == c.transform && !ReferenceEquals(filled, value) && !(value is Component && ((Component)value).gameObject == filled))
+            UnityEngine.Object.DestroyImmediate(filled);
+        f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, (string)value) : value);
     }
 }
