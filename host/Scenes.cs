@@ -283,8 +283,12 @@ public static class Scenes
             }
             Set(objects, side + "AnimaObjectControllers", anima);
             Set(objects, "_" + side + "GimmickObjectControllers", gimmicks);
+            // The side's field holds the same slots (a target selection makes them tappable).
+            var field = GameObject.Find(owner.Replace("/", "Field")).GetComponent<FieldController>();
+            field.AnimaObjectControllers = anima;
+            field.GimmickObjectControllers = gimmicks;
             Set(Field<Component>(objects, "_" + side + "HandsController"), "dataPath", owner + "Hand");
-            Set(Field<Component>(objects, "_" + side + "HandsController"), "FieldCtrl", GameObject.Find(owner.Replace("/", "Field")).GetComponent<FieldController>());
+            Set(Field<Component>(objects, "_" + side + "HandsController"), "FieldCtrl", field);
             Set(Field<Component>(objects, "_" + side + "MaterialCardController"), "DataPath", owner + "Grave");
             Field<Component>(objects, "_" + side + "MaterialCardController").gameObject.AddComponent<MeshCollider>();
             Set(Field<Component>(objects, "_" + side + "DeckCardController"), "DataPath", owner + "Library");

@@ -77,6 +77,46 @@ namespace Revolve.Tests
         }
 
         [Fact]
+        public void ATargetAsked_IsAnsweredByTappingAnOpposingAnimaAndConfirming()
+        {
+            // The quest's decks, set before the battle deals them and left unshuffled: the player's material, then
+            // card_0006 (its coming takes 500 power from an opposing anima its owner picks); the CPU's level 1 anima, then
+            // level 2. Both lives are high enough for the CPU's attacks not to end the battle first.
+            QuestScreenTests.PlayEvent();
+            var data = BattleDataContainer.Instance;
+            var mine = Cards(new[] { "card_0003", "card_0003", "card_0003", "card_0006" }.Concat(Enumerable.Repeat("card_0003", 16)));
+            var cpu = Cards(new[] { "card_0004" }.Concat(Enumerable.Repeat("card_0003", 19)));
+            var first = data.Controller == GameEngine.ControllerType.PlayerOne;
+            data.SetUserDeckCardList(first ? mine : cpu);
+            data.SetEnemyDeckCardList(first ? cpu : mine);
+            data.IsUserShuffle = data.IsEnemyShuffle = false;
+            data.PlayerLifePoint = data.EnemyLifePoint = 20000;
+            const string hand = "ObjectController/_mineHandsController/_elements/_cardUiHandPrefab(Clone)#";
+            var me = data.Controller.ToString();
+            var turn = first ? 1 : 2;
+            for (var material = 1; material <= 3; material++, turn += 2)
+            {
+                Run(() => Turn() == turn && UIController.Instance.TurnEndState, 120);
+                Engine.Tap(hand + Playable(c => c.CheckMaterial() && c.Card.GetValue("Id").ValueToString() == "card_0003"));
+                Frames(30);
+                Engine.Tap("ObjectController/_mineMaterialCardController");
+                Run(() => Count(me + "/Grave") == material, 30);
+                Engine.Tap("UIController/turnEndButton");
+            }
+            Run(() => Turn() == turn && UIController.Instance.TurnEndState, 120);
+            var target = Enumerable.Range(0, 3).Select(i => Engine.Find("ObjectController/OpAnima" + i).GetComponent<AnimaObjectController>()).First(x => x.IsSummon);
+            var card = target.Card.Card;
+            var power = card.GetValue("Power").ValueToInteger();
+            Engine.Tap(hand + Playable(c => c.CheckAnima() && c.Card.GetValue("Id").ValueToString() == "card_0006"));
+            Frames(30);
+            Engine.Tap("ObjectController/MineAnima0");
+            Run(() => UIController.Instance.IsSelectActive, 30);
+            Engine.Tap("ObjectController/" + target.name);
+            Run(() => Engine.Tap("UIController/SystemCanvasRoot/battlePopWindowPrefab(Clone)/okButton"), 10);
+            Run(() => card.GetValue("Power").ValueToInteger() == power - 500 && UIController.Instance.TurnEndState, 30);
+        }
+
+        [Fact]
         public void GiveUpFromTheMenu_IsALossWithoutTheContinue()
         {
             QuestScreenTests.PlayEvent();
@@ -153,6 +193,11 @@ namespace Revolve.Tests
             var index = -1;
             Run(() => (index = System.Array.FindLastIndex(Engine.Find("ObjectController/_mineHandsController/_elements").GetComponentsInChildren<UIHandCardController>(), c => !c.isLock && can(c))) >= 0, 30);
             return index;
+        }
+
+        static System.Collections.Generic.List<Revolve.Models.CardModel> Cards(System.Collections.Generic.IEnumerable<string> ids)
+        {
+            return ids.Select(id => { var card = new Revolve.Models.CardModel(); card.Select(id); return card; }).ToList();
         }
 
         static int Count(string path) { return Core.Utility.Singleton<Core.Data.Manager>.Instance.GetObject(path).ObjectCount; }

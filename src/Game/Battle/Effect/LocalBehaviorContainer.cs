@@ -119,10 +119,10 @@ namespace Game.Battle.Effect
         protected void EndProcessing()
         {
             // コンテナの処理が終了しているかチェック
-            if (this.localValues != null && this.result != ProcessResult.Running)
+            if (this.localValues != null && this.result != ProcessResult.Break)
             {
-                // The "Local" entry is removed only when the children return something other than
-                // Running. While they return Running, the entry stays registered.
+                // The "Local" entry is removed once the children have ended (Running or Finish).
+                // While they wait (Break), it stays registered: the battle UI reads Local/Card.
                 Singleton<Core.Data.Manager>.Instance.Remove("Local");
             }
         }
