@@ -79,20 +79,13 @@ namespace Revolve.Tests
         [Fact]
         public void ATargetAsked_IsAnsweredByTappingAnOpposingAnimaAndConfirming()
         {
-            // The quest's decks, set before the battle deals them and left unshuffled: the player's material, then
-            // card_0006 (its coming takes 500 power from an opposing anima its owner picks); the CPU's level 1 anima, then
-            // level 2. Both lives are high enough for the CPU's attacks not to end the battle first.
+            // The player's deck: material, then card_0006 (its coming takes 500 power from an opposing anima its owner
+            // picks); the CPU's: a level 1 anima, then level 2.
             QuestScreenTests.PlayEvent();
-            var data = BattleDataContainer.Instance;
-            var mine = Cards(new[] { "card_0003", "card_0003", "card_0003", "card_0006" }.Concat(Enumerable.Repeat("card_0003", 16)));
-            var cpu = Cards(new[] { "card_0004" }.Concat(Enumerable.Repeat("card_0003", 19)));
-            var first = data.Controller == GameEngine.ControllerType.PlayerOne;
-            data.SetUserDeckCardList(first ? mine : cpu);
-            data.SetEnemyDeckCardList(first ? cpu : mine);
-            data.IsUserShuffle = data.IsEnemyShuffle = false;
-            data.PlayerLifePoint = data.EnemyLifePoint = 20000;
+            var first = Deal(new[] { "card_0003", "card_0003", "card_0003", "card_0006" }.Concat(Enumerable.Repeat("card_0003", 16)),
+                new[] { "card_0004" }.Concat(Enumerable.Repeat("card_0003", 19)));
             const string hand = "ObjectController/_mineHandsController/_elements/_cardUiHandPrefab(Clone)#";
-            var me = data.Controller.ToString();
+            var me = BattleDataContainer.Instance.Controller.ToString();
             var turn = first ? 1 : 2;
             for (var material = 1; material <= 3; material++, turn += 2)
             {
@@ -114,6 +107,29 @@ namespace Revolve.Tests
             Engine.Tap("ObjectController/" + target.name);
             Run(() => Engine.Tap("UIController/SystemCanvasRoot/battlePopWindowPrefab(Clone)/okButton"), 10);
             Run(() => card.GetValue("Power").ValueToInteger() == power - 500 && UIController.Instance.TurnEndState, 30);
+        }
+
+        [Fact]
+        public void TheCpu_DiscardsItsHighestLevel_SummonsWhatItCanPayFor_SetsAGimmick_AndAttacksDirectly()
+        {
+            // The CPU's hand: card_0008 (level 5) and card_0004 (level 1, two attacks, draws a card when it comes); the
+            // card it draws, card_0002, has a gimmick. The player plays nothing.
+            QuestScreenTests.PlayEvent();
+            var first = Deal(Enumerable.Repeat("card_0003", 20), new[] { "card_0008", "card_0004", "card_0002" }.Concat(Enumerable.Repeat("card_0003", 17)));
+            if (first)
+            {
+                Run(() => Turn() == 1 && UIController.Instance.TurnEndState, 120);
+                Engine.Tap("UIController/turnEndButton");
+            }
+            Run(() => Turn() == (first ? 3 : 2) && UIController.Instance.TurnEndState, 120);
+            var cpu = GameEngine.Instance.GetControllerType("Op").ToString();
+            // card_0008 went to the material pile and paid card_0004's charge back into the library.
+            Assert.Equal(0, Count(cpu + "/Grave"));
+            Assert.Equal(new[] { "card_0004" }, Ids(cpu + "/Anima"));
+            Assert.Equal(new[] { "card_0002" }, Ids(cpu + "/Gimmick"));
+            Assert.Equal(0, Count(cpu + "/Hand"));
+            // Its anima attacks twice, straight at the player (who has no anima), unless it had the battle's first turn.
+            Assert.Equal(first ? 20000 - 2 * 900 : 20000, Life(GameEngine.Instance.ControllerName.ToString()));
         }
 
         [Fact]
@@ -195,9 +211,30 @@ namespace Revolve.Tests
             return index;
         }
 
+        /// <summary>
+        /// After a quest's start, before the battle deals: both decks in draw order (left unshuffled), both lives high
+        /// enough for a few turns' attacks; true when the player moves first.
+        /// </summary>
+        static bool Deal(System.Collections.Generic.IEnumerable<string> mine, System.Collections.Generic.IEnumerable<string> cpu)
+        {
+            var data = BattleDataContainer.Instance;
+            var first = data.Controller == GameEngine.ControllerType.PlayerOne;
+            data.SetUserDeckCardList(Cards(first ? mine : cpu));
+            data.SetEnemyDeckCardList(Cards(first ? cpu : mine));
+            data.IsUserShuffle = data.IsEnemyShuffle = false;
+            data.PlayerLifePoint = data.EnemyLifePoint = 20000;
+            return first;
+        }
+
         static System.Collections.Generic.List<Revolve.Models.CardModel> Cards(System.Collections.Generic.IEnumerable<string> ids)
         {
             return ids.Select(id => { var card = new Revolve.Models.CardModel(); card.Select(id); return card; }).ToList();
+        }
+
+        static string[] Ids(string path)
+        {
+            var zone = Core.Utility.Singleton<Core.Data.Manager>.Instance.GetObject(path);
+            return zone.GetObjectKeys().Select(key => zone.GetObject(key).GetValue("Id").ValueToString()).ToArray();
         }
 
         static int Count(string path) { return Core.Utility.Singleton<Core.Data.Manager>.Instance.GetObject(path).ObjectCount; }
