@@ -77,12 +77,12 @@ namespace Revolve.Tests
         }
 
         [Fact]
-        public void ATargetAsked_IsAnsweredByTappingAnOpposingAnimaAndConfirming()
+        public void TypedMoves_AGimmickSet_AndATargetAskedAnsweredByTappingAnOpposingAnimaAndConfirming()
         {
-            // The player's deck: material, then card_0006 (its coming takes 500 power from an opposing anima its owner
-            // picks); the CPU's: a level 1 anima, then level 2.
+            // The player's deck: a gimmick, material, then card_0006 (its coming takes 500 power from an opposing anima its
+            // owner picks); the CPU's: a level 1 anima, then level 2.
             QuestScreenTests.PlayEvent();
-            var first = Deal(new[] { "card_0003", "card_0003", "card_0003", "card_0006" }.Concat(Enumerable.Repeat("card_0003", 16)),
+            var first = Deal(new[] { "card_0002", "card_0003", "card_0003", "card_0003", "card_0006" }.Concat(Enumerable.Repeat("card_0003", 15)),
                 new[] { "card_0004" }.Concat(Enumerable.Repeat("card_0003", 19)));
             const string hand = "ObjectController/_mineHandsController/_elements/_cardUiHandPrefab(Clone)#";
             var me = BattleDataContainer.Instance.Controller.ToString();
@@ -90,6 +90,14 @@ namespace Revolve.Tests
             for (var material = 1; material <= 3; material++, turn += 2)
             {
                 Run(() => Turn() == turn && UIController.Instance.TurnEndState, 120);
+                if (material == 1)
+                {
+                    // The first card is set on the field as a gimmick.
+                    Engine.Tap(hand + Playable(c => c.CheckGimmick() && c.Card.GetValue("Id").ValueToString() == "card_0002"));
+                    Frames(30);
+                    Engine.Tap("ObjectController/MineGimmick0");
+                    Run(() => Count(me + "/Gimmick") == 1 && UIController.Instance.TurnEndState, 30);
+                }
                 Engine.Tap(hand + Playable(c => c.CheckMaterial() && c.Card.GetValue("Id").ValueToString() == "card_0003"));
                 Frames(30);
                 Engine.Tap("ObjectController/_mineMaterialCardController");
