@@ -59,6 +59,7 @@ public static class Scenes
                 var auto = Root("PlayerAI", "Assets.Revolve.Scripts.Battle.AI.SampleAI");
                 Set(auto, "Controller", "Mine");
                 Set(auto.gameObject.AddComponent<PlayerAIController>(), "_sampleAi", auto);
+                Tutorial();
                 Root("ImagePool", "ImagePool");
                 Root("BattleInfoView", "BattleInfoView");
                 // The log's two sides (own, opponent) and its icons (BattleLogUI.LogIconEnum).
@@ -269,6 +270,36 @@ public static class Scenes
             Field<Component>(objects, "_" + side + "MaterialCardController").gameObject.AddComponent<MeshCollider>();
             Set(Field<Component>(objects, "_" + side + "DeckCardController"), "DataPath", owner + "Library");
         }
+    }
+
+    // The tutorial (it runs in tutorial battles only): the script's driver with its tap guard and tap mark, the
+    // opponent's scripted moves, and the overlays that answer the script's steps, each hidden until its step comes.
+    static void Tutorial()
+    {
+        Set(Root("BattleTutorial", "BattleTutorial"), "tapEffectName", "fx_tap_guide_00");
+        Root("TutorialAI", "TutorialAI");
+        Root("TutorialUITapGuard", "Revolve.Scripts.Battle.Tutorial.UI.TutorialUITapGuard");
+        var hands = Field<FieldHandsController>(GameObject.Find("ObjectController").GetComponent<ObjectController>(), "_mineHandsController");
+        // The hand card to tap is lifted into SelectHand, above the overlay's blocking background.
+        var handSelect = new GameObject("TutorialUIHandSelect");
+        Add(handSelect, "UnityEngine.UI.Image");
+        var select = Add(handSelect, "TutorialUIHandSelect");
+        Set(select, "mineFieldHandsController", hands);
+        Set(select, "selectHandElement", RectChild(handSelect.transform, "SelectHand").transform);
+        Set(Root("TutorialUISelectFeieldZone", "TutorialUISelectFeieldZone"), "mineFieldHandsController", hands);
+        // A help page: its image in a canvas group, the button that goes on.
+        var help = new GameObject("TutorialUIShowHelp");
+        Add(help, "UnityEngine.UI.Image");
+        var showHelp = Add(help, "TutorialUIShowHelp");
+        Set(showHelp, "_canvasGroup", Add(RectChild(help.transform, "Page"), "UnityEngine.CanvasGroup"));
+        Set(showHelp, "_image", Add(RectChild(Field<Component>(showHelp, "_canvasGroup").transform, "Image"), "UnityEngine.UI.Image"));
+        Button(showHelp, "NextButton", "PushButton");
+        // The turn end button is lifted into this overlay while its step waits for it, then put back in the UI.
+        var turnEnd = Field<UnityEngine.UI.Button>(GameObject.Find("UIController").GetComponent<Assets.Revolve.Scripts.Battle.View.UIController>(), "turnEndButton");
+        var turnEndStep = Root("TutorialUITurnEndButton", "TutorialUITurnEndButton");
+        Set(turnEndStep, "turnEndButton", turnEnd.GetComponent<RectTransform>() ?? turnEnd.gameObject.AddComponent<RectTransform>());
+        Set(turnEndStep, "menuTopTransform", turnEnd.transform.parent);
+        Root("TutorialUIUseGimmick", "TutorialUIUseGimmick");
     }
 
     static Component Child(Component parent, string name, string type)
