@@ -120,6 +120,53 @@ namespace Revolve.Tests
         }
 
         [Fact]
+        public void NewAccount_TutorialBattlePlayedByTaps_ThenMyPageAtTutorialState3()
+        {
+            DataLayerTests.Send(api + "account/tutorial_state?tutorial_state=0", null, OutGameDataContainer.Instance.SessionModel.GetHeaderData());
+            Engine.Reset();
+            ServerFixture.PointAt(fixture.Server);
+            StartChainTests.ToTitle();
+            Run(() => InitializeDataContainer.Instance.isInit);
+            Tap(Main + "TitleTopWindow/TapArea");
+            Pages("風の音がする。見知らぬ草原に、きみは立っていた。", "やっと目を覚ましたのね。ここはカードの力がすべての世界よ。", "さっそくだけど、あそこの剣士と勝負してもらうわ。戦い方は私が教えるから。");
+            Run(() => Scene() == "Battle", 30);
+
+            // Each step as the script shows it: help, the lifted hand card, the zone; the turn end button it lifts.
+            Step("TutorialUIShowHelp", "TutorialUIShowHelp/NextButton");
+            Step("TutorialUIHandSelect/SelectHand/_cardUiHandPrefab(Clone)", "TutorialUIHandSelect/SelectHand/_cardUiHandPrefab(Clone)");
+            Tap("ObjectController/_mineMaterialCardController");
+            Step("TutorialUIHandSelect/SelectHand/_cardUiHandPrefab(Clone)", "TutorialUIHandSelect/SelectHand/_cardUiHandPrefab(Clone)");
+            Tap("ObjectController/MineAnima0");
+            Step("TutorialUIShowHelp", "TutorialUIShowHelp/NextButton");
+            Step("TutorialUITurnEndButton/turnEndButton", "TutorialUITurnEndButton/turnEndButton");
+            // The opponent's scripted turn, then the last help; the rest is played by auto-play.
+            Run(() => GameData("Game/TurnCount") == "3", 120);
+            Step("TutorialUIShowHelp", "TutorialUIShowHelp/NextButton");
+            SROptions.Current.PlayerAI = true;
+            try
+            {
+                Run(() => { Engine.Tap("ResultController/uiButton"); return Scene() == "Mypage"; }, 300);
+            }
+            finally { SROptions.Current.PlayerAI = false; }
+            // The server's account: the result reported the tutorial over (state 3).
+            var accounts = (List<GameServer.Account>)typeof(GameServer.Api).GetField("accounts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(fixture.Server.Api);
+            Assert.Equal(3, accounts.Single(a => a.PlayerId == OutGameDataContainer.Instance.UserModel.ModelData.PlayerId.ToString()).TutorialState);
+        }
+
+        static void Step(string shown, string tap)
+        {
+            Run(() => Engine.Find(shown) != null && Engine.Find(shown).activeInHierarchy, 60);
+            Frames(60);
+            Tap(tap);
+        }
+
+        static string GameData(string path)
+        {
+            var value = Core.Utility.Singleton<Core.Data.Manager>.Instance.GetValue(path);
+            return value == null ? null : value.ValueToString();
+        }
+
+        [Fact]
         public void AdvPreview_ALabelButtonPlaysIt_ThenThePreviewAgain()
         {
             Engine.LoadScene("AdvDebug");
