@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Revolve.Scripts.Battle.View;
 using Core.Command.Communication;
 using Revolve.DataContainer;
 using Revolve.Utility;
@@ -14,7 +15,7 @@ namespace Revolve.Tests
 {
     /// <summary>
     /// Scenarios in the Adv scene (the queued labels played on the Utage stand-in, then the next queued scene), the
-    /// tutorial's start from a new account, and the ADV preview.
+    /// tutorial from a new account (its story, its battle step by step, the state it reports), and the ADV preview.
     /// </summary>
     public class ScenarioScreenTests : ScreenTest
     {
@@ -101,7 +102,7 @@ namespace Revolve.Tests
         }
 
         [Fact]
-        public void NewAccount_LoginStartsTheTutorialQuest_ItsStoryThenTheTutorialBattle()
+        public void NewAccount_TutorialStoryThenItsBattleStepsByTaps_ThenMyPageAtTutorialState3()
         {
             // The account as a new one starts (tutorial state 0), logged in again on a fresh start of the app.
             DataLayerTests.Send(api + "account/tutorial_state?tutorial_state=0", null, OutGameDataContainer.Instance.SessionModel.GetHeaderData());
@@ -116,54 +117,44 @@ namespace Revolve.Tests
             Assert.Equal("story1_0", OutGameDataContainer.Instance.CurrentPlayQuest.QuestId);
             Assert.Equal(BattleDataContainer.BattleModeEnum.Tutorial, BattleDataContainer.Instance.BattleMode);
             Pages("やっと目を覚ましたのね。ここはカードの力がすべての世界よ。", "さっそくだけど、あそこの剣士と勝負してもらうわ。戦い方は私が教えるから。");
-            Run(() => Scene() == "Battle", 30);
-        }
+            Run(() => Scene() == "Battle" && BattleTutorial.Instance != null, 30);
+            // The script's last command (its waits' Repeat aside): a step's overlay answers only its own command.
+            var command = "";
+            BattleTutorial.Instance.ProcessAsObservable.Where(x => x.Key != "Repeat").Subscribe(x => command = x.Key);
+            Action<string, string> step = (name, path) =>
+            {
+                // The step's overlay (or zone) shown once the battle waits for the player (the last move has been played
+                // out), then tapped until the step has taken the tap (the help fades in first).
+                Run(() => command == name && Engine.Find(path) != null && Engine.Find(path).activeInHierarchy && UIController.Instance.TurnEndState, 60);
+                Run(() => { Engine.Tap(path); Frames(30); return command != name; }, 60);
+            };
 
-        [Fact(Skip = "unfinished: under the test's frame loop the hand select step (TutorialUIHandSelect, after its 0.1 s Delay) never shows; the host script plays it")]
-        public void NewAccount_TutorialBattlePlayedByTaps_ThenMyPageAtTutorialState3()
-        {
-            DataLayerTests.Send(api + "account/tutorial_state?tutorial_state=0", null, OutGameDataContainer.Instance.SessionModel.GetHeaderData());
-            Engine.Reset();
-            ServerFixture.PointAt(fixture.Server);
-            StartChainTests.ToTitle();
-            Run(() => InitializeDataContainer.Instance.isInit);
-            Tap(Main + "TitleTopWindow/TapArea");
-            Pages("風の音がする。見知らぬ草原に、きみは立っていた。", "やっと目を覚ましたのね。ここはカードの力がすべての世界よ。", "さっそくだけど、あそこの剣士と勝負してもらうわ。戦い方は私が教えるから。");
-            Run(() => Scene() == "Battle", 30);
-
-            // Each step as the script shows it: help, the lifted hand card, the zone; the turn end button it lifts.
-            Step("TutorialUIShowHelp", "TutorialUIShowHelp/NextButton");
-            Step("TutorialUIHandSelect/SelectHand/_cardUiHandPrefab(Clone)", "TutorialUIHandSelect/SelectHand/_cardUiHandPrefab(Clone)");
-            Tap("ObjectController/_mineMaterialCardController");
-            Step("TutorialUIHandSelect/SelectHand/_cardUiHandPrefab(Clone)", "TutorialUIHandSelect/SelectHand/_cardUiHandPrefab(Clone)");
-            Tap("ObjectController/MineAnima0");
-            Step("TutorialUIShowHelp", "TutorialUIShowHelp/NextButton");
-            Step("TutorialUITurnEndButton/turnEndButton", "TutorialUITurnEndButton/turnEndButton");
-            // The opponent's scripted turn, then the last help; the rest is played by auto-play.
-            Run(() => GameData("Game/TurnCount") == "3", 120);
-            Step("TutorialUIShowHelp", "TutorialUIShowHelp/NextButton");
+            step("Help", "TutorialUIShowHelp/NextButton");
+            step("HandSelect", "TutorialUIHandSelect/SelectHand/_cardUiHandPrefab(Clone)");
+            step("SelectFieldZone", "ObjectController/_mineMaterialCardController");
+            step("HandSelect", "TutorialUIHandSelect/SelectHand/_cardUiHandPrefab(Clone)");
+            step("SelectFieldZone", "ObjectController/MineAnima0");
+            step("Help", "TutorialUIShowHelp/NextButton");
+            step("TurnEndState", "TutorialUITurnEndButton/turnEndButton");
+            // The opponent's scripted turn, then the last help; auto-play plays the rest to the result.
+            step("Help", "TutorialUIShowHelp/NextButton");
             SROptions.Current.PlayerAI = true;
             try
             {
                 Run(() => { Engine.Tap("ResultController/uiButton"); return Scene() == "Mypage"; }, 300);
             }
             finally { SROptions.Current.PlayerAI = false; }
-            // The server's account: the result reported the tutorial over (state 3).
-            var accounts = (List<GameServer.Account>)typeof(GameServer.Api).GetField("accounts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(fixture.Server.Api);
-            Assert.Equal(3, accounts.Single(a => a.PlayerId == OutGameDataContainer.Instance.UserModel.ModelData.PlayerId.ToString()).TutorialState);
-        }
-
-        static void Step(string shown, string tap)
-        {
-            // Shown, then tapped until the step has taken the tap (the help fades in first).
-            Run(() => Engine.Find(shown) != null && Engine.Find(shown).activeInHierarchy, 60);
-            Run(() => { Engine.Tap(tap); Frames(30); return Engine.Find(shown) == null || !Engine.Find(shown).activeInHierarchy; }, 60);
-        }
-
-        static string GameData(string path)
-        {
-            var value = Core.Utility.Singleton<Core.Data.Manager>.Instance.GetValue(path);
-            return value == null ? null : value.ValueToString();
+            // The result (open once its replies are in) reported the tutorial's battle over (state 3); the next login
+            // reports it done (200), then my page.
+            Run(() => Window() == "ResultWindow" && Idle(), 60);
+            Assert.Equal(3, PlayerPrefsManager.TutorialState);
+            Engine.Reset();
+            ServerFixture.PointAt(fixture.Server);
+            StartChainTests.ToTitle();
+            Run(() => InitializeDataContainer.Instance.isInit);
+            Tap(Main + "TitleTopWindow/TapArea");
+            Run(() => Scene() == "Mypage" && Window() == "MypageTopWindow", 60);
+            Assert.Equal(200, PlayerPrefsManager.TutorialState);
         }
 
         [Fact]
