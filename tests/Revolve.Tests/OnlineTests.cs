@@ -34,7 +34,8 @@ namespace Revolve.Tests
         {
         }
 
-        /// <summary>The host program as a second device: a new player taken to the multi top, then the given commands.</summary>
+        /// <summary>The host program as a second device: a new player past the tutorial (its account made here, kept on the
+        /// device as a returning player's), logged in and taken to the multi top, then the given commands.</summary>
         sealed class SecondClient : IDisposable
         {
             readonly Process process;
@@ -43,6 +44,15 @@ namespace Revolve.Tests
 
             public SecondClient(GameServer.Server server)
             {
+                var api = InitializeDataContainer.Instance.urlApi;
+                var created = DataLayerTests.Decode<Revolve.ApiResponseData.AccountCreateResponse>(DataLayerTests.Send(api + "account/create",
+                    new Dictionary<string, string> { { "device", "android" }, { "name", "Second" }, { "uuid", Guid.NewGuid().ToString() } }));
+                var session = created.Session.ToModel<Revolve.Models.SessionModel, Revolve.ModelData.SessionModelData>();
+                DataLayerTests.Send(api + "account/tutorial_state?tutorial_state=3", null, session.GetHeaderData());
+                Directory.CreateDirectory(Path.Combine(folder, "prefs"));
+                File.WriteAllText(Path.Combine(folder, "prefs", "PlayerPrefs.json"), JsonConvert.SerializeObject(new Dictionary<string, object> {
+                    { Revolve.Utility.PlayerPrefsManager.PrefsLoginId + Revolve.Utility.PlayerPrefsManager.GetEnvString(), created.Session.LoginId },
+                    { Revolve.Utility.PlayerPrefsManager.PrefsPassCode + Revolve.Utility.PlayerPrefsManager.GetEnvString(), created.PassCode } }));
                 var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
                 start.ArgumentList.Add(typeof(Scenes).Assembly.Location);
                 start.Environment["REVOLVE_SERVER_PORT"] = server.Port.ToString();
@@ -53,9 +63,7 @@ namespace Revolve.Tests
                 process.ErrorDataReceived += (s, e) => { if (e.Data != null) lines.Enqueue(e.Data); };
                 process.BeginOutputReadLine();
                 process.BeginErrorReadLine();
-                Send("wait 240", "tap Title/tapArea", "wait 180", "tap MainTransition/TitleTopWindow/TapArea", "wait 120",
-                    "tap RootCanvas/UserPolicyDialog(Clone)/PositiveButton", "wait 10", "type RootCanvas/InputFieldDialog(Clone)/InputField Second",
-                    "tap RootCanvas/InputFieldDialog(Clone)/PositiveButton", "wait 600");
+                Send("wait 240", "tap Title/tapArea", "wait 180", "tap MainTransition/TitleTopWindow/TapArea", "wait 600");
                 Send(Enumerable.Repeat("tap RootCanvas/TextureDialog(Clone)/RightButton", 6).ToArray());
                 Send("wait 10", "tap GlobalNaviTransition/GlobalNaviWindow/Footer/Multi/Button", "wait 120");
             }
