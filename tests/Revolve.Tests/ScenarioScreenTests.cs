@@ -102,7 +102,7 @@ namespace Revolve.Tests
         }
 
         [Fact]
-        public void NewAccount_TutorialStoryThenItsBattleStepsByTaps_ThenMyPageAtTutorialState3()
+        public void NewAccount_TutorialStoryThenItsBattleStepsByTaps_ResultAtState3_NextLoginAt200()
         {
             // The account as a new one starts (tutorial state 0), logged in again on a fresh start of the app.
             DataLayerTests.Send(api + "account/tutorial_state?tutorial_state=0", null, OutGameDataContainer.Instance.SessionModel.GetHeaderData());
