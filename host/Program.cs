@@ -124,7 +124,7 @@ static class Program
 
         // In a battle: each turn with its player and both lives, and the result.
         var manager = scene == "Battle" ? Core.Utility.Singleton<Core.Data.Manager>.Instance : null;
-        var turn = manager == null || manager.GetValue("Game/TurnCount") == null ? "" : string.Format("turn {0}: {1} (life {2} / {3}){4}",
+        var turn = manager == null || manager.GetValue("Game/TurnCount") == null || manager.GetValue("PlayerTwo/Life") == null ? "" : string.Format("turn {0}: {1} (life {2} / {3}){4}",
             manager.GetValue("Game/TurnCount").ValueToString(), manager.GetValue("Game/TurnPlayer").ValueToString(),
             manager.GetValue("PlayerOne/Life").ValueToString(), manager.GetValue("PlayerTwo/Life").ValueToString(),
             GameEngine.Instance == null || GameEngine.Instance.GameResult == GameEngine.GameResultEnum.None ? "" : ", " + GameEngine.Instance.GameResult);

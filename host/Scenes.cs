@@ -56,7 +56,9 @@ public static class Scenes
                 Battle();
                 // The CPU plays the opponent; the player's own auto-play is switched by PlayerAIController (SROptions.PlayerAI).
                 Set(Root("SampleAI", "Assets.Revolve.Scripts.Battle.AI.SampleAI"), "Controller", "Op");
+                // Off in the scene (its Start first runs when the option switches it on: after the setup, it stays in an online battle).
                 var auto = Root("PlayerAI", "Assets.Revolve.Scripts.Battle.AI.SampleAI");
+                ((Behaviour)auto).enabled = false;
                 Set(auto, "Controller", "Mine");
                 Set(auto.gameObject.AddComponent<PlayerAIController>(), "_sampleAi", auto);
                 Root("ImagePool", "ImagePool");

@@ -125,6 +125,44 @@ namespace Revolve.Tests
             }
         }
 
+        [Fact(Skip = "the auto-play's moves reach the other side with the player data of after the move: a data mismatch, whose dialog the Battle scene cannot open")]
+        public void RoomMatchPlayedByAutoPlayToAResultOnBothSidesSendsTheResult()
+        {
+            using (var guest = new SecondClient(fixture.Server))
+            {
+                guest.Send("tap MainTransition/MultiTopWindow/Room/Guest", "wait 60");
+                Navi("Multi", "MultiTopWindow");
+                Tap("MainTransition/MultiTopWindow/Room/Host");
+                Run(() => Window() == "MatchRoomHostWindow" && Idle());
+                var roomId = Text("MainTransition/MatchRoomHostWindow/RoomId");
+                Paced(() => guest.Saw("[window] MainTransition/MatchRoomGuestWindow"), 120);
+                guest.Send("type MainTransition/MatchRoomGuestWindow/RoomIdInput " + roomId, "wait 5", "tap MainTransition/MatchRoomGuestWindow/Match", "wait 1200");
+                Tap("MainTransition/MatchRoomHostWindow/Match");
+                Paced(() => Scene() == "Battle", 60);
+
+                // Auto-play on both sides once the battle is set up (a SampleAI switched on before leaves an online battle).
+                Paced(() => Assets.Revolve.Scripts.Battle.View.UIController.Instance != null && Assets.Revolve.Scripts.Battle.View.UIController.Instance.IsSetup, 60);
+                SROptions.Current.PlayerAI = true;
+                Paced(() => guest.Saw("[battle] turn 1"), 60);
+                guest.Send("option PlayerAI true", "wait 30000");
+                try
+                {
+                    Paced(() => GameEngine.Instance.GameResult != GameEngine.GameResultEnum.None, 600);
+                    Paced(() => guest.Saw(", Win") || guest.Saw(", Lose"), 60);
+                }
+                finally { SROptions.Current.PlayerAI = false; }
+                var mine = GameEngine.Instance.GameResult;
+                Assert.Equal(mine == GameEngine.GameResultEnum.Win ? ", Lose" : ", Win", guest.Saw(", Win") ? ", Win" : ", Lose");
+
+                // The result goes to the rematch window, which sends room/multi_result: this side is out of the battle's users.
+                Tap("ResultController/uiButton");
+                Paced(() => Scene() == "Mypage" && Window() == "MatchRoomRematchWindow", 60);
+                var battles = (System.Collections.IDictionary)typeof(GameServer.Api).GetField("battles", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(fixture.Server.Api);
+                var me = OutGameDataContainer.Instance.UserModel.ModelData.Uid;
+                Paced(() => battles.Values.Cast<JObject>().Any(b => (string)b["type"] == "room" && (int)b["host"] == me && !b["users"].Values<int>().Contains(me)), 20);
+            }
+        }
+
         [Theory]
         [InlineData("Rank", "MatchRankingWindow", BattleDataContainer.BattleModeEnum.RankMatch)]
         [InlineData("Free", "MatchFreeWindow", BattleDataContainer.BattleModeEnum.FreeMatch)]
