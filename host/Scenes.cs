@@ -48,6 +48,8 @@ public static class Scenes
             case "Battle":
                 Root("RootCanvas", "UnityEngine.UI.CanvasScaler");
                 Root("FrontWindowEffecter", "UnityEngine.Animator");
+                // A plain transition system, which finds this scene's canvas for the dialogs (the continue, errors).
+                Root("MainTransition", "LANLEDOR.TransitionSystem.TransitionSystem");
                 Root("EventSystem", "UnityEngine.EventSystems.EventSystem");
                 Root("BattleMouseInput", "Revolve.Scripts.Battle.BattleMouseInput");
                 Root("FieldCamera", "UnityEngine.Camera").tag = "FieldCamera";
@@ -189,6 +191,8 @@ public static class Scenes
             Add(Field<Component>(card.GetComponent<UIHandCardController>(), "CopyImage").gameObject, "AlphaScaleImage");
         }
         Set(Prefab(ui, "_vsScreenPrefab", "VSController").GetComponent<VSController>(), "spfxEffectPrefab", new[] { "vs_1p", "vs_2p" });
+        // The battle's popups (give up, the turn end's confirmation).
+        Prefab(ui, "battlePopWindowPrefab", "BattlePopWindow").AddComponent<RectTransform>();
         // The turn end button asks TurnEndButton (its confirmation when the player could still act).
         var turnEnd = Field<UnityEngine.UI.Button>(ui, "turnEndButton");
         turnEnd.onClick.AddListener(turnEnd.gameObject.AddComponent<TurnEndButton>().OnButton);
@@ -216,6 +220,22 @@ public static class Scenes
             "GimmickWaitController", "CardDrawController", "SelectHandController", "SelectGimmickController",
             "Assets.Controller.UIEffectController", "CardCheckController", "SelectDeck", "Assets.AttackCursor" })
             Root(view.Split('.').Last(), view);
+        // The battle menu, opened by its button: give up, the battle options (a prefab of BattleMenu), close.
+        var menu = GameObject.Find("MenuController").GetComponent<MenuController>();
+        menu.givupButton.onClick.AddListener(menu.Givup);
+        menu.winButton.onClick.AddListener(menu.ForceWin);
+        Set(menu, "debugObjects", new[] { menu.winButton.gameObject });
+        Set(menu, "battleConfigPrefab", Engine.NewPrefab("battleConfigPrefab"));
+        Add(menu.battleConfigPrefab, "BattleMenu");
+        foreach (var item in new[] { "Settings", "Close" })
+        {
+            var button = new GameObject(item).AddComponent<UnityEngine.UI.Button>();
+            button.transform.SetParent(menu.transform, false);
+            button.onClick.AddListener(item == "Settings" ? (UnityEngine.Events.UnityAction)menu.ShowSettings : menu.Close);
+        }
+        var menuButton = Root("MenuButton", "UnityEngine.UI.Button").GetComponent<UnityEngine.UI.Button>();
+        menuButton.onClick.AddListener(menu.ShowMenu);
+        menu.gameObject.SetActive(false);
         // The emote palette's button template: a button with its icon as first child.
         var emote = Field<GameObject>(GameObject.Find("EmotionPaletController").GetComponent<EmotionPaletController>(), "baseGameObject");
         emote.AddComponent<RectTransform>();
@@ -298,10 +318,17 @@ public static class Scenes
 
     static T Field<T>(Component c, string field) where T : class
     {
+        var f = FieldOf(c, field);
+        return f == null ? null : f.GetValue(c) as T;
+    }
+
+    // A serialized field of the component's class or a base class (private ones too).
+    static System.Reflection.FieldInfo FieldOf(Component c, string field)
+    {
         for (var t = c.GetType(); t != null; t = t.BaseType)
         {
             var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-            if (f != null) return f.GetValue(c) as T;
+            if (f != null) return f;
         }
         return null;
     }
@@ -352,16 +379,13 @@ public static class Scenes
     // A serialized field the scene sets (private ones too).
     static void Set(Component c, string field, object value)
     {
-        for (var t = c.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-            if (f == null) continue;
-            // A reference pointed at a shared object no longer holds the child the engine filled it with.
-            var filled = f.GetValue(c) is Component ? ((Component)f.GetValue(c)).gameObject : f.GetValue(c) as GameObject;
-            if (filled != null && filled.transform.parent == c.transform && !ReferenceEquals(filled, value) && !(value is Component && ((Component)value).gameObject == filled))
-                UnityEngine.Object.DestroyImmediate(filled);
-            f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, (string)value) : value);
-            return;
-        }
+        var f = FieldOf(c, field);
+        if (f == null) return;
+        // A reference pointed at a shared object no longer holds the child the engine filled it with.
+        var held = f.GetValue(c);
+        var filled = held is Component ? ((Component)held).gameObject : held as GameObject;
+        if (filled != null && filled.transform.parent == c.transform && !ReferenceEquals(filled, value) && !(value is Component && ((Component)value).gameObject == filled))
+            UnityEngine.Object.DestroyImmediate(filled);
+        f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, (string)value) : value);
     }
 }
