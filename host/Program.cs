@@ -7,6 +7,8 @@
 //                              object of the battle field the camera's ray hits it (taps on cards and slots)
 //   type <object path> <text>  text typed into the input field at the path
 //   wait <frames>              lets frames pass before the next command
+//   until <path> <frames>      lets frames pass until the object at the path is active, at most the frames (the other
+//                              player's move in an online battle comes when it comes)
 //   tree                       prints the objects on screen
 //   scene <name>               loads a scene by name, as the debug scenes do
 //   option <name> <value>      sets a debug option (SROptions), e.g. option PlayerAI true
@@ -28,6 +30,7 @@ using UnityEngine.StandIn;
 static class Program
 {
     static string lastScene = "", lastWindows = "", lastDialogs = "", lastTurn = "";
+    static string until;
 
     static int Main(string[] args)
     {
@@ -75,6 +78,7 @@ static class Program
             Engine.Step();
             frames++;
             if (waiting > 0) waiting--;
+            if (until != null && (waiting == 0 || Engine.Find(until) != null && Engine.Find(until).activeInHierarchy)) { waiting = 0; until = null; }
             Report();
             // Frames keep the device's pace, so replies from the server come after as many frames as on a phone.
             var ahead = TimeSpan.FromSeconds(frames * Engine.FrameTime) - clock.Elapsed;
@@ -97,6 +101,7 @@ static class Program
             case "release": if (parts.Length > 1) Engine.Release(command.Substring(8).Trim()); break;
             case "type": if (parts.Length > 2) Engine.Type(parts[1], parts[2]); else if (parts.Length > 1) Engine.Type(parts[1], ""); break;
             case "wait": int.TryParse(parts.Length > 1 ? parts[1] : "1", out waiting); break;
+            case "until": if (parts.Length > 2 && int.TryParse(parts[2], out waiting)) until = parts[1]; break;
             case "tree": Console.Write(Engine.Hierarchy()); break;
             // A scene loaded by name, as the debug scenes load one (e.g. Battle without out-game data: the test battle).
             case "scene": if (parts.Length > 1) UnityEngine.SceneManagement.SceneManager.LoadScene(parts[1]); break;
@@ -106,7 +111,7 @@ static class Program
                 if (option != null) option.SetValue(SROptions.Current, Convert.ChangeType(parts[2], option.PropertyType, System.Globalization.CultureInfo.InvariantCulture));
                 break;
             case "quit": return false;
-            default: Console.WriteLine("[host] commands: tap <path>, press <path>, release <path>, type <path> <text>, wait <frames>, tree, scene <name>, option <name> <value>, quit"); break;
+            default: Console.WriteLine("[host] commands: tap <path>, press <path>, release <path>, type <path> <text>, wait <frames>, until <path> <frames>, tree, scene <name>, option <name> <value>, quit"); break;
         }
         Report();
         return true;

@@ -125,7 +125,7 @@ namespace Revolve.Tests
             }
         }
 
-        [Fact(Skip = "the auto-play's moves reach the other side with the player data of after the move: a data mismatch, whose dialog the Battle scene cannot open")]
+        [Fact]
         public void RoomMatchPlayedByAutoPlayToAResultOnBothSidesSendsTheResult()
         {
             using (var guest = new SecondClient(fixture.Server))
@@ -140,11 +140,13 @@ namespace Revolve.Tests
                 Tap("MainTransition/MatchRoomHostWindow/Match");
                 Paced(() => Scene() == "Battle", 60);
 
-                // Auto-play on both sides once the battle is set up (a SampleAI switched on before leaves an online battle).
+                // Auto-play on both sides once the battle is set up (a SampleAI switched on before leaves an online battle);
+                // the guest, once its result is in, takes the result and leaves at the rematch question.
                 Paced(() => Assets.Revolve.Scripts.Battle.View.UIController.Instance != null && Assets.Revolve.Scripts.Battle.View.UIController.Instance.IsSetup, 60);
                 SROptions.Current.PlayerAI = true;
                 Paced(() => guest.Saw("[battle] turn 1"), 60);
-                guest.Send("option PlayerAI true", "wait 30000");
+                guest.Send("option PlayerAI true");
+                guest.Send(Enumerable.Repeat(new[] { "wait 150", "tap ResultController/uiButton", "tap " + Popup + "ngButton" }, 120).SelectMany(x => x).ToArray());
                 try
                 {
                     Paced(() => GameEngine.Instance.GameResult != GameEngine.GameResultEnum.None, 600);
@@ -154,14 +156,18 @@ namespace Revolve.Tests
                 var mine = GameEngine.Instance.GameResult;
                 Assert.Equal(mine == GameEngine.GameResultEnum.Win ? ", Lose" : ", Win", guest.Saw(", Win") ? ", Win" : ", Lose");
 
-                // The result goes to the rematch window, which sends room/multi_result: this side is out of the battle's users.
-                Tap("ResultController/uiButton");
+                // The result (once its effects are over) asks for a rematch: yes goes to the rematch window, which sends
+                // room/multi_result; the guest's no goes to the multi top, which sends it too: both are out of the battle.
+                Paced(() => Engine.Find(Popup + "okButton") != null || Engine.Tap("ResultController/uiButton") && false, 30);
+                Tap(Popup + "okButton");
                 Paced(() => Scene() == "Mypage" && Window() == "MatchRoomRematchWindow", 60);
                 var battles = (System.Collections.IDictionary)typeof(GameServer.Api).GetField("battles", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(fixture.Server.Api);
                 var me = OutGameDataContainer.Instance.UserModel.ModelData.Uid;
-                Paced(() => battles.Values.Cast<JObject>().Any(b => (string)b["type"] == "room" && (int)b["host"] == me && !b["users"].Values<int>().Contains(me)), 20);
+                Paced(() => battles.Values.Cast<JObject>().Any(b => (string)b["type"] == "room" && (int)b["host"] == me && !b["users"].Any()), 60);
             }
         }
+
+        const string Popup = "UIController/SystemCanvasRoot/battlePopWindowPrefab(Clone)/";
 
         [Theory]
         [InlineData("Rank", "MatchRankingWindow", BattleDataContainer.BattleModeEnum.RankMatch)]
@@ -280,15 +286,6 @@ namespace Revolve.Tests
         public void Dispose()
         {
             peer.Dispose();
-            // The network engine reads each command on a pool thread (NetworkEngine.Update), where it needs the battle:
-            // it stops taking commands, and what it took is read, before the battle goes.
-            var network = UnityEngine.Object.FindObjectOfType<NetworkEngine>();
-            if (network != null)
-            {
-                network.enabled = false;
-                typeof(NetworkEngine).GetField("communicator", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(network, null);
-                Thread.Sleep(200);
-            }
             UnityEngine.StandIn.Engine.Reset();
             Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", debugBuild);
         }
