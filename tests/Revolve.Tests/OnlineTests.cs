@@ -106,21 +106,29 @@ namespace Revolve.Tests
 
         static string Scene() { return SceneManager.GetActiveScene().name; }
 
+        /// <summary>
+        /// This client makes a room from the multi top and the guest joins it by its id; returns the id once this
+        /// client has started the match.
+        /// </summary>
+        string MeetInRoom(SecondClient guest)
+        {
+            guest.Send("tap MainTransition/MultiTopWindow/Room/Guest", "wait 60");
+            Navi("Multi", "MultiTopWindow");
+            Tap("MainTransition/MultiTopWindow/Room/Host");
+            Run(() => Window() == "MatchRoomHostWindow" && Idle());
+            var roomId = Text("MainTransition/MatchRoomHostWindow/RoomId");
+            Paced(() => guest.Saw("[window] MainTransition/MatchRoomGuestWindow"), 120);
+            guest.Send("type MainTransition/MatchRoomGuestWindow/RoomIdInput " + roomId, "wait 5", "tap MainTransition/MatchRoomGuestWindow/Match", "wait 1200");
+            Tap("MainTransition/MatchRoomHostWindow/Match");
+            return roomId;
+        }
+
         [Fact]
         public void RoomMatchByIdGoesToBattleOnBothSides()
         {
             using (var guest = new SecondClient(fixture.Server))
             {
-                guest.Send("tap MainTransition/MultiTopWindow/Room/Guest", "wait 60");
-                Navi("Multi", "MultiTopWindow");
-                Tap("MainTransition/MultiTopWindow/Room/Host");
-                Run(() => Window() == "MatchRoomHostWindow" && Idle());
-                var roomId = Text("MainTransition/MatchRoomHostWindow/RoomId");
-                Assert.Equal(5, roomId.Length);
-
-                Paced(() => guest.Saw("[window] MainTransition/MatchRoomGuestWindow"), 120);
-                guest.Send("type MainTransition/MatchRoomGuestWindow/RoomIdInput " + roomId, "wait 5", "tap MainTransition/MatchRoomGuestWindow/Match", "wait 1200");
-                Tap("MainTransition/MatchRoomHostWindow/Match");
+                Assert.Equal(5, MeetInRoom(guest).Length);
                 Assert.Equal("対戦相手の入室を待っています。", Dialog());
 
                 Paced(() => Scene() == "Battle", 60);
@@ -138,14 +146,7 @@ namespace Revolve.Tests
         {
             using (var guest = new SecondClient(fixture.Server))
             {
-                guest.Send("tap MainTransition/MultiTopWindow/Room/Guest", "wait 60");
-                Navi("Multi", "MultiTopWindow");
-                Tap("MainTransition/MultiTopWindow/Room/Host");
-                Run(() => Window() == "MatchRoomHostWindow" && Idle());
-                var roomId = Text("MainTransition/MatchRoomHostWindow/RoomId");
-                Paced(() => guest.Saw("[window] MainTransition/MatchRoomGuestWindow"), 120);
-                guest.Send("type MainTransition/MatchRoomGuestWindow/RoomIdInput " + roomId, "wait 5", "tap MainTransition/MatchRoomGuestWindow/Match", "wait 1200");
-                Tap("MainTransition/MatchRoomHostWindow/Match");
+                MeetInRoom(guest);
                 Paced(() => Scene() == "Battle", 60);
 
                 // Auto-play on both sides once the battle is set up (a SampleAI switched on before leaves an online battle);
