@@ -78,7 +78,8 @@ static class Program
             Engine.Step();
             frames++;
             if (waiting > 0) waiting--;
-            if (until != null && (waiting == 0 || Engine.Find(until) != null && Engine.Find(until).activeInHierarchy)) { waiting = 0; until = null; }
+            var awaited = until == null ? null : Engine.Find(until);
+            if (until != null && (waiting == 0 || awaited != null && awaited.activeInHierarchy)) { waiting = 0; until = null; }
             Report();
             // Frames keep the device's pace, so replies from the server come after as many frames as on a phone.
             var ahead = TimeSpan.FromSeconds(frames * Engine.FrameTime) - clock.Elapsed;
