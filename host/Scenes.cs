@@ -243,6 +243,12 @@ public static class Scenes
         emote.AddComponent<UnityEngine.UI.Button>();
         Add(GameObject.Find("AttackCursor"), "Assets.Revolve.Scripts.Battle.View.AttackMesh");
         new GameObject("Icon").AddComponent<UnityEngine.UI.Image>().transform.SetParent(emote.transform, false);
+        // The emote button opens the palette; a pick closes it (its animator's trigger Close), and the close animation
+        // ends in CloseAction, which sends the emote.
+        var palette = GameObject.Find("EmotionPaletController");
+        Root("EmotionButton", "UnityEngine.UI.Button").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(palette.GetComponent<EmotionPaletController>().Open);
+        Clip(palette, "CloseAction@0.2");
+        Set(palette.GetComponent<Animator>(), "m_Trigger", "Close");
         Set(GameObject.Find("StartMessageView").GetComponent<StartMessageView>(), "cutinController", cutin);
         // The sound views set the voices up on the scene's one PlayerVoice.
         var voice = GameObject.Find("PlayerVoice").GetComponent<Assets.Revolve.Scripts.Battle.View.PlayerVoice>();
@@ -335,10 +341,10 @@ public static class Scenes
         return Add(go, type);
     }
 
-    // An animator whose clip calls the object's functions at their times ("Function@seconds").
+    // An animator (the object's own, or one added) whose clip calls the object's functions at their times ("Function@seconds").
     static void Clip(GameObject go, params string[] events)
     {
-        Set(go.AddComponent<Animator>(), "m_Events", events.Select(e => e.Split('@'))
+        Set(go.GetComponent<Animator>() ?? go.AddComponent<Animator>(), "m_Events", events.Select(e => e.Split('@'))
             .Select(e => new AnimationEvent { functionName = e[0], time = float.Parse(e[1], System.Globalization.CultureInfo.InvariantCulture) }).ToArray());
     }
 

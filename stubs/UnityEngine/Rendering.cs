@@ -127,17 +127,19 @@ namespace UnityEngine
         float m_Started;
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed { get; set; } = 1f;
-        // The animation events of the state that plays when the object is enabled (set by a scene or a view): each
-        // calls its function on the object's behaviours once its time has passed.
+        // The animation events of the state that plays when the object is enabled, or with m_Trigger of the state that
+        // trigger leads to (set by a scene or a view): each calls its function on the object's behaviours once its time
+        // has passed.
         [SerializeField] AnimationEvent[] m_Events = new AnimationEvent[0];
+        [SerializeField] string m_Trigger;
         float m_EnabledAt = -1f;
         int m_Fired;
 
         internal void StepEvents(bool live)
         {
             if (!live) { m_EnabledAt = -1f; return; }
-            if (m_EnabledAt < 0f) { m_EnabledAt = Time.time; m_Fired = 0; }
-            while (m_Fired < m_Events.Length && Time.time - m_EnabledAt >= m_Events[m_Fired].time)
+            if (m_EnabledAt < 0f && string.IsNullOrEmpty(m_Trigger)) { m_EnabledAt = Time.time; m_Fired = 0; }
+            while (m_EnabledAt >= 0f && m_Fired < m_Events.Length && Time.time - m_EnabledAt >= m_Events[m_Fired].time)
             {
                 var e = m_Events[m_Fired++];
                 gameObject.SendMessage(e.functionName, e.stringParameter);
@@ -155,7 +157,7 @@ namespace UnityEngine
         }
         public void Play(string stateName) { Play(StringToHash(stateName)); }
         public void Play(int stateNameHash) { m_Started = Time.time; }
-        public void SetTrigger(string name) { }
+        public void SetTrigger(string name) { if (name == m_Trigger) { m_EnabledAt = Time.time; m_Fired = 0; } }
         public void SetBool(string name, bool value) { }
         public void SetInteger(string name, int value) { }
         // normalizedTime counts state lengths since the last Play; each state lasts one frame.

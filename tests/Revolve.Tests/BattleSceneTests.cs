@@ -154,6 +154,18 @@ namespace Revolve.Tests
         }
 
         [Fact]
+        public void AnEmotePickedInThePalette_ShowsOnThePlayersSide()
+        {
+            QuestScreenTests.PlayEvent();
+            Run(() => UIController.Instance != null && UIController.Instance.TurnEndState, 60);
+            // The emote button opens the palette; a pick closes it, and its close animation sends the emote.
+            Engine.Tap("EmotionButton");
+            Engine.Tap("EmotionPaletController/ButtonRoot/baseGameObject(Clone)#2");
+            Run(() => Engine.Find("MineEmotion").activeSelf, 5);
+            Assert.False(Engine.Find("OpEmotion").activeSelf);
+        }
+
+        [Fact]
         public void TurnEndCheck_SetInTheBattleOptions_AsksBeforeEndingATurnThePlayerCouldStillAct()
         {
             QuestScreenTests.PlayEvent();
