@@ -189,7 +189,8 @@ public class NetworkEngine : PhotonSingleton<NetworkEngine>
 					this.SendCommand (command, true, true);
 					break;
 				case "CancelGimmick":
-					this.SendCommand (command, true, false);
+					// Both sides answer the check themselves and go on: the other may have drawn when this comes, so no counts
+					this.SendCommand (command, false, false);
 					break;
 				case "shuffle":
 				case "Cancel":

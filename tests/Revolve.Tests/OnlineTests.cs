@@ -265,7 +265,7 @@ namespace Revolve.Tests
             this.fixture = fixture;
             ServerFixture.PointAt(fixture.Server);
             Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", "true");
-            var deck = Enumerable.Repeat("card_0003", 7).ToArray();
+            var deck = Enumerable.Repeat("card_0002", 7).ToArray();
             battle = new BattleRun(deck, deck, 3000, 3000);
             BattleDataContainer.Instance.BattleMode = BattleDataContainer.BattleModeEnum.Room;
             UnityEngine.Object.FindObjectOfType<NetworkEngine>().enabled = true;
@@ -408,6 +408,30 @@ namespace Revolve.Tests
             Paced(() => Relayed().Any(x => (string)x["Type"] == "DataMismatch"));
             Assert.Contains("Life:3000=2000", (string)Relayed().First(x => (string)x["Type"] == "DataMismatch")["Message"]);
             Assert.Equal("PlayerTwo", BattleRun.Data.GetValue("Game/TurnPlayer").ValueToString());
+        }
+
+        [Fact]
+        public void AGimmickCancelAtATurnStartGoesToTheOtherWithoutAMismatch()
+        {
+            // This player's gimmick (card_0002) is checked at the other's turn start. Each side answers the check
+            // itself (GimmickWaitController) and relays its CancelGimmick; this side, first, has drawn the other's
+            // cards when the other's comes: it is the one this side relays, as the other's engine does.
+            RunTo(x => BattleRun.IsState(x, "Turn") && x.GetValue("Host") == "PlayerOne");
+            var hand = BattleRun.Data.GetObject("PlayerOne/Hand").GetObjectKeys().Select(int.Parse).ToList();
+            battle.Set("PlayerOne", "Gimmick", hand[0]);
+            RunTo(x => BattleRun.IsState(x, "Turn") && x.GetValue("Host") == "PlayerOne");
+            battle.SendMaterial("PlayerOne", hand[1]);
+            RunTo(x => BattleRun.IsState(x, "Turn") && x.GetValue("Host") == "PlayerOne");
+            battle.End("PlayerOne");
+            RunTo(x => BattleRun.IsState(x, "GimmickCheck"));
+            battle.Send("CancelGimmick");
+            RunTo(x => BattleRun.IsState(x, "Turn") && x.GetValue("Host") == "PlayerTwo");
+            Func<Dictionary<string, object>, bool> isCancel = x => ((string)x["Message"]).Contains("CancelGimmick");
+            Paced(() => Relayed().Any(isCancel));
+            var cancel = JsonMapper.ToObject<NetworkEngine.SendMessageData>((string)Relayed().First(isCancel)["Message"]);
+            SendCommand(0, cancel.command, cancel.wait, cancel.playerData);
+            RunTo(x => BattleRun.IsState(x, "Turn") && x.GetValue("Host") == "PlayerTwo");
+            Assert.DoesNotContain(Relayed(), x => (string)x["Type"] == "DataMismatch");
         }
 
         [Fact]
