@@ -188,10 +188,9 @@ public class NetworkEngine : PhotonSingleton<NetworkEngine>
 					this.TurnWait = true;
 					this.SendCommand (command, true, true);
 					break;
-				case "CancelGimmick":
-					// Both sides answer the check themselves and go on: the other may have drawn when this comes, so no counts
-					this.SendCommand (command, false, false);
-					break;
+				// CancelGimmick is not sent: each side answers the gimmick check itself (GimmickWaitController), as with an
+				// automatic UseGimmick; the other's engine would take it at once wherever it stands (counts of another point
+				// of the turn, and a stray command that cuts a draw short)
 				case "shuffle":
 				case "Cancel":
 					if(status != "PreGimmick") {

@@ -411,11 +411,11 @@ namespace Revolve.Tests
         }
 
         [Fact]
-        public void AGimmickCancelAtATurnStartGoesToTheOtherWithoutAMismatch()
+        public void AGimmickCheckAtATurnStartEndsWithTheSameCountsOnBothSides()
         {
-            // This player's gimmick (card_0002) is checked at the other's turn start. Each side answers the check
-            // itself (GimmickWaitController) and relays its CancelGimmick; this side, first, has drawn the other's
-            // cards when the other's comes: it is the one this side relays, as the other's engine does.
+            // This player's gimmick (card_0002) is checked at the other's turn start. Both sides answer the check
+            // themselves (GimmickWaitController), this side first: what it sends the other for its cancel, the other
+            // sends it too, and it comes while this side draws the other's two cards.
             RunTo(x => BattleRun.IsState(x, "Turn") && x.GetValue("Host") == "PlayerOne");
             var hand = BattleRun.Data.GetObject("PlayerOne/Hand").GetObjectKeys().Select(int.Parse).ToList();
             battle.Set("PlayerOne", "Gimmick", hand[0]);
@@ -425,13 +425,20 @@ namespace Revolve.Tests
             battle.End("PlayerOne");
             RunTo(x => BattleRun.IsState(x, "GimmickCheck"));
             battle.Send("CancelGimmick");
-            RunTo(x => BattleRun.IsState(x, "Turn") && x.GetValue("Host") == "PlayerTwo");
-            Func<Dictionary<string, object>, bool> isCancel = x => ((string)x["Message"]).Contains("CancelGimmick");
-            Paced(() => Relayed().Any(isCancel));
-            var cancel = JsonMapper.ToObject<NetworkEngine.SendMessageData>((string)Relayed().First(isCancel)["Message"]);
-            SendCommand(0, cancel.command, cancel.wait, cancel.playerData);
+            RunTo(x => BattleRun.IsPlay(x, "Draw"));
+            var frames = 0;
+            Paced(() => ++frames > 60);
+            foreach (var cancel in Relayed().Where(x => ((string)x["Message"]).Contains("CancelGimmick")))
+            {
+                var sent = JsonMapper.ToObject<NetworkEngine.SendMessageData>((string)cancel["Message"]);
+                SendCommand(0, sent.command, sent.wait, sent.playerData);
+            }
+            frames = 0;
+            Paced(() => ++frames > 60);
+            battle.Send("Continue");
             RunTo(x => BattleRun.IsState(x, "Turn") && x.GetValue("Host") == "PlayerTwo");
             Assert.DoesNotContain(Relayed(), x => (string)x["Type"] == "DataMismatch");
+            Assert.Equal(2, BattleRun.Count("PlayerTwo/Hand"));
         }
 
         [Fact]
