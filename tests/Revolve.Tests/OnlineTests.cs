@@ -265,7 +265,7 @@ namespace Revolve.Tests
             this.fixture = fixture;
             ServerFixture.PointAt(fixture.Server);
             Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", "true");
-            var deck = Enumerable.Repeat("card_0003", 7).ToArray();
+            var deck = Enumerable.Repeat("card_0002", 7).ToArray();
             battle = new BattleRun(deck, deck, 3000, 3000);
             BattleDataContainer.Instance.BattleMode = BattleDataContainer.BattleModeEnum.Room;
             UnityEngine.Object.FindObjectOfType<NetworkEngine>().enabled = true;
@@ -408,6 +408,37 @@ namespace Revolve.Tests
             Paced(() => Relayed().Any(x => (string)x["Type"] == "DataMismatch"));
             Assert.Contains("Life:3000=2000", (string)Relayed().First(x => (string)x["Type"] == "DataMismatch")["Message"]);
             Assert.Equal("PlayerTwo", BattleRun.Data.GetValue("Game/TurnPlayer").ValueToString());
+        }
+
+        [Fact]
+        public void AGimmickCheckAtATurnStartEndsWithTheSameCountsOnBothSides()
+        {
+            // This player's gimmick (card_0002) is checked at the other's turn start. Both sides answer the check
+            // themselves (GimmickWaitController), this side first: what it sends the other for its cancel, the other
+            // sends it too, and it comes while this side draws the other's two cards.
+            RunTo(x => BattleRun.IsState(x, "Turn") && x.GetValue("Host") == "PlayerOne");
+            var hand = BattleRun.Data.GetObject("PlayerOne/Hand").GetObjectKeys().Select(int.Parse).ToList();
+            battle.Set("PlayerOne", "Gimmick", hand[0]);
+            RunTo(x => BattleRun.IsState(x, "Turn") && x.GetValue("Host") == "PlayerOne");
+            battle.SendMaterial("PlayerOne", hand[1]);
+            RunTo(x => BattleRun.IsState(x, "Turn") && x.GetValue("Host") == "PlayerOne");
+            battle.End("PlayerOne");
+            RunTo(x => BattleRun.IsState(x, "GimmickCheck"));
+            battle.Send("CancelGimmick");
+            RunTo(x => BattleRun.IsPlay(x, "Draw"));
+            var frames = 0;
+            Paced(() => ++frames > 60);
+            foreach (var cancel in Relayed().Where(x => ((string)x["Message"]).Contains("CancelGimmick")))
+            {
+                var sent = JsonMapper.ToObject<NetworkEngine.SendMessageData>((string)cancel["Message"]);
+                SendCommand(0, sent.command, sent.wait, sent.playerData);
+            }
+            frames = 0;
+            Paced(() => ++frames > 60);
+            battle.Send("Continue");
+            RunTo(x => BattleRun.IsState(x, "Turn") && x.GetValue("Host") == "PlayerTwo");
+            Assert.DoesNotContain(Relayed(), x => (string)x["Type"] == "DataMismatch");
+            Assert.Equal(2, BattleRun.Count("PlayerTwo/Hand"));
         }
 
         [Fact]
