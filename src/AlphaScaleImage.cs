@@ -143,9 +143,14 @@ public class AlphaScaleImage : MonoBehaviour
     [ContextMenu("End")]
     public void EndAnim()
     {
-        // Only marks the animation finished and stops updating; scale and colour are left where
-        // they were.
+        // Marks the animation finished, applies the end scale and colour, and stops updating.
         workTime = timeSpan;
+        image.color = endColor;
+        image.transform.localScale = endScale;
+        foreach (var childImage in childImages)
+        {
+            childImage.color = endColor;
+        }
         enabled = false;
     }
 }
