@@ -149,9 +149,9 @@ namespace Assets
 
                 transform.rotation = quaternion;
 
-                // Compares Euler angles, so the same rotation written with wrapped angles, such as
-                // 359 against -1, can still read as moving.
-                isMoveQuaternion = Mathf.Abs((transform.rotation.eulerAngles - _moveQuaternion.eulerAngles).magnitude) > 0.03f ? 1 : 0;
+                // Compares the angle between the rotations, so the same rotation written with
+                // wrapped Euler angles, such as 359 against -1, reads as settled.
+                isMoveQuaternion = Quaternion.Angle(transform.rotation, _moveQuaternion) > 0.03f ? 1 : 0;
             }
 
             var fov = Mathf.Lerp(MainCamera.fieldOfView, _moveFov, CameraFovChangeSpeed == 0.0f ? 1.0f : Time.deltaTime * CameraFovChangeSpeed);

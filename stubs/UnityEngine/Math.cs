@@ -95,6 +95,11 @@ namespace UnityEngine
             }
             set { this = Euler(value); }
         }
+        public static float Angle(Quaternion a, Quaternion b)
+        {
+            var dot = Math.Min(Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w), 1f);
+            return dot > 1f - 1e-6f ? 0f : (float)(Math.Acos(dot) * 2 * Mathf.Rad2Deg);
+        }
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
         {
             t = Mathf.Clamp01(t);
