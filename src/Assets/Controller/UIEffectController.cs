@@ -75,8 +75,11 @@ namespace Assets.Controller
                 var moveToObj = global::Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<ObjectController>.Instance
                     .GetCardObject(
                         Core.Utility.Singleton<Core.Data.Manager>.Instance.GetObject(moveTo));
-                // No null check here: a MoveTo key that resolves to no card object throws.
-                spfxInst.TargetTransform = moveToObj.transform;
+                // A MoveTo key that resolves to no card object leaves the target unset.
+                if (moveToObj != null)
+                {
+                    spfxInst.TargetTransform = moveToObj.transform;
+                }
             }
 
             // With auto release, continuation waits until the SPFX instance destroys itself;
