@@ -825,7 +825,7 @@ namespace Assets.Revolve.Scripts.Battle.AI
                 List<Core.Data.Object> randomselect = new List<Core.Data.Object>();
                 // Draws until min distinct cards are picked. A repeated draw adds nothing and is
                 // simply drawn again.
-                while (randomselect.Count < min)
+                while (randomselect.Count < min && randomselect.Count < dataList.Count)
                 {
                     // The int overload of Random.Range excludes its upper bound, so the index
                     // always falls between 0 and dataList.Count - 1.
@@ -855,10 +855,11 @@ namespace Assets.Revolve.Scripts.Battle.AI
 
             List<string> randomselect = new List<string>();
 
-            string[] cards = Cards.Split(',');
+            string[] cards = Cards.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             if (cards.Length > 0)
             {
-                while (randomselect.Count < min)
+                int distinctCount = cards.Distinct().Count();
+                while (randomselect.Count < min && randomselect.Count < distinctCount)
                 {
                     // Same distinct-draw rule as CardSelect, but over the raw key strings from
                     // "Cards".
