@@ -51,6 +51,8 @@ namespace Assets.Revolve.Scripts.Utility.Assets
 
       //loadingのフラグを立てて別のスレッドで同じものを取りに行かないようにする
       this._requestAssetsList.Add(name);
+      try
+      {
 
       //キャッシュが50を超えていたら未使用のを捨てる
       if(this._loadendAssets.Count > 50 && this.UnloadAssetBundle())
@@ -81,6 +83,12 @@ namespace Assets.Revolve.Scripts.Utility.Assets
       }
       
       var reqAssetBundle = createRequest.assetBundle;
+      if (reqAssetBundle == null)
+      {
+        this._requestAssetsList.Remove(name);
+        callback.OnError(new FileNotFoundException("AssetBundle could not be loaded: " + filePath));
+        yield break;
+      }
       var asset = new CacheAssetBundle(name, reqAssetBundle);
 
       // The name leaves the request list only after the bundle is in the cache, so waiting callers
@@ -90,6 +98,11 @@ namespace Assets.Revolve.Scripts.Utility.Assets
 
       callback.OnNext (new CacheAssetBundleData(asset));
       callback.OnCompleted ();
+      }
+      finally
+      {
+        this._requestAssetsList.Remove(name);
+      }
 
     }
 
