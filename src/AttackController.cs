@@ -116,8 +116,8 @@ public class AttackController : MonoBehaviour
         if (IsAttack) { return; }
         // Nothing to loop until a pattern has been picked in the overlay.
         if (_lastIndex == -1) { return; }
-        // Passes the list index as the pattern id, while Attack looks up by CategoryId.
-        Attack(AttackCard, DamageCard, _lastIndex , 0, _isSuccess).Subscribe(_ => { });
+        // Passes the CategoryId of the picked list entry as the pattern id.
+        Attack(AttackCard, DamageCard, attackPatternList[_lastIndex].CategoryId , 0, _isSuccess).Subscribe(_ => { });
     }
     public IObservable<Unit> Attack(GameObject offenseObj, GameObject defenseObj, int petternId ,  int elementType, bool isSuccess)
     {
@@ -194,6 +194,8 @@ public class AttackController : MonoBehaviour
             {
 
                 Debug.Log("Error:" + exception);
+                BattleSceneFieldFinish();
+                observable.OnError(exception);
             });
             return Disposable.Empty;
         });
@@ -213,12 +215,12 @@ public class AttackController : MonoBehaviour
     {
         var speed = _effectSpeed;
         var waitManagementObject = new List<GameObject>();
+        var effectParams = pattermAttack.Where(x => x.DataType == "Effect").ToList();
         for (int i = 0; i < effects.Length; i++)
         {
             var t = effects[i];
-            // Indexes the full pattern list with the effect index, so this lines up only while
-            // every row before the last Effect row is itself an Effect row.
-            var param = pattermAttack[i];
+            // Indexes the Effect rows only, in the same order the effects were loaded.
+            var param = effectParams[i];
             t.transform.position = offence.transform.position;
             var sparkEffect = t.GetComponent<SPFX.SPFXInstance>();
 
@@ -423,9 +425,9 @@ public class AttackController : MonoBehaviour
                     if (GUI.Button(rect, attackPatternList[i].Name))
                     {
                         _lastIndex = i;
-                        // Passes the list index i as the pattern id; id 0 becomes pattern 1 inside
-                        // Attack.
-                        Attack(AttackCard, DamageCard, i , 0, _isSuccess).Subscribe(_=>{});
+                        // Passes the CategoryId of entry i as the pattern id; id 0 becomes pattern 1
+                        // inside Attack.
+                        Attack(AttackCard, DamageCard, attackPatternList[i].CategoryId , 0, _isSuccess).Subscribe(_=>{});
                     }
                 }
                 rect = incRect(rect);

@@ -1567,13 +1567,13 @@ public class ObjectController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
         offenceController.SetEffectSelect(true);
         offenceController.SetEffectActive(false);
         var loop = true;
-        // With hitEnd set, the wait ends at the first value the attack emits instead of at
-        // completion, so this coroutine moves on while the attack animation is still running.
+        // With hitEnd set, the wait ends at the first value the attack emits (or its error) instead
+        // of at completion, so this coroutine moves on while the attack animation is still running.
         if (hitEnd) {
             attackController.Attack(offenceController.gameObject, defenseController.gameObject, attackTypeIndex, element, state).TakeUntilDestroy(gameObject).Subscribe(_ =>
             {
                 loop = false;
-            });
+            }, ex => loop = false);
             while (loop)
             {
                 yield return 0;
