@@ -57,14 +57,15 @@ public class BGChanger:MonoBehaviour
         // 0.555. A taller one scales by width.
         float aspect = ((float)bgSprite.texture.height / (float)bgSprite.texture.width);
         float bgAcpect = 1.775f;
+        TopSpriteRenderer.transform.localScale = BackSpriteRenderer.transform.localScale;
         if(bgAcpect > aspect){
             float bgScale = height / bgSprite.texture.height;
             Debug.Log (bgScale);
-            TopSpriteRenderer.transform.localScale = bgScale * Vector3.one;
+            BackSpriteRenderer.transform.localScale = bgScale * Vector3.one;
         }else{
             float bgScale = width / bgSprite.texture.width;
             Debug.Log (bgScale);
-            TopSpriteRenderer.transform.localScale = bgScale * Vector3.one;
+            BackSpriteRenderer.transform.localScale = bgScale * Vector3.one;
 
         }
         // The old sprite goes on top before the back gets the new one, so fading the top out
