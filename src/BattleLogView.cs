@@ -58,15 +58,16 @@ public class BattleLogView : MonoBehaviour
 
         if (this.TitleIcon != null)
         {
-            // Anima and Gimmick only swap the sprite. The title icon's enabled state is left as it
-            // is.
+            // Anima and Gimmick swap the sprite and show the title icon.
             switch (titleIcon)
             {
                 case BattleTitleIconEnum.Anima:
                     this.TitleIcon.sprite = AnimaIcon;
+                    this.TitleIcon.enabled = true;
                     break;
                 case BattleTitleIconEnum.Gimmick:
                     this.TitleIcon.sprite = GimmickIcon;
+                    this.TitleIcon.enabled = true;
                     break;
                 case BattleTitleIconEnum.None:
                     this.TitleIcon.sprite = null;
