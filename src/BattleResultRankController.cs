@@ -186,7 +186,7 @@ public class BattleResultRankController : MonoBehaviour
             animationNowRank = MasterBattleRankModel.NeedPointToRankModel(nowExp);
             // Compares ranks passed so far with the total gained, so a skip still shows the
             // rank-up effects once if none had played yet.
-            int nowCount = animationPrevRank.ModelData.Rank - animationNowRank.ModelData.Rank;
+            int nowCount = animationNowRank.ModelData.Rank - animationPrevRank.ModelData.Rank;
 
             if (workRankUpCount < nowCount) 
             {
