@@ -85,11 +85,12 @@ public static class BestHttpRx
         //レスポンスが取得できた時は何らかの値が帰ってくれば終了扱いで処理
         if (response != null)
         {
-          // On an error state OnError is called, and OnNext and OnCompleted still follow it.
+          // On an error state only OnError is called.
           if (sender.State == HTTPRequestStates.Error)
           {
             UnityEngine.Debug.Log ("Request Finished with Error! " + (sender.Exception != null ? sender.Exception.Message + "\n" + sender.Exception.StackTrace : "No Exception"));
-            observer.OnError (sender.Exception);
+            observer.OnError (sender.Exception ?? new Exception("Request finished with error state."));
+            return;
           }
 
           observer.OnNext(response);
@@ -97,9 +98,9 @@ public static class BestHttpRx
         }
         else //レスポンスが取得できなかった場合
         {
-          // With a null response the observer gets no notification at all, so subscribers never
-          // complete.
+          // With a null response OnError gets a TimeoutException, which callers handle like their own timeout.
           UnityEngine.Debug.Log("Response null. Server unreachable? Try again later.");
+          observer.OnError(new TimeoutException("Request ended without a response. State: " + sender.State, sender.Exception));
         }
       });
 
