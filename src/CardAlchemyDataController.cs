@@ -303,20 +303,24 @@ public class CardAlchemyDataController : MonoBehaviour
             TransitionSystem.bindDialogPositiveButton(() =>
             {
                 //進化処理を変える
-                Evolution();
 
                 //通信完了まで
                 var sessionModel = SingletonMonoBehaviour<OutGameDataContainer>.Instance.SessionModel;
                 Headers headers = sessionModel.GetHeaderData();
                 var jsonApi = new JsonApiModel();
                 bool isSuccess = false;
+                bool isFailed = false;
                 var param = "?recipe_id=" + selectAlchemy.ModelData.Id;
 
                 // isSuccess is read by the blocking callback below, so the UI stays blocked until
-                // the response sets it.
+                // the response arrives.
                 jsonApi.GetRequest<SuccessResponse>("card/evolution" + param, headers, null).Subscribe(res =>
                 {
+                    Evolution();
                     isSuccess = true;
+                }, ex =>
+                {
+                    isFailed = true;
                 });
 
                 FrontWindowEffecter.BlockingUi(this, () =>
@@ -339,7 +343,7 @@ public class CardAlchemyDataController : MonoBehaviour
                         return true;
                     }
 
-                    return false;
+                    return isFailed;
                 });
             });
         }
