@@ -23,6 +23,7 @@ public class CardBookUserCard : SelectableObject
         // Read once here, so SetCardBookController and the controller's SetUserCardList must both
         // run before Start.
         var userCardList = cardBookController.UserCardList;
+        var defaultColor = cardImage.color;
 
         // Polled every frame, so this fires on each later non-null SetCardData too.
         this.ObserveEveryValueChanged(_ => cardModel)
@@ -32,8 +33,7 @@ public class CardBookUserCard : SelectableObject
             // A card counts as owned when a user card has the same CardId; none found greys the
             // image.
             var myCard = userCardList.FirstOrDefault(userCard => userCard.ModelData.CardId == card.ModelData.CardId);
-            if (myCard == null)
-                cardImage.color = Color.gray;
+            cardImage.color = myCard == null ? Color.gray : defaultColor;
         });
     }
 
