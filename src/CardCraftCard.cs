@@ -29,6 +29,8 @@ public class CardCraftCard : CardBoxUserCard
 
     private CardCraftDataController cardCraftDataController;
 
+    private System.IDisposable haveCardSubscription;
+
 
     // Use this for initialization
     void Start()
@@ -66,11 +68,15 @@ public class CardCraftCard : CardBoxUserCard
 
         CheckHaveCard(cardCraftDataController.HaveCardIdList);
 
-        // Every call adds another subscription to the stream and none is disposed here.
-        cardCraftDataController.HaveCardChangeStream.Subscribe(haveCardList =>
+        // Any earlier subscription is disposed before a new one is added to the stream.
+        if (haveCardSubscription != null)
+        {
+            haveCardSubscription.Dispose();
+        }
+        haveCardSubscription = cardCraftDataController.HaveCardChangeStream.Subscribe(haveCardList =>
         {
             CheckHaveCard(haveCardList);
-        });
+        }).AddTo(this);
     }
 
     public override void ChangeModeType(int type)
