@@ -229,20 +229,18 @@ public class CardCraftDataController : MonoBehaviour {
                     TransitionSystem.openDialog("Dialog/TwoButtonDialog", R_M.Msg("2_5_4", string.Empty), true);
                     TransitionSystem.bindDialogPositiveButton(
                         delegate(){
-                            Craft();
                             CraftApiAccess();
                     }, true);
 
                 }else{
-                    Craft();
                     CraftApiAccess();
                 }
             }, false);
     }
 
     /// <summary>
-    /// Sends the craft to the server after the local state has already been updated; the success
-    /// dialog and sound appear only once the response sets the flag.
+    /// Sends the craft to the server; the local state is updated, and the success dialog and sound
+    /// appear, only once the response sets the flag.
     /// </summary>
     private void CraftApiAccess(){
 
@@ -251,17 +249,25 @@ public class CardCraftDataController : MonoBehaviour {
         Headers params1 = sessionModel.GetHeaderData();
         JsonApiModel api = new JsonApiModel();
         bool isSucceed = false;
+        bool isFailed = false;
 
         string getString = "?card_id=" + selectCraftCardModel.ModelData.CardId;
 
 		api.GetRequest<CardCraftResponse>("card/creating" + getString, params1, null).Subscribe(
 			(CardCraftResponse res) => {
+                Craft();
                 isSucceed = true;
+            },
+			(System.Exception ex) => {
+                isFailed = true;
             });
 
         // The UI stays blocked until the callback returns true, that is until the request has
-        // succeeded.
+        // succeeded or failed.
         FrontWindowEffecter.BlockingUi(this, delegate {
+            if (isFailed){
+                return true;
+            }
             if (isSucceed){
                 Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<CRISoundPlayer>.Instance.PlaySe (CRISoundPlayer.SeTypeEnum.SE_05);
                 TransitionSystem.openDialog("Dialog/SingleButtonDialog", R_M.Msg("2_5_3", string.Empty), true);
