@@ -297,7 +297,7 @@ public class CardDeckEditDataController : MonoBehaviour {
                     CardModel.CurrentSortOption = nextSort;
                     // The chosen option is stored in the shared CardModel.CurrentSortOption, which
                     // the tiles read when they redraw.
-                    userCardList = UserCardModel.Sort(userCardList, CardModel.SortOption.eNone);
+                    userCardList = UserCardModel.Sort(userCardList, nextSort);
                     userCardTileList.ReDraw();
 
                     deckCardListController.ReDraw();
@@ -351,6 +351,7 @@ public class CardDeckEditDataController : MonoBehaviour {
             }
             
             CardModel leaderCard = deckCardList.FirstOrDefault(x => x.ModelData.CardId == editDeck.ModelData.LeaderCardId);
+            string savedCardIds = editDeck.ModelData.CardIds, savedLeaderCardId = editDeck.ModelData.LeaderCardId;
 
             // If the leader is not in the deck, the first card becomes leader; this is safe
             // because the count equals MaxDeckNum here.
@@ -380,6 +381,7 @@ public class CardDeckEditDataController : MonoBehaviour {
             SessionModel sessionModel = OutGameDataContainer.Instance.SessionModel;
             Headers params1 = sessionModel.GetHeaderData();
             bool isSucceed = false;
+            bool isFailed = false;
             
             // The deck is sent as query parameters on a GET request, using the sorted ids set
             // above.
@@ -388,14 +390,25 @@ public class CardDeckEditDataController : MonoBehaviour {
             Revolve.Utility.MonoBehaviour.Singleton<JsonApiModel>.Instance.GetRequest<DeckNameEditResponse>("deck/edit" + getString, params1, null).Subscribe(
                 (DeckNameEditResponse res) => {
                     isSucceed = true;
+                },
+                ex => {
+                    isFailed = true;
                 });
 
             // The window closes only after the request succeeds; until then the UI stays blocked.
+            // A failed request puts the deck back as the server has it, releases the block and keeps
+            // the window open.
             FrontWindowEffecter.BlockingUi(this, delegate {
                 if (isSucceed){
                     OutGameDataContainer container = OutGameDataContainer.Instance;
                     Window window = gameObject.GetComponent<Window>();
                     window.asyncCloseWindow(string.Empty);
+                    return true;
+                }
+                if (isFailed){
+                    editDeck.ModelData.CardIds = savedCardIds;
+                    editDeck.ModelData.LeaderCardId = savedLeaderCardId;
+                    IsDirty = true;
                     return true;
                 }
                 return false;

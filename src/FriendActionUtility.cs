@@ -46,17 +46,18 @@ public class FriendActionUtility : MonoBehaviour
 			// Set only by the request's subscription. The predicate below returns false until
 			// then, so the count update and result dialog wait for a successful response.
 			bool isSuccessFollow = false;
+			bool isFailed = false;
 			string query = "?request_player_id=" + profile.ModelData.PlayerId;
 
 			jsonApiModel.GetRequest<SuccessResponse>("friend/follow_request" + query, headerData).Subscribe((res) => {
 				isSuccessFollow = true;
-			});
+			}, ex => isFailed = true);
 
 			FrontWindowEffecter.BlockingUi(monoObject, () =>
 			{
 				if (!isSuccessFollow)
 				{
-					return false;
+					return isFailed;
 				}
 
 				// userModel上更新
@@ -106,17 +107,18 @@ public class FriendActionUtility : MonoBehaviour
 			// Unfollow has no limit check. The flag works as in follow and gates the count
 			// decrement below.
 			bool isSuccessUnFollow = false;
+			bool isFailed = false;
 
 			string query = "?request_player_id=" + profile.ModelData.PlayerId;
 			jsonApiModel.GetRequest<SuccessResponse>("friend/follow_delete" + query, headerData).Subscribe((res) => {
 				isSuccessUnFollow = true;
-			});
+			}, ex => isFailed = true);
 
 			FrontWindowEffecter.BlockingUi(monoObject, () =>
 			{
 				if (!isSuccessUnFollow)
 				{
-					return false;
+					return isFailed;
 				}
 
 				// userModel上更新

@@ -78,7 +78,7 @@ public class FriendIdSearchDataController : MonoBehaviour
                        {
                            response = res;
                            apiConnectFlag = true;
-                       });
+                       }, ex => apiConnectFlag = true);
         // The callback is polled until the response flag is set; returning true ends blocking.
         FrontWindowEffecter.BlockingUi(this, () =>
                                              {

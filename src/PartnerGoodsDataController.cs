@@ -147,14 +147,15 @@ public class PartnerGoodsDataController : MonoBehaviour
             registerParams.Add("partner_id", activePartnerId);
             registerParams.Add("exchange_id", model.ModelData.ExchangeId);
             SuccessResponse response = null;
+            bool isFailed = false;
             // The response is only captured here. BlockingUi keeps polling the lambda below until
-            // response is non-null.
+            // response is non-null or the request has failed.
             jsonApi.GetRequest<SuccessResponse>(
                 uri: "partner/medal_change",
                 param: registerParams,
                 headers: sessionModel.GetHeaderData()).Subscribe(res => {
                     response = res;
-                });
+                }, ex => isFailed = true);
 
             this.BlockingUi(() => {
                 // Local state changes only when the server reports Success. The window is reloaded
@@ -192,7 +193,7 @@ public class PartnerGoodsDataController : MonoBehaviour
                     this.gameObject.GetComponent<Window>().asyncReplaceWindow("PartnerGoodsWindow", true);
                     return true;
                 }
-                return false;
+                return isFailed;
             });
         });
         TransitionSystem.bindDialogNegativeButton(() => {
@@ -236,12 +237,13 @@ public class PartnerGoodsDataController : MonoBehaviour
         var registerParams = new Dictionary<string, string>();
         registerParams.Add("partner_id", partnerId);
         SuccessResponse response = null;
+        bool isFailed = false;
         jsonApi.GetRequest<SuccessResponse>(
             uri: "partner/partner_change",
             param: registerParams,
             headers: sessionModel.GetHeaderData()).Subscribe(res => {
                 response = res;
-            });
+            }, ex => isFailed = true);
 
         // On any response, the local PartnerId is set without checking Success, unlike DoExchange.
         this.BlockingUi(() => {
@@ -250,7 +252,7 @@ public class PartnerGoodsDataController : MonoBehaviour
                 this.gameObject.GetComponent<Window>().asyncReplaceWindow("PartnerGoodsWindow", true);
                 return true;
             }
-            return false;
+            return isFailed;
         });
     }
 
@@ -270,12 +272,13 @@ public class PartnerGoodsDataController : MonoBehaviour
         registerParams.Add("partner_id", activePartnerId);
         registerParams.Add("costume_id", costumeId);
         SuccessResponse response = null;
+        bool isFailed = false;
         jsonApi.GetRequest<SuccessResponse>(
             uri: "partner/costume_change",
             param: registerParams,
             headers: sessionModel.GetHeaderData()).Subscribe(res => {
                 response = res;
-            });
+            }, ex => isFailed = true);
 
         // As in ChangePartner, any response updates the local CostumeId and reloads the window.
         this.BlockingUi(() => {
@@ -285,7 +288,7 @@ public class PartnerGoodsDataController : MonoBehaviour
                 this.gameObject.GetComponent<Window>().asyncReplaceWindow("PartnerGoodsWindow", true);
                 return true;
             }
-            return false;
+            return isFailed;
         });
     }
 }

@@ -121,7 +121,7 @@ public class PresentDialog : Dialog
 
 
     /// <summary>
-    /// The dialog only closes and reloads on success; if the request fails, isOk is never set.
+    /// The dialog only closes and reloads on success; a failed request only ends the blocking.
     /// </summary>
     public void OnDeleteButton()
     {
@@ -129,6 +129,7 @@ public class PresentDialog : Dialog
         var header = session.GetHeaderData();
         var jsonApi = new JsonApiModel();
         bool isOk = false;
+        bool isFailed = false;
 
         var param = new Dictionary<string, string>();
         param.Add("present_ids", presentModel.ModelData.PresentId);
@@ -137,9 +138,10 @@ public class PresentDialog : Dialog
             .Subscribe(res => {
                 Delete();
                 isOk = true;
-            });
+            }, ex => isFailed = true);
 
-        // The UI stays blocked until the predicate returns true, meaning the server has confirmed.
+        // The UI stays blocked until the predicate returns true: the server has confirmed or the
+        // request has failed.
         FrontWindowEffecter.BlockingUi(
             this,
             () =>
@@ -150,7 +152,7 @@ public class PresentDialog : Dialog
                     TransitionSystem.closeDialog(gameObject);
                     return true;
                 }
-                return false;
+                return isFailed;
             }
         );
 
@@ -165,6 +167,7 @@ public class PresentDialog : Dialog
         var header = session.GetHeaderData();
         var jsonApi = new JsonApiModel();
         bool isOk = false;
+        bool isFailed = false;
 
         var param = new Dictionary<string, string>();
         param.Add("present_id", presentModel.ModelData.PresentId);
@@ -172,7 +175,7 @@ public class PresentDialog : Dialog
             .Subscribe(res => {
                 Lock();
                 isOk = true;
-            });
+            }, ex => isFailed = true);
 
         FrontWindowEffecter.BlockingUi(
             this,
@@ -184,7 +187,7 @@ public class PresentDialog : Dialog
                     TransitionSystem.closeDialog(gameObject);
                     return true;
                 }
-                return false;
+                return isFailed;
             }
         );
     }
@@ -195,6 +198,7 @@ public class PresentDialog : Dialog
         var header = session.GetHeaderData();
         var jsonApi = new JsonApiModel();
         bool isOk = false;
+        bool isFailed = false;
 
         var param = new Dictionary<string, string>();
         param.Add("present_ids", presentModel.ModelData.PresentId);
@@ -202,7 +206,7 @@ public class PresentDialog : Dialog
             .Subscribe(res => {
                 Receive();
                 isOk = true;
-            });
+            }, ex => isFailed = true);
 
         FrontWindowEffecter.BlockingUi(
             this,
@@ -217,7 +221,7 @@ public class PresentDialog : Dialog
                     TransitionSystem.closeDialog(gameObject);
                     return true;
                 }
-                return false;
+                return isFailed;
             }
         );
     }

@@ -201,13 +201,14 @@ public class TitleTopDataController : MonoBehaviour
         }
 
         bool isComplete = false;
+        bool isFailed = false;
         // SetUpDb runs before the request whose result is inserted into the tips table.
         SQLiteStartUp.SetUpDb();
         Singleton<JsonApiModel>.Instance.GetRequestUrl<List<Dictionary<string, string>>>(UriMapper.ResourceUriToUrl("tips.json"), null, null, null).Subscribe(res =>
         {
             SQLiteTool.Utility.Insert("tips", res);
             isComplete = true;
-        });
+        }, ex => isFailed = true);
 
         // The lambda is the blocking condition. It returns true only after the tips are stored,
         // and the next screen is opened from within that same call.
@@ -238,7 +239,7 @@ public class TitleTopDataController : MonoBehaviour
                 }
                 return true;
             }
-            return false;
+            return isFailed;
         });
     }
 }

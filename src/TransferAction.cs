@@ -40,7 +40,7 @@ public class TransferAction
         {
             response = res;
             checkLoginFlg = true;
-        });
+        }, ex => checkLoginFlg = true);
 
         // The predicate is polled until it returns true; returning false keeps the UI blocked
         // while the request is pending.
@@ -105,7 +105,7 @@ public class TransferAction
             {
                 response = res;
                 checkTakeOverFlg = true;
-            });
+            }, ex => checkTakeOverFlg = true);
 
             FrontWindowEffecter.BlockingUi(monoObj, () =>
             {
