@@ -29,6 +29,8 @@ public class CardDeckLeaderEditDataController : MonoBehaviour
 	public void Open (DeckModel deck)
 	{
 		this.editDeck = deck;
+		this.selectLeaderCard = null;
+		this.selectLeaderCardId = null;
 		this.deckNameText.text = this.editDeck.ModelData.Name;
 		this.cardList = this.editDeck.ToCardList ();
 		this.contents.DeleteChildren ();
@@ -136,6 +138,7 @@ public class CardDeckLeaderEditDataController : MonoBehaviour
 			var session = OutGameDataContainer.Instance.SessionModel;
 			var header = session.GetHeaderData ();
 			var result = false;
+			var failed = false;
 
 			var param = "?deck_id=" + this.editDeck.ModelData.DeckId;
 			param += "&card_id=" + this.selectLeaderCardId;
@@ -146,6 +149,8 @@ public class CardDeckLeaderEditDataController : MonoBehaviour
 					// The flag is set from the response callback, and BlockingUi polls it so the
 					// local deck is updated only after success.
 					result = true;
+				}, err => {
+					failed = true;
 				})
 			;
 
@@ -153,7 +158,11 @@ public class CardDeckLeaderEditDataController : MonoBehaviour
 			/* リクエスト成功してから */
 			FrontWindowEffecter.BlockingUi (this, () => {
 				// Returning false keeps the UI blocked until the response arrives; a failed
-				// request never sets the flag.
+				// request releases it without changing the deck.
+				if (failed) {
+					return true;
+				}
+
 				if (result) {
 					/* デッキの値変更 */
 					this.editDeck.ModelData.LeaderCardId = this.selectLeaderCardId;
