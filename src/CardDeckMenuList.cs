@@ -36,14 +36,15 @@ public class CardDeckMenuList : MonoBehaviour
 		var isLeaderEntry = false;
 		for (int i = 0; i < cardList.Count; i++) {
 			GameObject obj;
-			// Tiles are pooled and reused across calls; the pool only grows, so a shorter list
-			// leaves the extra earlier tiles showing their old cards.
+			// Tiles are pooled and reused across calls; the pool only grows, and tiles beyond
+			// the current list are hidden.
 			if (this.objectPool.Count <= i) {
 				obj = Object.Instantiate (this.cardPrefab);
 				tileList.AddItem (obj);
 				this.objectPool.Add (obj);
 			} else {
 				obj = this.objectPool [i];
+				obj.SetActive (true);
 			}
 
 			var card = obj.GetComponent<DeckListCard> ();
@@ -55,6 +56,9 @@ public class CardDeckMenuList : MonoBehaviour
 				card.SetLeader (true);
 				isLeaderEntry = true;
 			}
+		}
+		for (int i = cardList.Count; i < this.objectPool.Count; i++) {
+			this.objectPool [i].SetActive (false);
 		}
 	}
 }
