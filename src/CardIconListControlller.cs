@@ -71,7 +71,7 @@ public class CardIconListControlller : MonoBehaviour {
     int counter = 0;
     bool flag = false;
     // Rows stop when the next card would not fit the height, so cards past the limit are left
-    // unplaced; with a fixed height, reused pool entries beyond count are not hidden.
+    // unplaced; pooled entries that are not placed are hidden after layout.
     while (cursorPosition.y + cardHeight + padding.bottom <= heightLimit)
     {
       while (cursorPosition.x + cardWidth + padding.right <= widthLimit)
@@ -87,6 +87,7 @@ public class CardIconListControlller : MonoBehaviour {
           counter++;
           continue;
         }
+        instance.SetActive(true);
         instance.transform.SetParent(rectTransform);
         RectTransform instanceRectTransform = instance.transform as RectTransform;
         instanceRectTransform.anchorMax = instanceRectTransform.anchorMin = new Vector2(0, 1);
@@ -110,6 +111,11 @@ public class CardIconListControlller : MonoBehaviour {
       // Rows restart at padding.left, not at 0.
       cursorPosition.x = 0 + padding.left;
       flag = false;
+    }
+
+    for (int i = counter; i < this.instancePool.Count; i++)
+    {
+      this.instancePool[i].SetActive(false);
     }
 
     if (heightLimit == 100000f)
