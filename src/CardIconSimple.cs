@@ -180,8 +180,11 @@ public class CardIconSimple : SelectableObject
 								StartFadeIn();	//Add Fade OnLoad Card
                         });
 
-					// Default mode shows cost and power but does not turn them back on, so an icon
-					// moved here from another mode keeps them hidden until ResetCard.
+					// Default mode shows cost and power and hides the other-mode text, so an icon
+					// moved here from another mode is drawn correctly.
+					costImage.gameObject.SetActive(true);
+					powerText.gameObject.SetActive(true);
+					otherText.gameObject.SetActive(false);
 					costImage.sprite = this.costSprite[cardModel.ModelData.Level];
 					powerText.text = cardModel.ModelData.Power.ToString();
                 }
