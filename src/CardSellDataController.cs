@@ -148,6 +148,11 @@ public class CardSellDataController : UnityEngine.MonoBehaviour
 					}
                 }
 
+				if (sellCard != null && sellUserCard.UserCard.ModelData.Num <= sellCard.ModelData.Num)
+                {
+					return;
+				}
+
 				if (sellCard != null)
                 {
 					sellCard.ModelData.Num++;
@@ -381,24 +386,27 @@ public class CardSellDataController : UnityEngine.MonoBehaviour
 
 		TransitionSystem.bindDialogPositiveButton(() =>
 		{
-			// Coins and card counts are changed locally before the request is sent, and the
-			// request never waits for or reads the response body.
-			Sell();
-
+			// Coins and card counts are changed locally only after the request succeeds, and the
+			// request never reads the response body.
 			SessionModel sessionModel = OutGameDataContainer.Instance.SessionModel;
 			Headers headers = sessionModel.GetHeaderData();
 
 			JsonApiModel jsonApiModel = new JsonApiModel();
 
 			bool sellResult = false;
+			bool sellFailed = false;
 
-			// The query is built from sellCardList after Sell(), which does not clear that list,
+			// The query is built from sellCardList before Sell(), which does not clear that list,
 			// so the same cards are sent.
 			string cards = "?cards=" + SellCardModel.ListToIdString(sellCardList);
 
 			jsonApiModel.GetRequest<CardSellResponse>("card/sell" + cards, headers).Subscribe(res =>
 			{
+				Sell();
 				sellResult = true;
+			}, (System.Exception err) =>
+			{
+				sellFailed = true;
 			});
 
 			// BlockingUi keeps the UI blocked while the callback returns false; a true result
@@ -412,6 +420,11 @@ public class CardSellDataController : UnityEngine.MonoBehaviour
 					TransitionSystem.openDialog("Dialog/SingleButtonDialog", R_M.Msg("2_2_1_3", string.Empty), true);
 
 					this.gameObject.GetComponent<Window>().asyncReplaceWindow("CardSellWindow", true);
+					return true;
+				}
+
+				if (sellFailed)
+				{
 					return true;
 				}
 
