@@ -125,9 +125,6 @@ public class CardToCraftPointDataController : CardSellDataController
 
         TransitionSystem.bindDialogPositiveButton(() =>
         {
-            // ユーザーモデルを最新に更新しておく
-            CardToCraftPoint();
-
             //API--------------------------------------//
             SessionModel session = SingletonMonoBehaviour<OutGameDataContainer>.Instance.SessionModel;
             HTTP.Headers headers = session.GetHeaderData();
@@ -135,20 +132,27 @@ public class CardToCraftPointDataController : CardSellDataController
 
             // 変数の用意
             bool apiConnectFlag = false;
+            bool apiErrorFlag = false;
 
             // 通信
             string sendParam = "?cards=" + SellCardModel.ListToIdString(sellCardList);
             // The subscription only sets a flag; the blocking callback below polls it, which keeps
             // the UI update out of the network callback.
             api.GetRequest<CardToCraftPointResponse>("card/analysis" + sendParam, headers)
-                .Subscribe(res => { apiConnectFlag = true; });
+                .Subscribe(res => { apiConnectFlag = true; }, err => { apiErrorFlag = true; });
 
             // Input stays blocked until the callback returns true, which only happens after a
             // response has arrived.
             FrontWindowEffecter.BlockingUi(this, () =>
                 {
+                    if (apiErrorFlag)
+                    {
+                        return true;
+                    }
                     if (apiConnectFlag)
                     {
+                        // ユーザーモデルを最新に更新しておく
+                        CardToCraftPoint();
                         // 成功したら音と文字を出して画面を戻る
                         SingletonMonoBehaviour<Assets.CRISoundPlayer>.Instance.PlaySe(Assets.CRISoundPlayer.SeTypeEnum
                             .SE_05);
