@@ -111,7 +111,11 @@ namespace Core.Command.Communication
         public string GetValue(string key)
         {
             string value = null;
-            for (int i = 0; i < keys.Length; i++)
+            if (parameter != null && parameter.TryGetValue(key, out value))
+            {
+                return value;
+            }
+            for (int i = 0; keys != null && i < keys.Length; i++)
             {
                 if (keys[i] == key)
                 {
@@ -135,7 +139,12 @@ namespace Core.Command.Communication
         public int GetValueToInteger(string key)
         {
             int value = default(int);
-            for (int i = 0; i < keys.Length; i++)
+            string found;
+            if (parameter != null && parameter.TryGetValue(key, out found))
+            {
+                return int.Parse(found);
+            }
+            for (int i = 0; keys != null && i < keys.Length; i++)
             {
                 if (keys[i] == key)
                 {
@@ -159,7 +168,12 @@ namespace Core.Command.Communication
         public float GetValueToFloat(string key)
         {
             float value = default(float);
-            for (int i = 0; i < keys.Length; i++)
+            string found;
+            if (parameter != null && parameter.TryGetValue(key, out found))
+            {
+                return float.Parse(found);
+            }
+            for (int i = 0; keys != null && i < keys.Length; i++)
             {
                 if (keys[i] == key)
                 {
@@ -183,7 +197,12 @@ namespace Core.Command.Communication
         public bool GetValueToBoolean(string key)
         {
             bool value = false;
-            for (int i = 0; i < keys.Length; i++)
+            string found;
+            if (parameter != null && parameter.TryGetValue(key, out found))
+            {
+                return bool.Parse(found);
+            }
+            for (int i = 0; keys != null && i < keys.Length; i++)
             {
                 if (keys[i] == key)
                 {
