@@ -16,6 +16,9 @@ namespace Core.Command.Communication
     {
         private string RoomName;
 
+        // Shared across instances because the manager they subscribe to is a singleton.
+        private static CompositeDisposable subscriptions = new CompositeDisposable();
+
         public SocketIOCommunicator(string RoomName)
         {
             this.RoomName = RoomName;
@@ -29,9 +32,10 @@ namespace Core.Command.Communication
         {
             SocketIOManager.Instance.Init(url);
 
-            SocketIOManager.Instance.OnConnectedAsObservable.Subscribe(x => OnConnected(x));
-            SocketIOManager.Instance.OnDisconnectAsObservable().Subscribe(_ => OnClose());
-            SocketIOManager.Instance.OnMessageAsObservable.Subscribe(x => OnMessage(x));
+            subscriptions.Clear();
+            subscriptions.Add(SocketIOManager.Instance.OnConnectedAsObservable.Subscribe(x => OnConnected(x)));
+            subscriptions.Add(SocketIOManager.Instance.OnDisconnectAsObservable().Subscribe(_ => OnClose()));
+            subscriptions.Add(SocketIOManager.Instance.OnMessageAsObservable.Subscribe(x => OnMessage(x)));
 
             SocketIOManager.Instance.Open();
         }
