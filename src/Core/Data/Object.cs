@@ -93,7 +93,7 @@ namespace Core.Data
         {
             var array = new Object[0];
             if (objects != null)
-                array = GetObjectKeys().Select(x=>GetObject(x)).ToArray();
+                array = objects.Select(x => x.Value).ToArray();
             return array;
         }
 
