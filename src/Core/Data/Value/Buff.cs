@@ -127,8 +127,8 @@ namespace Core.Data.Value
 
         public override Object Clone()
         {
-            // Clones with _overwrite, a field nothing shown ever sets, not with OverWiteType.
-            return new Buff((int)_master, (int)_base, (int)_buff, _overwrite);
+            // Clones with OverWiteType, not with _overwrite, a field nothing shown ever sets.
+            return new Buff((int)_master, (int)_base, (int)_buff, OverWiteType);
         }
 
         public override string ValueToString()
