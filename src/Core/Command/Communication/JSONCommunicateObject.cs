@@ -171,13 +171,13 @@ namespace Core.Command.Communication
             string found;
             if (parameter != null && parameter.TryGetValue(key, out found))
             {
-                return float.Parse(found);
+                return float.Parse(found, System.Globalization.CultureInfo.InvariantCulture);
             }
             for (int i = 0; keys != null && i < keys.Length; i++)
             {
                 if (keys[i] == key)
                 {
-                    value = float.Parse(values[i]);
+                    value = float.Parse(values[i], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 }
             }

@@ -15,9 +15,8 @@ namespace Core.Data.Value
 
         public Floating(string value)
         {
-            // float.Parse follows the current culture, so on some locales "1.5" fails or is read
-            // with a different separator.
-            this.value = float.Parse(value);
+            // Parsed with the invariant culture, so "1.5" reads the same on every locale.
+            this.value = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public override Object Clone()

@@ -233,7 +233,7 @@ namespace Core.Data.Value
         {
             var val = 0.0f;
             // Unlike ValueToInteger this throws on text that does not parse.
-            val = float.Parse(value);
+            val = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
             return val;
         }
 
