@@ -66,6 +66,7 @@ public class CutinController : MonoBehaviour
         // Disposes the previous run's subject so only the latest caller is notified.
         if (cutinSubject != null)
         {
+            StopAllCoroutines();
             cutinSubject.Dispose();
         }
         cutinSubject = new Subject<Unit>();
@@ -108,6 +109,7 @@ public class CutinController : MonoBehaviour
         // Same flow as the overload above, without an SE.
         if (cutinSubject != null)
         {
+            StopAllCoroutines();
             cutinSubject.Dispose();
         }
         cutinSubject = new Subject<Unit>();

@@ -20,6 +20,7 @@ namespace UnityEngine
         }
         public void StopCoroutine(Coroutine routine) { Runtime.StopCoroutines(this, c => c == routine); }
         public void StopCoroutine(string methodName) { Runtime.StopCoroutines(this, c => c.m_Method == methodName); }
+        public void StopAllCoroutines() { Runtime.StopCoroutines(this, c => true); }
 
         public void Invoke(string methodName, float time) { Runtime.AddInvoke(this, methodName, time); }
     }
