@@ -151,7 +151,7 @@ public class DeckAreaCardListController : MonoBehaviour {
 		}
 
 		float pos;
-		if (index < deckScroll.HorizontalViewElementCount) {
+		if (index < deckScroll.HorizontalViewElementCount || deckScroll.HorizontalElementCount <= deckScroll.HorizontalViewElementCount) {
 			pos = 0;
 		} else {
 			// For example, 10 cards with 5 in view and a match at card 8 give index 9 and
