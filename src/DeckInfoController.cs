@@ -193,12 +193,12 @@ public class DeckInfoController : MonoBehaviour {
             //ヘッダーデータ
             var headerData = sessionModel.GetHeaderData();
 
-            // This flag releases the UI block started below. It is set only inside the response
-            // callback.
+            // This flag releases the UI block started below. It is set only inside the request
+            // callbacks.
             var isOpen = false;
 
             // The id and the new name go to the server as query parameters of a GET request.
-            var queryParam = "?deck_id=" + deckId + "&name=" + input ;
+            var queryParam = "?deck_id=" + deckId + "&name=" + System.Uri.EscapeDataString(input) ;
 
             //デッキ名変更API実行
             jsonApiModel.GetRequest<SuccessResponse>("deck/name_change" + queryParam, headerData)
@@ -239,6 +239,8 @@ public class DeckInfoController : MonoBehaviour {
                     // dialog path has run.
                     isOpen = true;
 
+                }, ex => {
+                    isOpen = true;
                 });
 
             //ブロッキング
