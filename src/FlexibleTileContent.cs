@@ -71,6 +71,7 @@ public class FlexibleTileContent : MonoBehaviour
                 }
                 else
                 {
+                    prevHeight = rectTrans.sizeDelta.y;
                     width += rectTrans.sizeDelta.x;
                 }
             }
@@ -86,6 +87,7 @@ public class FlexibleTileContent : MonoBehaviour
                 else
                 {
                     prevHeight = rectTrans.sizeDelta.y;
+                    prevWidth = rectTrans.sizeDelta.x;
                     height += rectTrans.sizeDelta.y;
                 }
             }
