@@ -16,8 +16,8 @@ using UniRx;
 public class FriendEachFollowWindowController : WindowControllerAbstract
 {
     /// <summary>
-    /// Stays false until the request's success callback runs, so a failed request keeps
-    /// isPreProcessing true.
+    /// Stays false until the request's success or error callback runs, so the window waits for
+    /// the request to finish.
     /// </summary>
     private bool isCompleate = false;
     private List<Revolve.Models.ProfileModel> followModelList = new List<Revolve.Models.ProfileModel>();
@@ -40,6 +40,9 @@ public class FriendEachFollowWindowController : WindowControllerAbstract
                 // Set last, after every entry has been added, so the window never opens on a
                 // partial list.
                 this.isCompleate = true;
+            }, err => {
+                Debug.LogException(err);
+                this.isCompleate = true;
             });
     }
 
@@ -60,7 +63,8 @@ public class FriendEachFollowWindowController : WindowControllerAbstract
 
     public override void onWindowOpen()
     {
-        // Runs after preprocessing finished, so the list handed over is the full server result.
+        // Runs after preprocessing finished, so the list handed over is the full server result,
+        // or empty if the request failed.
         var friendEachFollow = this.parent.GetComponent<FriendEachFollowDataController>();
         friendEachFollow.SetFollwerProfileData(this.followModelList);
     }

@@ -15,8 +15,8 @@ using UniRx;
 public class FriendFollowWindowController : WindowControllerAbstract
 {
     /// <summary>
-    /// Stays false until the request's success callback runs, so a failed request keeps
-    /// isPreProcessing true.
+    /// Stays false until the request's success or error callback runs, so the window waits for
+    /// the request to finish.
     /// </summary>
     private bool isCompleate = false;
     private List<Revolve.Models.ProfileModel> followModelList = new List<Revolve.Models.ProfileModel>();
@@ -40,6 +40,9 @@ public class FriendFollowWindowController : WindowControllerAbstract
                 dataModel.UserModel.ModelData.FollowCount = this.followModelList.Count;
                 // Set last, after the list and count are written, so the window never opens on
                 // partial data.
+                this.isCompleate = true;
+            }, err => {
+                Debug.LogException(err);
                 this.isCompleate = true;
             });
     }

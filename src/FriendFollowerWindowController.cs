@@ -42,6 +42,9 @@ public class FriendFollowerWindowController : WindowControllerAbstract
                 // Set last, so isPreProcessing only releases the window once both list and count
                 // are filled.
                 this.isCompleate = true;
+            }, err => {
+                Debug.LogException(err);
+                this.isCompleate = true;
             });
     }
 

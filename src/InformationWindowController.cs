@@ -43,6 +43,9 @@ public class InformationWindowController : WindowControllerAbstract
                 }
                 // Set only after the merge, so DrawList below sees every fetched notice.
                 this.isCompleate = true;
+            }, err => {
+                Debug.LogException(err);
+                this.isCompleate = true;
             });
 
         // Runs before the response arrives; it stores the same map object, which the callback then
