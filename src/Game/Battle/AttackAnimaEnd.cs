@@ -51,9 +51,9 @@ namespace Game.Battle
             AttackEndProc.End();
 
             // The injected Next target replaces nextProcess only when a next process is already
-            // set, such as BeatWin from the break step. If none is set, the process continues
-            // normally.
-            if (!string.IsNullOrEmpty(param.nextProcess))
+            // set, such as BeatWin from the break step, and a Next was injected. If none is set,
+            // the process continues normally.
+            if (!string.IsNullOrEmpty(param.nextProcess) && !string.IsNullOrEmpty(nextProcess))
             {
                 param.nextProcess = nextProcess;
                 if (nextArgs != null)

@@ -43,10 +43,9 @@ namespace Game.Battle
 				obj.GetValue("IsBreakGimmick").Overwrite(new Core.Data.Value.Boolean(false));
 			}
 
-			// This checks the incoming param.nextProcess, not the injected one. If no next process
-			// is already set, the injected Next is ignored; if one is set, it is replaced,
-			// possibly by null.
-			if (!string.IsNullOrEmpty(param.nextProcess))
+			// The injected Next replaces a next process that is already set; with no Next injected
+			// the one already set is kept.
+			if (!string.IsNullOrEmpty(param.nextProcess) && !string.IsNullOrEmpty(nextProcess))
 			{
 				param.nextProcess = nextProcess;
 
