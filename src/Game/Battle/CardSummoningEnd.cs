@@ -83,10 +83,10 @@ namespace Game.Battle
       }
 
       // 次のプロセスが登録されている場合は差し替え
-      if (!string.IsNullOrEmpty(param.nextProcess))
+      if (!string.IsNullOrEmpty(param.nextProcess) && !string.IsNullOrEmpty(this.nextProcess))
       {
         // The override applies only when an earlier step already set a next process. If Next was
-        // never injected, this sets it to null.
+        // never injected, the existing next process is kept.
         param.nextProcess = this.nextProcess;
         if (this.nextArgs != null)
         {
