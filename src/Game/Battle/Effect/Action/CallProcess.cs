@@ -59,8 +59,8 @@ namespace Game.Battle.Effect.Action
       {
         // Next and NextArgs can hold {0}, {1}… placeholders, which are filled from the injected
         // accessors in the order they were injected.
-        nextProcess = string.Format(this.nextProcess, this.formatValues.ToArray());
-        nextArgs = string.Format(this.nextArgs, this.formatValues.ToArray());
+        nextProcess = this.nextProcess == null ? null : string.Format(this.nextProcess, this.formatValues.ToArray());
+        nextArgs = this.nextArgs == null ? null : string.Format(this.nextArgs, this.formatValues.ToArray());
       }
 
       // The next process is registered only once per Setup; later calls return Running and let the
