@@ -48,7 +48,7 @@ namespace Game.Battle.Effect.Action
         /// <returns>実行結果</returns>
         protected override internal ProcessResult Processing(ProcessingParam param)
         {
-            var result = ProcessResult.Running;
+            var result = ProcessResult.Break;
             // Two phases. The first call sends the caption and returns Break. Later calls read the
             // reply, where "Continue" gives Running and any other command gives Break.
             if (this.wait)
