@@ -53,7 +53,7 @@ namespace Game.Battle.Effect.Action
         /// <returns>実行結果</returns>
         protected override internal ProcessResult Processing(ProcessingParam param)
         {
-            var result = ProcessResult.Running;
+            var result = ProcessResult.Break;
             // Same two phases as Caption. The first call sends a request and returns Break, and
             // later calls wait for "Continue".
             if (this.wait)
