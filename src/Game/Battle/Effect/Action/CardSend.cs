@@ -69,8 +69,8 @@ namespace Game.Battle.Effect.Action
             //逆変換を行う
             if (!Init)
             {
-                // Work* fields are only assigned when at least one accessor was injected, so a
-                // step with no accessors runs with them unset.
+                // Work* fields are formatted when accessors were injected; otherwise the raw
+                // templates are used as they are.
                 Init = true;
                 if (formatValues != null)
                 {
@@ -82,6 +82,14 @@ namespace Game.Battle.Effect.Action
                     WorkToLocation = string.Format(this.ToLocation, formatValues.ToArray());
                     WorkCount = string.Format(this.Count, formatValues.ToArray());
 
+                }
+                else
+                {
+                    WorkFrom = this.From;
+                    WorkTo = this.To;
+                    WorkFromLocation = this.FromLocation;
+                    WorkToLocation = this.ToLocation;
+                    WorkCount = this.Count;
                 }
             }
             #endregion
@@ -241,9 +249,9 @@ namespace Game.Battle.Effect.Action
                             return ProcessResult.Finish;
                         }
                     }
-                    // CardState becomes the last path segment of the original To, so a
-                    // hand-overflow redirect still records the Hand segment.
-                    movCard.GetValue("CardState").Overwrite(new Core.Data.Value.String(toCardTypes[toCardTypes.Length - 1]));
+                    // CardState becomes the last path segment of the destination actually used,
+                    // so a hand-overflow redirect records the Grave segment.
+                    movCard.GetValue("CardState").Overwrite(new Core.Data.Value.String(toType));
                 }
 
                 //カード移動のメッセージを送信
