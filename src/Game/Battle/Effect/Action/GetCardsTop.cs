@@ -21,6 +21,8 @@ namespace Game.Battle.Effect.Action
 
         protected internal override Behavior.ProcessResult Processing(ProcessingParam param)
         {
+            string from = this.from;
+            string to = this.to;
             // フォーマット生値が存在する場合は展開する
             if (formatValues != null)
             {
