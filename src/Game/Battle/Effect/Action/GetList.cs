@@ -28,8 +28,8 @@ namespace Game.Battle.Effect.Action
         private int limit;
 
         /// <summary>
-        /// Default of "0" means no limit. It is only applied when accessors are injected, otherwise
-        /// limit stays 0.
+        /// Default of "0" means no limit. It is formatted with the injected accessors when there
+        /// are any.
         /// </summary>
         private string _limit = "0";
 
@@ -44,6 +44,10 @@ namespace Game.Battle.Effect.Action
                     this.outPath = string.Format(this.outPath, this.formatValues.ToArray());
                     this.path = string.Format(this.path, this.formatValues.ToArray());
                     this.limit = int.Parse(string.Format(this._limit, this.formatValues.ToArray())) ;
+                }
+                else
+                {
+                    this.limit = int.Parse(this._limit);
                 }
                 this.init = true;
             }
