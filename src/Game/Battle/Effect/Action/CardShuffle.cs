@@ -54,10 +54,14 @@ namespace Game.Battle.Effect.Action
             {
                 if (this.formatValues != null)
             	{
-                    // Host and Position stay empty unless accessors were injected.
                     this.HostName = string.Format(_host, formatValues.ToArray());
                     this.Position = string.Format(_position, formatValues.ToArray());
             	}
+                else
+                {
+                    this.HostName = _host;
+                    this.Position = _position;
+                }
                 this.IsInit = true;
             }
 
@@ -69,9 +73,9 @@ namespace Game.Battle.Effect.Action
             if (wait)
             {
                 //Continueが送られるまで待ちます.
+                result = ProcessResult.Break;
                 if (param.communicator.HasCommand)
                 {
-                    result = ProcessResult.Break;
                     var command = param.communicator.GetCommand();
                     var comobj = new JSONCommunicateObject();
                     comobj.ConvertFromJson(command);

@@ -15,8 +15,8 @@ namespace Game.Battle.Effect.Action
     public class CreateToken : Behavior
     {
         /// <summary>
-        /// Templates hold the injected arguments. The underscored copies hold them after formatting
-        /// and are only set when accessors exist.
+        /// Templates hold the injected arguments. The underscored copies hold them after formatting,
+        /// or as they are when no accessors exist.
         /// </summary>
         private bool init = false;
         private List<IAccessor> formatValues = null;
@@ -47,6 +47,13 @@ namespace Game.Battle.Effect.Action
                     this._host = string.Format(this.host, tmp);
                     this._outPath = string.Format(this.outPath, tmp);
                 }
+                else
+                {
+                    this._cardId = this.cardId;
+                    this._count = this.count;
+                    this._host = this.host;
+                    this._outPath = this.outPath;
+                }
 
                 this.init = true;
             }
@@ -55,6 +62,7 @@ namespace Game.Battle.Effect.Action
             // and the step stays in Break.
             if (this.isWait)
             {
+                result = ProcessResult.Break;
                 if (param.communicator.HasCommand)
                 {
                     var command = param.communicator.GetCommand();

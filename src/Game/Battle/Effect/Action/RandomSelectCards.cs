@@ -44,8 +44,7 @@ namespace Game.Battle.Effect.Action
 
             if (init == false)
             {
-                // Without injected format values, the underscore fields stay null. Those nulls are
-                // what get sent and used as the output path.
+                // Without injected format values, the configured values are used as they are.
                 if (formatValues != null)
                 {
                     IAccessor[] arg = formatValues.ToArray();
@@ -55,6 +54,14 @@ namespace Game.Battle.Effect.Action
                     _Min = string.Format(Min, arg);
                     _data = string.Format(Data, arg);
                 }
+                else
+                {
+                    _outPath = outPath;
+                    _host = host;
+                    _Max = Max;
+                    _Min = Min;
+                    _data = Data;
+                }
 
                 // Formatting happens only once per instance, so the formatted values persist
                 // across reuses.
@@ -63,6 +70,7 @@ namespace Game.Battle.Effect.Action
 
             if (isWait == true)
             {
+                state = ProcessResult.Break;
                 if (param.communicator.HasCommand == true)
                 {
                     // 対戦相手からコマンドを受信した
