@@ -37,8 +37,7 @@ namespace Game.Battle.Effect.Action
 
             if (init == false)
             {
-                // Without injected format values, the underscore fields stay null and the request
-                // carries null paths.
+                // Without injected format values, the argument values are used as they are.
                 if (formatValues != null)
                 {
                     IAccessor[] arg = formatValues.ToArray();
@@ -46,12 +45,19 @@ namespace Game.Battle.Effect.Action
                     _data = string.Format(Data, arg);
                     _host = string.Format(host, arg);
                 }
+                else
+                {
+                    _outPath = outPath;
+                    _data = Data;
+                    _host = host;
+                }
 
                 init = true;
             }
 
             if (isWait == true)
             {
+                state = ProcessResult.Break;
                 if (param.communicator.HasCommand == true)
                 {
                     // 対戦相手からコマンドを受信した
