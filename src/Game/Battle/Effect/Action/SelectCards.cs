@@ -41,6 +41,7 @@ namespace Game.Battle.Effect.Action
         /// </summary>
         private string _path = string.Empty;
         private string _host;
+        private string _outPath;
         private string _Max = "1";
         private string _Min = "1";
         private bool isWait = false;
@@ -69,18 +70,24 @@ namespace Game.Battle.Effect.Action
             // 初回実行処理
             if (init == false)
             {
-                // Without format values, path, host, Max and Min keep their previous or default
-                // values. The raw underscore arguments are then never used.
+                // Without format values, the raw underscore arguments are used as they are.
                 if (formatValues != null)
                 {
                     IAccessor[] arg = formatValues.ToArray();
-                    // outPath is formatted in place, so a second format pass runs on the already
-                    // expanded text.
-                    outPath = string.Format(outPath, arg);
+                    // outPath is formatted from the raw argument on every run.
+                    outPath = string.Format(_outPath, arg);
                     path = string.Format(_path, arg);
                     host = string.Format(_host, arg);
                     Max = string.Format(_Max, arg);
                     Min = string.Format(_Min, arg);
+                }
+                else
+                {
+                    outPath = _outPath;
+                    path = _path;
+                    host = _host;
+                    Max = _Max;
+                    Min = _Min;
                 }
 
                 init = true;
@@ -241,7 +248,8 @@ namespace Game.Battle.Effect.Action
                 Core.Data.Value.Object outArg = args.GetValue("Out");
                 if (outArg != null)
                 {
-                    outPath = outArg.ValueToString();
+                    _outPath = outArg.ValueToString();
+                    outPath = _outPath;
                 }
 
                 Core.Data.Value.Object hostArg = args.GetValue("Host");
