@@ -47,8 +47,7 @@ namespace Game.Battle.Effect.Action
             ProcessResult res = ProcessResult.Running;
 
             // Formatting runs once per instance, so the accessors are read only on the first call.
-            // Without injected accessors the formatted fields stay null; the raw arguments are
-            // never copied over.
+            // Without injected accessors the raw arguments are used as they are.
             if(!init)
             {
                 if(formatValues!=null)
@@ -60,12 +59,19 @@ namespace Game.Battle.Effect.Action
                     _host = string.Format(host, fvs);
                     _data = string.Format(Data, fvs);
                 }
+                else
+                {
+                    _outPath = outPath;
+                    _host = host;
+                    _data = Data;
+                }
                 init = true;
             }
             // Two phases. The first call sends the share request and returns Break. Later calls
-            // poll for the reply and return Running while no command is queued.
+            // poll for the reply and stay in Break while no command is queued.
             if(isWait)
             {
+                res = ProcessResult.Break;
                 if(param.communicator.HasCommand)
                 {
                     string res_str = param.communicator.GetCommand();
