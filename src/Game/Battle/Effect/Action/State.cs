@@ -61,6 +61,9 @@ namespace Game.Battle.Effect.Action
 				if(formatValues!=null){
 					this.player = string.Format(_player,formatValues.ToArray());
 					this.cardId = string.Format(_cardId,formatValues.ToArray());
+				} else {
+					this.player = _player;
+					this.cardId = _cardId;
 				}
 				init = true;
 			}
