@@ -29,6 +29,9 @@ namespace Game.Battle.Effect.Condition
 			if(formatValues!=null){
 				this.player = string.Format(_player,formatValues.ToArray());
 				this.cardId = string.Format(_cardId,formatValues.ToArray());
+			}else{
+				this.player = _player;
+				this.cardId = _cardId;
 			}
 
 			// An empty PlayedCards list makes every card count as unused.
