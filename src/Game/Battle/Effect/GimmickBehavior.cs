@@ -167,7 +167,7 @@ namespace Game.Battle.Effect
             var isCharge = false;              // 必要コスト以上墓地に貯まっているか
             // Level 3 with 4 cards in the grave meets the charge. Level 0 or less always meets it
             // and skips the charge restriction below.
-            isCharge = level.ValueToInteger() <= grave.ObjectCount;
+            isCharge = level != null && grave != null && level.ValueToInteger() <= grave.ObjectCount;
             // A positive level also requires the host's RestrictCharge to be 0 or less.
             if (isCharge && level.ValueToInteger() > 0)
             {
