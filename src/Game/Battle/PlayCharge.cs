@@ -65,8 +65,8 @@ namespace Game.Battle
                 var library = playerObj.GetObject("Library");
                 var temp = manager.GetObject("ChargeTemp");
                 // On the first pass, a "ChargeTemp" snapshot of the player, the cost and the first
-                // Count grave cards is recorded, and later steps reuse it. GetRange throws if the
-                // grave holds fewer than Count cards.
+                // Count grave cards is recorded, and later steps reuse it. If the grave holds fewer
+                // than Count cards, all of them are recorded.
                 if(temp == null)
                 {
                     temp = new Core.Data.Object();
@@ -75,7 +75,7 @@ namespace Game.Battle
                     temp.AddValue("Cost", new Integer(count));
                     var tempCard = new Core.Data.Object();
                     temp.AddObject("Card", tempCard);
-                    var graveKeys = new List<string>(grave.GetObjectKeys()).GetRange(0, count);
+                    var graveKeys = new List<string>(grave.GetObjectKeys()).GetRange(0, System.Math.Min(count, grave.GetObjectKeys().Length));
                     foreach(var key in graveKeys)
                     {
                         var graveCard = grave.GetObject(key);
