@@ -46,9 +46,9 @@ namespace Game.Battle
                 }
             }
 
-            // The injected next process is applied only when a next process is already set, and
-            // then it replaces that one. When none is set, Next is ignored.
-            if (!string.IsNullOrEmpty(param.nextProcess))
+            // The injected next process is applied only when Next was injected, and then it
+            // replaces the current one. When Next is not injected, the current one is kept.
+            if (!string.IsNullOrEmpty(nextProcess))
             {
                 param.nextProcess = nextProcess;
                 if (nextArgs != null)
