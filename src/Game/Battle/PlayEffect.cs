@@ -29,6 +29,7 @@ namespace Game.Battle
 		{
             // Both are needed; without either, the step stays Running and never sends anything.
             active = !(string.IsNullOrEmpty(displayText) || string.IsNullOrEmpty(prefabName));
+            wait = false;
 		}
 
 		protected internal override ProcessResult Processing(ProcessingParam param)

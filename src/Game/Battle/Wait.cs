@@ -26,6 +26,7 @@ namespace Game.Battle
 			// it inclusive, e.g. Min 1, Max 2 picks 1 or 2. This runs on each Setup, so Max must
 			// be injected before Setup.
 			this.max += 1;//RangeはMax値は不等値なので
+			this.wait = false;
 		}
 		
 		protected internal override ProcessResult Processing (Core.Process.ProcessingParam param)
