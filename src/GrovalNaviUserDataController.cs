@@ -27,7 +27,7 @@ public class GrovalNaviUserDataController : MonoBehaviour
         //  ユーザーデータ変更検知 
         SingletonMonoBehaviour<OutGameDataContainer>.Instance
             .UserModelChangeStream
-            .TakeUntilDisable(this)
+            .TakeUntilDestroy(this)
             .Where(x => null != x)
             .Subscribe(user =>
             {
