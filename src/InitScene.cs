@@ -21,9 +21,13 @@ public class InitScene : MonoBehaviour
 
     private void Awake()
     {
+        StartCoroutine(WaitSplashThenSetup());
+    }
+
+    private IEnumerator WaitSplashThenSetup()
+    {
         while( Application.isShowingSplashScreen )
-        {
-        }
+            yield return null;
 
         // スプラッシュ消した後に実行される処理
         if(!isFirstSetup)
