@@ -924,7 +924,7 @@ namespace LANLEDOR.List
 
                     // Like the layout loop, the width check is skipped for the first item so an
                     // oversized item still counts as a one-row entry.
-                    while (width <= tileList.rect.width)
+                    while (true)
                     {
                         Vector2 size = GetListItemSize(listItemMax);
                         if (size == Vector2.zero)
