@@ -644,7 +644,7 @@ namespace LANLEDOR.SlideView
 							this.scrollVelocity = Vector3.zero;
 						} else {
 							if ( ( this.slideLength + this.scrollVelocity.x ) < 0 ) {
-								this.scrollVelocity.x = this.slideLength;
+								this.scrollVelocity.x = -this.slideLength;
 							}
 						}
 					}
@@ -818,13 +818,11 @@ namespace LANLEDOR.SlideView
 		{
 			if ( this.state == State.Idle ) {
 				if ( this.leftStack.Count == 0 ) {
-					if ( !isRoop ) {
-						return;
-					}
+					return;
 				}
 
 				RectTransform rectTransform = (RectTransform)base.transform;
-				// With isRoop the slide starts even with no left page.
+				// The slide starts only when a left page exists.
 				this.Slide( SlideDirection.Right, rectTransform.offsetMax.x );
 			}
 		}
