@@ -463,9 +463,9 @@ namespace LANLEDOR.TransitionSystem
 		/// </summary>
 		public void asyncBack()
 		{
-			// The lock is set even with an empty stack, where no coroutine starts to release it.
-			coroutineLock = true;
+			// The lock is set only when a coroutine starts that releases it.
 			if( stack.Count > 0 ){
+				coroutineLock = true;
 				StartCoroutine("asyncBackCoroutine");
 			}
 		}
@@ -970,8 +970,8 @@ namespace LANLEDOR.TransitionSystem
 				GameObject windowObj = stack.Pop();
 				Window window = windowObj.GetComponent<Window>();
 				if( window ){
-					// preProcessing starts here while the loop waits on isPostProcessing.
-					window.preProcessing();
+					// postProcessing starts here while the loop waits on isPostProcessing.
+					window.postProcessing();
 					while( window.isPostProcessing() ){
 						yield return null;
 					}
@@ -1051,7 +1051,7 @@ namespace LANLEDOR.TransitionSystem
 					dialogComponent.setMessage(message);
 				}
 				ret = true;
-			}else if( dialog == null ){
+			}else if( !system && dialog == null ){
 				GameObject dialog_object = TransitionSystemLoader.load<GameObject>(dialogName);
 				if( dialog_object == null ){
 					Debug.LogError("TransitionSystem openDialog dialogPrefab = null!!");
@@ -1078,7 +1078,7 @@ namespace LANLEDOR.TransitionSystem
 		{
 			if( rootCanvas == null ){
 				Debug.LogError("TransitionSystem openDialog rootCanvas = null!!");
-			}else if( systemDialog == null ){
+			}else if( dialog == null ){
 				GameObject dialog_object = TransitionSystemLoader.load<GameObject>(dialogName);
 				if( dialog_object == null ){
 					Debug.LogError("TransitionSystem openDialog dialogPrefab = null!!");
