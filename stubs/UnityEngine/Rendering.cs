@@ -91,7 +91,9 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         public float length { get; set; } = 1f / 30f;
-        public void AddEvent(AnimationEvent evt) { }
+        readonly List<AnimationEvent> m_Added = new List<AnimationEvent>();
+        public AnimationEvent[] events { get { return m_Added.ToArray(); } }
+        public void AddEvent(AnimationEvent evt) { m_Added.Add(evt); }
     }
     [Serializable]
     public class AnimationEvent

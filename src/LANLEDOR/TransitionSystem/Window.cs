@@ -983,7 +983,10 @@ namespace LANLEDOR.TransitionSystem
 
                     // Unity delivers animation events to components on the Animator's GameObject.
                     // RequireComponent keeps this component on that object.
-                    animation.AddEvent(evt);
+                    if (!animation.events.Any(e => e.functionName == evt.functionName && e.stringParameter == evt.stringParameter && e.time == evt.time))
+                    {
+                        animation.AddEvent(evt);
+                    }
                 }
             }
 
