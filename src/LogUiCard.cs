@@ -70,6 +70,7 @@ public class LogUiCard : MonoBehaviour
         if (cardConf.IconSprite != null)
         {
             iconImage.sprite = cardConf.IconSprite;
+            iconImage.gameObject.SetActive(true);
         }
         else
         {
@@ -85,6 +86,8 @@ public class LogUiCard : MonoBehaviour
         else
         {
             cardDetailIconImage.sprite = cardConf.CardImageSprite;
+            cardDetailIconBgImage.gameObject.SetActive(true);
+            cardDetailIconImage.gameObject.SetActive(true);
         }
 
         cardDetailNameText.text = cardConf.CardNameText;
@@ -96,6 +99,8 @@ public class LogUiCard : MonoBehaviour
         else
         {
             cardDetailLifeText.text = cardConf.NowValue.ToString();
+            cardDetailLifeText.gameObject.SetActive(true);
+            cardDetailLifeImage.gameObject.SetActive(true);
         }
 
         if (cardConf.ApplayValue == 0)
@@ -106,6 +111,8 @@ public class LogUiCard : MonoBehaviour
         else
         {
             carDetailApplayText.text = cardConf.ApplayValue.ToString();
+            carDetailApplayText.gameObject.SetActive(true);
+            cardDetailApplayImage.gameObject.SetActive(true);
             // The sign of the value chooses the icon: a positive value shows the heal sprite and a
             // negative one shows the damage sprite.
             if (cardConf.ApplayValue > 0)
