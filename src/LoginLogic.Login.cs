@@ -48,6 +48,7 @@ public partial class LoginLogic
 		loginData.Add("pass_code", PlayerPrefsManager.PassCode);
 
 		AccountLoginResponse loginRes = null;
+		Exception loginError = null;
 		yield return Singleton<JsonApiModel>.Instance.PostRequest<AccountLoginResponse>(
 			"account/login",
 			loginData,
@@ -55,12 +56,13 @@ public partial class LoginLogic
 			null,
 			null)
 			.StartAsCoroutine(response => loginRes = response,
-				exception => { });
+				exception => loginError = exception);
 
-		// JsonApiModel has already shown the error dialog, so this ends with an empty message.
+		// JsonApiModel has already shown the dialog for an ApiException, so that ends with an empty
+		// message; any other failure is rethrown, so Start's handler shows a dialog for it.
 		if (loginRes == null)
 		{
-			throw new Exception(string.Empty);
+			throw loginError is ApiException ? new Exception(string.Empty) : loginError ?? new Exception(string.Empty);
 		}
 
 		SessionModel session = loginRes.Session.ToModel<SessionModel, SessionModelData>();
@@ -73,17 +75,17 @@ public partial class LoginLogic
 		// マスターデータ取得
 		// The request carries the stored master version; a 304 reply has no body and gives null.
 		MasterResponse masterRes = null;
-		bool isMasterError = false;
+		Exception masterError = null;
 		yield return Singleton<JsonApiModel>.Instance.GetRequest<MasterResponse>(
 			"master/master",
 			session.GetHeaderData(),
 			null)
 			.StartAsCoroutine(response => masterRes = response,
-				exception => isMasterError = true);
+				exception => masterError = exception);
 
-		if (isMasterError)
+		if (masterError != null)
 		{
-			throw new Exception(string.Empty);
+			throw masterError is ApiException ? new Exception(string.Empty) : masterError;
 		}
 
 		progress += PRMasterAPI;

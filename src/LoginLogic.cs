@@ -181,18 +181,19 @@ public partial class LoginLogic : MonoBehaviour
 		HTTP.Headers header = session.GetHeaderData();
 
 		UserProfileResponse userProfileRes = null;
+		Exception profileError = null;
 		yield return Singleton<JsonApiModel>.Instance.GetRequest<UserProfileResponse>(
 			"main/main",
 			header,
 			null)
 			.StartAsCoroutine(response => userProfileRes = response,
-				exception => { });
+				exception => profileError = exception);
 
-		// A failed profile request is swallowed above, and this throws an empty message, so
-		// Start's handler shows no dialog for it.
+		// JsonApiModel has already shown the dialog for an ApiException, so that one ends with an
+		// empty message; any other failure is rethrown, so Start's handler shows a dialog for it.
 		if (userProfileRes == null)
 		{
-			throw new Exception(string.Empty);
+			throw profileError is ApiException ? new Exception(string.Empty) : profileError ?? new Exception("UserProfileResponse is null");
 		}
 
 		PlayerPrefsManager.SetPlayerId(userProfileRes.user.PlayerId);
@@ -271,6 +272,20 @@ public partial class LoginLogic : MonoBehaviour
 		}
 	}
 
+	private void OnRequestError(Exception exception)
+	{
+		// JsonApiModel has already shown the dialog for an ApiException.
+		if (exception is ApiException)
+			return;
+		TransitionSystem.closeDialog(true);
+		TransitionSystem.openDialog("Dialog/SingleButtonDialog", string.Format("エラーが発生しました。\nMessage:{0}", exception.Message), true);
+		TransitionSystem.bindDialogPositiveButton(delegate ()
+		{
+			TransitionSystem.closeDialog(true);
+			StartCoroutine(this.EndScene());
+		}, true);
+	}
+
 	IEnumerator ChangeNext()
 	{
 		FadeSceneTransition.Instance.EndSceneLoading();
@@ -311,8 +326,8 @@ public partial class LoginLogic : MonoBehaviour
                             .Subscribe(res =>
                             {
                                 MatchQuestDataController.EnterQuest(res, onePiceQuestData);
-                            });
-                    });
+                            }, OnRequestError);
+                    }, OnRequestError);
             }
             // その後
             else if (tutorial_state >= 3 && tutorial_state != 200)
@@ -353,7 +368,7 @@ public partial class LoginLogic : MonoBehaviour
                         };
 
                         FadeSceneTransition.Instance.ChangeScene(changeConfig);
-                    });
+                    }, OnRequestError);
             }
             else
             {
