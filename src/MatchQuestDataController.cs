@@ -180,10 +180,10 @@ public class MatchQuestDataController : MonoBehaviour
             );
             return;
         }
-        // Unlike EnterQuest, this dereferences EnemyDeckModel with no null check, so a quest
-        // without an enemy deck throws here.
+        // As in EnterQuest, a quest without an enemy deck is allowed and skips the enemy
+        // maintenance check.
         var enemyDeckModel = this.questData.EnemyDeckModel;
-        if(enemyDeckModel.IsInMaintenanceCard())
+        if(enemyDeckModel != null && enemyDeckModel.IsInMaintenanceCard())
         {
             TransitionSystem.openDialog(
                 "Dialog/SingleButtonDialog",
