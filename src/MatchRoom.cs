@@ -224,6 +224,7 @@ public class MatchRoom : UnityEngine.MonoBehaviour
               },
               (error) =>
               {
+                  bool wasConnection = this.isConnection;
                   EndRoom();
                   //途中接続失敗                 
                   var exception = error as PhotonMatchingController.ConnectFaildException;
@@ -247,7 +248,7 @@ public class MatchRoom : UnityEngine.MonoBehaviour
                           this.CheckCmdCallBack(CmdGuestJoinTimeOut);
                       }
 
-                      if (this.isConnection)
+                      if (wasConnection)
                       {
                           this.CheckCmdCallBack(ConnectionError);
                       }
@@ -295,6 +296,7 @@ public class MatchRoom : UnityEngine.MonoBehaviour
               },
               (error) =>
               {
+                  bool wasConnection = this.isConnection;
                   EndRoom();
                   //途中接続失敗
                   var exception = error as PhotonMatchingController.ConnectFaildException;
@@ -314,7 +316,7 @@ public class MatchRoom : UnityEngine.MonoBehaviour
                           this.CheckCmdCallBack(CmdGuestJoinTimeOut);
                       }
 
-                      if (this.isConnection)
+                      if (wasConnection)
                       {
                           this.CheckCmdCallBack(ConnectionError);
                       }
@@ -408,6 +410,7 @@ public class MatchRoom : UnityEngine.MonoBehaviour
           },
           (error) =>
           {
+              bool wasConnection = this.isConnection;
               EndRoom();
               //途中接続失敗
               var exception = error as PhotonMatchingController.ConnectFaildException;
@@ -424,7 +427,7 @@ public class MatchRoom : UnityEngine.MonoBehaviour
                   {
                       this.CheckCmdCallBack(CmdGuestJoinTimeOut);
                   }
-                  if (this.isConnection)
+                  if (wasConnection)
                   {
                       this.CheckCmdCallBack(ConnectionError);
                   }
@@ -1007,10 +1010,10 @@ public class MatchRoom : UnityEngine.MonoBehaviour
             .Subscribe(_ =>
             {
                 isComplete = true;
-            });
+            }, _ => isComplete = true);
 
         // The coroutine emits one Unit and completes once the wait ends.
-        yield return new WaitWhile(() => isComplete);
+        yield return new WaitUntil(() => isComplete);
 
         obserber.OnNext(Unit.Default);
         obserber.OnCompleted();
