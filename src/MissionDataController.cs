@@ -166,7 +166,8 @@ public class MissionDataController : MonoBehaviour
 						},true);
             }, error =>
             {
-                // On error the block is lifted, but the progress dialog is not closed here.
+                // On error the progress dialog is closed and the block is lifted.
+                TransitionSystem.closeDialog(false);
                 open = true;
 
             }); 
