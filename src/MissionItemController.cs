@@ -150,7 +150,7 @@ public class MissionItemController : MonoBehaviour
             
             else
             {
-                var time = userModel.OpenAt.Value - DateTime.Now;
+                var time = DateTime.Now - userModel.OpenAt.Value;
                 MissionOpenWaitTimeObject.GetComponent<Text>().text = "開始まであと、" + string.Format("{0:00}:{1:00}:{2:00}", 0, 0, 0);
                 MissionOpenWaitTitleObject.GetComponent<Text>().text = "ミッション検索中" +
                     string.Concat(Enumerable.Repeat("。", time.Seconds % 4).ToArray());
