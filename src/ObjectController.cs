@@ -1873,8 +1873,8 @@ public class ObjectController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
     /// <param name="count">ドロー枚数</param>
     /// <returns></returns>
     public System.IObservable<int> Draw(GameEngine.ControllerType controller, int count = 1) {
-        // The Subject is returned after the coroutine starts, but the first OnNext comes before
-        // the first yield, so a caller that subscribes after this call misses index 0.
+        // The Subject is returned after the coroutine starts; the coroutine waits one frame
+        // before the first OnNext, so a caller that subscribes right after this call sees index 0.
         UniRx.Subject<int> Observable = new UniRx.Subject<int>();
         StartCoroutine(drawWait(Observable, controller, count));
         return Observable;
@@ -1895,6 +1895,7 @@ public class ObjectController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
             material = _opMaterialCardController;
             playerPosition = _opDrawPosition;
         }
+        yield return null;
         var i = 0;
         // A count of 0 or less skips the loop and sends only the final count refresh and
         // completion.
