@@ -276,6 +276,7 @@ public class ObjectControllerBase : UnityEngine.MonoBehaviour {
             .Where(x => x.Hit.transform == collider.transform)
             // オブジェクト破棄時に監視も破棄する
             .RepeatUntilDestroy(this.gameObject)
+            .TakeUntilDisable(this)
             .Subscribe( _ => 
             {
                 // Clearing onTap keeps the release after a long press from also firing a click.
@@ -283,9 +284,8 @@ public class ObjectControllerBase : UnityEngine.MonoBehaviour {
                     _longTapSubject.OnNext(Unit.Default);
             } );
 
-            // OnEnable runs again on every re-enable, and the click and press subscriptions end on
-            // disable and are rebuilt here; the long-press subscription is bound to destruction
-            // instead, so it is not ended by disabling.
+            // OnEnable runs again on every re-enable, and the click, press and long-press
+            // subscriptions end on disable and are rebuilt here.
             this.OnEnableAction();
     }
 
