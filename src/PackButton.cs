@@ -350,11 +350,13 @@ public class PackButton : MonoBehaviour {
 				// Set only after the result and balances are stored, so the UI unblocks before the
 				// effect window opens.
 				open = true;
+				IsBuyStart = false;
 				NextScneneFunction("PackEffectWindow");
 
 			}, (error) => {
 
 				open = true;
+				IsBuyStart = false;
 			});
 
 
