@@ -39,8 +39,9 @@ public class PackDataController : MonoBehaviour
 
         
         // The old children are removed first so that reloading does not duplicate buttons;
-        // packButtonList is not cleared here, so repeated Load calls keep adding to it.
+        // packButtonList is cleared as well, so it only tracks the buttons of this Load call.
         contents.DeleteChildren();
+        packButtonList.Clear();
 
         List<MasterPackScheduleModel> nextPack = MasterPackScheduleModel.GetCurrentPackMaster();
         
