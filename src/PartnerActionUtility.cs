@@ -61,12 +61,16 @@ public class PartnerActionUtility : MonoBehaviour {
 				// BlockingUi polls this field. The partner is switched and the callback runs only
 				// after a successful response.
 				SuccessResponse response = null;
+				bool failed = false;
 				model.GetRequest<SuccessResponse>("partner/partner_change", body, sessionModel.GetHeaderData())
 					.Subscribe(res => {
 						response = res;
+					}, ex => {
+						failed = true;
 					});
 
 				FrontWindowEffecter.BlockingUi(monoObj, () => {
+					if(failed) return true;
 					if(response != null) {
 						OutGameDataContainer.Instance.UserModel.ModelData.PartnerId = partnerId;
 						if(OnEndCollBack != null) OnEndCollBack();
