@@ -203,6 +203,15 @@ public class PhotonMatchingController : SingletonMonoBehaviour<PhotonMatchingCon
 		// JoinLobby a second time.
 		if (PhotonNetwork.connected)//Photonに繋がっていたら
 		{
+			// JoinLobby is refused on a game server, so a room is left first and the master server
+			// awaited.
+			if (PhotonNetwork.inRoom)
+			{
+				PhotonNetwork.LeaveRoom();
+
+				yield return new WaitUntil(() => PhotonNetwork.networkingPeer.Server == ServerConnection.MasterServer && PhotonNetwork.connectedAndReady);
+			}
+
 			//指定のロビーに再接続
 			PhotonNetwork.JoinLobby(new TypedLobby(lobby.ToString(), LobbyType.Default));
 		}
