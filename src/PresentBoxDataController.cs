@@ -95,7 +95,7 @@ public class PresentBoxDataController : MonoBehaviour
 
                 HTTP.Headers headers = sessionModel.GetHeaderData();
                 Revolve.ApiModels.JsonApiModel request = new Revolve.ApiModels.JsonApiModel();
-                // Set only by a successful response. BlockingUi polls it until true, and then the
+                // Set when the request completes or fails. BlockingUi polls it until true, and then the
                 // list is redrawn.
                 var flag = false;
                 request.GetRequest<Revolve.ApiResponseData.SuccessResponse>(
@@ -110,6 +110,13 @@ public class PresentBoxDataController : MonoBehaviour
 
                         flag = true;
 
+                    }, ex =>
+                    {
+                        foreach (UserPresentModel presentModel in presentReceived)
+                        {
+                            presentMap[presentModel.ModelData.PresentId] = presentModel;
+                        }
+                        flag = true;
                     });
 
                 FrontWindowEffecter.BlockingUi(this, () =>
