@@ -51,8 +51,12 @@ public class PresentBoxWindowController : WindowControllerAbstract
                     // same id, so nothing is added twice.
                     presentAllMap[p.PresentId] = p.ToModel<UserPresentModel, UserPresentModelData>();
                 }
-                // This is the only place the flag is set. If the request never answers,
+                // The flag is set here or in the error handler below. If the request never answers,
                 // isPreProcessing keeps returning true and the window never opens.
+                this.isCompleate = true;
+            }, ex =>
+            {
+                Debug.LogException(ex);
                 this.isCompleate = true;
             });
         // This runs right after the request is sent, before the reply arrives. It stores the map
