@@ -61,6 +61,8 @@ public class QuestButton : MonoBehaviour {
         campaignFrame.SetActive(false);
         advLockIcon.SetActive(false);
         advButtonGrayOutFrame.SetActive(false);
+        advButton.gameObject.SetActive(true);
+        advButton.interactable = true;
 
         // テキスト情報変更
         storyNumberText.text = storyNumber;
@@ -146,7 +148,7 @@ public class QuestButton : MonoBehaviour {
     /// <param name="text"></param>
     public void SetCampaign(string text)
     {
-        campaignFrame.SetActive(false);
+        campaignFrame.SetActive(true);
         campaignText.text = text;
     }
 }
