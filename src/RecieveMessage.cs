@@ -2,6 +2,7 @@ using UnityEngine;
 using Utage;
 using System.ComponentModel.Design;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class RecieveMessage : MonoBehaviour {
 	/// <summary>
@@ -65,9 +66,9 @@ public class RecieveMessage : MonoBehaviour {
 	/// <param name="command">Command.</param>
 	private void TelopIn (AdvCommandSendMessage command) {
 		float time;
-		// Arg2 holds the duration in seconds, parsed with the device's current culture; a missing
+		// Arg2 holds the duration in seconds, parsed with the invariant culture; a missing
 		// or unparsable value falls back to 0.5.
-		if( !float.TryParse( command.Arg2, out time ) ) {
+		if( !float.TryParse( command.Arg2, NumberStyles.Float, CultureInfo.InvariantCulture, out time ) ) {
 			time = 0.5f;
 		}
 
@@ -80,7 +81,7 @@ public class RecieveMessage : MonoBehaviour {
 	/// <param name="command">Command.</param>
 	private void TelopOut (AdvCommandSendMessage command) {
 		float time;
-		if( !float.TryParse( command.Arg2, out time ) ) {
+		if( !float.TryParse( command.Arg2, NumberStyles.Float, CultureInfo.InvariantCulture, out time ) ) {
 			time = 0.5f;
 		}
 		telop.OutTelop ( time );
