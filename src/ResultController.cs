@@ -314,7 +314,7 @@ public class ResultController : MonoBehaviour
 
         // Going back to Title or MultiDebug clears the queued scene and window and lets the
         // out-game data be released with the scene.
-        if(nextScene == SceneNameEnum.Title || nextScene == SceneNameEnum.MultiDebug)
+        if((nextScene == SceneNameEnum.Title || nextScene == SceneNameEnum.MultiDebug) && SingletonMonoBehaviour<OutGameDataContainer>.Instance != null)
         {
             
             SingletonMonoBehaviour<OutGameDataContainer>.Instance.ClearNextSceneAndWindow();
@@ -528,8 +528,8 @@ public class ResultController : MonoBehaviour
         };
         TransitionSystem.closeDialog ();
         TransitionSystem.openDialog("Dialog/NoButtonDialog", "通信中");
-        // No error handler is attached, so on failure the "通信中" dialog stays open and the continue
-        // does not happen.
+        // On failure the "通信中" dialog is closed and the game goes on with the real result
+        // instead of continuing.
         jaModel.PostRequest<QuestContinueResponse>("quest/quest_continue", continueData, session.GetHeaderData()).Subscribe (res => {
             TransitionSystem.closeDialog ();
             // Stone counts come from the response so the spent stone is shown exactly as the
@@ -539,6 +539,9 @@ public class ResultController : MonoBehaviour
             SingletonMonoBehaviour<OutGameDataContainer>.Instance.ChangeUserModel();
 
             GameContinue();
+        }, err => {
+            TransitionSystem.closeDialog ();
+            NextScene();
         });
     }
 }
