@@ -345,8 +345,8 @@ namespace Revolve.DataContainer
         /// Adds the experience, then raises the rank once for each next-rank threshold the new
         /// total reaches. For example, Exp 90 plus 20 gives 110; if the next rank needs a TotalExp
         /// of 100, the rank goes up by one, and the loop goes on while the following threshold is
-        /// also reached. It stops at UserRankModel.GetMaxRank(), or when the rank of the following
-        /// model reaches it, so the rank never climbs past the max. Subscribers are notified once,
+        /// also reached. It stops at UserRankModel.GetMaxRank(), or when there is no following
+        /// model, so the rank never climbs past the max. Subscribers are notified once,
         /// after the final rank is stored.
         /// </summary>
         public void AddUserExp(int getExp)
@@ -361,7 +361,7 @@ namespace Revolve.DataContainer
                 currentRank++;
                 nextRank = nextRank.GetNextRankModel();
 
-                if (UserRankModel.GetMaxRank() <= nextRank.ModelData.Rank)
+                if (nextRank == null || UserRankModel.GetMaxRank() < nextRank.ModelData.Rank)
                 {
                     break;
                 }
@@ -994,7 +994,14 @@ namespace Revolve.DataContainer
 
                 for (var i = 0; i < models.Count; ++i)
                 {
-                    UserNormalMissionDataList[i] = models[i];
+                    if (i < UserNormalMissionDataList.Count)
+                    {
+                        UserNormalMissionDataList[i] = models[i];
+                    }
+                    else
+                    {
+                        UserNormalMissionDataList.Add(models[i]);
+                    }
                 }
             }
         }
