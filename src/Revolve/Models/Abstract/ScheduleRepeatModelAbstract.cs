@@ -33,6 +33,8 @@ namespace Revolve.Models.Abstract
                 // start, the remainder is 2 h, so the model is closed. A zero cycle makes the
                 // remainder NaN, which reads as closed. An unparsable part makes the sum invalid.
                 var cycle = redTime.TotalSeconds % repeatTime.TotalSeconds;
+                if (double.IsNaN(cycle))
+                    return false;
                 var cycleTime = TimeSpan.FromSeconds(cycle);
                 if (cycleTime < OpenHourTimeSpan)
                     return true;
@@ -51,6 +53,8 @@ namespace Revolve.Models.Abstract
                 var redTime = DateTime.Now - StartAtDateTime;
                 var repeatTime = OpenHourTimeSpan + CoolTimeTimeSpan;
                 var cycle = redTime.TotalSeconds % repeatTime.TotalSeconds;
+                if (double.IsNaN(cycle))
+                    return TimeSpan.Zero;
                 var cycleTime = TimeSpan.FromSeconds(cycle);
                 if (cycleTime < OpenHourTimeSpan)
                 {
