@@ -246,9 +246,9 @@ namespace Revolve.Models
                 case SortOption.eNothing:
                     return cardList;
                 case SortOption.eNone:
-                    // Recurses with the saved option; if that saved value is eNone this never
-                    // terminates.
-                    return Sort(cardList, CurrentSortOption);
+                    // Recurses with the saved option; a saved eNone is treated as element order.
+                    var saved = CurrentSortOption;
+                    return Sort(cardList, saved == SortOption.eNone ? SortOption.eElement : saved);
             }
         }
     }
