@@ -82,8 +82,8 @@ namespace Revolve.Models
 			if (matchGroupId <= 0) {
 				matchGroupId = modelData.GroupId;
 			}
-			// GetMaxRank keeps the first value it reads in a static field, so later calls return
-			// it for every group id.
+			// GetMaxRank keeps the last value it reads in a static field, together with the group
+			// id it was read for.
 			int maxRank = GetMaxRank(matchGroupId);
 			int rank = modelData.Rank + plusRank;
 			// The target is clamped to the max rank. For example, rank 18 with plusRank 5 and max
@@ -177,6 +177,11 @@ namespace Revolve.Models
     private static int? MaxRank = null;
 
     /// <summary>
+    /// キャッシュされた最大ランクのグループID
+    /// </summary>
+    private static int MaxRankMatchGroupId = 0;
+
+    /// <summary>
     /// 最大ランクを取得する
     /// </summary>
     /// <param name="matchGroupId"></param>
@@ -186,9 +191,9 @@ namespace Revolve.Models
 				matchGroupId = MasterRankMatchScheduleModel.GetDefaultGroupId();
 			}
 
-      // After the first successful read, this returns the cached value whatever matchGroupId is
+      // After a successful read, this returns the cached value while the same matchGroupId is
       // passed.
-      if(MaxRank != null) {
+      if(MaxRank != null && MaxRankMatchGroupId == matchGroupId) {
         return (int) MaxRank;
       }
 
@@ -204,6 +209,7 @@ namespace Revolve.Models
 
       MasterBattleRankModelData selectData = selectDatas[0];
       MaxRank = selectData.ToModel<MasterBattleRankModel, MasterBattleRankModelData>().modelData.Rank;
+      MaxRankMatchGroupId = matchGroupId;
       return (int) MaxRank;
     }
 
@@ -211,6 +217,11 @@ namespace Revolve.Models
     /// キャッシュされた最大ランクグループ
     /// </summary>
     private static int? MaxRankGroup = null;
+
+    /// <summary>
+    /// キャッシュされた最大ランクグループのグループID
+    /// </summary>
+    private static int MaxRankGroupMatchGroupId = 0;
 
     /// <summary>
     /// 最大ランクグループ数を取得する
@@ -222,8 +233,8 @@ namespace Revolve.Models
 				matchGroupId = MasterRankMatchScheduleModel.GetDefaultGroupId();
 			}
 
-      // This cache, like MaxRank, is filled once and shared across all group ids.
-      if(MaxRankGroup != null) {
+      // This cache, like MaxRank, holds the value for the group id it was last read for.
+      if(MaxRankGroup != null && MaxRankGroupMatchGroupId == matchGroupId) {
         return (int) MaxRankGroup;
       }
 
@@ -239,6 +250,7 @@ namespace Revolve.Models
 
       MasterBattleRankModelData selectData = selectDatas[0];
       MaxRankGroup = selectData.ToModel<MasterBattleRankModel, MasterBattleRankModelData>().modelData.RankGroup;
+      MaxRankGroupMatchGroupId = matchGroupId;
       return (int) MaxRankGroup;
     }
 
