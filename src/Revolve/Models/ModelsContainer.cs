@@ -66,8 +66,8 @@ namespace Revolve.Models
             ModelsContainerObject container;
 
             // Reloads through func when the entry is missing or dirty. If func returns null,
-            // SetContent ignores it. A missing entry then throws KeyNotFoundException at the
-            // lookup below. A dirty entry keeps and returns its old stale content.
+            // SetContent ignores it. A missing entry then returns null. A dirty entry keeps and
+            // returns its old stale content.
             if (this.modelMap.ContainsKey(modelType))
             {
                 container = this.modelMap[modelType];
@@ -79,7 +79,10 @@ namespace Revolve.Models
             var model = func.Invoke();
             SetContent(modelType, model);
 
-            container = this.modelMap[modelType];
+            if (!this.modelMap.TryGetValue(modelType, out container))
+            {
+                return null;
+            }
             return container.GetContent<T>();
         }
 
