@@ -112,7 +112,7 @@ namespace Revolve.Models
                 list = null;
             }
 
-            if (list == null) {
+            if (list == null || list.Count <= 0) {
                 Debug.LogError("Not Found UserRankModel exp > " + exp);
                 return UserRankModel.GetUserRankModel(GetMaxRank());
             }
