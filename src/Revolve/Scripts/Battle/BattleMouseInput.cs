@@ -43,9 +43,9 @@ namespace Revolve.Scripts.Battle
         {
             // Only the left button is watched. TakeUntilDisable stops forwarding when the object
             // is disabled, and OnEnable subscribes again.
-            this.UpdateAsObservable().Where(_ => Input.GetMouseButtonDown(0)).TakeUntilDisable(this).Subscribe(_getMouseButtonDown);
-            this.UpdateAsObservable().Where(_ => Input.GetMouseButtonUp(0)).TakeUntilDisable(this).Subscribe(_getMouseButtonUp);
-            this.UpdateAsObservable().Where(_ => Input.GetMouseButton(0)).TakeUntilDisable(this).Subscribe(_getMouseButton);
+            this.UpdateAsObservable().Where(_ => Input.GetMouseButtonDown(0)).TakeUntilDisable(this).Subscribe(x => _getMouseButtonDown.OnNext(x));
+            this.UpdateAsObservable().Where(_ => Input.GetMouseButtonUp(0)).TakeUntilDisable(this).Subscribe(x => _getMouseButtonUp.OnNext(x));
+            this.UpdateAsObservable().Where(_ => Input.GetMouseButton(0)).TakeUntilDisable(this).Subscribe(x => _getMouseButton.OnNext(x));
             // This position stream has no TakeUntilDisable, so each new enable adds another feed
             // to the same subject while earlier ones keep pushing.
             this.UpdateAsObservable().Select(_ => Input.mousePosition).Subscribe(_mousePositionSubject);
