@@ -20,11 +20,14 @@ namespace Revolve.Utility.Resource
         public static string GetItemName(string itemId, string itemType = "")
         {
 			var target = itemType;
-			// With no type given, the prefix before the first underscore picks the branch, e.g.
-			// "gold_10" selects "gold".
+			// With no type given, the prefix before the first underscore (the first two parts for
+			// gems) picks the branch, e.g. "gold_10" selects "gold".
 			if (string.IsNullOrEmpty (itemType)) {
 				var words = itemId.Split ('_');
 				target = words [0];
+				if (target == "gem" && words.Length > 1) {
+					target = target + "_" + words [1];
+				}
 			}
 			switch (target) {
 			case "card":
