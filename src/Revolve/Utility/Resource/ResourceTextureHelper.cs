@@ -38,6 +38,11 @@ namespace Revolve.Utility.Resource
             tex = new Texture2D(PackBannerWidth, PackBannerHight, TextureFormat.DXT1, false);
             WWW www = new WWW(url);
             yield return www;
+            if (!string.IsNullOrEmpty(www.error))
+            {
+                observer.OnError(new Exception(www.error));
+                yield break;
+            }
             www.LoadImageIntoTexture(tex);
 
             // A zero pivot puts the sprite origin at its bottom-left corner.
