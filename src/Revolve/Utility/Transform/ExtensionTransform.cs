@@ -47,16 +47,14 @@ namespace Revolve.Utility.Transform
         }
         
         /// <summary>
-        /// After easing locally, the scale is divided by lossyScale, which is zero on any zero
+        /// The target is divided by the parent's lossyScale, which is zero on any zero
         /// axis. It always uses the default t of 0.3.
         /// </summary>
         public static void LeapWorldScale(this UnityEngine.Transform self, Vector3 scale)
         {
-            self.LeapLocalScale(scale);
+            var realScale = self.parent != null ? self.parent.lossyScale : Vector3.one;
 
-            var realScale = self.lossyScale;
-
-            self.localScale = new Vector3(self.localScale.x / realScale.x, self.localScale.y / realScale.y, self.localScale.z / realScale.z);
+            self.LeapLocalScale(new Vector3(scale.x / realScale.x, scale.y / realScale.y, scale.z / realScale.z));
         }
 
         public static void LeapAnchoredPosition(this RectTransform self, Vector2 position, float t = 0.3f)
