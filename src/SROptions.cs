@@ -242,6 +242,7 @@ public class SROptions
         TransitionSystem.bindDialogNegativeButton(() =>
         {
             sendFlag = false;
+            TransitionSystem.closeDialog();
         });
     }
 
@@ -253,10 +254,13 @@ public class SROptions
     {
         long dataName = DateTime.Now.Ticks;
 
-        // When logging is off, the coroutine ends without calling OnNext, so the subscriber never
-        // sees completion and the sending dialog stays open.
+        // When logging is off, the coroutine signals completion without uploading anything.
         if (!DebugLogger.Instance.IsLog)
+        {
+            observer.OnNext(Unit.Default);
+            observer.OnCompleted();
             yield break;
+        }
 
         string logs = DebugLogger.Instance.GetLogMessages();
         byte[] bytesToEncode = System.Text.Encoding.UTF8.GetBytes(logs);
