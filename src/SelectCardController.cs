@@ -236,6 +236,7 @@ public class SelectCardController : MonoBehaviour
 		if (objectList.Count == 0)
 		{
 			Complite();
+			return;
 		}
 
 		updateTergetSelectReactiveCollection = Assets.Revolve.Scripts.Battle.View.UIController.Instance.TergetSelectReactiveCollection.ObserveCountChanged(false)
