@@ -49,6 +49,10 @@ public class SellAreaCard : CardIconSimple
 
     public override void OnLongTap()
     {
+        if (!canTap || sellCardModel == null)
+        {
+            return;
+        }
         CardDetailAction.OpenCardDetail(sellCardModel.GetCardModel(), null, false);
     }
 
