@@ -46,10 +46,7 @@ public class ShopItemController : MonoBehaviour
         ShareNum.text = shop.ModelData.StonePayment.ToString();
         FreeNum.text = shop.ModelData.StoneFree.ToString();
         // Hides the free-currency area when the item gives none.
-        if(shop.ModelData.StoneFree == 0)
-        {
-            FreeArea.SetActive(false);
-        }
+        FreeArea.SetActive(shop.ModelData.StoneFree != 0);
     }
 
     public void SetAnimation(float sec)
