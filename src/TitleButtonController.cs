@@ -117,6 +117,7 @@ public class TitleButtonController : MonoBehaviour
         CloseButton();
 
         bool isComplete = false;
+        bool isFailed = false;
         SQLiteStartUp.SetUpDb();
 
         //「あそびかた」APIのリクエスト
@@ -131,10 +132,21 @@ public class TitleButtonController : MonoBehaviour
                 {
                     SQLiteTool.Utility.Insert("tips", res);
                     isComplete = true;
+                }, (ex) =>
+                {
+                    isFailed = true;
                 });
 
         FrontWindowEffecter.BlockingUi(this, () =>
         {
+            if (isFailed)
+            {
+                foreach (var ob in CloseObjects)
+                {
+                    ob.SetActive(true);
+                }
+                return true;
+            }
             if (isComplete)
             {
                 var stc = new SceneTransitionConfig();
