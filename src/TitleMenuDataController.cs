@@ -55,7 +55,7 @@ public class TitleMenuDataController : MonoBehaviour
         // The method is static and has no component of its own, so it creates a GameObject to host
         // the coroutine.
         GameObject deleteObject = new GameObject("FileDeleteComponent");
-        MonoBehaviour component = deleteObject.AddComponent<MonoBehaviour>();
+        MonoBehaviour component = deleteObject.AddComponent<TitleMenuDataController>();
         TransitionSystem.closeDialog(false);
         TransitionSystem.openDialog("Dialog/NoButtonDialog", "キャッシュ削除中・・・\n", false);
         // StartCoroutineAsync lets the routine switch between a background thread and the main
