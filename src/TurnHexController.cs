@@ -51,11 +51,11 @@ public class TurnHexController : MonoBehaviour
         var controllerType = GameEngine.Instance.GetControllerType(playerName);
         // Compares against the "Mine" controller type to choose between the player and opponent
         // telop.
-        var prefab = controllerType == GameEngine.Instance.GetControllerType("Mine") ? mineTurnPrefab : opTurnPrefab;
+        var isMine = controllerType == GameEngine.Instance.GetControllerType("Mine");
         var texutre = ImagePool.Instance.GetSprite(string.Format("{0}/1", controllerType)).texture;
 
-        // The prefab is read now, so a load that finishes later is not seen by this call.
-        Observable.FromCoroutine<Unit>(observer => ShowTurnChagneAnim(prefab, texutre, observer))
+        // The prefab field is read once it has loaded, so a load that finishes later is still seen.
+        Observable.FromCoroutine<Unit>(observer => WaitForPrefabAndShow(isMine, texutre, observer))
             .Subscribe(_ => { }
                 , () =>
                     {
@@ -63,10 +63,19 @@ public class TurnHexController : MonoBehaviour
                     });
     }
 
+    private IEnumerator WaitForPrefabAndShow(bool isMine, Texture playerTexture, IObserver<Unit> observer)
+    {
+        while ((isMine ? mineTurnPrefab : opTurnPrefab) == null)
+        {
+            yield return 0;
+        }
+
+        yield return ShowTurnChagneAnim(isMine ? mineTurnPrefab : opTurnPrefab, playerTexture, observer);
+    }
+
     IEnumerator ShowTurnChagneAnim(GameObject prefab, Texture playerTexture, IObserver<Unit> observer)
     {
-        // Waits for the prefab before instantiating; if it is still null here, the loop never ends
-        // and continue is never sent.
+        // The caller has already waited for the prefab to load, so this wait ends at once.
         while (prefab == null)
         {
             yield return 0;
