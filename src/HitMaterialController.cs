@@ -15,8 +15,8 @@ public class HitMaterialController : MonoBehaviour {
     // Use this for initialization
     void Start () {
 		// Reuses existing pointer triggers so a second pair is not added.
-		var pointerEnterTrigger = GetComponent<ObservablePointerEnterTrigger>() ?? gameObject.AddComponent<ObservablePointerEnterTrigger>();
-        var pointerExitTrigger = GetComponent<ObservablePointerExitTrigger>() ?? gameObject.AddComponent<ObservablePointerExitTrigger>();
+		var pointerEnterTrigger = GetComponent<ObservablePointerEnterTrigger>() ? GetComponent<ObservablePointerEnterTrigger>() : gameObject.AddComponent<ObservablePointerEnterTrigger>();
+        var pointerExitTrigger = GetComponent<ObservablePointerExitTrigger>() ? GetComponent<ObservablePointerExitTrigger>() : gameObject.AddComponent<ObservablePointerExitTrigger>();
 
 	    pointerEnterTrigger.OnPointerEnterAsObservable()
 			.Subscribe(_ =>

@@ -27,9 +27,9 @@ public class Move : MonoBehaviour {
       multiDisposable = new CompositeDisposable();
     }
 
-    var drag = GetComponent<ObservableDragTrigger>() ?? gameObject.AddComponent<ObservableDragTrigger>();
-    var beginDrag = GetComponent<ObservableBeginDragTrigger>() ?? gameObject.AddComponent<ObservableBeginDragTrigger>();
-    var endDrag = GetComponent<ObservableEndDragTrigger>() ?? gameObject.AddComponent<ObservableEndDragTrigger>();
+    var drag = GetComponent<ObservableDragTrigger>() ? GetComponent<ObservableDragTrigger>() : gameObject.AddComponent<ObservableDragTrigger>();
+    var beginDrag = GetComponent<ObservableBeginDragTrigger>() ? GetComponent<ObservableBeginDragTrigger>() : gameObject.AddComponent<ObservableBeginDragTrigger>();
+    var endDrag = GetComponent<ObservableEndDragTrigger>() ? GetComponent<ObservableEndDragTrigger>() : gameObject.AddComponent<ObservableEndDragTrigger>();
     var dcc = this.transform.GetComponentInParent<DebugCardContent>();
 
     multiDisposable.Add(beginDrag.OnBeginDragAsObservable().Subscribe(x => {

@@ -1033,7 +1033,7 @@ public class NetworkEngine : PhotonSingleton<NetworkEngine>
 		{
 			if (this._photonView == null)
 			{
-				this._photonView = GetComponent<PhotonView>() ?? gameObject.AddComponent<PhotonView>();
+				this._photonView = GetComponent<PhotonView>() ? GetComponent<PhotonView>() : gameObject.AddComponent<PhotonView>();
 			}
 
 			if (this._photonView.ObservedComponents == null)

@@ -22,7 +22,7 @@ class PopDownController : MonoBehaviour
     {
         IsFinish = false;
 
-        AlphaComponent = gameObject.GetComponent<AlphaController>() ?? gameObject.AddComponent<AlphaController>();
+        AlphaComponent = gameObject.GetComponent<AlphaController>() ? gameObject.GetComponent<AlphaController>() : gameObject.AddComponent<AlphaController>();
         AlphaComponent.SetAlpha(0f);
 
         StartCoroutine(PlayAnimation());

@@ -250,6 +250,12 @@ public class UIHandCardController : BattleUiCardController
 
     bool dragingFlag = false;
 
+    T GetOrAddTrigger<T>() where T : Component
+    {
+        var component = GetComponent<T>();
+        return component != null ? component : gameObject.AddComponent<T>();
+    }
+
     void SetDragAction()
     {
 
@@ -257,12 +263,12 @@ public class UIHandCardController : BattleUiCardController
 
         // Existing triggers are reused, so a second enable does not stack another trigger
         // component of the same kind.
-        var dragTrigger = GetComponent<ObservableDragTrigger>() ?? gameObject.AddComponent<ObservableDragTrigger>();
-        var beginDragTrigger = GetComponent<ObservableBeginDragTrigger>() ?? gameObject.AddComponent<ObservableBeginDragTrigger>();
-        var endDragTrigger = GetComponent<ObservableEndDragTrigger>() ?? gameObject.AddComponent<ObservableEndDragTrigger>();
+        var dragTrigger = GetOrAddTrigger<ObservableDragTrigger>();
+        var beginDragTrigger = GetOrAddTrigger<ObservableBeginDragTrigger>();
+        var endDragTrigger = GetOrAddTrigger<ObservableEndDragTrigger>();
 
-        var dwonTrigger = GetComponent<ObservablePointerDownTrigger>() ?? gameObject.AddComponent<ObservablePointerDownTrigger>();
-        var upTrigger = GetComponent<ObservablePointerUpTrigger>() ?? gameObject.AddComponent<ObservablePointerUpTrigger>();
+        var dwonTrigger = GetOrAddTrigger<ObservablePointerDownTrigger>();
+        var upTrigger = GetOrAddTrigger<ObservablePointerUpTrigger>();
 
         // A press arms dragging only on this player's own card during its turn. A long press
         // clears the flag again.
