@@ -64,8 +64,8 @@ public class UserOptionUserNameController : MonoBehaviour
              // Set to true when the request ends, success or error, which lets the UI block lift.
              var open = false;
                                                  
-             // The name goes into the query string as entered, without encoding.
-             var getParam = "?name=" + inputValue;
+             // The name goes into the query string percent-encoded.
+             var getParam = "?name=" + System.Uri.EscapeDataString(inputValue);
              FrontWindowEffecter.BlockingUi(this, ()=>
               {
                   if(open) { return true; }
