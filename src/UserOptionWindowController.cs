@@ -25,6 +25,9 @@ public class UserOptionWindowController : WindowControllerAbstract {
            .Subscribe(res => {
                responseData = res;
                isCompleate = true;
+           }, err => {
+               UnityEngine.Debug.LogException(err);
+               isCompleate = true;
            });
     }
 
@@ -42,8 +45,10 @@ public class UserOptionWindowController : WindowControllerAbstract {
     }
 
     public override void onWindowOpen() {
-        // responseData is set before isCompleate, so it is filled by the time the window opens.
-        parent.GetComponent<UserOptionDataController>().SetData(responseData);
+        // responseData is set before isCompleate on success; it stays null if the request failed.
+        if (responseData != null) {
+            parent.GetComponent<UserOptionDataController>().SetData(responseData);
+        }
     }
 
     public override void onWindowClose() {
