@@ -57,10 +57,13 @@ public class UserTitleChangeWindowController : WindowControllerAbstract {
                          "title_id=" + newTitle;
         api.GetRequest<SuccessResponse>("user/title_change"+ query, header)
            .Subscribe(res => {
-                // The local title changes only after the server accepts it. Without a reply,
-                // isComplete stays false and the window never finishes closing.
+                // The local title changes only after the server accepts it. On an error the
+                // title stays as it was and the window still finishes closing.
                 outGameData.UserModel.ModelData.TitleId = newTitle;
                 outGameData.ChangeUserModel();
+                isComplete = true;
+           }, err => {
+                UnityEngine.Debug.LogException(err);
                 isComplete = true;
            });
     }
