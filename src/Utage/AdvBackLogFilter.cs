@@ -44,6 +44,7 @@ namespace Utage
 
         void OnAddPage(AdvBacklogManager backlogManager)
         {
+            if (Disable) return;
             // A page is logged only if the current window's name is listed; an empty list ignores
             // every page.
             backlogManager.IgnoreLog = !filterMessageWindowNames.Contains(Engine.MessageWindowManager.CurrentWindow.Name);
