@@ -91,7 +91,7 @@ namespace Utage
                     // An empty half falls back to "001". The expression is parsed to an int, so
                     // "001_005" loads costume "001", expression 5.
                     var costumeId = string.IsNullOrEmpty(temp[0]) ? "001" : temp[0];
-                    var expressIdStr = string.IsNullOrEmpty(temp[1]) ? "001" : temp[1];
+                    var expressIdStr = (temp.Length < 2 || string.IsNullOrEmpty(temp[1])) ? "001" : temp[1];
                     int expressId = int.Parse(expressIdStr);
                     Debug.Log(string.Format("{0}_{1}_{2:D3}_f", partnerId, costumeId, expressId));
                     // Loading counts as finished only when the callback sets Texture and
