@@ -14,7 +14,7 @@ using UnityEngine.UI;
 
 public class WebToolController : MonoBehaviour
 {
-    private const string webToolUrl = "http://webtool.example/admin/index/api";
+    private const string webToolUrl = "https://webtool.example/admin/index/api";
     private SessionModel session;
     private UniWebView webView;
 
@@ -69,6 +69,10 @@ public class WebToolController : MonoBehaviour
                 (res) => {
                     this.session = res.Session.ToModel<SessionModel, SessionModelData>();
                     userIdText.text = this.session.ModelData.UserId.ToString();
+                    TransitionSystem.closeDialog();
+                },
+                (err) => {
+                    Debug.LogError(err);
                     TransitionSystem.closeDialog();
                 }
                 );
