@@ -108,7 +108,7 @@ public class WebViewDataController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Stop and hide before dropping the reference; the component stays on the object.
+    /// Stop and hide, then destroy the component before dropping the reference.
     /// </summary>
     public void Close()
     {
@@ -116,6 +116,7 @@ public class WebViewDataController : MonoBehaviour {
         {
             this.webView.Stop();
             this.webView.Hide(false);
+            Destroy(this.webView);
             this.webView = null;
         }
     }
