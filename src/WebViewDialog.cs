@@ -116,6 +116,7 @@ public class WebViewDialog : TitleDialog
 			// Clearing the reference makes repeated Close calls do nothing.
 			this.webView.Stop();
 			this.webView.Hide(transitionDuration : 0.4f);
+			Destroy(this.webView, 0.4f);
 			this.webView = null;
 		}
 	}
