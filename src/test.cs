@@ -175,14 +175,14 @@ public class test : MonoBehaviour
     void Complite()
     {
         ProgresSlider.value = 1;
-        // Average, Min and Max throw on an empty list, so this needs at least one sample of 10
-        // frames.
+        // Average, Min and Max throw on an empty list, so 0 is shown when no sample of 10
+        // frames was taken.
         ProgressText.text = string.Format(
             "Complite!" +
             "\nFPS:{0}" +
             "\nMin:{1}" +
             "\nMax:{2}",
-            totalFps.Average(), totalFps.Min(), totalFps.Max());
+            totalFps.DefaultIfEmpty().Average(), totalFps.DefaultIfEmpty().Min(), totalFps.DefaultIfEmpty().Max());
         // Clearing Installing restores sleep and stops the stopwatch through the observer in
         // Start.
         Installing = false;
