@@ -141,6 +141,25 @@ namespace Revolve.Tests
         }
 
         [Fact]
+        public void Alchemy_TheServerRefuses_LeavesTheLocalGoldAndCardsAsTheyWere()
+        {
+            // The server has already spent the gold and materials of recipe 2, which the local data still shows.
+            DataLayerTests.Send(api + "card/evolution?recipe_id=2", null, Data.SessionModel.GetHeaderData());
+            Open("Alchemy", "CardAlchemyWindow");
+            TapCard("CardAlchemyWindow", "Alchemy/AlchemyUserCard", 1);
+            var gold = Data.UserModel.ModelData.Gold;
+            var evolved = Data.GetHaveCardNum("card_0008");
+
+            Tap("MainTransition/CardAlchemyWindow/Alchemy");
+            Expect("カードを進化しますか？");
+            Ok();
+            Expect("Aコインが足りません。", true);
+
+            Assert.Equal(gold, Data.UserModel.ModelData.Gold);
+            Assert.Equal(evolved, Data.GetHaveCardNum("card_0008"));
+        }
+
+        [Fact]
         public void SellSubtotal_IsThePriceOfEveryQueuedCopy_AndASlotTapTakesOneBack()
         {
             Open("Sell", "CardSellWindow");
