@@ -90,6 +90,16 @@ namespace Revolve.Tests
         }
 
         [Fact]
+        public void ADeckNameWithAnAmpersandIsSavedWhole()
+        {
+            Tap(Menu + "DeckInfo/NameEdit");
+            Assert.True(Engine.Type("RootCanvas/InputFieldDialog(Clone)/InputField", "速攻&連撃"));
+            Tap("RootCanvas/InputFieldDialog(Clone)/PositiveButton");
+            Run(() => Text(Menu + "DeckInfo/Name") == "速攻&連撃" && Idle());
+            Assert.Equal("速攻&連撃", ServerDeck(1).Name);
+        }
+
+        [Fact]
         public void TheLeaderOfDeck2IsChanged()
         {
             Tap(Menu + "Right");
