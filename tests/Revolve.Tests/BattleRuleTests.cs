@@ -243,6 +243,37 @@ namespace Revolve.Tests
             Assert.Equal(0, engine.ProcessStackCount);
         }
 
+        [Fact]
+        public void RandomSelectCardsWithoutFormatValuesUsesItsArguments()
+        {
+            Singleton<LocalConnector>.Destroy();
+            Table("Game").AddObject("Card", new Core.Data.Object());
+            Singleton<Manager>.Instance.GetObject("Game/Card").AddObject("c1", new Core.Data.Object());
+            var select = new TextInjector(@"<Mapping>
+  <Pick name='Pick' type='Game.Battle.Effect.Action.RandomSelectCards'>
+    <Argument name='Out' type='string'>Picked</Argument>
+    <Argument name='Host' type='string'>PlayerOne</Argument>
+  </Pick>
+</Mapping>").Injection<Behavior>("Pick");
+            var param = new ProcessingParam { communicator = Communicator.CreateLocalCommunicator() };
+            param.communicator.Connect("Select-Test");
+            var ui = Communicator.CreateLocalCommunicator();
+            ui.Connect("Select-Test");
+
+            Assert.Equal(Behavior.State.Playing, select.Run(param));
+            var request = new JSONCommunicateObject();
+            request.ConvertFromJson(ui.GetCommand());
+            Assert.Equal("PlayerOne", request.GetValue("Host"));
+            Assert.Equal(Behavior.State.Playing, select.Run(param));
+
+            var reply = new JSONCommunicateObject();
+            reply.SetName("Select");
+            reply.SetValue("Cards", "c1");
+            ui.Send(reply.ConvertToJson());
+            Assert.Equal(Behavior.State.Finish, select.Run(param));
+            Assert.NotNull(Singleton<Manager>.Instance.GetObject("Picked/c1"));
+        }
+
         static void Set(Engine engine, string field, object value)
         {
             typeof(Engine).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(engine, value);
