@@ -122,6 +122,23 @@ namespace Revolve.Tests
         }
 
         [Fact]
+        public void Missions_AWaitingSlotPastItsOpenTimeKeepsItsSearchDotsMoving()
+        {
+            Open("Mission", "MissionWindow");
+            Tap(Missions + "Tabs/Normal");
+            ReceiveTopMission();
+            var slot = Rows(Missions + "List", "Mission/MissionItem")[0];
+            var wait = Data.Mission.UserNormalMissionDataList.First(x => x.OpenAt > DateTime.Now.AddHours(11));
+            // 10 s before the open time the title has one dot; 6 s after it, with no next mission yet, two.
+            wait.OpenAt = DateTime.Now.AddSeconds(10.5);
+            Frames(2);
+            Assert.Equal("ミッション検索中。", Text(slot, "Content/OpenWait/Title"));
+            wait.OpenAt = DateTime.Now.AddSeconds(-6.5);
+            Frames(2);
+            Assert.Equal("ミッション検索中。。", Text(slot, "Content/OpenWait/Title"));
+        }
+
+        [Fact]
         public void Presents_ReceiveLockDeleteAndDeleteAll()
         {
             var stones = Data.UserModel.ModelData.StoneFree;
