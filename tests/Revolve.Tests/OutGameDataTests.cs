@@ -109,6 +109,15 @@ namespace Revolve.Tests
         }
 
         [Fact]
+        public void AddUserExp_EnoughForTheLastRankReachesIt()
+        {
+            var container = Start("maxrank");
+            // 3200 is the total exp of rank 10, the last row of user_rank.
+            container.AddUserExp(3200 - container.UserModel.ModelData.Exp);
+            Assert.Equal(10, container.UserModel.ModelData.Rank);
+        }
+
+        [Fact]
         public void ApiErrorAndTimeout_ReachWindowErrorHandle()
         {
             var container = Start("errors");
