@@ -178,6 +178,25 @@ namespace Revolve.Tests
         }
 
         [Fact]
+        public void SellSlot_EmptiedByReset_ALongTapOpensNoDetail()
+        {
+            Open("Sell", "CardSellWindow");
+            TapCard("CardSellWindow", "Sell/SellUserCard", 1);
+            TapCard("CardSellWindow", "Sell/SellUserCard", 1);
+            Run(() => Text("MainTransition/CardSellWindow/Subtotal") != "0");
+            Tap("MainTransition/CardSellWindow/Reset");
+
+            // A finger held on the emptied slot past the long-tap time, then lifted.
+            var slot = Engine.Find("MainTransition/CardSellWindow/SellArea/Card1").GetComponent<SellAreaCard>();
+            var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+            slot.OnPointerDown(data);
+            Frames(45);
+            slot.OnPointerUp(data);
+            Assert.Null(TransitionSystem.GetDialogObject());
+            Assert.Null(GameObject.Find("CardDetail(Clone)"));
+        }
+
+        [Fact]
         public void Craft_WithTooFewCraftPoints_IsRefused()
         {
             Open("Craft", "CardCraftWindow");
