@@ -274,6 +274,19 @@ namespace Revolve.Tests
             Assert.NotNull(Singleton<Manager>.Instance.GetObject("Picked/c1"));
         }
 
+        [Fact]
+        public void CallProcessFillsNextFromAccessorsWithoutNextArgs()
+        {
+            var call = new CallProcess();
+            var args = new Arguments();
+            args.Add("Next", "string", "{0}");
+            call.ArgumentsInjection(args);
+            call.InstanceInjection("Target", new Constant("string", "Sub"));
+            var param = new ProcessingParam();
+            call.Run(param);
+            Assert.Equal("Sub", param.nextProcess);
+        }
+
         static void Set(Engine engine, string field, object value)
         {
             typeof(Engine).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(engine, value);
