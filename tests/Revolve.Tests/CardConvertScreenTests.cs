@@ -141,6 +141,25 @@ namespace Revolve.Tests
         }
 
         [Fact]
+        public void Alchemy_TheServerRefuses_LeavesTheLocalGoldAndCardsAsTheyWere()
+        {
+            // The server has already spent the gold and materials of recipe 2, which the local data still shows.
+            DataLayerTests.Send(api + "card/evolution?recipe_id=2", null, Data.SessionModel.GetHeaderData());
+            Open("Alchemy", "CardAlchemyWindow");
+            TapCard("CardAlchemyWindow", "Alchemy/AlchemyUserCard", 1);
+            var gold = Data.UserModel.ModelData.Gold;
+            var evolved = Data.GetHaveCardNum("card_0008");
+
+            Tap("MainTransition/CardAlchemyWindow/Alchemy");
+            Expect("カードを進化しますか？");
+            Ok();
+            Expect("Aコインが足りません。", true);
+
+            Assert.Equal(gold, Data.UserModel.ModelData.Gold);
+            Assert.Equal(evolved, Data.GetHaveCardNum("card_0008"));
+        }
+
+        [Fact]
         public void SellSubtotal_IsThePriceOfEveryQueuedCopy_AndASlotTapTakesOneBack()
         {
             Open("Sell", "CardSellWindow");
@@ -156,6 +175,25 @@ namespace Revolve.Tests
 
             Tap("MainTransition/CardSellWindow/Reset");
             Assert.Equal("0", Text("MainTransition/CardSellWindow/Subtotal"));
+        }
+
+        [Fact]
+        public void SellSlot_EmptiedByReset_ALongTapOpensNoDetail()
+        {
+            Open("Sell", "CardSellWindow");
+            TapCard("CardSellWindow", "Sell/SellUserCard", 1);
+            TapCard("CardSellWindow", "Sell/SellUserCard", 1);
+            Run(() => Text("MainTransition/CardSellWindow/Subtotal") != "0");
+            Tap("MainTransition/CardSellWindow/Reset");
+
+            // A finger held on the emptied slot past the long-tap time, then lifted.
+            var slot = Engine.Find("MainTransition/CardSellWindow/SellArea/Card1").GetComponent<SellAreaCard>();
+            var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+            slot.OnPointerDown(data);
+            Frames(45);
+            slot.OnPointerUp(data);
+            Assert.Null(TransitionSystem.GetDialogObject());
+            Assert.Null(GameObject.Find("CardDetail(Clone)"));
         }
 
         [Fact]
