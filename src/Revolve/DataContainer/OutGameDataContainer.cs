@@ -186,7 +186,6 @@ namespace Revolve.DataContainer
         /// </summary>
         string lastBattleKey = string.Empty;
 
-        // TicketID:619
         /// <summary>
         /// 最後に行ったランクマッチID
         /// </summary>
@@ -861,7 +860,6 @@ namespace Revolve.DataContainer
             }
         }
 
-        // Ticket:502
         /// <summary>
         /// 現在の月の累計購入額用変数
         /// ログインごとに更新
