@@ -1,5 +1,4 @@
 using Rev = Revolve.DataContainer.OutGameDataContainer;
-using RevMB = Revolve.Utility.MonoBehaviour;
 using UnityEngine;
 using LANLEDOR.TransitionSystem;
 

@@ -1,7 +1,6 @@
 using Revolve.Utility;
 using LANLEDOR.TransitionSystem;
 using Rev = Revolve.DataContainer.OutGameDataContainer;
-using RevMB = Revolve.Utility.MonoBehaviour;
 
 /// <summary>
 /// Mission controller with nothing to load up front; the mission list starts when the window opens.
