@@ -279,8 +279,7 @@ public class SROptions
             .Post("https://slack.com/api/files.upload", sendForm)
             .Select(x =>
             {
-                var obj = JsonMapper.ToObject<SendSlackFileData>(x);
-                return obj;
+                return JsonMapper.ToObject<SendSlackFileData>(x);
             })
             .StartAsCoroutine(result =>
             {

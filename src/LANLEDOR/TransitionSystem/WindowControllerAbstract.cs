@@ -119,8 +119,7 @@ namespace LANLEDOR.TransitionSystem
 			System.Reflection.MethodInfo method = window.GetMethod( key );
 			// CreateDelegate throws if the key names no public method or its signature does not
 			// match EventHandle.
-			TransitionSystem.EventHandle handle = (TransitionSystem.EventHandle)System.Delegate.CreateDelegate( typeof( TransitionSystem.EventHandle ), this, method );
-			return handle;
+			return (TransitionSystem.EventHandle)System.Delegate.CreateDelegate( typeof( TransitionSystem.EventHandle ), this, method );
 		}
 	}
 }

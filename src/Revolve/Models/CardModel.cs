@@ -182,8 +182,7 @@ namespace Revolve.Models
             }
 
             // Takes the first sell group matching both the group name and rarity.
-            var sell = SellGroupModel.GetSellGroupModelFist(modelData.SellGroup, modelData.RarityId);
-            return sell;
+            return SellGroupModel.GetSellGroupModelFist(modelData.SellGroup, modelData.RarityId);
         }
 
         /// <summary>

@@ -36,8 +36,7 @@ namespace Revolve.Models
         public static List<MasterPackScheduleModel> GetCurrentPackMaster()
         {
             var list = GetAllModel();
-            var packMaster = GetAvailableModels<MasterPackScheduleModel, MasterPackScheduleModelData>(list);
-            return packMaster;
+            return GetAvailableModels<MasterPackScheduleModel, MasterPackScheduleModelData>(list);
         }
 
         /// <summary>

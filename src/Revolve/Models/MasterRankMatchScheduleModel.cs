@@ -39,8 +39,7 @@ namespace Revolve.Models
         public static List<MasterRankMatchScheduleModel> GetCurrentModel()
         {
             var list = GetAllModel();
-            var rankmatches = GetAvailableModels<MasterRankMatchScheduleModel, MasterRankMatchScheduleModelData>(list);
-            return rankmatches;
+            return GetAvailableModels<MasterRankMatchScheduleModel, MasterRankMatchScheduleModelData>(list);
         }
 
         /// <summary>

@@ -146,8 +146,7 @@ namespace Revolve.Utility.Resource
 			// Gives urlAsset + "Android/" + versionAsset + path, e.g. "…/Android/12/battle/xml".
 			// The platform segment is fixed, whatever the device.
 			string urlBase = string.Format("{0}{1}/{2}", InitializeDataContainer.Instance.urlAsset, "Android", InitializeDataContainer.Instance.versionAsset);
-			var url = string.Format("{0}{1}", urlBase, BundlePath);
-			return url;
+			return string.Format("{0}{1}", urlBase, BundlePath);
 		}
 
 		public static IEnumerator LoadAssetBundleUniRx<T> (string bundleUrl, string bundlePass, IObserver<T> observer) where T : UnityEngine.Object {
