@@ -131,7 +131,7 @@ public class UserOptionDataController : MonoBehaviour {
         var tx = responseData.TotalGold.ToString();
         dictionary.Add("累計Aコイン", tx);
 
-        var texp = responseData.TotalExp.ToString().ToString();
+        var texp = responseData.TotalExp.ToString();
         dictionary.Add("累計経験値", texp);
 
         dictionary.Add("title_2", "ソロプレイ");
