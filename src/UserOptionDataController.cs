@@ -122,56 +122,56 @@ public class UserOptionDataController : MonoBehaviour {
         // Each "title_" key needs a distinct number, as Dictionary.Add throws on a duplicate key.
         dictionary.Add("title_1", "総合");
 
-        var lsg = responseData.LoginSuccessionNum.ToString();
-        dictionary.Add("連続ログイン日数", lsg);
+        var loginSuccessionNum = responseData.LoginSuccessionNum.ToString();
+        dictionary.Add("連続ログイン日数", loginSuccessionNum);
 
-        var tlg = responseData.LoginCount.ToString();
-        dictionary.Add("通算ログイン日数", tlg);
+        var loginCount = responseData.LoginCount.ToString();
+        dictionary.Add("通算ログイン日数", loginCount);
 
-        var tx = responseData.TotalGold.ToString();
-        dictionary.Add("累計Aコイン", tx);
+        var totalGold = responseData.TotalGold.ToString();
+        dictionary.Add("累計Aコイン", totalGold);
 
-        var texp = responseData.TotalExp.ToString();
-        dictionary.Add("累計経験値", texp);
+        var totalExp = responseData.TotalExp.ToString();
+        dictionary.Add("累計経験値", totalExp);
 
         dictionary.Add("title_2", "ソロプレイ");
 
-        var tpc = responseData.TotalPlayCount.ToString();
-        dictionary.Add("総プレイ数", tpc);
+        var totalPlayCount = responseData.TotalPlayCount.ToString();
+        dictionary.Add("総プレイ数", totalPlayCount);
 
-        var twc = responseData.TotalWinCount.ToString();
-        dictionary.Add("総クリア数", twc);
+        var totalWinCount = responseData.TotalWinCount.ToString();
+        dictionary.Add("総クリア数", totalWinCount);
 
-        var tnc = responseData.TotalNoContinueCount.ToString();
-        dictionary.Add("総ノーコン数", tnc);
+        var totalNoContinueCount = responseData.TotalNoContinueCount.ToString();
+        dictionary.Add("総ノーコン数", totalNoContinueCount);
 
         dictionary.Add("title_3", "マルチプレイ");
 
-        var tfwc = responseData.TotalFreeWinCount.ToString();
-        dictionary.Add("フリーマッチ勝利数", tfwc);
+        var totalFreeWinCount = responseData.TotalFreeWinCount.ToString();
+        dictionary.Add("フリーマッチ勝利数", totalFreeWinCount);
 
-        var fww = responseData.FreeWinSuccessionNum.ToString();
-        dictionary.Add("フリーマッチ現在連勝数", fww);
+        var freeWinSuccessionNum = responseData.FreeWinSuccessionNum.ToString();
+        dictionary.Add("フリーマッチ現在連勝数", freeWinSuccessionNum);
 
-        var fwbest = responseData.FreeWinHeighestSuccessionNum.ToString();
-        dictionary.Add("フリーマッチベスト連勝数", fwbest);
+        var freeWinHeighestSuccessionNum = responseData.FreeWinHeighestSuccessionNum.ToString();
+        dictionary.Add("フリーマッチベスト連勝数", freeWinHeighestSuccessionNum);
 
-        var trwc = responseData.TotalRankWinCount.ToString();
-        dictionary.Add("ランクマッチ勝利数", trwc);
+        var totalRankWinCount = responseData.TotalRankWinCount.ToString();
+        dictionary.Add("ランクマッチ勝利数", totalRankWinCount);
 
-        var rmww = responseData.RankWinSuccessionNum.ToString();
-        dictionary.Add("ランクマッチ現在連勝数", rmww);
+        var rankWinSuccessionNum = responseData.RankWinSuccessionNum.ToString();
+        dictionary.Add("ランクマッチ現在連勝数", rankWinSuccessionNum);
 
-        var rmwbest = responseData.RankWinHeighestSuccessionNum.ToString();
-        dictionary.Add("ランクマッチベスト連勝数", rmwbest);
+        var rankWinHeighestSuccessionNum = responseData.RankWinHeighestSuccessionNum.ToString();
+        dictionary.Add("ランクマッチベスト連勝数", rankWinHeighestSuccessionNum);
 
         dictionary.Add("title_4", "カード");
 
-        var cecount = responseData.CardEvolutionCount.ToString();
-        dictionary.Add("カード進化数", cecount);
+        var cardEvolutionCount = responseData.CardEvolutionCount.ToString();
+        dictionary.Add("カード進化数", cardEvolutionCount);
 
-        var ccount = responseData.CardCraftCount.ToString();
-        dictionary.Add("カードクラフト数", ccount);
+        var cardCraftCount = responseData.CardCraftCount.ToString();
+        dictionary.Add("カードクラフト数", cardCraftCount);
 
         dictionary.Add("title_5", "使用回数上位5パートナー");
 
