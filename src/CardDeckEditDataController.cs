@@ -379,7 +379,7 @@ public class CardDeckEditDataController : MonoBehaviour {
             //ユーザーのデータをAPIで送る
 
             SessionModel sessionModel = OutGameDataContainer.Instance.SessionModel;
-            Headers params1 = sessionModel.GetHeaderData();
+            Headers headers = sessionModel.GetHeaderData();
             bool isSucceed = false;
             bool isFailed = false;
             
@@ -387,7 +387,7 @@ public class CardDeckEditDataController : MonoBehaviour {
             // above.
             string getString = "?deck_id=" + editDeck.ModelData.DeckId + "&card_ids=" + editDeck.ToIdsString() + "&leader_card_id=" + editDeck.ModelData.LeaderCardId;
             
-            Revolve.Utility.MonoBehaviour.Singleton<JsonApiModel>.Instance.GetRequest<DeckNameEditResponse>("deck/edit" + getString, params1, null).Subscribe(
+            Revolve.Utility.MonoBehaviour.Singleton<JsonApiModel>.Instance.GetRequest<DeckNameEditResponse>("deck/edit" + getString, headers, null).Subscribe(
                 (DeckNameEditResponse res) => {
                     isSucceed = true;
                 },
