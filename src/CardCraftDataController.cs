@@ -246,14 +246,14 @@ public class CardCraftDataController : MonoBehaviour {
 
         SessionModel sessionModel = OutGameDataContainer.Instance.SessionModel;
 
-        Headers params1 = sessionModel.GetHeaderData();
+        Headers headers = sessionModel.GetHeaderData();
         JsonApiModel api = new JsonApiModel();
         bool isSucceed = false;
         bool isFailed = false;
 
         string getString = "?card_id=" + selectCraftCardModel.ModelData.CardId;
 
-		api.GetRequest<CardCraftResponse>("card/creating" + getString, params1, null).Subscribe(
+		api.GetRequest<CardCraftResponse>("card/creating" + getString, headers, null).Subscribe(
 			(CardCraftResponse res) => {
                 Craft();
                 isSucceed = true;
