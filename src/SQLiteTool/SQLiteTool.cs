@@ -44,8 +44,8 @@ namespace SQLiteTool
                 // Get instance fields.
                 foreach (FieldInfo field in fields)
                 {
-                    var fields1 = Attribute.GetCustomAttributes(field);
-                    SQLColumnName att = fields1.FirstOrDefault(x => x is SQLColumnName) as SQLColumnName;
+                    var attributes = Attribute.GetCustomAttributes(field);
+                    SQLColumnName att = attributes.FirstOrDefault(x => x is SQLColumnName) as SQLColumnName;
 
                     object rowdata = null;
 
