@@ -247,7 +247,7 @@ namespace Revolve.Utility
 
                     // ストーリー時のパートナー限定での戦闘数カウント
                     case "partner_quest_group_play":
-                        int cnt0 = 0;
+                        int playCount = 0;
                         // Counts wins plus losses across every partner quest listed for this
                         // target, skipping quests the player has no record for.
                         PartnerQuestModel.GetPartnerQuest(target).ForEach(x =>
@@ -255,22 +255,22 @@ namespace Revolve.Utility
                                 string q_id = x.ModelData.QuestId;
                                 if (userQuests.PartnerQuests.ContainsKey(q_id))
                                 {
-                                    cnt0 += (userQuests.PartnerQuests[q_id].WinCount + userQuests.PartnerQuests[q_id].LoseCount);
+                                    playCount += (userQuests.PartnerQuests[q_id].WinCount + userQuests.PartnerQuests[q_id].LoseCount);
                                 }
                             });
-                        return cnt0;
+                        return playCount;
 
                     case "partner_quest_group_win":
-                        int cnt1 = 0;
+                        int winCount = 0;
                         PartnerQuestModel.GetPartnerQuest(target).ForEach(x =>
                             {
                                 string q_id = x.ModelData.QuestId;
                                 if (userQuests.PartnerQuests.ContainsKey(q_id))
                                 {
-                                    cnt1 += (userQuests.PartnerQuests[q_id].WinCount);
+                                    winCount += (userQuests.PartnerQuests[q_id].WinCount);
                                 }
                             });
-                        return cnt1;
+                        return winCount;
                 }
 
                 return 0;
