@@ -18,14 +18,14 @@ public class AdvDebug : MonoBehaviour {
 
         // Clears the list first so reopening the screen does not add duplicate buttons.
         contents.ItemList.Clear();
-        string str = "test1_0";
+        string testLabelPrefix = "test1_0";
 
         for (int i = 1; i < 13; i++) {
             //ボタン作成
             GameObject obj = GameObject.Instantiate(advDebugButtonPrefab) as GameObject;
             AdvDebugButton button = obj.GetComponent<AdvDebugButton>();
             // Pads to two digits, so i = 1 gives "test1_001" and i = 12 gives "test1_012".
-            button.SetTitle(str + string.Format("{0:D2}", i));
+            button.SetTitle(testLabelPrefix + string.Format("{0:D2}", i));
             button.SetScenarioMode();
 
             //登録
@@ -34,21 +34,21 @@ public class AdvDebug : MonoBehaviour {
         }
 
 
-        string str2 = "story1_";
+        string storyLabelPrefix = "story1_";
 
         // Titles run story1_0 to story1_21 without padding and stay in the default mode.
         for (int i = 0; i < 22; i++) { 
             //ボタン作成
             GameObject obj = GameObject.Instantiate(advDebugButtonPrefab) as GameObject;
             AdvDebugButton button = obj.GetComponent<AdvDebugButton>();
-            button.SetTitle(str2 + i);
+            button.SetTitle(storyLabelPrefix + i);
 
             //登録
             contents.ItemList.Add(obj);
 
         }
 
-        string str3 = "scenario";
+        string scenarioLabelPrefix = "scenario";
         //スクロールリスト更新
         for (int i = 1; i < 7; i++) {
 
@@ -57,7 +57,7 @@ public class AdvDebug : MonoBehaviour {
                 //ボタン作成
                 GameObject obj = GameObject.Instantiate(advDebugButtonPrefab) as GameObject;
                 AdvDebugButton button = obj.GetComponent<AdvDebugButton>();
-                button.SetTitle(str3 + i + "_" + j);
+                button.SetTitle(scenarioLabelPrefix + i + "_" + j);
                 button.SetScenarioMode();
 
                 //登録
