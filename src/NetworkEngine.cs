@@ -316,10 +316,10 @@ public class NetworkEngine : PhotonSingleton<NetworkEngine>
 					var temp = true;
 					var errorlist = new List<string>();
 					var bd = this.GetPlayerData();
-					for (int ddd = 0; ddd < 2; ddd++)
+					for (int playerIndex = 0; playerIndex < 2; playerIndex++)
 					{
-						var player = bd[ddd];
-						var rec_player = recText.playerData[ddd];
+						var player = bd[playerIndex];
+						var rec_player = recText.playerData[playerIndex];
 
 						if (player.Player != rec_player.Player)
 						{
@@ -467,12 +467,12 @@ public class NetworkEngine : PhotonSingleton<NetworkEngine>
 	private List<PlayerData> GetPlayerData()
 	{
 		var controllerType = new List<PlayerData>();
-		for (var ddd = 0; ddd < 2; ddd++)
+		for (var playerIndex = 0; playerIndex < 2; playerIndex++)
 		{
 			var playerData = new PlayerData();
 
-			var user = Core.Utility.Singleton<Core.Data.Manager>.Instance.GetObject("" + ((GameEngine.ControllerType)ddd).ToString());
-			playerData.Player = (GameEngine.ControllerType)ddd;
+			var user = Core.Utility.Singleton<Core.Data.Manager>.Instance.GetObject("" + ((GameEngine.ControllerType)playerIndex).ToString());
+			playerData.Player = (GameEngine.ControllerType)playerIndex;
 			playerData.Life = user.GetValue("Life").ValueToInteger();
 			playerData.Material = user.GetObject("Grave").ObjectCount;
 			playerData.Deck = user.GetObject("Library").ObjectCount;
