@@ -68,18 +68,18 @@ public class WebViewDataController : MonoBehaviour {
             //こちらで求める場合1％余分に空く可能性が上がる
             //marginの
             var t = sceneRate / windowRatio;
-            var _mg = (1 - t) * 0.5f;
+            var margin = (1 - t) * 0.5f;
             //4左、6右、8上、2下
-            this.webView.insets = new UniWebViewEdgeInsets((int)(mt * UniWebViewHelper.screenHeight), (int)((ml * UniWebViewHelper.screenWidth) + (UniWebViewHelper.screenWidth * _mg)), (int)(mb * UniWebViewHelper.screenHeight), (int)((mr * UniWebViewHelper.screenWidth) + (UniWebViewHelper.screenWidth * _mg)));
-            Debug.Log(string.Format("{0},{1},{2},{3}", (int)(mt * UniWebViewHelper.screenHeight), (int)((ml * UniWebViewHelper.screenWidth) + (UniWebViewHelper.screenWidth * _mg)), (int)(mb * UniWebViewHelper.screenHeight), (int)((mr * UniWebViewHelper.screenWidth) + (UniWebViewHelper.screenWidth * _mg))));
+            this.webView.insets = new UniWebViewEdgeInsets((int)(mt * UniWebViewHelper.screenHeight), (int)((ml * UniWebViewHelper.screenWidth) + (UniWebViewHelper.screenWidth * margin)), (int)(mb * UniWebViewHelper.screenHeight), (int)((mr * UniWebViewHelper.screenWidth) + (UniWebViewHelper.screenWidth * margin)));
+            Debug.Log(string.Format("{0},{1},{2},{3}", (int)(mt * UniWebViewHelper.screenHeight), (int)((ml * UniWebViewHelper.screenWidth) + (UniWebViewHelper.screenWidth * margin)), (int)(mb * UniWebViewHelper.screenHeight), (int)((mr * UniWebViewHelper.screenWidth) + (UniWebViewHelper.screenWidth * margin))));
         }
         else
         {
             //エリアの横幅ではなく、ディスプレイの横幅に合わせたエリアの縦幅を求める
             var t = windowRatio / sceneRate;
-            var _mg = (1 - t) * 0.5f;
-            this.webView.insets = new UniWebViewEdgeInsets((int)(mt * UniWebViewHelper.screenHeight + (UniWebViewHelper.screenHeight * _mg)), (int)(ml * UniWebViewHelper.screenWidth), (int)(mb * UniWebViewHelper.screenHeight + (UniWebViewHelper.screenHeight * _mg)), (int)(mr * UniWebViewHelper.screenWidth));
-            Debug.Log(string.Format("{0},{1},{2},{3}", (int)(mt * UniWebViewHelper.screenHeight + (UniWebViewHelper.screenHeight * _mg)), (int)(ml * UniWebViewHelper.screenWidth), (int)(mb * UniWebViewHelper.screenHeight + (UniWebViewHelper.screenHeight * _mg)), (int)(mr * UniWebViewHelper.screenWidth)));
+            var margin = (1 - t) * 0.5f;
+            this.webView.insets = new UniWebViewEdgeInsets((int)(mt * UniWebViewHelper.screenHeight + (UniWebViewHelper.screenHeight * margin)), (int)(ml * UniWebViewHelper.screenWidth), (int)(mb * UniWebViewHelper.screenHeight + (UniWebViewHelper.screenHeight * margin)), (int)(mr * UniWebViewHelper.screenWidth));
+            Debug.Log(string.Format("{0},{1},{2},{3}", (int)(mt * UniWebViewHelper.screenHeight + (UniWebViewHelper.screenHeight * margin)), (int)(ml * UniWebViewHelper.screenWidth), (int)(mb * UniWebViewHelper.screenHeight + (UniWebViewHelper.screenHeight * margin)), (int)(mr * UniWebViewHelper.screenWidth)));
         }
 
 
