@@ -70,8 +70,8 @@ public class MissionDataController : MonoBehaviour
 	{
         tabController.SetCallback(ShowMissionList);
 		// イベントタブがあるかどうか
-		int evcnt = (MissionManager.GetEventMissions().Count);
-		if (evcnt > 0) {
+		int eventMissionCount = (MissionManager.GetEventMissions().Count);
+		if (eventMissionCount > 0) {
             tabController.SetMissionTab(MissionTabController.MissionTabTypes.Event);
             ShowMissionList(0);
 		} else {
@@ -88,20 +88,20 @@ public class MissionDataController : MonoBehaviour
         List<System.Tuple<UserMissionModelData, MasterMissionModel>> list = null;
         ShowMissionType = (MissionTypes)n;
         if (n == (int)MissionTypes.Event) {
-            var lml = MissionManager.GetEventMissions(); 
+            var missions = MissionManager.GetEventMissions(); 
             // Sorting by descending State puts achieved (2) and received (3) missions ahead of
             // unfinished ones; normal missions keep their source order.
-            list = lml.Select(x => new System.Tuple<UserMissionModelData, MasterMissionModel>(x.Item1,x.Item2))
+            list = missions.Select(x => new System.Tuple<UserMissionModelData, MasterMissionModel>(x.Item1,x.Item2))
                 .OrderByDescending(x => x.Item1.State).ToList();
             }
             else if (n == (int)MissionTypes.Normal) {
-            var lml = MissionManager.GetNormalMissions(); 
-            list = lml.Select(x => new System.Tuple<UserMissionModelData, MasterMissionModel>(x.Item1,x.Item2))
+            var missions = MissionManager.GetNormalMissions(); 
+            list = missions.Select(x => new System.Tuple<UserMissionModelData, MasterMissionModel>(x.Item1,x.Item2))
                 .ToList();
         }
         else if (n == (int)MissionTypes.Achieve) {
-            var lml = MissionManager.GetAchieveMissions(); 
-                list = lml
+            var missions = MissionManager.GetAchieveMissions(); 
+                list = missions
                 .Select(x => new System.Tuple<UserMissionModelData, MasterMissionModel>(x.Item1,x.Item2))
                 .OrderByDescending(x => x.Item1.State).ToList();
 		}
