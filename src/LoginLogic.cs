@@ -307,15 +307,15 @@ public partial class LoginLogic : MonoBehaviour
                     session.GetHeaderData(), null)
                     .Subscribe(_ =>
                     {
-                        StoryQuestModel onePiceQuestModel = StoryQuestModel.GetQuest("story1_0");
-                        QuestCommonData onePiceQuestData = onePiceQuestModel.ToCommonData();
+                        StoryQuestModel tutorialQuestModel = StoryQuestModel.GetQuest("story1_0");
+                        QuestCommonData tutorialQuestData = tutorialQuestModel.ToCommonData();
 
                         var deck = OutGameDataContainer.Instance.GetCurrentDeck();
                         HTTP.Headers header = OutGameDataContainer.Instance.SessionModel.GetHeaderData();
                         var partenerId = OutGameDataContainer.Instance.UserModel.ModelData.PartnerId;
                         // The deck id is fixed at 1 and the leader comes from the current deck, so
                         // that deck must have a leader card.
-                        string param = "?quest_id=" + onePiceQuestData.QuestId
+                        string param = "?quest_id=" + tutorialQuestData.QuestId
                                         + "&deck_id=1"
                                         + "&main_card_id=" + deck.GetLeaderCard().ModelData.CardId
                                         + "&partner_id=" + partenerId;
@@ -325,7 +325,7 @@ public partial class LoginLogic : MonoBehaviour
                             header, null)
                             .Subscribe(res =>
                             {
-                                MatchQuestDataController.EnterQuest(res, onePiceQuestData);
+                                MatchQuestDataController.EnterQuest(res, tutorialQuestData);
                             }, OnRequestError);
                     }, OnRequestError);
             }
