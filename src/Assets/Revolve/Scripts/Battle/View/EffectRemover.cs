@@ -14,10 +14,10 @@ namespace Assets.Revolve.Scripts.Battle.View
 			// Take(1) fires once per enable, after DesotyTimer seconds; re-enabling a pooled
 			// object starts a fresh timer.
 			Observable.Interval(TimeSpan.FromSeconds(DesotyTimer)).Take(1).TakeUntilDestroy(gameObject).Subscribe(_ => {
-				var oom = GetComponent<PrefabPoolObject>();
+				var poolObject = GetComponent<PrefabPoolObject>();
 				// Pooled objects go back to the pool instead of being destroyed.
-				if (oom != null) {
-					oom.SetInactiveObject();
+				if (poolObject != null) {
+					poolObject.SetInactiveObject();
 				} else {
 					Destroy(gameObject);
 				}
