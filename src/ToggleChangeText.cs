@@ -14,13 +14,13 @@ public class ToggleChangeText : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
-		ToggleChangeTextTimer tctt = ToggleChangeTextTimer.Instance;
+		ToggleChangeTextTimer timer = ToggleChangeTextTimer.Instance;
 		// Nothing is changed until the shared timer exists.
-		if ( tctt == null ) {
+		if ( timer == null ) {
 			return;
 		}
 
-		float tg = tctt.GetNowTimeValue();
+		float tg = timer.GetNowTimeValue();
 
 		// Both texts read one shared timer, so their alphas always add up to 1 and they cross-fade
 		// in step.
