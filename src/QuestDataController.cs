@@ -139,30 +139,30 @@ public class QuestDataController : MonoBehaviour
     {
         // Builds the scene queue in order: start Adv, end Adv, then Mypage opening
         // QuestSoloWindow. Either Adv is left out when empty.
-        var drc = OutGameDataContainer.Instance;
+        var container = OutGameDataContainer.Instance;
 
         //　次の遷移先をクリア
-        drc.ClearNextSceneAndWindow();
+        container.ClearNextSceneAndWindow();
 
         // 開始Advがある場合
         if (string.IsNullOrEmpty(data.StartAdv) == false)
         {
-            drc.EnqueueAdvLabel(data.StartAdv);
-            drc.PushNextSceneNameEnum(Revolve.Utility.SceneNameEnum.Adv);
+            container.EnqueueAdvLabel(data.StartAdv);
+            container.PushNextSceneNameEnum(Revolve.Utility.SceneNameEnum.Adv);
         }
 
         // 終了Advがある場合
         if (string.IsNullOrEmpty(data.EndAdv) == false)
         {
-            drc.EnqueueAdvLabel(data.EndAdv);
-            drc.PushNextSceneNameEnum(Revolve.Utility.SceneNameEnum.Adv);
+            container.EnqueueAdvLabel(data.EndAdv);
+            container.PushNextSceneNameEnum(Revolve.Utility.SceneNameEnum.Adv);
         }
 
-        drc.SetOpenWindowName("QuestSoloWindow");
-        drc.PushNextSceneNameEnum(Revolve.Utility.SceneNameEnum.Mypage);
+        container.SetOpenWindowName("QuestSoloWindow");
+        container.PushNextSceneNameEnum(Revolve.Utility.SceneNameEnum.Mypage);
 
         // 遷移順番の1つ目
-        var nextSceneNameEnum = drc.GetNextSceneNameEnum();
+        var nextSceneNameEnum = container.GetNextSceneNameEnum();
 
         FadeSceneTransition.Instance.FadeChangeScene(nextSceneNameEnum, 0.3f);
     }
