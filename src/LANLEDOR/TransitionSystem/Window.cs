@@ -927,11 +927,11 @@ namespace LANLEDOR.TransitionSystem
             string name = animationName;
 
             // 元のアニメーションコントローラからオーバーライドコントローラを作成
-            RuntimeAnimatorController rac = animator.runtimeAnimatorController;
+            RuntimeAnimatorController animatorController = animator.runtimeAnimatorController;
             // A new override controller is created on every call, wrapping whatever controller is
             // assigned now. Once an override has been applied, that is the previous override.
-            AnimatorOverrideController aoc = new AnimatorOverrideController();
-            aoc.runtimeAnimatorController = rac;
+            AnimatorOverrideController overrideController = new AnimatorOverrideController();
+            overrideController.runtimeAnimatorController = animatorController;
 
             // 該当アニメーションがあれば、それと入れ替える
             if (null != windowAnimation && windowAnimation.ContainsKey(animationName))
@@ -943,18 +943,18 @@ namespace LANLEDOR.TransitionSystem
                 name = "other";
 
                 // AnimationClipのOverride
-                aoc["other"] = anime;
+                overrideController["other"] = anime;
                 animation = anime;
 
                 // The override is assigned only when a replacement exists; the default path plays
                 // on the controller as it is.
-                this.animator.runtimeAnimatorController = aoc;
+                this.animator.runtimeAnimatorController = overrideController;
             }
             // なければデフォルトからアニメーションを取得する
             else
             {
                 // 変更元のアニメーション名
-                animation = rac.animationClips.FirstOrDefault(anime => anime.name == animationName);
+                animation = animatorController.animationClips.FirstOrDefault(anime => anime.name == animationName);
 
                 // 見つからない場合はエラー
                 if (null == animation)
