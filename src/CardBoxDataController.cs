@@ -71,11 +71,11 @@ public class CardBoxDataController : MonoBehaviour
                     //所持していないカードはグレーアウト
                     if (haveCardIdList.Contains(allCardMaster[index].ModelData.CardId))
                     {
-                        card.InVisibleGayFrame();
+                        card.InVisibleGrayFrame();
                     }
                     else
                     {
-                        card.VisibleGayFrame();
+                        card.VisibleGrayFrame();
                     }
                 }
             };

@@ -42,12 +42,12 @@ public class CardBoxUserCard : CardIconSimple
         }
     }
 
-    public void VisibleGayFrame()
+    public void VisibleGrayFrame()
     {
         grayOutFrame.SetActive(true);
     }
 
-    public void InVisibleGayFrame()
+    public void InVisibleGrayFrame()
     {
         grayOutFrame.SetActive(false);
     }

@@ -112,7 +112,7 @@ public class CardCraftCard : CardBoxUserCard
     {
         if (haveCardList.Contains(this.CardModel.ModelData.CardId))
         {
-            InVisibleGayFrame();
+            InVisibleGrayFrame();
 
             if (cardModeType == 2)
             {
@@ -134,7 +134,7 @@ public class CardCraftCard : CardBoxUserCard
         }
         else
         {
-            VisibleGayFrame();
+            VisibleGrayFrame();
         }
     }
 }
