@@ -540,9 +540,9 @@ public class ObjectController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
 
             // デッキか墓地からの移動なら枚数を更新
             if (IsLibrary(from) || IsMaterial(from)) {
-                var mtcc = fromOjb.GetComponent<MaterialCardController>();
-                if (mtcc != null) {
-                    mtcc.UpdateCount(false);
+                var materialCardController = fromOjb.GetComponent<MaterialCardController>();
+                if (materialCardController != null) {
+                    materialCardController.UpdateCount(false);
                 }
             }
 
@@ -560,21 +560,21 @@ public class ObjectController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
 
             // デッキか墓地への移動なら枚数を更新
             if (IsLibrary(to) || IsMaterial(to)) {
-                var mtcc = toObj.GetComponent<MaterialCardController>();
-                if (mtcc != null) {
-                    mtcc.UpdateCount(false);
+                var materialCardController = toObj.GetComponent<MaterialCardController>();
+                if (materialCardController != null) {
+                    materialCardController.UpdateCount(false);
                 }
             }
         } else if (fromOjb != null) {
             if (IsAnima(from)) {
-                var aoc = fromOjb.GetComponent<AnimaObjectController>();
-                aoc.Remove();
+                var animaObjectController = fromOjb.GetComponent<AnimaObjectController>();
+                animaObjectController.Remove();
             }
 
             if (IsGimmick(from))
             {
-                var goc = fromOjb.GetComponent<GimmickObjectController>();
-                goc.Remove();
+                var gimmickObjectController = fromOjb.GetComponent<GimmickObjectController>();
+                gimmickObjectController.Remove();
             }
         }
 
@@ -590,11 +590,11 @@ public class ObjectController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
     private GameObject GetObjectPosition(string key)
     {
         // The key must have at least two '/' parts; a key without a '/' throws here, because
-        // pks[1] is read without a length check.
-        var pks = key.Split('/');
+        // keyParts[1] is read without a length check.
+        var keyParts = key.Split('/');
 
-        var isMineType = Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType(pks[0]) == Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType("Mine");
-        switch (pks[1])
+        var isMineType = Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType(keyParts[0]) == Revolve.Utility.MonoBehaviour.SingletonMonoBehaviour<GameEngine>.Instance.GetControllerType("Mine");
+        switch (keyParts[1])
         {
             case "Library":
                 return isMineType ? _mineDeckCardController.gameObject : _opDeckCardController.gameObject;
@@ -605,29 +605,29 @@ public class ObjectController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
                 {
                     // Matches the key against the card placed in the slot, not against the slot
                     // key, so a card key such as "Op/Anima/7" finds the slot that holds that card.
-                    var mobj = mineAnimaObjectControllers.Where(x => x.IsSummon && x.Card != null && x.Card.Card != null).FirstOrDefault(x => x.Card.Key == key);
-                    if (mobj != null)
-                        return mobj.transform.gameObject;
+                    var mineController = mineAnimaObjectControllers.Where(x => x.IsSummon && x.Card != null && x.Card.Card != null).FirstOrDefault(x => x.Card.Key == key);
+                    if (mineController != null)
+                        return mineController.transform.gameObject;
                 }
                 else
                 {
-                    var oobj = opAnimaObjectControllers.Where(x => x.IsSummon && x.Card != null && x.Card.Card != null).FirstOrDefault(x => x.Card.Key == key);
-                    if (oobj != null)
-                        return oobj.transform.gameObject;
+                    var opController = opAnimaObjectControllers.Where(x => x.IsSummon && x.Card != null && x.Card.Card != null).FirstOrDefault(x => x.Card.Key == key);
+                    if (opController != null)
+                        return opController.transform.gameObject;
                 }
                 return null;
             case "Gimmick":
                 if (isMineType)
                 {
-                    var mobj = _mineGimmickObjectControllers.Where(x => x.IsActive && x.Card != null && x.Card.Card != null).FirstOrDefault(x => x.Card.Key == key);
-                    if (mobj != null)
-                        return mobj.transform.gameObject;
+                    var mineController = _mineGimmickObjectControllers.Where(x => x.IsActive && x.Card != null && x.Card.Card != null).FirstOrDefault(x => x.Card.Key == key);
+                    if (mineController != null)
+                        return mineController.transform.gameObject;
                 }
                 else
                 {
-                    var oobj = _opGimmickObjectControllers.Where(x => x.IsActive && x.Card != null && x.Card.Card != null).FirstOrDefault(x => x.Card.Key == key);
-                    if (oobj != null)
-                        return oobj.transform.gameObject;
+                    var opController = _opGimmickObjectControllers.Where(x => x.IsActive && x.Card != null && x.Card.Card != null).FirstOrDefault(x => x.Card.Key == key);
+                    if (opController != null)
+                        return opController.transform.gameObject;
                 }
                 return null;
             // Hand keys map to a single fixed hand position, so every card in a hand resolves to
