@@ -262,21 +262,21 @@ public class PhotonController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
             isComplete = true;
         });
 
-        IDisposable disp2 = this.OnDisconnectedFromPhotonAsObservable().
+        IDisposable disconnectedSubscription = this.OnDisconnectedFromPhotonAsObservable().
         TakeWhile(_ => !isComplete || cancelToken.IsCancellationRequested).
         Subscribe(_ =>
         {
             UnityEngine.Debug.Log("OnDisconnectedFromPhoton");
         });
 
-        IDisposable disp3 = this.OnLeftRoomAsObservable().
+        IDisposable leftRoomSubscription = this.OnLeftRoomAsObservable().
         TakeWhile(_ => !isComplete || cancelToken.IsCancellationRequested).
         Subscribe(_ =>
         {
             UnityEngine.Debug.Log("OnLeftRoom");
         });
 
-        IDisposable disp4 = this.OnPhotonRandomJoinFailedAsObservable().
+        IDisposable randomJoinFailedSubscription = this.OnPhotonRandomJoinFailedAsObservable().
         TakeWhile(_ => !isComplete || cancelToken.IsCancellationRequested).
         Subscribe(_ =>
         {
@@ -302,9 +302,9 @@ public class PhotonController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
         });
 
         disposeList.Add(disp);
-        disposeList.Add(disp2);
-        disposeList.Add(disp3);
-        disposeList.Add(disp4);
+        disposeList.Add(disconnectedSubscription);
+        disposeList.Add(leftRoomSubscription);
+        disposeList.Add(randomJoinFailedSubscription);
 
         // The coroutine ends through isComplete, which is set by either a successful join or a
         // failed random join.
@@ -377,7 +377,7 @@ public class PhotonController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
         // callback arrives on a later frame, so it is not missed.
         PhotonNetwork.CreateRoom(name, roomOption, lobyPropertie);
 
-        IDisposable disp2 = this.OnCreatedRoomAsObservable().
+        IDisposable createdRoomSubscription = this.OnCreatedRoomAsObservable().
             TakeWhile(_ => !isComplete || cancellToken.IsCancellationRequested).
             Subscribe(_ =>
             {
@@ -385,7 +385,7 @@ public class PhotonController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
             });
 
         disposeList.Add(disp);
-        disposeList.Add(disp2);
+        disposeList.Add(createdRoomSubscription);
 
         // Only OnCreatedRoom sets the flag; when creation fails, the timeout set by the caller
         // ends the sequence.
@@ -459,21 +459,21 @@ public class PhotonController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
             isComplete = true;
         });
 
-        IDisposable disp2 = this.OnDisconnectedFromPhotonAsObservable().
+        IDisposable disconnectedSubscription = this.OnDisconnectedFromPhotonAsObservable().
         TakeWhile(_ => !isComplete || cancelToken.IsCancellationRequested).
         Subscribe(_ =>
         {
             UnityEngine.Debug.Log("OnDisconnectedFromPhoton");
         });
 
-        IDisposable disp3 = this.OnLeftRoomAsObservable().
+        IDisposable leftRoomSubscription = this.OnLeftRoomAsObservable().
         TakeWhile(_ => !isComplete || cancelToken.IsCancellationRequested).
         Subscribe(_ =>
         {
             UnityEngine.Debug.Log("OnLeftRoom");
         });
 
-        IDisposable disp4 = this.OnPhotonRandomJoinFailedAsObservable().
+        IDisposable randomJoinFailedSubscription = this.OnPhotonRandomJoinFailedAsObservable().
         TakeWhile(_ => !isComplete || cancelToken.IsCancellationRequested).
         Subscribe(_ =>
         {
@@ -497,9 +497,9 @@ public class PhotonController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
         });
 
         disposeList.Add(disp);
-        disposeList.Add(disp2);
-        disposeList.Add(disp3);
-        disposeList.Add(disp4);
+        disposeList.Add(disconnectedSubscription);
+        disposeList.Add(leftRoomSubscription);
+        disposeList.Add(randomJoinFailedSubscription);
 
         yield return new WaitUntil(() => isComplete);
 
@@ -566,7 +566,7 @@ public class PhotonController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
 
         PhotonNetwork.CreateRoom(name, roomOption, lobyPropertie);
 
-        IDisposable disp2 = this.OnCreatedRoomAsObservable().
+        IDisposable createdRoomSubscription = this.OnCreatedRoomAsObservable().
             TakeWhile(_ => !isComplete || cancellToken.IsCancellationRequested).
             Subscribe(_ =>
             {
@@ -574,7 +574,7 @@ public class PhotonController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
             });
 
         disposeList.Add(disp);
-        disposeList.Add(disp2);
+        disposeList.Add(createdRoomSubscription);
 
         yield return new WaitUntil(() => isComplete);
 
@@ -619,7 +619,7 @@ public class PhotonController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
                 observer.OnError(new ConnectFaildException(ConnectFaildException.ConnectFaildType.ConnectFaild));
             });
 
-        IDisposable disp2 = this.OnJoinedRoomAsObservable().
+        IDisposable joinedRoomSubscription = this.OnJoinedRoomAsObservable().
             TakeWhile(_ => !isComplete || cancelToken.IsCancellationRequested).
             Subscribe(_ =>
             {
@@ -627,7 +627,7 @@ public class PhotonController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
             });
 
         disposeList.Add(disp);
-        disposeList.Add(disp2);
+        disposeList.Add(joinedRoomSubscription);
 
         // A failed join calls OnError but leaves the flag false, so the coroutine keeps waiting
         // until the stream is disposed.
