@@ -296,9 +296,9 @@ public partial class LoginLogic : MonoBehaviour
         {
             int tutorial_state = PlayerPrefsManager.TutorialState;
             // チュートリアルゼロ
-            if (tutorial_state < 3)
+            if (tutorial_state < Revolve.Config.Config.TutorialStateBattleEnd)
             {
-                string getParam = "?tutorial_state=" + 1;
+                string getParam = "?tutorial_state=" + Revolve.Config.Config.TutorialStateTutorialDataLoad;
 
                 SessionModel session = OutGameDataContainer.Instance.SessionModel;
                 JsonApiModel jsonApi = Singleton<JsonApiModel>.Instance;
@@ -330,10 +330,10 @@ public partial class LoginLogic : MonoBehaviour
                     }, OnRequestError);
             }
             // その後
-            else if (tutorial_state >= 3 && tutorial_state != 200)
+            else if (tutorial_state >= Revolve.Config.Config.TutorialStateBattleEnd && tutorial_state != Revolve.Config.Config.TutorialStateFinish)
             {
-                PlayerPrefsManager.SetTutorialState(200);
-                string getParam = "?tutorial_state=" + 200;
+                PlayerPrefsManager.SetTutorialState(Revolve.Config.Config.TutorialStateFinish);
+                string getParam = "?tutorial_state=" + Revolve.Config.Config.TutorialStateFinish;
 
                 SessionModel session = OutGameDataContainer.Instance.SessionModel;
                 JsonApiModel jsonApi = Singleton<JsonApiModel>.Instance;

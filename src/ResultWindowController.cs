@@ -115,10 +115,10 @@ public class ResultWindowController : LANLEDOR.TransitionSystem.WindowController
         var tutorialState = PlayerPrefsManager.TutorialState;
         // While the stored tutorial state is under 200, this finish also reports tutorial state 3.
         // It is set in PlayerPrefs first, before either request returns.
-        if(tutorialState < 200)
+        if(tutorialState < Revolve.Config.Config.TutorialStateFinish)
         {
-            PlayerPrefsManager.SetTutorialState(3);
-            var nextTutorialStep = "?tutorial_state=" + ((int)3).ToString();
+            PlayerPrefsManager.SetTutorialState(Revolve.Config.Config.TutorialStateBattleEnd);
+            var nextTutorialStep = "?tutorial_state=" + Revolve.Config.Config.TutorialStateBattleEnd.ToString();
             // Both requests must finish before the callback runs. The tutorial branch emits null,
             // so the quest reply is found by skipping nulls.
             Observable.WhenAll(
