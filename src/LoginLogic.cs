@@ -307,7 +307,7 @@ public partial class LoginLogic : MonoBehaviour
                     session.GetHeaderData(), null)
                     .Subscribe(_ =>
                     {
-                        StoryQuestModel tutorialQuestModel = StoryQuestModel.GetQuest("story1_0");
+                        StoryQuestModel tutorialQuestModel = StoryQuestModel.GetQuest(Revolve.Config.Config.TutorialQuestId);
                         QuestCommonData tutorialQuestData = tutorialQuestModel.ToCommonData();
 
                         var deck = OutGameDataContainer.Instance.GetCurrentDeck();
