@@ -71,6 +71,6 @@ public class MatchFreeDataController : MatchRoom
 		outGameData.PushNextSceneNameEnum(SceneNameEnum.Mypage);
 		outGameData.SetLastBattleKey(battleKey);
 		var deckModel = outGameData.DeckList.FirstOrDefault(x => x.ModelData.DeckId == outGameData.CurrentDeckId);
-		PreBattleAction.PreBattleFree(outGameData.UserModel.ModelData.Uid, preceding == 2 ? GameEngine.ControllerType.PlayerTwo : GameEngine.ControllerType.PlayerOne, deckModel.ToCardList());
+		PreBattleAction.PreBattleFree(outGameData.UserModel.ModelData.Uid, preceding == Revolve.ApiResponseData.RoomStartResponse.PlaySecond ? GameEngine.ControllerType.PlayerTwo : GameEngine.ControllerType.PlayerOne, deckModel.ToCardList());
 	}
 }

@@ -477,7 +477,7 @@ public class MatchRankingDataController : MatchRoom
 		GameEngine.ControllerType controller = GameEngine.ControllerType.PlayerOne;
 		// A value of 2 in preceding means this player moves second and plays as player two; any
 		// other value leaves player one.
-		if( preceding == 2 ) {
+		if( preceding == Revolve.ApiResponseData.RoomStartResponse.PlaySecond ) {
 			controller = GameEngine.ControllerType.PlayerTwo;
 		}
 		PreBattleAction.PreBattleRank(OutGameDataContainer.Instance.UserModel.ModelData.Uid, controller, deckModel.ToCardList());
@@ -558,7 +558,7 @@ public class MatchRankingDataController : MatchRoom
 		var deckModel = OutGameDataContainer.Instance.DeckList.FirstOrDefault(x => x.ModelData.DeckId == OutGameDataContainer.Instance.CurrentDeckId);
 
 		GameEngine.ControllerType controller = GameEngine.ControllerType.PlayerOne;
-		if( preceding == 2 ) {
+		if( preceding == Revolve.ApiResponseData.RoomStartResponse.PlaySecond ) {
 			controller = GameEngine.ControllerType.PlayerTwo;
 		}
 		PreBattleAction.PreBattleRank(OutGameDataContainer.Instance.UserModel.ModelData.Uid, controller, deckModel.ToCardList());

@@ -269,7 +269,7 @@ public class MatchRoomGuestDataController : MatchRoom{
 
 		GameEngine.ControllerType controller = GameEngine.ControllerType.PlayerOne;
 		// A value of 2 in preceding means this player moves second and plays as player two.
-		if( preceding == 2 ) {
+		if( preceding == Revolve.ApiResponseData.RoomStartResponse.PlaySecond ) {
 			controller = GameEngine.ControllerType.PlayerTwo;
 		}
 		PreBattleAction.PreBattleRoom(outGameData.UserModel.ModelData.Uid, controller, deckModel.ToCardList());

@@ -285,7 +285,7 @@ public class MatchRoomHostDataController : MatchRoom
         //対戦前に必要な情報を設定(1P or 2Pを判断して情報を設定する)
         var myType = GameEngine.ControllerType.PlayerOne;
         // preceding equal to 2 means this player is second; any other value plays as PlayerOne.
-        if (preceding == 2)
+        if (preceding == Revolve.ApiResponseData.RoomStartResponse.PlaySecond)
         {
             myType = GameEngine.ControllerType.PlayerTwo;
         }

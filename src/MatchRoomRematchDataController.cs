@@ -310,7 +310,7 @@ public class MatchRoomRematchDataController : MatchRoom
         //対戦前に必要な情報を設定(1P or 2Pを判断して情報を設定する)
         var myType = GameEngine.ControllerType.PlayerOne;
         // preceding equal to 2 means PlayerTwo; any other value means PlayerOne.
-        if (preceding == 2)
+        if (preceding == Revolve.ApiResponseData.RoomStartResponse.PlaySecond)
         {
             myType = GameEngine.ControllerType.PlayerTwo;
         }
