@@ -81,7 +81,7 @@ public class MissionItemController : MonoBehaviour
                 MissionReceiveIconObject.SetActive(false);
                 MissionReceiveButtonObject.GetComponent<Button>().enabled = false;
             }
-            else if (user.State == 2)
+            else if (user.State == UserMissionModel.MissionState.Succeed)
             {
                 MissionProgressObject.GetComponent<Text>().text = string.Empty;
                 MissionReceiveIconObject.SetActive(true);

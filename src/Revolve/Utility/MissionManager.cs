@@ -20,9 +20,9 @@ namespace Revolve.Utility
             // State 2 marks a completed mission, the same value GetAchieveMissions and
             // GetEventMissions assign when ClearCount reaches Amount; a mission of each kind that
             // is already received never appears, so it is not counted.
-            var normalCount = GetNormalMissions().Count(x => x.Item1.State == 2);
-            var achieveCount = GetAchieveMissions().Count(x => x.Item1.State == 2);
-			var eventCount = GetEventMissions ().Count(x => x.Item1.State == 2);
+            var normalCount = GetNormalMissions().Count(x => x.Item1.State == UserMissionModel.MissionState.Succeed);
+            var achieveCount = GetAchieveMissions().Count(x => x.Item1.State == UserMissionModel.MissionState.Succeed);
+			var eventCount = GetEventMissions ().Count(x => x.Item1.State == UserMissionModel.MissionState.Succeed);
             return normalCount + achieveCount + eventCount;
         }
 
