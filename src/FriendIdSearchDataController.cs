@@ -46,7 +46,7 @@ public class FriendIdSearchDataController : MonoBehaviour
     public void OnSearchButton()
     {
         // 9ケタか
-        if (playerIdInput.text.Length != 9)
+        if (playerIdInput.text.Length != Revolve.Config.Config.PlayerIdLength)
         {
             TransitionSystem.openDialog("Dialog/SingleButtonDialog", R_M.Msg("5_1_1"), false);
             return;

@@ -83,7 +83,7 @@ public class TransferAction
             var transferCode = transferDialog.GetTransferCodeInputValue();
             // Only the player ID length is checked here; a 9-character ID passes, and the transfer
             // code is sent unchecked, even when empty.
-            if (playerId.Length != 9)
+            if (playerId.Length != Revolve.Config.Config.PlayerIdLength)
             {
                 TransitionSystem.openDialog("Dialog/SingleButtonDialog", "ユーザーIDが不正です。", true);
                 return;
