@@ -75,7 +75,7 @@ public class SROptions
     /// set independently.
     /// </summary>
     [Category("AI")]
-    [SROptions.NumberRange((Double)0, (Double)60)]
+    [SROptions.NumberRange(0, 60)]
     public float AI最大思考時間
     {
         get { return _aiMaxThinkingWait; }
@@ -83,7 +83,7 @@ public class SROptions
     }
 
     [Category("AI")]
-    [SROptions.NumberRange((Double)0, (Double)60)]
+    [SROptions.NumberRange(0, 60)]
     public float AI最低思考時間
     {
         get { return _aiMinThinkingWait; }
@@ -129,7 +129,7 @@ public class SROptions
     /// Range 0 to 100, in the same units as the AI thinking limits.
     /// </summary>
     [Category("操作待ち")]
-    [SROptions.NumberRange((Double)0, (Double)100)]
+    [SROptions.NumberRange(0, 100)]
     public float ギミック操作待機時間
     {
         get { return _gimmickWaitTime; }
