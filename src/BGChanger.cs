@@ -55,7 +55,7 @@ public class BGChanger:MonoBehaviour
 
         // 1.775 is 1136 / 640. A wider texture, e.g. 2048 x 2048, scales by height: 1136 / 2048 ≈
         // 0.555. A taller one scales by width.
-        float aspect = ((float)bgSprite.texture.height / (float)bgSprite.texture.width);
+        float aspect = ((float)bgSprite.texture.height / bgSprite.texture.width);
         float bgAcpect = 1.775f;
         TopSpriteRenderer.transform.localScale = BackSpriteRenderer.transform.localScale;
         if(bgAcpect > aspect){

@@ -129,7 +129,7 @@ public static class BestHttpRx
     if (reportProgress != null)
     {
       // If length is zero the division gives NaN or infinity.
-      req.OnProgress = (sender, downloaded, length) => reportProgress.Report((float) downloaded / (float) length);
+      req.OnProgress = (sender, downloaded, length) => reportProgress.Report((float) downloaded / length);
     }
     
     //HTTP通信を実行

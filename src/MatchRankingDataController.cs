@@ -136,7 +136,7 @@ public class MatchRankingDataController : MatchRoom
 			// 次のランクまでのrp
 			NextRpText.text = (nextRankModel.ModelData.NeedPoint - rp).ToString();
 			// バーの設定
-			RpBar.Value = ((float)(rp - nowRank.ModelData.NeedPoint)) / ((float)(nextRankModel.ModelData.NeedPoint - nowRank.ModelData.NeedPoint)) * 100;
+			RpBar.Value = ((float)(rp - nowRank.ModelData.NeedPoint)) / (nextRankModel.ModelData.NeedPoint - nowRank.ModelData.NeedPoint) * 100;
 		}
 
 		// 勝ち数を設定

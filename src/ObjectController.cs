@@ -1683,7 +1683,7 @@ public class ObjectController : Revolve.Utility.MonoBehaviour.SingletonMonoBehav
         // Shrinks the drop effect on screens taller than 1.775 (height/width). Example: 2.0 gives
         // a scale of 1.775/2.0, about 0.89; shorter screens keep a scale of 1.
         float baseAspect = 1.775f;
-        float nowAspect = (float)Screen.height / (float)Screen.width;
+        float nowAspect = (float)Screen.height / Screen.width;
         float scale = 1f;
 
         if(baseAspect <= nowAspect) {

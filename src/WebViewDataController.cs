@@ -60,7 +60,7 @@ public class WebViewDataController : MonoBehaviour {
 
         // Below 16:9 height to width, as in 4:3, the screen is wider than the reference and side
         // bars are added; e.g. 0.75 gives t 0.42 and 29% extra on each side.
-        var sceneRate = (float)Screen.height / (float)Screen.width;
+        var sceneRate = (float)Screen.height / Screen.width;
 
         if (windowRatio > sceneRate)
         {

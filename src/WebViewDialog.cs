@@ -49,7 +49,7 @@ public class WebViewDialog : TitleDialog
 		// height over width. A device shorter than 16:9 gets extra side margins; e.g. 4:3 (1.333)
 		// gives ratio 0.75 and marginX 0.125 of the width per side.
 		var screenAspect = 16f/9f;
-		var diveceAspect = (float)Screen.height / (float)Screen.width;
+		var diveceAspect = (float)Screen.height / Screen.width;
 		if(screenAspect > diveceAspect)
 		{
 			var ratio = diveceAspect / screenAspect;

@@ -33,7 +33,7 @@ namespace Assets.Revolve.Scripts.Battle.View
             var index = 0;
             for (var i = 0; i <= count; i++)
             {
-                var work = (float)i / (float)count;
+                var work = (float)i / count;
                 var h = Mathf.Sin(((180 * work + 90) * Mathf.Deg2Rad)) / 2f;
                 verticles[index++] = new Vector3(0.5f, h, 0);
                 verticles[index++] = new Vector3(-0.5f, h, 0);
@@ -59,7 +59,7 @@ namespace Assets.Revolve.Scripts.Battle.View
             index = 0;
             for (var j = 0; j <= count; j++)
             {
-                var work = (float)j / (float)count;
+                var work = (float)j / count;
                 var h = Mathf.Sin(((180 * work + 90) * Mathf.Deg2Rad)) / 2f;
                 uvs[index++] = new Vector3(0f, h, 0);
                 uvs[index++] = new Vector3(1f, h, 0);
@@ -77,7 +77,7 @@ namespace Assets.Revolve.Scripts.Battle.View
                 // 0.33, 0.
                 if (k <= fade_count)
                 {
-                    var workalpha = (float)k / (float)fade_count;
+                    var workalpha = (float)k / fade_count;
                     var col = new Color(1, 1, 1, workalpha);
                     colors[index++] = col;
                     colors[index++] = col;
@@ -85,7 +85,7 @@ namespace Assets.Revolve.Scripts.Battle.View
                 else if(k > count - fade_count)
                 {
                     // At k = count this gives 1 + (-fade_count)/fade_count = 0.
-                    var workalpha = 1 + ((float)(count - fade_count - k) / (float)fade_count);
+                    var workalpha = 1 + ((float)(count - fade_count - k) / fade_count);
                     var col = new Color(1, 1, 1, workalpha);
                     colors[index++] = col;
                     colors[index++] = col;

@@ -24,7 +24,7 @@ namespace Assets.Revolve.Scripts.Utility.Camera
     void UpdateScreenRate()
     {
       var scrRatio = Aspect.y / Aspect.x;
-      var myRatio = (float)Screen.height / (float)Screen.width;
+      var myRatio = (float)Screen.height / Screen.width;
       // Target taller than the screen means pillarbox. With 9:16 on a 3:4 screen, 0.75/1.78 gives
       // width 0.42, centred at x 0.29.
       if (scrRatio > myRatio)
