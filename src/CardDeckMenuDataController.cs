@@ -100,7 +100,7 @@ public class CardDeckMenuDataController : MonoBehaviour
 		this.ObserveEveryValueChanged (_ => deckSlide.IsStartEnd ())
 		    .Subscribe (a => {
 				if (a) {
-					this.deckSlide.MoveSlide ((int)moveDeckIndex, () => {
+					this.deckSlide.MoveSlide (moveDeckIndex, () => {
 						isComplete = true;
 					});
 				}

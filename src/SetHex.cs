@@ -27,7 +27,7 @@ public class SetHex : MonoBehaviour
 
 		for (int i = 0; i < Count; i++)
 		{
-			float degree = (float)i * angleStep;                      // 度数値
+			float degree = i * angleStep;                      // 度数値
 			// Sin for x and cos for y put index 0 at the top and run clockwise. At 120°, x ≈ 0.866
 			// and y = -0.5.
 			float x = (float)Math.Sin(degree * System.Math.PI / 180);     // 三角関数Sinで座標値Xを生成
