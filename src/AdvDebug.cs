@@ -22,7 +22,7 @@ public class AdvDebug : MonoBehaviour {
 
         for (int i = 1; i < 13; i++) {
             //ボタン作成
-            GameObject obj = GameObject.Instantiate(advDebugButtonPrefab) as GameObject;
+            GameObject obj = GameObject.Instantiate(advDebugButtonPrefab);
             AdvDebugButton button = obj.GetComponent<AdvDebugButton>();
             // Pads to two digits, so i = 1 gives "test1_001" and i = 12 gives "test1_012".
             button.SetTitle(testLabelPrefix + string.Format("{0:D2}", i));
@@ -39,7 +39,7 @@ public class AdvDebug : MonoBehaviour {
         // Titles run story1_0 to story1_21 without padding and stay in the default mode.
         for (int i = 0; i < 22; i++) { 
             //ボタン作成
-            GameObject obj = GameObject.Instantiate(advDebugButtonPrefab) as GameObject;
+            GameObject obj = GameObject.Instantiate(advDebugButtonPrefab);
             AdvDebugButton button = obj.GetComponent<AdvDebugButton>();
             button.SetTitle(storyLabelPrefix + i);
 
@@ -55,7 +55,7 @@ public class AdvDebug : MonoBehaviour {
             // Six groups of three, titled scenario1_1 up to scenario6_3.
             for (int j = 1; j < 4; j++){
                 //ボタン作成
-                GameObject obj = GameObject.Instantiate(advDebugButtonPrefab) as GameObject;
+                GameObject obj = GameObject.Instantiate(advDebugButtonPrefab);
                 AdvDebugButton button = obj.GetComponent<AdvDebugButton>();
                 button.SetTitle(scenarioLabelPrefix + i + "_" + j);
                 button.SetScenarioMode();

@@ -31,7 +31,7 @@ public class CardDeckMenuPager : MonoBehaviour {
             for(int i = 0; i < deckList.Count; ++i) {
 
                 //マーカーをOBJ化し、プレファブを挿入するように
-                GameObject marker = (GameObject)Instantiate(makerPrefab);
+                GameObject marker = Instantiate(makerPrefab);
                 //親子関係をセット
                 marker.transform.SetParent(transform);
                 //ポジション、スケールを調整

@@ -17,7 +17,7 @@ public static class CardDetailAction
         if (TransitionSystem.GetDialogObject(isSystem) != null)
             return;
 
-        GameObject cardDetailDialog = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("TransitionSystem/Window/Card/CardDetail")) as GameObject;
+        GameObject cardDetailDialog = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("TransitionSystem/Window/Card/CardDetail"));
         CardDetailController controller = cardDetailDialog.GetComponent<CardDetailController>();
         controller.SetCardModel(cardModel);
 			
@@ -45,7 +45,7 @@ public static class CardDetailAction
     /// </summary>
     public static CardDetailController OpenCardDetailFirst(CardModel cardModel, System.Action onClose = null, bool isSystem = false)
     {
-        GameObject cardDetailDialog = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("TransitionSystem/Window/Card/CardDetail")) as GameObject;
+        GameObject cardDetailDialog = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("TransitionSystem/Window/Card/CardDetail"));
         CardDetailController controller = cardDetailDialog.GetComponent<CardDetailController>();
         controller.SetCardModel(cardModel);
 
@@ -73,7 +73,7 @@ public static class CardDetailAction
     /// </summary>
     public static CardDetailController OpenCardDetailNoButton(CardModel cardModel)
     {
-        GameObject cardDetailDialog = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("TransitionSystem/Window/Card/CardDetail")) as GameObject;
+        GameObject cardDetailDialog = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("TransitionSystem/Window/Card/CardDetail"));
         CardDetailController controller = cardDetailDialog.GetComponent<CardDetailController>();
         controller.SetCardModel(cardModel);
 

@@ -12,7 +12,7 @@ public class CommonPageMarkerController : MonoBehaviour {
 	/// </summary>
 	public void SetMaxPage(int page){
 		for (int i = 0; i < page; i++) {
-			GameObject obj = (GameObject)Instantiate (PageMakerPrefab);
+			GameObject obj = Instantiate (PageMakerPrefab);
 			obj.transform.SetParent (transform);
 			obj.transform.localScale = Vector3.one;
 			obj.transform.localPosition = Vector3.zero;

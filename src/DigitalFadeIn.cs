@@ -31,7 +31,7 @@ public class DigitalFadeIn : MonoBehaviour {
 			float MainObjectWidth = ((RectTransform)transform.parent).rect.width;
 			float MainObjectHeight = ((RectTransform)transform.parent).rect.height;
 			
-			DigitalTextObject = (GameObject)Instantiate(LANLEDOR.TransitionSystem.TransitionSystemLoader.load<GameObject>("Common/DigitalText"));
+			DigitalTextObject = Instantiate(LANLEDOR.TransitionSystem.TransitionSystemLoader.load<GameObject>("Common/DigitalText"));
 			DigitalTextObject.transform.SetParent(transform.parent);
 			DigitalTextObject.transform.localScale = Vector3.one;
 			DigitalTextObject.transform.localPosition = new Vector3 (0, 0, 0);

@@ -158,7 +158,7 @@ public class SocketIODebug : MonoBehaviour {
 			// Copied on each pass so every listener keeps its own index rather than the loop's
 			// final value.
 			int num = i;
-			GameObject newObject = Instantiate (ButtonObject) as GameObject;
+			GameObject newObject = Instantiate (ButtonObject);
 			// Copies are set active, so the template itself can stay hidden.
 			newObject.SetActive(true);
 			newObject.transform.parent = RoomsParent.transform;
@@ -172,7 +172,7 @@ public class SocketIODebug : MonoBehaviour {
 		// Ten buttons send the messages 0 to 9.
 		for (int i = 0; i < 10; i++) {
 			int num = i;
-			GameObject newObject = Instantiate (ButtonObject) as GameObject;
+			GameObject newObject = Instantiate (ButtonObject);
 			newObject.SetActive(true);
 			newObject.transform.parent = MessagesParent.transform;
 			newObject.transform.localScale = Vector3.one;

@@ -17,7 +17,7 @@ public class SparkAttackDebug : MonoBehaviour {
 
     updateAsObservable.Subscribe(_ => {
 
-      GameObject gameObject = (GameObject)Instantiate(PrefabGameObject);
+      GameObject gameObject = Instantiate(PrefabGameObject);
       gameObject.transform.SetParent(StartPos, false);
       gameObject.transform.localPosition = Vector3.zero;
       gameObject.transform.localScale = Vector3.one;

@@ -38,7 +38,7 @@ namespace LANLEDOR.List
             if (debug && debugListItem != null)
             {
                 for (int i = 0; i < debugListItemCount; i++)
-                    AddItem(Instantiate(debugListItem) as GameObject);
+                    AddItem(Instantiate(debugListItem));
             }
         }
 

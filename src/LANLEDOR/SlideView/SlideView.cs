@@ -211,7 +211,7 @@ namespace LANLEDOR.SlideView
 			GameObject obj = this.getViewPrefab( this.displayIndex );
 			if ( obj != null ) {
 				// 基準となるビューを生成
-				this.center = GameObject.Instantiate( obj ) as GameObject;
+				this.center = GameObject.Instantiate( obj );
 
 				// ロードしたビューを受け取る
 				if ( setViewObject != null ) {
@@ -235,7 +235,7 @@ namespace LANLEDOR.SlideView
 				int index = this.displayIndex - 1;
 				obj = this.getViewPrefab( index );
 				if ( obj != null ) {
-					GameObject work = GameObject.Instantiate( obj ) as GameObject;
+					GameObject work = GameObject.Instantiate( obj );
 
 					// ロードしたビューを受け取る
 					if ( setViewObject != null ) {
@@ -264,7 +264,7 @@ namespace LANLEDOR.SlideView
 				index = this.displayIndex + 1;
 				obj = this.getViewPrefab( index );
 				if ( obj != null ) {
-					GameObject work = GameObject.Instantiate( obj ) as GameObject;
+					GameObject work = GameObject.Instantiate( obj );
 
 					// ロードしたビューを受け取る
 					if ( setViewObject != null ) {
@@ -464,7 +464,7 @@ namespace LANLEDOR.SlideView
 								// 右側にビューがある場合のみ
 								if ( prefab != null ) {
 									// ビューを生成
-									GameObject work = GameObject.Instantiate( prefab ) as GameObject;
+									GameObject work = GameObject.Instantiate( prefab );
 
 									// ロードしたビューを受け取る
 									if ( setViewObject != null ) {
@@ -534,7 +534,7 @@ namespace LANLEDOR.SlideView
 								GameObject prefab = this.getViewPrefab( index );
 								if ( prefab != null ) {
 									// ビューを生成
-									GameObject work = GameObject.Instantiate( prefab ) as GameObject;
+									GameObject work = GameObject.Instantiate( prefab );
 
 									// ロードしたビューを受け取る
 									if ( setViewObject != null ) {

@@ -199,7 +199,7 @@ namespace Assets.Revolve.Scripts.Utility.Prefab
 
         private PrefabPoolObject CreatePrefabObject(Transform parent)
         {
-            GameObject obj = GameObject.Instantiate(this.Prefab) as GameObject;
+            GameObject obj = GameObject.Instantiate(this.Prefab);
             obj.transform.SetParent(parent, false);
 
             PrefabPoolObject poolObject = obj.GetComponent<PrefabPoolObject>();
