@@ -296,9 +296,9 @@ public partial class LoginLogic : MonoBehaviour
         {
             int tutorial_state = PlayerPrefsManager.TutorialState;
             // チュートリアルゼロ
-            if (tutorial_state < 3)
+            if (tutorial_state < Revolve.Config.Config.TutorialStateBattleEnd)
             {
-                string getParam = "?tutorial_state=" + 1;
+                string getParam = "?tutorial_state=" + Revolve.Config.Config.TutorialStateTutorialDataLoad;
 
                 SessionModel session = OutGameDataContainer.Instance.SessionModel;
                 JsonApiModel jsonApi = Singleton<JsonApiModel>.Instance;
@@ -307,15 +307,15 @@ public partial class LoginLogic : MonoBehaviour
                     session.GetHeaderData(), null)
                     .Subscribe(_ =>
                     {
-                        StoryQuestModel onePiceQuestModel = StoryQuestModel.GetQuest("story1_0");
-                        QuestCommonData onePiceQuestData = onePiceQuestModel.ToCommonData();
+                        StoryQuestModel tutorialQuestModel = StoryQuestModel.GetQuest(Revolve.Config.Config.TutorialQuestId);
+                        QuestCommonData tutorialQuestData = tutorialQuestModel.ToCommonData();
 
                         var deck = OutGameDataContainer.Instance.GetCurrentDeck();
                         HTTP.Headers header = OutGameDataContainer.Instance.SessionModel.GetHeaderData();
                         var partenerId = OutGameDataContainer.Instance.UserModel.ModelData.PartnerId;
                         // The deck id is fixed at 1 and the leader comes from the current deck, so
                         // that deck must have a leader card.
-                        string param = "?quest_id=" + onePiceQuestData.QuestId
+                        string param = "?quest_id=" + tutorialQuestData.QuestId
                                         + "&deck_id=1"
                                         + "&main_card_id=" + deck.GetLeaderCard().ModelData.CardId
                                         + "&partner_id=" + partenerId;
@@ -325,15 +325,15 @@ public partial class LoginLogic : MonoBehaviour
                             header, null)
                             .Subscribe(res =>
                             {
-                                MatchQuestDataController.EnterQuest(res, onePiceQuestData);
+                                MatchQuestDataController.EnterQuest(res, tutorialQuestData);
                             }, OnRequestError);
                     }, OnRequestError);
             }
             // その後
-            else if (tutorial_state >= 3 && tutorial_state != 200)
+            else if (tutorial_state >= Revolve.Config.Config.TutorialStateBattleEnd && tutorial_state != Revolve.Config.Config.TutorialStateFinish)
             {
-                PlayerPrefsManager.SetTutorialState(200);
-                string getParam = "?tutorial_state=" + 200;
+                PlayerPrefsManager.SetTutorialState(Revolve.Config.Config.TutorialStateFinish);
+                string getParam = "?tutorial_state=" + Revolve.Config.Config.TutorialStateFinish;
 
                 SessionModel session = OutGameDataContainer.Instance.SessionModel;
                 JsonApiModel jsonApi = Singleton<JsonApiModel>.Instance;
