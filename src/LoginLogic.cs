@@ -73,13 +73,7 @@ public partial class LoginLogic : MonoBehaviour
                     if (!string.IsNullOrEmpty(exception.Message))
                     {
                         // ダイアログ表示
-                        TransitionSystem.closeDialog(true);
-                        TransitionSystem.openDialog("Dialog/SingleButtonDialog", string.Format("エラーが発生しました。\nMessage:{0}", exception.Message), true);
-                        TransitionSystem.bindDialogPositiveButton(delegate ()
-                        {
-                            TransitionSystem.closeDialog(true);
-                            StartCoroutine(this.EndScene());
-                        }, true);
+                        ShowErrorDialog(exception);
                     }
                 });
         }
@@ -95,13 +89,7 @@ public partial class LoginLogic : MonoBehaviour
                     if (!string.IsNullOrEmpty(exception.Message))
                     {
                         // ダイアログ表示
-                        TransitionSystem.closeDialog(true);
-                        TransitionSystem.openDialog("Dialog/SingleButtonDialog", string.Format("エラーが発生しました。\nMessage:{0}", exception.Message), true);
-                        TransitionSystem.bindDialogPositiveButton(delegate ()
-                        {
-                            TransitionSystem.closeDialog(true);
-                            StartCoroutine(this.EndScene());
-                        }, true);
+                        ShowErrorDialog(exception);
                     }
                 });
         }
@@ -277,6 +265,11 @@ public partial class LoginLogic : MonoBehaviour
 		// JsonApiModel has already shown the dialog for an ApiException.
 		if (exception is ApiException)
 			return;
+		ShowErrorDialog(exception);
+	}
+
+	private void ShowErrorDialog(Exception exception)
+	{
 		TransitionSystem.closeDialog(true);
 		TransitionSystem.openDialog("Dialog/SingleButtonDialog", string.Format("エラーが発生しました。\nMessage:{0}", exception.Message), true);
 		TransitionSystem.bindDialogPositiveButton(delegate ()
