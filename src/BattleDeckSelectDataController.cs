@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Revolve.Models;
+using Revolve.DataContainer;
 using LANLEDOR.TransitionSystem;
 using UnityEngine;
 using UniRx;
@@ -70,8 +71,8 @@ public class BattleDeckSelectDataController : MonoBehaviour
     public void OnBattleSelect()
     {
         int deckNo = deckList[deckSlide.GetIndex()].ModelData.DeckId;
-        TransitionSystem.SetArgument("deck_id", deckNo);
-        this.gameObject.GetComponent<Window>().asyncOpenWindow("CardDeckEditWindow");
+        OutGameDataContainer.Instance.SetCurrentDeckId(deckNo);
+        this.gameObject.GetComponent<Window>().asyncCloseWindow();
     }
     private bool isComplete;
 
