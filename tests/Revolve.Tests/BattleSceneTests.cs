@@ -52,6 +52,9 @@ namespace Revolve.Tests
             // The side that moves first is PlayerOne: the player's data is under its own side's name.
             var me = GameEngine.Instance.ControllerName.ToString();
             var op = GameEngine.Instance.GetControllerType("Op").ToString();
+            // Each side leads with its own deck's leader (the event's enemy deck with card_0006).
+            Assert.Equal(OutGameDataContainer.Instance.GetCurrentDeck().GetLeaderCard().ModelData.CardId, Leader(me));
+            Assert.Equal("card_0006", Leader(op));
             var grave = Count(me + "/Grave");
             // A tap on a hand card the player can play, then (once the card waits for its place) on where it goes.
             Engine.Tap(hand + "#" + Playable(c => c.CheckMaterial()));
@@ -260,6 +263,8 @@ namespace Revolve.Tests
         static int Count(string path) { return Core.Utility.Singleton<Core.Data.Manager>.Instance.GetObject(path).ObjectCount; }
 
         static int Life(string player) { return Core.Utility.Singleton<Core.Data.Manager>.Instance.GetValue(player + "/Life").ValueToInteger(); }
+
+        static string Leader(string player) { return Core.Utility.Singleton<Core.Data.Manager>.Instance.GetValue(player + "/LeaderCard").ValueToString(); }
 
         static string TransitionSystemDialog()
         {

@@ -456,8 +456,7 @@ namespace Game.Battle
             // under it.
             manager.Set("Game", "Game", 0);
             yield return GameEngine.Instance.StartCoroutine(AddPlayer(manager, GameEngine.ControllerType.PlayerOne, battleData.PartnerData, battleData.UserData, battleData.UserLeaderCardId, battleData.UserDeckCardList.ToArray()));
-            // Player two is passed the user's leader card id, as player one is.
-            yield return GameEngine.Instance.StartCoroutine(AddPlayer(manager, GameEngine.ControllerType.PlayerTwo, battleData.EnemyPartnerData, battleData.EnemyData, battleData.UserLeaderCardId, battleData.EnemyDeckCardList.ToArray()));
+            yield return GameEngine.Instance.StartCoroutine(AddPlayer(manager, GameEngine.ControllerType.PlayerTwo, battleData.EnemyPartnerData, battleData.EnemyData, battleData.EnemyLeaderCardId, battleData.EnemyDeckCardList.ToArray()));
 
             // Anima and trigger maps load in parallel; the enchant map loads only after both
             // finish.
