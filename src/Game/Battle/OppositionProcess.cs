@@ -16,7 +16,7 @@ namespace Game.Battle
 	{
 		private bool setGimmick;
 		/// <summary>
-		/// Caps anima summons per instance at 3. Setup does not reset it.
+		/// Caps anima summons at 3 each time the process starts; Setup resets it.
 		/// </summary>
 		private int count = 3;
 		public OppositionProcess()
@@ -36,6 +36,7 @@ namespace Game.Battle
         {
             base.Setup();
             setGimmick = false;
+            count = 3;
 		}
 
         private ProcessResult CardSummoning(ProcessingParam param)
@@ -144,9 +145,9 @@ namespace Game.Battle
 				var curGimmickSetCount = Singleton<Manager>.Instance.GetValue("Op/CurGmkSetCnt");
 			    var gimmickCount = Singleton<Manager>.Instance.GetValue("Op/GimmickCnt");
 			    var gimmick = Singleton<Manager>.Instance.GetObject("Op/Gimmick");
-			    // A gimmick is set only while set uses remain this turn and the gimmick zone is
-			    // below its capacity.
-			    if(curGimmickSetCount.ValueToInteger() > 0 && gimmick.ObjectCount < gimmickCount.ValueToInteger())
+			    // A gimmick is set only while this turn's set count is below its cap (the count of sets
+			    // made, as CardSummoning raises it) and the gimmick zone is below its capacity.
+			    if(curGimmickSetCount.ValueToInteger() < Singleton<Manager>.Instance.GetValue("Op/GmkSetCnt").ValueToInteger() && gimmick.ObjectCount < gimmickCount.ValueToInteger())
 			    {
 			        var hand = Singleton<Manager>.Instance.GetObject("Op/Hand");
 				    if(hand.ObjectCount > 0)
@@ -179,8 +180,8 @@ namespace Game.Battle
 			}
 			if(end)
 			{
-				// Once nothing more can be played, the per-turn gimmick and discard allowances are
-				// refilled from their base counts for the next turn.
+				// Once nothing more can be played, the gimmick set count is put at its cap and the
+				// discard uses are refilled from their base count.
 				Singleton<Manager>.Instance.GetValue("Op/CurGmkSetCnt").Overwrite(Singleton<Manager>.Instance.GetValue("Op/GmkSetCnt"));
 				Singleton<Manager>.Instance.GetValue("Op/CurDiscardSetCnt").Overwrite(Singleton<Manager>.Instance.GetValue("Op/DiscardSetCnt"));
 				result = string.IsNullOrEmpty(param.nextProcess) ? ProcessResult.Finish : ProcessResult.Running;
