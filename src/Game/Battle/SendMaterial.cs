@@ -34,8 +34,7 @@ namespace Game.Battle
 				{
 					var com = new JSONCommunicateObject();
 					com.ConvertFromJson(param.communicator.GetCommand());
-					// On "Continue", the step goes back to the discard branch and tries again, so
-					// it repeats while discard uses remain.
+					// On "Continue" the step returns Running and ends; the card is discarded once.
 					if(com.name == "Continue")
 					{
 						wait = false;
