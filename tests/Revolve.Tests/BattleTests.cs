@@ -212,6 +212,16 @@ namespace Revolve.Tests
         }
 
         [Fact]
+        public void TheBattleMapsBundle_InADebugBuild_IsLoadedUnderItsManifestHash()
+        {
+            // The manifest names the bundle with its folder ("battle/xml"); the helper keys it by its file name.
+            Revolve.Utility.Resource.AssetBundleHelper.assetDictionary = null;
+            var deck = Enumerable.Repeat("card_0003", 7).ToArray();
+            new BattleRun(deck, deck, 3000, 3000).RunToTurn("PlayerOne");
+            Assert.Equal(Hash128.Parse("00000000000000000000000000000001"), Revolve.Utility.Resource.AssetBundleHelper.assetDictionary["xml"]);
+        }
+
+        [Fact]
         public void SummonWithChargeAttackBreakAndWinAtZeroLife()
         {
             // PlayerOne: DataId 0 card_0003, 1 card_0002 (level 1, power 1000), ...; PlayerTwo: 6 card_0003,

@@ -267,11 +267,11 @@ namespace Revolve.Utility.Resource
 			using(WWW wwwc = WWW.LoadFromCacheOrDownload(getUrl, InitializeDataContainer.Instance.versionAssetCode)) {
 				yield return wwwc;
 				AssetBundleManifest mani = wwwc.assetBundle.mainAsset as AssetBundleManifest;
-				// Keys are the last path segment of each bundle name; two bundles with the same
-				// file name in different folders make ToDictionary throw on the duplicate key.
+				// Keys are the last path segment of each bundle name, each hash is read under the full
+				// name; two bundles with the same file name in different folders make ToDictionary
+				// throw on the duplicate key.
 				assetDictionary = mani.GetAllAssetBundles ()
-					.Select(url => url.Split('/').Last())
-					.ToDictionary(url => url, url => mani.GetAssetBundleHash(url));
+					.ToDictionary(url => url.Split('/').Last(), url => mani.GetAssetBundleHash(url));
 				wwwc.assetBundle.Unload (false);
 			}
 			yield break;
