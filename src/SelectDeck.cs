@@ -113,10 +113,11 @@ public class SelectDeck : MonoBehaviour
     {
         MinCount = min;
         MaxCount = max;
-        // The counter shows 0 before the selection collection reports a change.
-        ChangeText(0);
         gameObject.SetActive(true);
         SetUpCards(cards);
+        // The counter shows 0 before the selection collection reports a change; set after the
+        // cards, as OK's state reads them.
+        ChangeText(0);
         EmptyMessage.SetActive(cards.Length <= 0);
         // With nothing to choose, the empty selection is sent at once without waiting for OK.
         if (cards.Length <= 0)
