@@ -266,7 +266,7 @@ public class NetworkEngine : PhotonSingleton<NetworkEngine>
 				observer.OnNext(Unit.Default);
 				observer.OnCompleted();
 				return Disposable.Empty;
-			}).SubscribeOn(Scheduler.ThreadPool)
+			})
 			.ObserveOnMainThread()
 				.Subscribe(_ =>
 				{
