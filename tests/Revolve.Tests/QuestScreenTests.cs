@@ -253,6 +253,13 @@ namespace Revolve.Tests
             Assert.Null(OutGameDataContainer.Instance.CurrentPlayQuest);
         }
 
+        [Fact]
+        public void SceneChange_WithATipsScreenAndNoFade_EndsAndLetsTheNextChangeStart()
+        {
+            FadeSceneTransition.Instance.ChangeScene(new SceneTransitionConfig { SceneName = "Mypage", waitTransitionType = TransitionWaitType.Tips, Interval = 0.1f });
+            Run(() => !FadeSceneTransition.Instance.IsFading.Value);
+        }
+
         // ---- helpers ----
 
         /// <summary>

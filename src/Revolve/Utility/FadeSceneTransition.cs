@@ -203,9 +203,9 @@ namespace Revolve.Utility
 			if (sceneTransitionConfig.waitTransitionType != TransitionWaitType.None)
 			{
 				waitObj.WaitStart();
-				inObj.Reset(MoveType.In);
 				if (inObj != null)
 				{
+					inObj.Reset(MoveType.In);
 					inObj.gameObject.SetActive(true);
 				}
 
@@ -264,15 +264,15 @@ namespace Revolve.Utility
 
 			if (sceneTransitionConfig.waitTransitionType != TransitionWaitType.None)
 			{
-				outOjb.Reset(MoveType.Out);
-				inObj.Reset(MoveType.In);
 				if (inObj != null)
 				{
+					inObj.Reset(MoveType.In);
 					inObj.gameObject.SetActive(false);
 				}
 
 				if (outOjb != null)
 				{
+					outOjb.Reset(MoveType.Out);
 					outOjb.gameObject.SetActive(true);
 				}
 
