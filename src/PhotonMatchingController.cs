@@ -79,6 +79,10 @@ public class PhotonMatchingController : SingletonMonoBehaviour<PhotonMatchingCon
     private ReactiveProperty<MessageRPCView.RpcMessage> messageRPC = new ReactiveProperty<MessageRPCView.RpcMessage>();
 
 	private bool isReady;
+
+	// The last join or create attempt's callbacks. One that timed out or was cancelled keeps them until its result
+	// comes; the next attempt ends them, so that they do not take its join.
+	private CompositeDisposable roomAttemptDisposable;
 	#endregion //PRIVATE_FIELD
 
 	#region PROPERTY
@@ -280,7 +284,8 @@ public class PhotonMatchingController : SingletonMonoBehaviour<PhotonMatchingCon
 			yield return this.InitializeAsObservable(lobbyType , matchingParam).StartAsCoroutine();
 		}
 
-		CompositeDisposable disposable = new CompositeDisposable();
+		if (roomAttemptDisposable != null) roomAttemptDisposable.Dispose();
+		CompositeDisposable disposable = roomAttemptDisposable = new CompositeDisposable();
 		bool isComplete = false;
 		//room参加受信ストリーム
 		disposable.Add(
@@ -395,7 +400,8 @@ public class PhotonMatchingController : SingletonMonoBehaviour<PhotonMatchingCon
 			yield return this.InitializeAsObservable(lobbyType, matchingParam).StartAsCoroutine();
 		}
 
-		CompositeDisposable disposable = new CompositeDisposable();
+		if (roomAttemptDisposable != null) roomAttemptDisposable.Dispose();
+		CompositeDisposable disposable = roomAttemptDisposable = new CompositeDisposable();
 		bool isComplete = false;
 		//room作成受信ストリーム
 		disposable.Add(
