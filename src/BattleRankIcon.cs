@@ -14,6 +14,6 @@ public class BattleRankIcon : MonoBehaviour
 	public void SetRankModel(MasterBattleRankModel	rank)
 	{
 		rankModel 				= rank;
-		rankIconImage.sprite 	= rankModel.GetIcon();
+		StartCoroutine(Revolve.Utility.Resource.AssetBundleHelper.LoadRankImage(rankModel.ModelData.Rank.ToString(), sprite => rankIconImage.sprite = sprite));
 	}	
 }
