@@ -80,8 +80,8 @@ public class PhotonMatchingController : SingletonMonoBehaviour<PhotonMatchingCon
 
 	private bool isReady;
 
-	// The last join or create attempt's callbacks. One that timed out or was cancelled keeps them until its result
-	// comes; the next attempt ends them, so that they do not take its join.
+	// The last join or create attempt's callbacks. One that timed out or was cancelled keeps
+	// them until its result comes; the next attempt ends them, so that they do not take its join.
 	private CompositeDisposable roomAttemptDisposable;
 	#endregion //PRIVATE_FIELD
 
